@@ -1,0 +1,84 @@
+namespace Nokia.MPlatform.MDataStore
+{
+    using System;
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// Shared string and number constants. They are compile-time consts, so their values are copied
+    /// into each calling assembly, and a change here needs those assemblies rebuilt.
+    /// </summary>
+    [Guid("DE71B77C-CE69-49D9-B981-68AEE211A3B2")]
+    public abstract class MDataStoreConstants
+    {
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string APPDATA_SUBFOLDER = "Nokia";
+        /// <summary>
+        /// Database schema version number, kept here as a plain integer.
+        /// </summary>
+        public const int CURRENT_DATASTORE_DBVERSION = 14;
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string DATASTORE_COLLATIONSEQUENCE_BINARY = "BINARY";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string DATASTORE_COLLATIONSEQUENCE_LocaleAware_Case = "LocaleAware_Case";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string DATASTORE_COLLATIONSEQUENCE_LocaleAware_NoCase = "LocaleAware_NoCase";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string DATASTORE_EVENT_NS = "http://www.nokia.com/Me2e/ns/datastore#event";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string DATASTORE_FOLDER = "Nokia Data Store";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string DATASTORE_GLOBAL_LOCK_NAME = "MDataStore";
+        /// <summary>
+        /// The "%s" is a printf-style placeholder, filled in to make a per-store name distinct from
+        /// the global lock name.
+        /// </summary>
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string DATASTORE_LOCAL_LOCK_NAME = "MDataStore_%s";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string DATASTORE_PROPERTY_ITEMASPECTS = "DSItemAspects";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string DATASTORE_PROPERTY_OLD_URI = "OldURI";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string DATASTORE_PROPERTY_SCHEMATYPES = "SchemaTypes";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string DATASTORE_SUBFOLDER_FILES = "Files";
+        /// <summary>
+        /// 0x7530 is 30000 in decimal.
+        /// </summary>
+        public const int DATASTORE_TRANSACTION_TIMEOUT = 0x7530;
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string DELETED_DATASTORE_FOLDER_NAME = "Deleted";
+        /// <summary>
+        /// Keys for event property bags; readers and publishers must use the same strings.
+        /// </summary>
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string EVENT_PROPERTY_CLIENTCOOKIE = "ClientCookie";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string EVENT_PROPERTY_CLIENTCOUNT = "ClientCount";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string EVENT_PROPERTY_DATASTOREGUID = "DataStoreGUID";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string EVENT_PROPERTY_DATASTOREPATH = "DataStorePath";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string EVENT_PROPERTY_DONE = "Done";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string EVENT_PROPERTY_EVENTTYPE = "DataStoreEventType";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string EVENT_PROPERTY_ITEM = "Item";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string EVENT_PROPERTY_PROCESSID = "ProcessID";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string EVENT_PROPERTY_TOTAL = "Total";
+        /// <summary>
+        /// Property names used on watch folder items passed to SetWatchFolders.
+        /// </summary>
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string WATCHFOLDER_PROPERTY_FILTER = "Filter";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string WATCHFOLDER_PROPERTY_FOLDER = "Folder";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string WATCHFOLDER_PROPERTY_OWNER = "Owner";
+        [MarshalAs(UnmanagedType.BStr)]
+        public const string WATCHFOLDER_PROPERTY_SUBFOLDERS = "Subfolders";
+    }
+}

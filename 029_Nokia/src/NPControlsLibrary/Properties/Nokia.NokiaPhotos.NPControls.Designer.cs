@@ -1,0 +1,30 @@
+namespace NPControlsLibrary.Properties {
+    internal class Resources {
+        private static System.Resources.ResourceManager _resMgr;
+        private static System.Globalization.CultureInfo _resCulture;
+
+        internal Resources() {
+        }
+
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if ((_resMgr == null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Resources", typeof(Resources).Assembly);
+                    _resMgr = temp;
+                }
+                return _resMgr;
+            }
+        }
+        
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return _resCulture;
+            }
+            set {
+                _resCulture = value;
+            }
+        }
+    }
+}
