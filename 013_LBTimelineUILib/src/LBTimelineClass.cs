@@ -54,5 +54,6 @@ namespace LBTimelineUILib
         public virtual extern int GetStackStatus();
         [DispId(0x1a), MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern DateTime GetStartDate();
+        public virtual extern event ILBEventListener_OnEventEventHandler OnEvent;
     }
 }

@@ -360,7 +360,8 @@ namespace LegacyManagedLib
 		// Jumps from the start of the file to the first item in the list.
 		private unsafe TBpfError JumpToFirstItem(int* arOutput)
 		{
-			return JumpToNextItem(arOutput, FirstItemOffset);
+			*arOutput = FirstItemOffset;
+			return TBpfError.EBpfNoError;
 		}
 
 		// Jumps from an item to the next item.

@@ -57,6 +57,10 @@ namespace LegacyManagedLib
         public byte[] m_pData = null;
         public int m_dwSize = 0;
 
+        // Item types of a post's image ("itmi") and text ("itmt") items.
+        private const int ImageItemType = 1768780905;
+        private const int TextItemType = 1953330281;
+
         /// <summary>
         /// Calling this again is harmless because the stream is set to null. m_pData is left as it
         /// is.
@@ -69,6 +73,203 @@ namespace LegacyManagedLib
                 m_BpfFile = null;
             }
             return TBpfError.EBpfNoError;
+        }
+
+        /// <summary>
+        /// Opens the file for reading and keeps it open only if it is a valid BPF image.
+        /// </summary>
+        public unsafe TBpfError Open(string aFileName)
+        {
+            TBpfError ret = TBpfError.EBpfNoError;
+            bool valid = false;
+
+            Close();
+            try
+            {
+                m_BpfFile = new System.IO.FileStream(aFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                m_dwSize = (int)m_BpfFile.Length;
+            }
+            catch (System.IO.IOException)
+            {
+                return TBpfError.EBpfFileNotOpen;
+            }
+            ret = IsValidBpfFile(&valid);
+            if (TBpfError.EBpfNoError == ret && !valid)
+            {
+                ret = TBpfError.EBpfInvalidFile;
+            }
+            if (TBpfError.EBpfNoError != ret)
+            {
+                Close();
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Reads the UTF-16 string held by the first item of the given type.
+        /// </summary>
+        protected unsafe TBpfError FindString(ref string arOutput, int aItemType)
+        {
+            int offset = 0;
+            int length = 0;
+
+            if (null == m_BpfFile)
+            {
+                return TBpfError.EBpfFileNotOpen;
+            }
+            TBpfError ret = FindItem(&offset, aItemType);
+            if (TBpfError.EBpfNoError == ret)
+            {
+                ret = ReadInt(ref length, offset);
+                if (TBpfError.EBpfNoError == ret)
+                {
+                    // The length counts the 4-byte type field that precedes the data.
+                    ret = ReadString(ref arOutput, offset + 8, length - 4);
+                }
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Offset and type of the item in the given group: group 0 is the first known item, each
+        /// further group the next one, the end item included. An item of none of the wanted types,
+        /// when some are given, is EBpfWrongBlockType.
+        /// </summary>
+        private unsafe TBpfError GetGroupItem(int* arOffset, ref int arItemType, int aGroup, params int[] aWantedTypes)
+        {
+            if (null == m_BpfFile)
+            {
+                return TBpfError.EBpfFileNotOpen;
+            }
+            TBpfError ret = GetFirstItem(arOffset);
+            for (int group = 0; group < aGroup && TBpfError.EBpfNoError == ret; group++)
+            {
+                ret = GetNextItem(arOffset, *arOffset);
+            }
+            if (TBpfError.EBpfNoError == ret)
+            {
+                ret = GetItemType(ref arItemType, *arOffset);
+            }
+            if (TBpfError.EBpfNoError == ret && aWantedTypes.Length > 0 && System.Array.IndexOf(aWantedTypes, arItemType) < 0)
+            {
+                ret = TBpfError.EBpfWrongBlockType;
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Returns the item type of the group, and for image and text items the file type
+        /// stored as their first data word.
+        /// </summary>
+        public unsafe TBpfError GetType(ref int arItemType, ref THooverFileType arFileType, int aGroup)
+        {
+            int offset = 0;
+            TBpfError ret = GetGroupItem(&offset, ref arItemType, aGroup);
+            if (TBpfError.EBpfNoError == ret && (ImageItemType == arItemType || TextItemType == arItemType))
+            {
+                int dataOffset = 0;
+                int fileType = 0;
+                GetItemDataOffset(&dataOffset, offset);
+                ret = ReadInt(ref fileType, dataOffset);
+                arFileType = (THooverFileType)fileType;
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Reads the caption of the image or text item of the group.
+        /// </summary>
+        public unsafe TBpfError GetCaption(ref string arOutput, int aGroup)
+        {
+            int offset = 0;
+            int itemType = 0;
+            int captionOffset = 0;
+            int captionLength = 0;
+            int captionData = 0;
+            TBpfError ret = GetGroupItem(&offset, ref itemType, aGroup, ImageItemType, TextItemType);
+            if (TBpfError.EBpfNoError != ret)
+            {
+                return ret;
+            }
+            if (ImageItemType == itemType)
+            {
+                ret = GetImageCaption(ref captionOffset, offset);
+            }
+            else
+            {
+                ret = GetTextCaption(ref captionOffset, offset);
+            }
+            ret = ReadInt(ref captionLength, captionOffset);
+            if (TBpfError.EBpfNoError == ret)
+            {
+                GetCaptionData(&captionData, captionOffset);
+                ret = ReadString(ref arOutput, captionData, captionLength);
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Reads the first thumbnail of the image item of the group.
+        /// </summary>
+        public unsafe TBpfError GetImage(ref byte[] arpOutput, ref int arLength, int aGroup)
+        {
+            int offset = 0;
+            int itemType = 0;
+            int captionLength = 0;
+            int thumbnailCount = 0;
+            int dataOffset = 0;
+            TBpfError ret = GetGroupItem(&offset, ref itemType, aGroup, ImageItemType);
+            if (TBpfError.EBpfNoError == ret)
+            {
+                ret = GetImageNumberOfThumbnails(ref thumbnailCount, offset);
+            }
+            if (TBpfError.EBpfNoError == ret && thumbnailCount < 1)
+            {
+                ret = TBpfError.EBpfNotFound;
+            }
+            if (TBpfError.EBpfNoError == ret)
+            {
+                ret = GetImageThumbnailDataOffset(&dataOffset, offset, 0);
+            }
+            if (TBpfError.EBpfNoError == ret)
+            {
+                // The first int of the thumbnail's 12-byte table entry is its size.
+                ret = ReadInt(ref captionLength, offset + 12);
+            }
+            if (TBpfError.EBpfNoError == ret)
+            {
+                ret = ReadInt(ref arLength, offset + captionLength + 20);
+            }
+            if (TBpfError.EBpfNoError == ret)
+            {
+                ret = ReadDataToMemory(ref arpOutput, dataOffset, arLength);
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Reads the text of the text item of the group.
+        /// </summary>
+        public unsafe TBpfError GetText(ref string arOutput, int aGroup)
+        {
+            int offset = 0;
+            int itemType = 0;
+            int dataOffset = 0;
+            int dataLength = 0;
+            TBpfError ret = GetGroupItem(&offset, ref itemType, aGroup, TextItemType);
+            if (TBpfError.EBpfNoError == ret)
+            {
+                ret = GetTextDataOffset(&dataOffset, offset);
+            }
+            if (TBpfError.EBpfNoError == ret)
+            {
+                ret = GetTextDataLength(&dataLength, offset);
+            }
+            if (TBpfError.EBpfNoError == ret)
+            {
+                ret = ReadString(ref arOutput, dataOffset, dataLength);
+            }
+            return ret;
         }
 
         /// <summary>

@@ -1,0 +1,231 @@
+// Stand-in for the sharing service's REST API 1.0 (the server 024 OviShareNet talks to): a local HTTP server
+// on 127.0.0.1 that checks each request's MD5 signature and answers login, contributable channels, channel
+// creation and media upload from the accounts, channels and media it holds.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Web;
+using System.Xml.Linq;
+
+namespace OviShareServer
+{
+    public class UploadedMedia
+    {
+        public string MediaName, ChannelName, Owner, Title, FileName;
+        public byte[] Data;
+    }
+
+    public sealed class OviShareServer : IDisposable
+    {
+        private readonly string apiKey, secret;
+        private readonly HttpListener listener = new HttpListener();
+        private readonly Dictionary<string, string> passwords = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> tokens = new Dictionary<string, string>(); // token -> user
+        private readonly List<XElement> channels = new List<XElement>();
+        private readonly Dictionary<XElement, string> channelOwners = new Dictionary<XElement, string>();
+        public readonly List<UploadedMedia> Media = new List<UploadedMedia>();
+
+        /// <summary>Base URL to hand to OviShareNet.Initialize, ending in "/".</summary>
+        public string BaseUrl { get; }
+
+        public OviShareServer(string apiKey, string secret)
+        {
+            this.apiKey = apiKey;
+            this.secret = secret;
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            BaseUrl = "http://127.0.0.1:" + port + "/api/rest/1.0/";
+            listener.Prefixes.Add(BaseUrl);
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public void AddAccount(string user, string password)
+        {
+            lock (this) passwords[user] = password;
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); }
+                catch (Exception) { return; }
+                string reply;
+                int status = 200;
+                lock (this) reply = Handle(context.Request, ref status);
+                byte[] body = Encoding.UTF8.GetBytes(reply ?? "");
+                context.Response.StatusCode = status;
+                context.Response.ContentType = "text/xml; charset=utf-8";
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }
+        }
+
+        private string Handle(HttpListenerRequest request, ref int status)
+        {
+            string path = request.Url.AbsolutePath.Substring(new Uri(BaseUrl).AbsolutePath.Length);
+            byte[] body;
+            using (var m = new MemoryStream()) { request.InputStream.CopyTo(m); body = m.ToArray(); }
+
+            UploadedMedia file = null;
+            NameValueCollection fields;
+            string contentType = request.ContentType ?? "";
+            if (contentType.StartsWith("multipart/form-data"))
+            {
+                fields = ParseMultipart(body, contentType.Substring(contentType.IndexOf("boundary=") + 9), out file);
+            }
+            else if (request.HttpMethod == "GET" || request.HttpMethod == "DELETE")
+            {
+                fields = HttpUtility.ParseQueryString(request.Url.Query);
+            }
+            else
+            {
+                fields = HttpUtility.ParseQueryString(Encoding.UTF8.GetString(body));
+            }
+
+            if (fields["apikey"] != apiKey || fields["signature"] != Sign(fields))
+            {
+                return Error(100, "InvalidSignature", "The api key or the request signature is not valid");
+            }
+
+            string[] parts = path.Split('/');
+            string method = request.HttpMethod;
+            // POST members/{user}/token
+            if (method == "POST" && parts.Length == 3 && parts[0] == "members" && parts[2] == "token")
+            {
+                string password;
+                if (!passwords.TryGetValue(parts[1], out password) || password != fields["password"])
+                {
+                    return Error(101, "InvalidLogin", "Wrong username or password");
+                }
+                string token = Guid.NewGuid().ToString("N");
+                tokens[token] = parts[1];
+                return new XElement("auth", new XElement("token", token), new XElement("twangoId", parts[1])).ToString();
+            }
+
+            string user;
+            if (fields["token"] == null || !tokens.TryGetValue(fields["token"], out user))
+            {
+                return Error(102, "InvalidToken", "The token is not valid");
+            }
+            // GET members/{user}/contributablechannels
+            if (method == "GET" && parts.Length == 3 && parts[0] == "members" && parts[2] == "contributablechannels")
+            {
+                return new XElement("channels", channels.FindAll(c => channelOwners[c] == parts[1])).ToString();
+            }
+            // PUT channels/{user}.public_{name} or .private_{name}
+            if (method == "PUT" && parts.Length == 2 && parts[0] == "channels" && parts[1].StartsWith(user + "."))
+            {
+                string access = fields["publicOrPrivate"];
+                string name = parts[1].Substring(user.Length + access.Length + 2);
+                if (FindChannel(parts[1]) != null)
+                {
+                    return Error(103, "ChannelExists", "The channel already exists");
+                }
+                var channel = new XElement("channel", new XElement("channelName", parts[1]),
+                    new XElement("channelTitle", name), new XElement("channelAccess", access));
+                channels.Add(channel);
+                channelOwners[channel] = user;
+                return new XElement("channel", channel.Elements()).ToString();
+            }
+            // POST media or channels/{channel}/media (multipart)
+            bool toChannel = parts.Length == 3 && parts[0] == "channels" && parts[2] == "media";
+            if (method == "POST" && file != null && (path == "media" || toChannel))
+            {
+                if (toChannel && FindChannel(parts[1]) == null)
+                {
+                    return Error(104, "ChannelNotFound", "No channel " + parts[1]);
+                }
+                file.MediaName = "media" + (Media.Count + 1);
+                file.ChannelName = toChannel ? parts[1] : "";
+                file.Owner = user;
+                file.Title = fields["title"];
+                Media.Add(file);
+                return new XElement("media", new XElement("mediaName", file.MediaName), new XElement("mediaTitle", file.Title),
+                    new XElement("channelName", file.ChannelName)).ToString();
+            }
+            status = 404;
+            return Error(404, "NotFound", method + " " + path);
+        }
+
+        private XElement FindChannel(string channelName)
+        {
+            return channels.Find(c => (string)c.Element("channelName") == channelName);
+        }
+
+        // Lowercase hex MD5 of "k1=v1k2=v2..." over every field but the signature, keys sorted, then the secret.
+        private string Sign(NameValueCollection fields)
+        {
+            var keys = new List<string>();
+            foreach (string key in fields.AllKeys)
+            {
+                if (key != "signature") keys.Add(key);
+            }
+            keys.Sort();
+            var text = new StringBuilder();
+            foreach (string key in keys) text.Append(key).Append('=').Append(fields[key]);
+            text.Append(secret);
+            var hex = new StringBuilder();
+            foreach (byte b in MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text.ToString()))) hex.Append(b.ToString("x2"));
+            return hex.ToString();
+        }
+
+        private static string Error(int code, string name, string message)
+        {
+            return new XElement("error", new XElement("errorCode", code), new XElement("errorName", name),
+                new XElement("errorMessage", message)).ToString();
+        }
+
+        // Splits a multipart body on "--boundary"; a part whose headers carry filename= is the file.
+        private static NameValueCollection ParseMultipart(byte[] body, string boundary, out UploadedMedia file)
+        {
+            var fields = new NameValueCollection();
+            file = null;
+            string text = Encoding.GetEncoding(28591).GetString(body); // one char per byte, so indexes match
+            string[] parts = text.Split(new[] { "--" + boundary }, StringSplitOptions.None);
+            foreach (string part in parts)
+            {
+                int headerEnd = part.IndexOf("\r\n\r\n");
+                if (headerEnd < 0) continue;
+                string headers = part.Substring(0, headerEnd);
+                string content = part.Substring(headerEnd + 4);
+                if (content.EndsWith("\r\n")) content = content.Substring(0, content.Length - 2);
+                byte[] data = Encoding.GetEncoding(28591).GetBytes(content);
+                string fileName = Attribute(headers, "filename");
+                if (fileName != null)
+                {
+                    file = new UploadedMedia { FileName = fileName, Data = data };
+                }
+                else if (Attribute(headers, "name") != null)
+                {
+                    fields[Attribute(headers, "name")] = Encoding.UTF8.GetString(data);
+                }
+            }
+            return fields;
+        }
+
+        private static string Attribute(string headers, string name)
+        {
+            int start = headers.IndexOf(" " + name + "=\"");
+            if (start < 0) start = headers.IndexOf(";" + name + "=\"");
+            if (start < 0) return null;
+            start += name.Length + 3;
+            return headers.Substring(start, headers.IndexOf('"', start) - start);
+        }
+    }
+}
