@@ -113,20 +113,20 @@ namespace MapWrapper {
             return result;
         }
         
-        public unsafe double get_altitude() {
-            return m_geoCoordinates->altitude();
+        public unsafe double altitude {
+            get { return m_geoCoordinates->altitude(); }
         }
         
-        public unsafe double get_latitude() {
-            return m_geoCoordinates->latitude();
+        public unsafe double latitude {
+            get { return m_geoCoordinates->latitude(); }
         }
         
         public unsafe double get_latitude_radians() {
             return m_geoCoordinates->latitude_radians();
         }
         
-        public unsafe double get_longitude() {
-            return m_geoCoordinates->longitude();
+        public unsafe double longitude {
+            get { return m_geoCoordinates->longitude(); }
         }
         
         public unsafe double get_longitude_radians() {

@@ -7,7 +7,7 @@ namespace MapWrapper
     /// The instance owns its native block only until Attach replaces it. After that, neither
     /// Dispose path frees the pointer.
     /// </summary>
-    public class LocationInfo : IDisposable
+    public partial class LocationInfo : IDisposable
     {
         public enum Field
         {
@@ -34,7 +34,31 @@ namespace MapWrapper
             ADDR_COUNTY_NAME = 3,
             ADDR_PROVINCE_NAME = 2,
             ADDR_COUNTRY_CODE = 1,
-            SEARCH_STRING = 0
+            SEARCH_STRING = 0,
+            COUNTRY = ADDR_COUNTRY_CODE,
+            eCountryCode = ADDR_COUNTRY_CODE,
+            CITY = ADDR_CITY_NAME,
+            STREET = ADDR_STREET_NAME,
+            HOUSE_NUMBER = ADDR_HOUSE_NUMBER,
+            STREET_NUMBER = ADDR_HOUSE_NUMBER,
+            LOCATION_INFO_COUNTRY_CODE = ADDR_COUNTRY_CODE,
+            LOCATION_INFO_PROVINCE = ADDR_PROVINCE_NAME,
+            LOCATION_INFO_COUNTY = ADDR_COUNTY_NAME,
+            LOCATION_INFO_CITY = ADDR_CITY_NAME,
+            LOCATION_INFO_DISTRICT = ADDR_DISTRICT_NAME,
+            LOCATION_INFO_POSTAL_CODE = ADDR_POSTAL_CODE,
+            LOCATION_INFO_STREET = ADDR_STREET_NAME,
+            LOCATION_INFO_HOUSE_NUMBER = ADDR_HOUSE_NUMBER,
+            LOCATION_INFO_BUILDING_NAME = ADDR_BUILDING_NAME,
+            LOCATION_INFO_BUILDING_FLOOR = ADDR_BUILDING_FLOOR,
+            LOCATION_INFO_BUILDING_ROOM = ADDR_BUILDING_ROOM,
+            LOCATION_INFO_BUILDING_ZONE = ADDR_BUILDING_ZONE,
+            LOCATION_INFO_PLACE_NAME = PLACE_NAME,
+            LOCATION_INFO_PLACE_CATEGORY = PLACE_CATEGORY,
+            LOCATION_INFO_PLACE_DESCRIPTION = PLACE_DESCRIPTION,
+            LOCATION_INFO_PLACE_PHONE = PLACE_PHONE_NUMBER,
+            LOCATION_INFO_PLACE_URL = PLACE_URL,
+            LOCATION_INFO_PLACE_UID = PLACE_UID,
         }
 
         unsafe private ngeo.LocationInfo* m_locationInfo;

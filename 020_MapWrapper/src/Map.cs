@@ -8,7 +8,7 @@ namespace MapWrapper
     /// <summary>
     /// ネイティブ ngeo.Map クラスを参照するマネージド ラッパー クラス。
     /// </summary>
-    public class Map : IDisposable
+    public partial class Map : IDisposable
     {
         /// <summary>
         /// Supported zoom levels run from 0 to 16. set_zoom_level does not check this range before
@@ -28,6 +28,7 @@ namespace MapWrapper
         {
             NO_ANIMATE = 1,
             ANIMATE = 0,
+            eAnimated = ANIMATE,
         }
 
         public static int PERSPECTIVE_3D_DEFAULT = -1;
@@ -44,7 +45,7 @@ namespace MapWrapper
 
         public unsafe Map()
         {
-            // This must match PixelFormats.Bgra32 in get_bitmap_source, which uses 4 bytes per
+            // This must match PixelFormats.Bgra32 in bitmap_source, which uses 4 bytes per
             // pixel.
             m_BPP = 4;
             m_nWidth = 0;
@@ -100,21 +101,25 @@ namespace MapWrapper
         /// The scheme is copied into a new unmanaged block. After Attach, that block belongs to the
         /// returned MapColorScheme, and this method does not free it.
         /// </summary>
-        public unsafe MapColorScheme get_color_scheme()
+        public unsafe MapColorScheme color_scheme
         {
-            var p = (ngeo.MapColorScheme*)Marshal.AllocHGlobal(sizeof(ngeo.MapColorScheme));
-            try
+            get
             {
-                *p = m_map->get_color_scheme();
+                var p = (ngeo.MapColorScheme*)Marshal.AllocHGlobal(sizeof(ngeo.MapColorScheme));
+                try
+                {
+                    *p = m_map->get_color_scheme();
+                }
+                catch
+                {
+                    Marshal.FreeHGlobal((IntPtr)p);
+                    throw;
+                }
+                MapColorScheme col = new MapColorScheme();
+                col.Attach(p);
+                return col;
             }
-            catch
-            {
-                Marshal.FreeHGlobal((IntPtr)p);
-                throw;
-            }
-            MapColorScheme col = new MapColorScheme();
-            col.Attach(p);
-            return col;
+            set { m_map->set_color_scheme(value.mapColorScheme); }
         }
 
         public unsafe int get_orientation()
@@ -127,14 +132,15 @@ namespace MapWrapper
             return m_map->get_perspective();
         }
 
-        public unsafe System.UInt32 get_scale()
+        public unsafe System.UInt32 scale
         {
-            return m_map->get_scale();
+            get { return m_map->get_scale(); }
         }
 
-        public unsafe MapOptions.MapType get_type()
+        public unsafe MapOptions.MapType type
         {
-            return (MapOptions.MapType)m_map->get_type();
+            get { return (MapOptions.MapType)m_map->get_type(); }
+            set { m_map->set_type((ngeo.MapOptions.MapType)value); }
         }
 
         public unsafe void invalidate()
@@ -162,19 +168,14 @@ namespace MapWrapper
             m_map->pan(offset.pixelCoordinates);
         }
 
-        public unsafe void set_color_scheme(MapColorScheme col)
-        {
-            m_map->set_color_scheme(col.mapColorScheme);
-        }
-
         public unsafe void set_orientation(int deg, Movement animate)
         {
             m_map->set_orientation(deg, (ngeo.Map.MOVEMENT)animate);
         }
 
-        public unsafe void set_overview_rect(PixelRect pixb)
+        public unsafe PixelRect overview_rect
         {
-            m_map->set_overview_rect(pixb.pixelRect);
+            set { m_map->set_overview_rect(value.pixelRect); }
         }
 
         public unsafe void set_perspective(int deg, Movement animate)
@@ -189,7 +190,7 @@ namespace MapWrapper
 
         /// <summary>
         /// The caller's array is stored without copying or checking its length. It must hold at
-        /// least 4 * width * height bytes, or get_bitmap_source fails.
+        /// least 4 * width * height bytes, or bitmap_source fails.
         /// </summary>
         public void set_render_buffer(byte[] pixbuf, UInt32 width, UInt32 height)
         {
@@ -198,14 +199,9 @@ namespace MapWrapper
             m_pixbuf = pixbuf;
         }
 
-        public unsafe void set_transform_center(PixelCoordinates p)
+        public unsafe PixelCoordinates transform_center
         {
-            m_map->set_transform_center(p.pixelCoordinates);
-        }
-
-        public unsafe void set_type(MapOptions.MapType type)
-        {
-            m_map->set_type((ngeo.MapOptions.MapType)type);
+            set { m_map->set_transform_center(value.pixelCoordinates); }
         }
 
         public unsafe void display_sun_clock(bool show)
@@ -249,23 +245,26 @@ namespace MapWrapper
             m_pixbuf = new byte[m_BPP * (int)width * (int)height];
         }
 
-        public BitmapSource get_bitmap_source()
+        public BitmapSource bitmap_source
         {
-            // With no buffer, or a zero width or height, this returns null instead of calling
-            // BitmapSource.Create.
-            if (m_pixbuf != null && m_nHeight * m_nWidth != 0)
+            get
             {
-                // The stride is bytes per row: 4 * 800 = 3200 for an 800-pixel-wide buffer.
-                var image = BitmapSource.Create(m_nWidth, m_nHeight, 96, 96,
-                    PixelFormats.Bgra32, null, m_pixbuf, m_BPP * m_nWidth);
-                // Freezing makes the image read-only, so it can be used from threads other than
-                // the one that created it.
-                image.Freeze();
-                return image;
-            }
-            else
-            {
-                return null;
+                // With no buffer, or a zero width or height, this returns null instead of calling
+                // BitmapSource.Create.
+                if (m_pixbuf != null && m_nHeight * m_nWidth != 0)
+                {
+                    // The stride is bytes per row: 4 * 800 = 3200 for an 800-pixel-wide buffer.
+                    var image = BitmapSource.Create(m_nWidth, m_nHeight, 96, 96,
+                        PixelFormats.Bgra32, null, m_pixbuf, m_BPP * m_nWidth);
+                    // Freezing makes the image read-only, so it can be used from threads other than
+                    // the one that created it.
+                    image.Freeze();
+                    return image;
+                }
+                else
+                {
+                    return null;
+                }
             }
         }
 

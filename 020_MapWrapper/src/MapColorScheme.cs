@@ -48,6 +48,7 @@ namespace MapWrapper {
             COLORS_DAY = 1,
             COLORS_NIGHT = 2,
             COLORS_DAY_SOFT = 3,
+            eDay = COLORS_DAY,
         }        
         
         private unsafe ngeo.MapColorScheme* m_mapColorScheme;

@@ -5,7 +5,7 @@ namespace MapWrapper {
     /// <summary>
     /// Owns one native map model. Releasing it runs the native Dispose, then frees the block.
     /// </summary>
-    public class MapModel : IDisposable {
+    public partial class MapModel : IDisposable {
         private unsafe ngeo.MapModel* m_mapModel;
 
         /// <summary>

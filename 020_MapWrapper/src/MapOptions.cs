@@ -11,6 +11,9 @@ namespace MapWrapper {
             TYPE_NORMAL = 1,
             TYPE_SATELLITE = 2,
             TYPE_HYBRID = 3,
+            eSingleView = TYPE_NORMAL,
+            eSatellite = TYPE_SATELLITE,
+            eOverlayLabels = TYPE_HYBRID,
         }
 
         private unsafe ngeo.MapOptions* m_mapOptions;
