@@ -9,6 +9,9 @@ namespace VeltaDex
     {
         EAspectRatio_Normal,
         EAspectRatio_Widescreen,
-        EAspectRatioCOUNT
+        EAspectRatioCOUNT,
+        Normal = EAspectRatio_Normal,
+        Widescreen = EAspectRatio_Widescreen,
+        eAR_AutoDetect = EAspectRatioCOUNT
     }
 }

@@ -9,6 +9,10 @@ namespace VeltaDex
     {
         EDURTYPE_OPT_MUSIC,
         EDURTYPE_OPT_VIDEO,
-        EDURTYPE_MANUAL
+        EDURTYPE_MANUAL,
+        EDurationFit = EDURTYPE_OPT_MUSIC,
+        EDurationPreffered = EDURTYPE_OPT_VIDEO,
+        EDurationUser = EDURTYPE_MANUAL,
+        eDT_OriginalDuration = EDURTYPE_OPT_VIDEO
     }
 }

@@ -10,6 +10,7 @@ namespace VeltaDex
         EMV_TARGET_ANALYSED,
         EMV_TARGET_FIXED_CROP,
         EMV_TARGET_MOTION_CROP,
-        EMV_TARGET_MOTION_CLIPS
+        EMV_TARGET_MOTION_CLIPS,
+        eIT_In_And_Out = EMV_TARGET_MOTION_CROP
     }
 }

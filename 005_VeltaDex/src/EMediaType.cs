@@ -10,6 +10,9 @@ namespace VeltaDex
         EMediaType_Picture,
         EMediaType_Video,
         EMediaType_Music,
-        EMediaTypeCOUNT
+        EMediaTypeCOUNT,
+        ePicture = EMediaType_Picture,
+        eVideo = EMediaType_Video,
+        eAudio = EMediaType_Music
     }
 }

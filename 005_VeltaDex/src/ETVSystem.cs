@@ -8,6 +8,8 @@ namespace VeltaDex
     public enum ETVSystem
     {
         EMV_NTSC_TYPE,
-        EMV_PAL_TYPE
+        EMV_PAL_TYPE,
+        TVSYSTEM_NTSC = EMV_NTSC_TYPE,
+        TVSYSTEM_PAL = EMV_PAL_TYPE
     }
 }

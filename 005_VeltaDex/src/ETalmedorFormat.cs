@@ -20,6 +20,11 @@ namespace VeltaDex
         ETalmedorFormat_720i,
         ETalmedorFormat_1080p,
         ETalmedorFormat_1080i,
-        ETalmedorFormatCOUNT
+        ETalmedorFormatCOUNT,
+        eMF_3GP = ETalmedorFormat_MMS,
+        eMF_MPEG4_NTSC = ETalmedorFormat_Email,
+        eMF_MPEG4_PAL = ETalmedorFormat_PC,
+        eMF_MPG_PAL = ETalmedorFormat_DVD_PAL,
+        eMF_MPG_NTSC = ETalmedorFormat_DVD_NTSC
     }
 }

@@ -50,21 +50,20 @@ namespace VeltaDex
         }
 
         /// <summary>
-        /// The answer is written back through c; with no handler attached, c keeps whatever value
-        /// the engine passed in.
+        /// The answer is written back through c; with no handler attached, c is 0.
         /// </summary>
         public void ShowMessageBox(
             string a,
             int b,
-            ref int c)
+            out int c)
         {
             if (this.m_ShowMessageBoxDelegate != null)
             {
-                // The ref parameter is forwarded as out, so an attached handler must assign c
-                // before returning.
+                // An attached handler must assign c before returning.
                 this.m_ShowMessageBoxDelegate(a, b, out c);
                 return;
             }
+            c = 0;
         }
 
         /// <summary>

@@ -32,8 +32,7 @@ namespace Nokia.MPlatform.MDataStore
     {
         /// <summary>
         /// Calls made through IDispatch are routed by DispId, so each DispId must match the
-        /// component's value. The gaps in the numbering (7 to 9, 12 and 13) are ids that this
-        /// interface does not declare.
+        /// component's value. Ids 7 to 9, 12 and 13 are the companion-object properties.
         /// </summary>
         [DispId(1)]
         [MethodImpl(MethodImplOptions.InternalCall)]
@@ -56,6 +55,12 @@ namespace Nokia.MPlatform.MDataStore
         [DispId(6)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         int GetCount([In, MarshalAs(UnmanagedType.BStr)] string bstrItemType, [In, Optional, MarshalAs(UnmanagedType.Struct)] object varQuery);
+        [DispId(7)]
+        MDataStoreConfig Config { get; }
+        [DispId(8)]
+        MDataStoreTools Tools { get; }
+        [DispId(9)]
+        MDataStoreTransaction Transaction { get; }
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(10)]
         void Cancel();
@@ -63,6 +68,10 @@ namespace Nokia.MPlatform.MDataStore
         [MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.IDispatch)]
         object Delete2([In, MarshalAs(UnmanagedType.IDispatch)] object piItemOrEnum, [In, Optional, MarshalAs(UnmanagedType.Struct)] object dwFlags);
+        [DispId(12)]
+        MDataStoreDeleteControl DeleteControl { get; }
+        [DispId(13)]
+        MDataStoreSchemaInfo SchemaInfo { get; }
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(14)]
         void UnInit();
@@ -78,6 +87,21 @@ namespace Nokia.MPlatform.MDataStore
         EMDataStoreAddFlags_MoveFiles = 0x4,
         EMDataStoreAddFlags_FileMetadataWins = 0x8,
         EMDataStoreAddFlags_ValidateForcefully = 0x10,
+        // Names the callers use.
+        eMDataStoreDefaultFlags = 0,
+        EMDataStoreAddFlagsPreserveOriginalLocation = EMDataStoreAddFlags_KeepOriginalFiles,
+        EMDataStoreAddFlagsMoveOriginal = EMDataStoreAddFlags_MoveFiles,
+        EMDSAF_COPY = EMDataStoreAddFlags_CopyFiles,
+        E_ADD_COPY = EMDataStoreAddFlags_CopyFiles,
+        EMDSAF_MOVE = EMDataStoreAddFlags_MoveFiles,
+        MDataStoreAddFlags_Move = EMDataStoreAddFlags_MoveFiles,
+        E_ADD_IMPORT = 0x20,
+        E_ADD_DISABLE_DUPLICATE_CHECK = 0x40,
+        EMDSAddFlagEventHandlerNoInterrupt = 0x80,
+        EMDSAddFlagEventHandlerShowUI = 0x100,
+        EMDataStoreAddFlagGenerateAsynchronous = 0x200,
+        EMDataStoreAddFlag_Addlinks = 0x400,
+        EMDA_CMD_ADD_WITHMETADATA = 0x800,
     }
 
     public enum EMDataStoreDeleteFlags : int
@@ -99,6 +123,16 @@ namespace Nokia.MPlatform.MDataStore
         EMDataStoreInitFlags_DesktopSearchIndexing = 0x80,
         EMDataStoreInitFlags_DisableFileWatching = 0x100,
         EMDataStoreInitFlags_EnableSoftDelete = 0x200,
+        // Names the callers use.
+        kFullInit = 0,
+        E_MDSDBLIB_INIT_NOLINKOBJ = 0x400,
+        E_MDSDBLIB_INIT_ALLOCDEFS = 0x800,
+        E_MDSDBLIB_INIT_HIDENPPRIVATE = 0x1000,
+        E_MDSDBLIB_INIT_NONPERSDEFS = 0x2000,
+        E_MDSDBLIB_INIT_NOUPDATEOBJ = 0x4000,
+        eMDataStoreInitDontInitializeNonroamingData = 0x8000,
+        kNoIndexing = 0x10000,
+        kReadDynamic = 0x20000,
     }
 
     public enum EMDataStoreToolsMatchingFlags : int
@@ -114,6 +148,11 @@ namespace Nokia.MPlatform.MDataStore
         EMDataStoreUpdateFlags_CopyFiles = 0x4,
         EMDataStoreUpdateFlags_MoveFiles = 0x8,
         EMDataStoreUpdateFlags_FileMetadataWins = 0x10,
+        // Names the callers use.
+        E_MDSDBLIB_UPDATE_NOLASTMODIFIED = EMDataStoreUpdateFlags_IgnoreLastModifiedDate,
+        eMDataStoreUpdateFlagsIgnoreLastModTime = EMDataStoreUpdateFlags_IgnoreLastModifiedDate,
+        MDataStoreUpdateMerge = 0x20,
+        EMDA_CMD_UPDATE_WITHMETADATA = 0x40,
     }
 
     public enum EMAlbumType : int
@@ -122,6 +161,18 @@ namespace Nokia.MPlatform.MDataStore
         EMAlbumType_UserPredefined = 1,
         EMAlbumType_SystemFavourite = 2,
         EMAlbumType_SystemCamera = 3,
+        // Names the callers use.
+        None = EMAlbumType_User,
+        ELucky = EMAlbumType_UserPredefined,
+        E_MDE_ALBUM_TYPE_FAVORITES = EMAlbumType_SystemFavourite,
+        EFavourites = EMAlbumType_SystemFavourite,
+        EMFavorites = EMAlbumType_SystemFavourite,
+        eMDAlbumTypeUserFavourites = EMAlbumType_SystemFavourite,
+        ECapturedVideos = EMAlbumType_SystemCamera,
+        E_MDE_ALBUM_TYPE_SYSTEM = 4,
+        PrintLaterAlbum = E_MDE_ALBUM_TYPE_SYSTEM,
+        eMDAlbumTypeSmart = 5,
+        SmartAlbum = eMDAlbumTypeSmart,
     }
 
     public enum EMLinkType : int
@@ -150,6 +201,26 @@ namespace Nokia.MPlatform.MDataStore
         EMEventType_Progress = 8,
         EMEventType_SchemaUpdated = 9,
         EMEventType_WatchFoldersSet = 10,
+        // Names the callers use; the item events keep the values above.
+        EMEventType_Add = EMEventType_ItemAdded,
+        MDS_EVENT_ITEM_ADDED = EMEventType_ItemAdded,
+        EEventItemAdded = EMEventType_ItemAdded,
+        ePut = EMEventType_ItemAdded,
+        EMEventType_Update = EMEventType_ItemUpdated,
+        MDS_EVENT_ITEM_MODIFIED = EMEventType_ItemUpdated,
+        EEventItemUpdated = EMEventType_ItemUpdated,
+        EMUpdateEvent = EMEventType_ItemUpdated,
+        eChange = EMEventType_ItemUpdated,
+        EMEventType_Delete = EMEventType_ItemDeleted,
+        MDS_EVENT_ITEM_REMOVED = EMEventType_ItemDeleted,
+        EEventItemDeleted = EMEventType_ItemDeleted,
+        EMDeleteEvent = EMEventType_ItemDeleted,
+        EMEventType_Merge = 11,
+        EMEventType_Refresh = 12,
+        EMEventType_Copy = 13,
+        EMEventType_Move = 14,
+        EMEventType_Publish = 15,
+        EEventNotifierEvent = 16,
     }
 
     public enum EMCalendarType : int
@@ -218,6 +289,28 @@ namespace Nokia.MPlatform.MDataStore
         [MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.Interface)]
         MEnum GetWatchFolders();
+        [DispId(1)]
+        string DataStorePath { get; }
+        [DispId(3)]
+        int InitFlags { get; }
+        [DispId(4)]
+        object NoStoreNamespaces { get; set; }
+        [DispId(6)]
+        int Cookie { get; }
+        [DispId(7)]
+        string DataStoreGUID { get; }
+        [DispId(8)]
+        string DefaultCollate { get; }
+        [DispId(9)]
+        int DisconnectTimeout { get; set; }
+        [DispId(10)]
+        int Version { get; }
+        /// <summary>
+        /// ItemStoragePath is an indexed property (by MIME type; "" for all types), so C# callers
+        /// reach its setter as this method.
+        /// </summary>
+        [DispId(13)]
+        void set_ItemStoragePath(string bstrMimeType, string bstrPath);
     }
 
     /// <summary>

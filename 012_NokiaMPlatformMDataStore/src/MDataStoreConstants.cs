@@ -80,5 +80,24 @@ namespace Nokia.MPlatform.MDataStore
         public const string WATCHFOLDER_PROPERTY_OWNER = "Owner";
         [MarshalAs(UnmanagedType.BStr)]
         public const string WATCHFOLDER_PROPERTY_SUBFOLDERS = "Subfolders";
+        /// <summary>
+        /// Names under which the callers (027 BrowseRDS) read the same namespaces and keys.
+        /// </summary>
+        public const string C_DATASTORE_NAMESPACE_URI = "http://www.nokia.com/Me2e/ns/datastore";
+        public const string C_EVENT_NAMESPACE_URI = DATASTORE_EVENT_NS;
+        public const string C_RDS_EVENT_NAMESPACE_URI = "http://www.nokia.com/Me2e/ns/rds#event";
+        public const string C_MOBILE_DEVICE_NAMESPACE_URI = "http://sw.nokia.com/MdE";
+        public const string C_NOKIA_PHOTOS_NAMESPACE_URI = "http://www.nokia.com/nokiaphotos/ns/nokiaphotos";
+        public const string C_PROPERTY_DATASTORE_EVENT_TYPE = EVENT_PROPERTY_EVENTTYPE;
+        public const string C_PROPERTY_ITEM = EVENT_PROPERTY_ITEM;
+        public const string C_PROPERTY_RDS_EVENT_TYPE = "RemoteDataStoreEventType";
+        public const string C_PROPERTY_RDS_ITEM = "Item";
+        public const string C_PROPERTY_FILE_MISSING = "FileMissing";
+        public const string C_PROPERTY_ITEMTYPE = "ItemType";
+        public const string C_PROPERTY_URI = "URI";
+        /// <summary>
+        /// GUID of the phone's picture-message album, which the album lists leave out.
+        /// </summary>
+        public const string C_PICTURE_MESSAGE_GUID = "{5d3b8e6a-2f4c-4c1e-9a57-0c8e2b7f41d3}";
     }
 }

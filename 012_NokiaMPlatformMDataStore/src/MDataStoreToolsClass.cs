@@ -9,45 +9,91 @@ namespace Nokia.MPlatform.MDataStore
     /// Utility wrapper around the store: type checks, error formatting, query escaping and file
     /// inspection.
     /// </summary>
-    [ComImport, TypeLibType(TypeLibTypeFlags.FCanCreate), ClassInterface(ClassInterfaceType.None), Guid("83ABC007-4EF9-43CF-A847-9936AB4368C2")]
+    [TypeLibType(TypeLibTypeFlags.FCanCreate), ClassInterface(ClassInterfaceType.None), Guid("83ABC007-4EF9-43CF-A847-9936AB4368C2")]
     public class MDataStoreToolsClass : IMDataStoreTools, MDataStoreTools, _IMDataStoreInit
     {
+        internal MDataStoreClass Store;
+
         /// <summary>
         /// Marshals as a plain bool; the return value carries no MarshalAs attribute.
         /// </summary>
-        [MethodImpl(MethodImplOptions.InternalCall), DispId(1)]
-        public virtual extern bool IsSchemaType([In, MarshalAs(UnmanagedType.Interface)] MItem pItem, [In, MarshalAs(UnmanagedType.BStr)] string strSchemaType);
-        [MethodImpl(MethodImplOptions.InternalCall), DispId(2)]
+        [DispId(1)]
+        public virtual bool IsSchemaType([In, MarshalAs(UnmanagedType.Interface)] MItem pItem, [In, MarshalAs(UnmanagedType.BStr)] string strSchemaType)
+        {
+            return MDataStoreEngine.Schema.HasType(pItem, strSchemaType);
+        }
+        [DispId(2)]
         [return: MarshalAs(UnmanagedType.BStr)]
-        public virtual extern string PrettyPrintError([In, MarshalAs(UnmanagedType.BStr)] string strErrorXML);
+        public virtual string PrettyPrintError([In, MarshalAs(UnmanagedType.BStr)] string strErrorXML)
+        {
+            try
+            {
+                System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+                doc.LoadXml(strErrorXML);
+                return doc.DocumentElement.InnerText.Trim();
+            }
+            catch (System.Xml.XmlException)
+            {
+                return strErrorXML;
+            }
+        }
         /// <summary>
         /// Escapes a value for use inside a query string, so callers should pass raw text through
         /// this, not hand-quote it.
         /// </summary>
-        [MethodImpl(MethodImplOptions.InternalCall), DispId(3)]
+        [DispId(3)]
         [return: MarshalAs(UnmanagedType.BStr)]
-        public virtual extern string QueryStringEscape([In, MarshalAs(UnmanagedType.BStr)] string str);
+        public virtual string QueryStringEscape([In, MarshalAs(UnmanagedType.BStr)] string str)
+        {
+            return MDataStoreEngine.DataStoreEngine.QueryStringEscape(str);
+        }
         [return: MarshalAs(UnmanagedType.BStr)]
-        [MethodImpl(MethodImplOptions.InternalCall), DispId(4)]
-        public virtual extern string FileHash([In, MarshalAs(UnmanagedType.BStr)] string strFilePath);
+        [DispId(4)]
+        public virtual string FileHash([In, MarshalAs(UnmanagedType.BStr)] string strFilePath)
+        {
+            using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+            using (System.IO.FileStream f = System.IO.File.OpenRead(strFilePath))
+                return BitConverter.ToString(md5.ComputeHash(f)).Replace("-", "");
+        }
         /// <summary>
         /// nTimeout is optional; the bool result reports whether flushing finished.
         /// </summary>
-        [MethodImpl(MethodImplOptions.InternalCall), DispId(5)]
-        public virtual extern bool FlushEvents([In, Optional, MarshalAs(UnmanagedType.Struct)] object nTimeout);
-        [MethodImpl(MethodImplOptions.InternalCall), DispId(6)]
+        [DispId(5)]
+        public virtual bool FlushEvents([In, Optional, MarshalAs(UnmanagedType.Struct)] object nTimeout)
+        {
+            // Events are delivered before the call that raised them returns.
+            return true;
+        }
+        [DispId(6)]
         [return: MarshalAs(UnmanagedType.Interface)]
-        public virtual extern MEnum FindFileItems([In, MarshalAs(UnmanagedType.BStr)] string strFilePath, [In] int dwFlags);
+        public virtual MEnum FindFileItems([In, MarshalAs(UnmanagedType.BStr)] string strFilePath, [In] int dwFlags)
+        {
+            return Store.Get("Item", "Item.URI = \"" + QueryStringEscape(strFilePath) + "\" COLLATE LocaleAware_NoCase", null);
+        }
         /// <summary>
         /// Returns the metadata as an item; vFlags is optional.
         /// </summary>
         [return: MarshalAs(UnmanagedType.Interface)]
-        [MethodImpl(MethodImplOptions.InternalCall), DispId(7)]
-        public virtual extern MItem ReadFileMetadata([In, MarshalAs(UnmanagedType.BStr)] string strFilePath, [In, Optional, MarshalAs(UnmanagedType.Struct)] object vFlags);
+        [DispId(7)]
+        public virtual MItem ReadFileMetadata([In, MarshalAs(UnmanagedType.BStr)] string strFilePath, [In, Optional, MarshalAs(UnmanagedType.Struct)] object vFlags)
+        {
+            System.IO.FileInfo fi = new System.IO.FileInfo(strFilePath);
+            MItemClass item = new MItemClass();
+            item.SchemaType = "File";
+            item.Properties["URI", MDataStoreEngine.DataStoreEngine.MdeNs] = fi.FullName;
+            item.Properties["Title", MDataStoreEngine.DataStoreEngine.MdeNs] = fi.Name;
+            item.Properties["Size", MDataStoreEngine.DataStoreEngine.MdeNs] = fi.Length;
+            item.Properties["CreationDate", MDataStoreEngine.DataStoreEngine.MdeNs] = fi.CreationTime;
+            item.Properties["LastModifiedDate", MDataStoreEngine.DataStoreEngine.MdeNs] = fi.LastWriteTime;
+            item.Properties["FolderPath", MDataStoreEngine.DataStoreEngine.DatastoreNs] = fi.DirectoryName;
+            return item;
+        }
         /// <summary>
         /// No DispId, so this call is not available through late binding.
         /// </summary>
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern void SetDataStore([In] IntPtr pDataStore);
+        public virtual void SetDataStore([In] IntPtr pDataStore)
+        {
+            Store = (MDataStoreClass)GCHandle.FromIntPtr(pDataStore).Target;
+        }
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using ConnAPI = Nokia.ElneBex.ConnAPI.Interface_3_3.PersonalityAPI.UPAPIDefinitions;
+using UPAPI = Nokia.ElneBex.ConnAPI.Interface_3_3.PersonalityAPI.UPAPIDefinitions;
 
 namespace Nokia.ElneBex
 {
@@ -13,7 +13,7 @@ namespace Nokia.ElneBex
         /// <summary>
         /// Failures are logged and turned into a null result rather than propagated.
         /// </summary>
-        internal static unsafe CONAConfigurationDescriptor TryCreate(ConnAPI.UP_CONFIGURATION_DESCRIPTOR* pDescriptor)
+        internal static unsafe CONAConfigurationDescriptor TryCreate(UPAPI.UP_CONFIGURATION_DESCRIPTOR* pDescriptor)
         {
             try
             {
@@ -29,7 +29,7 @@ namespace Nokia.ElneBex
         /// <summary>
         /// No field of the native descriptor is read, so the pointer is never dereferenced here.
         /// </summary>
-        internal static unsafe CONAConfigurationDescriptor Create(ConnAPI.UP_CONFIGURATION_DESCRIPTOR* pDescriptor)
+        internal static unsafe CONAConfigurationDescriptor Create(UPAPI.UP_CONFIGURATION_DESCRIPTOR* pDescriptor)
         {
             CONAConfigurationDescriptor descriptor = new CONAConfigurationDescriptor();
 

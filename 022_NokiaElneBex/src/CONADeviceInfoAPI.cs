@@ -315,7 +315,7 @@ namespace Nokia.ElneBex
         }
 
 
-        protected InvokeRetType<object> TryRegisterCallback()
+        protected unsafe InvokeRetType<object> TryRegisterCallback()
         {
             try
             {

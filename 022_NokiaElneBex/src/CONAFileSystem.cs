@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using Nokia.ElneBex.ConnAPI.Interface_3_1;
 using Nokia.ElneBex.ConnAPI.Interface_3_1.FileSystemAPI;
-using Nokia.ElneBex.ConnAPI.Interface_3_1.FileSystemAPI.FSAPIDefinitions;
+using static Nokia.ElneBex.ConnAPI.Interface_3_1.FileSystemAPI.FSAPIDefinitions;
 using NativeFileSystem = Nokia.ElneBex.ConnAPI.Interface_3_1.FileSystemAPI.CONAFileSystem;
 
 namespace Nokia.ElneBex

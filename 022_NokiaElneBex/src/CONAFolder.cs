@@ -1,6 +1,6 @@
 using System;
 using Nokia.ElneBex.ConnAPI.Interface_3_1.FileSystemAPI;
-using Nokia.ElneBex.ConnAPI.Interface_3_1.FileSystemAPI.FSAPIDefinitions;
+using static Nokia.ElneBex.ConnAPI.Interface_3_1.FileSystemAPI.FSAPIDefinitions;
 using System.Security.Permissions;
 
 

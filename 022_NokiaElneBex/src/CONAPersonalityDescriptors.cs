@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Nokia.ElneBex.ConnAPI.Interface_3_3.PersonalityAPI;
-using Nokia.ElneBex.ConnAPI.Interface_3_3.PersonalityAPI.UPAPIDefinitions;
+using static Nokia.ElneBex.ConnAPI.Interface_3_3.PersonalityAPI.UPAPIDefinitions;
 using System.Security.Permissions;
 
 namespace Nokia.ElneBex

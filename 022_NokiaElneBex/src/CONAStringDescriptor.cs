@@ -1,5 +1,5 @@
 using System;
-using ConnAPI = Nokia.ElneBex.ConnAPI.Interface_3_3.PersonalityAPI.UPAPIDefinitions;
+using UPAPI = Nokia.ElneBex.ConnAPI.Interface_3_3.PersonalityAPI.UPAPIDefinitions;
 
 namespace Nokia.ElneBex
 {
@@ -32,7 +32,7 @@ namespace Nokia.ElneBex
         /// Returns null instead of throwing when reading the native descriptor fails; the exception
         /// is only logged, so callers must check for null.
         /// </summary>
-        internal static unsafe CONAStringDescriptor TryCreate(ConnAPI.UP_STRING_DESCRIPTOR* pDescriptor)
+        internal static unsafe CONAStringDescriptor TryCreate(UPAPI.UP_STRING_DESCRIPTOR* pDescriptor)
         {
             try
             {
@@ -45,7 +45,7 @@ namespace Nokia.ElneBex
             return null;
         }
 
-        internal static unsafe CONAStringDescriptor Create(ConnAPI.UP_STRING_DESCRIPTOR* pDescriptor)
+        internal static unsafe CONAStringDescriptor Create(UPAPI.UP_STRING_DESCRIPTOR* pDescriptor)
         {
             CONAStringDescriptor descriptor = new CONAStringDescriptor();
 

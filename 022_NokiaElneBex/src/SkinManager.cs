@@ -5,7 +5,6 @@ using System.IO;
 using System.Reflection;
 using System.Resources;
 using Microsoft.Win32;
-using Nokia.MPlatform;
 
 namespace Nokia.ElneBex {
     public class SkinManager {

@@ -188,7 +188,7 @@ namespace Nokia.MILEDEX.UpdateLib
                 else
                 {
 
-                    downloadResult = IsHashOK(strTargetFilePart, reqinfo.ExpectedSHA1Hash, reqinfo.ExpectedFileSize) ? DownloadResult.Finished : DownloadResult.FailedHashOrSize;
+                    downloadResult = IsHashOK(strTargetFilePart, reqinfo.ExpectedSHA1Hash, reqinfo.ExpectedFileSize) ? DownloadResult.Finished : DownloadResult.FailedIntegrity;
                 }
                 try
                 {

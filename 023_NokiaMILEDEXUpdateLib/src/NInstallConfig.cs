@@ -46,7 +46,7 @@ namespace Nokia.MILEDEX.UpdateLib
             get
             {
                 return Path.Combine(
-                    Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.User),
+                    Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.User) ?? Path.GetTempPath(),
                     "Nokia Nseries Update Manager");
             }
         }

@@ -173,7 +173,7 @@ namespace Nokia.MILEDEX.UpdateLib
                             string strFilename = Win32.GetWOW64RegistryValueString(forceWOW6432Lookup, vRegFilename.Value);
                             if (!string.IsNullOrEmpty(strFilename))
                             {
-                                if (File.Exists(strFilename))
+                                if (File.Exists(Environment.ExpandEnvironmentVariables(strFilename)))
                                 {
                                     v = MsiHelpers.GetFileVersion(Environment.ExpandEnvironmentVariables(strFilename));
                                 }

@@ -110,6 +110,7 @@ namespace Nokia.MILEDEX.UpdateLib
                         orderedSelectedPackages.Add(cfgMap);
                     }
                 }
+                queuedPrograms = orderedSelectedPackages.Clone() as ArrayList;
             }
             else
             {
@@ -147,6 +148,9 @@ namespace Nokia.MILEDEX.UpdateLib
                     downloads.Add(reqId, cfgMap);
                 }
 
+                // Set before the download starts, since a quick failure already removes its program.
+                queuedPrograms = orderedSelectedPackages.Clone() as ArrayList;
+
                 //4. Start the download
                 if (orderedSelectedPackages.Count > 0)
                 {
@@ -162,8 +166,6 @@ namespace Nokia.MILEDEX.UpdateLib
             {
                 CallAllFinished();
             }
-
-            queuedPrograms = orderedSelectedPackages.Clone() as ArrayList;
 
             return orderedSelectedPackages;
         }

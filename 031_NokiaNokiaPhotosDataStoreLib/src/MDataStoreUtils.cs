@@ -4,7 +4,7 @@ using System.Text;
 
 using Nokia.MPlatform.MItems;         // for items
 using Nokia.MPlatform.MDataStore;      // for the datastore classes
-using Nokia.NokiaPhotos.NPCOMUtilityObjectsLib;    // for INPConnectionInfo
+using NPCOMUtilityObjectsLib;    // for INPConnectionInfo
 using System.Runtime.InteropServices;
 using System.IO;
 

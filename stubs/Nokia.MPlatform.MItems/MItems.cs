@@ -59,9 +59,9 @@ namespace Nokia.MPlatform.MItems
     public interface IMEnum : IEnumerable
     {
         int Count { get; }
-        object this[object indexOrKey] { get; }
+        object this[object indexOrKey] { get; set; }
         void Add(object item, object key = null);
-        void AddAll(MEnum other);
+        void AddAll(IMEnum other);
         void Clear();
         void Remove(object indexOrItem);
         bool KeyExists(object key);
@@ -258,6 +258,14 @@ namespace Nokia.MPlatform.MItems
                 int i = _keys.IndexOf(indexOrKey);
                 return i < 0 ? null : _items[i];
             }
+            set
+            {
+                int i = indexOrKey is int || indexOrKey is short || indexOrKey is long ? Convert.ToInt32(indexOrKey) : _keys.IndexOf(indexOrKey);
+                if (i < 0)
+                    Add(value, indexOrKey);
+                else
+                    _items[i] = value;
+            }
         }
 
         public void Add(object item, object key = null)
@@ -268,7 +276,7 @@ namespace Nokia.MPlatform.MItems
             _keys.Add(key);
         }
 
-        public void AddAll(MEnum other)
+        public void AddAll(IMEnum other)
         {
             MEnumClass o = other as MEnumClass;
             if (o != null)

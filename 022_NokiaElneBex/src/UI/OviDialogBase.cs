@@ -96,8 +96,8 @@ namespace Nokia.ElneBex.UI
         /// </summary>
         public Storyboard WindowIntroAnimation
         {
-            get { return (Storyboard)GetValue(DialogBase.WindowIntroAnimationProperty); }
-            set { SetValue(DialogBase.WindowIntroAnimationProperty, value); }
+            get { return (Storyboard)GetValue(WindowIntroAnimationProperty); }
+            set { SetValue(WindowIntroAnimationProperty, value); }
         }
 
         /// <summary>
@@ -105,8 +105,8 @@ namespace Nokia.ElneBex.UI
         /// </summary>
         public Storyboard WindowOutroAnimation
         {
-            get { return (Storyboard)GetValue(DialogBase.WindowOutroAnimationProperty); }
-            set { SetValue(DialogBase.WindowOutroAnimationProperty, value); }
+            get { return (Storyboard)GetValue(WindowOutroAnimationProperty); }
+            set { SetValue(WindowOutroAnimationProperty, value); }
         }
 
         /// <summary>
@@ -114,8 +114,8 @@ namespace Nokia.ElneBex.UI
         /// </summary>
         public Storyboard DialogIntroAnimation
         {
-            get { return (Storyboard)GetValue(DialogBase.DialogIntroAnimationProperty); }
-            set { SetValue(DialogBase.DialogIntroAnimationProperty, value); }
+            get { return (Storyboard)GetValue(DialogIntroAnimationProperty); }
+            set { SetValue(DialogIntroAnimationProperty, value); }
         }
 
         /// <summary>
@@ -123,8 +123,8 @@ namespace Nokia.ElneBex.UI
         /// </summary>
         public Storyboard DialogOutroAnimation
         {
-            get { return (Storyboard)GetValue(DialogBase.DialogOutroAnimationProperty); }
-            set { SetValue(DialogBase.DialogOutroAnimationProperty, value); }
+            get { return (Storyboard)GetValue(DialogOutroAnimationProperty); }
+            set { SetValue(DialogOutroAnimationProperty, value); }
         }
 
         bool hasBeenActivated;

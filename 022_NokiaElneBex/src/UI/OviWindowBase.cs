@@ -492,8 +492,8 @@ namespace Nokia.ElneBex.UI
         /// </summary>
         public System.Windows.Media.Animation.Storyboard WindowActivateAnimation
         {
-            get { return (System.Windows.Media.Animation.Storyboard)this.GetValue(WindowBase.WindowActivateAnimationProperty); }
-            set { this.SetValue(WindowBase.WindowActivateAnimationProperty, value); }
+            get { return (System.Windows.Media.Animation.Storyboard)this.GetValue(OviWindowBase.WindowActivateAnimationProperty); }
+            set { this.SetValue(OviWindowBase.WindowActivateAnimationProperty, value); }
         }
 
         /// <summary>
@@ -501,8 +501,8 @@ namespace Nokia.ElneBex.UI
         /// </summary>
         public System.Windows.Media.Animation.Storyboard WindowDeactivateAnimation
         {
-            get { return (System.Windows.Media.Animation.Storyboard)this.GetValue(WindowBase.WindowDeactivateAnimationProperty); }
-            set { this.SetValue(WindowBase.WindowDeactivateAnimationProperty, value); }
+            get { return (System.Windows.Media.Animation.Storyboard)this.GetValue(OviWindowBase.WindowDeactivateAnimationProperty); }
+            set { this.SetValue(OviWindowBase.WindowDeactivateAnimationProperty, value); }
         }
 
         protected override void OnActivated(EventArgs e)

@@ -26,7 +26,12 @@ namespace Nokia.MILEDEX.UpdateLib.Config
         /// <summary>
         /// Automatic silent check once a day
         /// </summary>
-        Daily = 3
+        Daily = 3,
+
+        /// <summary>
+        /// No interval stored; scheduled checks take the weekly default
+        /// </summary>
+        None = -1
     };
 
     /// <summary>

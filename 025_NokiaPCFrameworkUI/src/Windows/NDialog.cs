@@ -114,9 +114,7 @@ namespace Nokia.PCFramework.UI.Windows
         /// <param name="e"></param>
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
-            // This cast throws if the original source is not a FrameworkElement, for example a Run
-            // inside text.
-            FrameworkElement element = (FrameworkElement)e.OriginalSource;
+            FrameworkElement element = e.OriginalSource as FrameworkElement;
 
             if (element != null)
             {

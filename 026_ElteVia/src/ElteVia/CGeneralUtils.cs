@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using Microsoft.Win32;
 using System.Diagnostics;
 using System.Collections.ObjectModel;
@@ -69,6 +71,57 @@ namespace ElteVia
                     list[b] = temp;
                 }
             }
+        }
+
+        /// <summary>
+        /// The media files named by the arguments the photo program starts this program with:
+        /// /file:"path" arguments, or one /temp:"list file" argument naming a file of such lines.
+        /// </summary>
+        public static List<string> GetMediaFiles(string[] args)
+        {
+            List<string> files = new List<string>();
+            // Index 0 is skipped because GetCommandLineArgs puts the executable path there.
+            for (int i = 1; i < args.Length; ++i)
+			{
+				// A /temp: argument names a list file with one /file: entry per line. The list
+				// file is deleted once it has been read, and the remaining arguments are ignored.
+				// Entries for files that do not exist are dropped without notice.
+				if ( args[i].Contains("/temp:") )
+				{
+					String strValue = args[i].Replace("/temp:", "");
+					strValue = strValue.Replace("\"", "");
+					// The string contains the temp filename, load the file
+					using (StreamReader inputReader = new StreamReader(strValue))
+					{
+						string line;
+						while((line = inputReader.ReadLine()) != null)
+						{
+							line = line.Replace("/file:", "");
+							line = line.Replace("\"", "");
+							line = line.Trim();
+							if (File.Exists(line))
+							{
+								files.Add(line);
+							}
+						}
+					}
+					File.Delete(strValue);
+					break;
+				}
+
+                 	// Plain arguments are stripped of any /file: prefix, quotes and line breaks.
+                 	// They are added only if the file exists.
+                 	String strNormal = args[i].Replace("/file:", "");
+					strNormal = strNormal.Replace("\"", "");
+					strNormal = strNormal.Replace("\n", "");
+					strNormal = strNormal.Replace("\r", "");
+					if (File.Exists(strNormal))
+					{
+						files.Add(strNormal);
+					}
+
+                }
+            return files;
         }
 
         public static BitmapImage LoadFileIntoBitmap(string strFilename, double fWidth, double fHeight)

@@ -136,9 +136,9 @@ namespace ElteVia
                     string.Format("String not found [{0}]", strIn);// for debug.
                 }
             }
-            // This may still be empty when neither source has the key. A null is passed through
-            // when the managed set has no entry for the key.
-            return str;
+            // This is empty when neither source has the key; a null from the managed set (no
+            // entry for the key) becomes empty too, so callers can format and replace in it.
+            return str ?? "";
         }
         //We are overriding the ProvideValue defined in the MarkupExtensions lib so wpf can call us for WPF string manipulation
         //like <Window Title="{ElteVia:LocalizedString PROGRAM_TITLE}" ResizeMode="{ElteVia:LocalizedString RESIZING}" 

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using System;
 using System.Windows.Media.Imaging;
-using Nokia.PCFramework.UI.ImageBoxControl;
 
 namespace ElteVia
 {

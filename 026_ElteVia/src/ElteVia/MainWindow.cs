@@ -19,7 +19,6 @@ using System.Windows.Threading;
 
 using Microsoft.Win32;
 
-using Nokia.PCFramework.UI.Common;
 using Nokia.PCFramework.UI.Windows;
 
 using ElteVia.Utils;
@@ -256,6 +255,57 @@ private void CreateObjects()
 			}
 		}
 
+		/// <summary>
+		/// Creates the generation server used by Save and Burn, initialised like the local
+		/// generator, and connects its progress, complete and message-box events to this window.
+		/// </summary>
+		private void CreateServer()
+		{
+			VeltaDex.TalmedorGeneratorClass server = new VeltaDex.TalmedorGeneratorClass();
+			server.Initialise(_strExeFolder, 1033/*Use default*/, _strResFilename);
+
+			MVPluginServerLib._IMVGenerationServerEvents_Event events = server;
+			events.OnProgress += OnProgress;
+			events.OnComplete += OnComplete;
+			events.ShowMessageBox += ShowMessageBox;
+
+			m_spTalmedorServer = server;
+		}
+
+		/// <summary>
+		/// Runs on the save thread after the movie is written. A movie already in the photo
+		/// program's data store is opened there at once; otherwise it is added, and the store's
+		/// put or change event on it opens it (Datastore_OnEvent). Errors are swallowed, because
+		/// CreateTalmedor would otherwise delete the saved movie.
+		/// </summary>
+		private void AddToPhotos()
+		{
+			try
+			{
+				string strFile = SaveSettings.Filename;
+				m_Datastore = (Nokia.MPlatform.MDataStore.MDataStore)MDataStoreUtils.DataStore;
+
+				Nokia.MPlatform.MItems.MEnum existing = FileAllreadyInDataStore(strFile);
+				if (existing != null && existing.Count > 0)
+				{
+					m_strLaunchGuid = ((Nokia.MPlatform.MItems.IMItem)existing[0]).GUID;
+					LaunchPhotos();
+					return;
+				}
+
+				Nokia.MPlatform.MItems.MItem item = new Nokia.MPlatform.MItems.MItemClass();
+				item.GUID = MDataStoreUtils.NewGUID();
+				item.Properties[MDSConstants.M_ITEM_URI, MDSConstants.M_MDE_NS] = strFile;
+
+				m_strLaunchGuid = item.GUID;
+				m_Datastore.OnEvent += Datastore_OnEvent;
+				m_Datastore.Add(item, 0);
+			}
+			catch (Exception )
+			{
+			}
+		}
+
 		private void OnComplete()
 		{
 			Dispatcher.Invoke(DispatcherPriority.Normal,
@@ -382,47 +432,10 @@ private void CreateObjects()
 		#region PopulateUI
 		private void PopulatePictures(string[] args)
 		{
-            // Index 0 is skipped because GetCommandLineArgs puts the executable path there.
-            for (int i = 1; i < args.Length; ++i)
+			foreach (string strFile in CGeneralUtils.GetMediaFiles(args))
 			{
-				// A /temp: argument names a list file with one /file: entry per line. The list
-				// file is deleted once it has been read, and the remaining arguments are ignored.
-				// Entries for files that do not exist are dropped without notice.
-				if ( args[i].Contains("/temp:") )
-				{
-					String strValue = args[i].Replace("/temp:", "");
-					strValue = strValue.Replace("\"", "");
-					// The string contains the temp filename, load the file
-					using (StreamReader inputReader = new StreamReader(strValue))
-					{
-						string line;
-						while((line = inputReader.ReadLine()) != null)
-						{
-							line = line.Replace("/file:", "");
-							line = line.Replace("\"", "");
-							line = line.Trim();
-							if (File.Exists(line))
-							{
-								pictureList.Add(new ImageListItem(line, "", null));
-							}
-						}
-					}
-					File.Delete(strValue);
-					break;
-				}
-
-                 	// Plain arguments are stripped of any /file: prefix, quotes and line breaks.
-                 	// They are added only if the file exists.
-                 	String strNormal = args[i].Replace("/file:", "");
-					strNormal = strNormal.Replace("\"", "");
-					strNormal = strNormal.Replace("\n", "");
-					strNormal = strNormal.Replace("\r", "");
-					if (File.Exists(strNormal))
-					{
-						pictureList.Add(new ImageListItem(strNormal, "", null));
-					}
-
-                }
+				pictureList.Add(new ImageListItem(strFile, "", null));
+			}
 
 			// Export List
 			this.listBoxPictures.DataContext = this.pictureList;
@@ -1101,7 +1114,7 @@ private void CreateObjects()
 
 						SaveSettings.Filename = saveFileDlg.FileName;
 
-						m_spTalmedorServer.PopulateDefaultSettings(dlgSave.Format,
+						m_spTalmedorServer.PopulateDefaultSettings((MVPluginServerLib.ETalmedorFormat)dlgSave.Format,
 							objSaveSettings);
 						String strMessage = LocalizedString.GetString("IDS_VW_SAVING_TALMEDOR");
 						// "%s" in the localized message is replaced by the chosen file name.

@@ -63,13 +63,11 @@ namespace ElteVia.Utils
             ret.Width = hostWidth;
             ret.Height = hostHeight;
             hwndHost = IntPtr.Zero;
-            // Size arguments are passed height first, then width, the reverse of the width and
-            // height parameters.
             hwndHost = CreateWindowEx(0, "static",
                                       "",
                                       WS_CHILD | WS_VISIBLE ,
                                       0, 0,
-                                      hostHeight, hostWidth,
+                                      hostWidth, hostHeight,
                                       hwndParent.Handle,
                                       (IntPtr)HOST_ID,
                                       IntPtr.Zero,

@@ -1,4 +1,4 @@
-using System;using System.Runtime.InteropServices;using Nokia.ElneBex.ConnAPI.Interface_3_1.PCCSTypeDefinitions;
+using System;using System.Runtime.InteropServices;using static Nokia.ElneBex.ConnAPI.Interface_3_1.PCCSTypeDefinitions;
 
 namespace Nokia.ElneBex.ConnAPI.Interface_3_3.DeviceInfoAPI
 {
