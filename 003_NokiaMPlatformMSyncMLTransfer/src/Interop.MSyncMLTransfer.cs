@@ -92,6 +92,13 @@ namespace Nokia.MPlatform.MSyncMLTransfer
     [ComImport, Guid("E437BE7E-9BF1-4FB1-B48E-3FAABE963617"), ClassInterface(ClassInterfaceType.None), ComSourceInterfaces("Nokia.MPlatform.MEvent.IMEventListener, Nokia.MPlatform.MEvent, Version=2.4.200.0, Culture=neutral, PublicKeyToken=d59a78cea23b0d7e\0\0"), TypeLibType(TypeLibTypeFlags.FCanCreate)]
     public class MSyncMLTransfer1XClass : IMSyncMLTransferInit, MSyncMLTransfer1X, IMEventListener_Event, Nokia.MPlatform.MTransfer.IMTransferInfo, Nokia.MPlatform.MTransfer.IMTransfer
     {
+        public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
+        extern object Nokia.MPlatform.MTransfer.IMTransferInfo.AcceptedTypes { get; }
+        extern Nokia.MPlatform.MItems.MItem Nokia.MPlatform.MTransfer.IMTransferInfo.Configuration { get; }
+        extern string Nokia.MPlatform.MTransfer.IMTransferInfo.Name { get; }
+        extern string Nokia.MPlatform.MTransfer.IMTransferInfo.Type { get; }
+        extern string Nokia.MPlatform.MTransfer.IMTransferInfo.UID { get; }
+        extern bool Nokia.MPlatform.MTransfer.IMTransferInfo.AllowReceive { set; }
         /// <summary>
         /// The extern InternalCall methods have no managed body. The runtime routes each call to
         /// the matching method on the native object, so signatures must stay identical to the
@@ -156,6 +163,13 @@ namespace Nokia.MPlatform.MSyncMLTransfer
     [ComImport, ComSourceInterfaces("Nokia.MPlatform.MEvent.IMEventListener, Nokia.MPlatform.MEvent, Version=2.4.200.0, Culture=neutral, PublicKeyToken=d59a78cea23b0d7e\0\0"), ClassInterface(ClassInterfaceType.None), TypeLibType(TypeLibTypeFlags.FCanCreate), Guid("1E374BCA-95BF-4E50-9DC8-9D893413DE15")]
     public class MSyncMLTransfer2XClass : IMSyncMLTransferInit, MSyncMLTransfer2X, IMEventListener_Event, Nokia.MPlatform.MTransfer.IMTransferInfo, Nokia.MPlatform.MTransfer.IMTransfer, Nokia.MPlatform.MEvent.IMEventControl
     {
+        public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
+        extern object Nokia.MPlatform.MTransfer.IMTransferInfo.AcceptedTypes { get; }
+        extern Nokia.MPlatform.MItems.MItem Nokia.MPlatform.MTransfer.IMTransferInfo.Configuration { get; }
+        extern string Nokia.MPlatform.MTransfer.IMTransferInfo.Name { get; }
+        extern string Nokia.MPlatform.MTransfer.IMTransferInfo.Type { get; }
+        extern string Nokia.MPlatform.MTransfer.IMTransferInfo.UID { get; }
+        extern bool Nokia.MPlatform.MTransfer.IMTransferInfo.AllowReceive { set; }
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(1)]
         public virtual extern void Init([In, MarshalAs(UnmanagedType.BStr)] string strSerialNumber, [MarshalAs(UnmanagedType.Interface)] Nokia.MPlatform.MItems.MItem piConfig);
         [return: MarshalAs(UnmanagedType.Interface)]
@@ -205,6 +219,13 @@ namespace Nokia.MPlatform.MSyncMLTransfer
     [ComImport, ClassInterface(ClassInterfaceType.None), ComSourceInterfaces("Nokia.MPlatform.MEvent.IMEventListener, Nokia.MPlatform.MEvent, Version=2.4.200.0, Culture=neutral, PublicKeyToken=d59a78cea23b0d7e\0\0"), TypeLibType(TypeLibTypeFlags.FCanCreate), Guid("C08A471B-1A52-46E8-B7B6-339C379571A4")]
     public class MSyncMLTransferClass : IMSyncMLTransferInit, MSyncMLTransfer, IMEventListener_Event, Nokia.MPlatform.MTransfer.IMTransferInfo, Nokia.MPlatform.MTransfer.IMTransferInfo2, Nokia.MPlatform.MTransfer.IMTransfer, Nokia.MPlatform.MEvent.IMEventControl
     {
+        public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
+        extern object Nokia.MPlatform.MTransfer.IMTransferInfo.AcceptedTypes { get; }
+        extern Nokia.MPlatform.MItems.MItem Nokia.MPlatform.MTransfer.IMTransferInfo.Configuration { get; }
+        extern string Nokia.MPlatform.MTransfer.IMTransferInfo.Name { get; }
+        extern string Nokia.MPlatform.MTransfer.IMTransferInfo.Type { get; }
+        extern string Nokia.MPlatform.MTransfer.IMTransferInfo.UID { get; }
+        extern bool Nokia.MPlatform.MTransfer.IMTransferInfo.AllowReceive { set; }
         [DispId(1), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         public virtual extern void Init([In, MarshalAs(UnmanagedType.BStr)] string strSerialNumber, [MarshalAs(UnmanagedType.Interface)] Nokia.MPlatform.MItems.MItem piConfig);
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
@@ -256,6 +277,7 @@ namespace Nokia.MPlatform.MSyncMLTransfer
     [ClassInterface(ClassInterfaceType.None), TypeLibType(TypeLibTypeFlags.FCanCreate), Guid("B0551A7B-80C4-4D7C-A71A-7C0B1BBA8A00"), ComSourceInterfaces("Nokia.MPlatform.MEvent.IMEventListener, Nokia.MPlatform.MEvent, Version=2.4.200.0, Culture=neutral, PublicKeyToken=d59a78cea23b0d7e\0\0"), ComImport]
     public class MSyncMLTransferEnumClass : IMSyncMLTransferEnum, MSyncMLTransferEnum, IMEventListener_Event, Nokia.MPlatform.MTransfer.IMTransferEnum, Nokia.MPlatform.MTransfer.IMTransferEnum2
     {
+        public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
         [return: MarshalAs(UnmanagedType.Interface)]
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         public virtual extern Nokia.MPlatform.MItems.MEnum GetTransfers([In, MarshalAs(UnmanagedType.Interface)] Nokia.MPlatform.MItems.MItem piConf);

@@ -16,6 +16,8 @@ namespace Nokia.MPlatform.MTranscoder
 	[ComSourceInterfaces("Nokia.MPlatform.MEvent.IMEventListener, Nokia.MPlatform.MEvent, Version=2.4.200.0, Culture=neutral, PublicKeyToken=d59a78cea23b0d7e\0\0")]
 	public class MTranscoderClass : IMTranscoder, MTranscoder, IMEventListener_Event
 	{
+		public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
+
 		/// <summary>
 		/// DispId values must match the native dispatch ids for late-bound callers.
 		/// </summary>

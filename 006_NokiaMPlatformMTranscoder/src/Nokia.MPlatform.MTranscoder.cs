@@ -109,7 +109,9 @@ namespace Nokia.MPlatform.MTranscoder
         /// SuggestedExtension is 0, so a zeroed eFormatInfo argument selects it.
         /// </summary>
         EMTranscodeFormatInfo_SuggestedExtension = 0, 
-        EMTranscodeFormatInfo_MimeMediaType = 0x1
+        EMTranscodeFormatInfo_MimeMediaType = 0x1,
+        EMTranscodeFormatInfoExtension = EMTranscodeFormatInfo_SuggestedExtension,
+        EMTranscodeFormatInfoMimeType = EMTranscodeFormatInfo_MimeMediaType
     }
 
     public enum EMTranscodeOutFormat
@@ -142,7 +144,22 @@ namespace Nokia.MPlatform.MTranscoder
         /// </summary>
         EMTranscodeOutFormat_AUDIO_MC_SPECIFIC_LOW = 0x16, 
         EMTranscodeOutFormat_AUDIO_MC_SPECIFIC_MEDIUM = 0x17, 
-        EMTranscodeOutFormat_AUDIO_MC_SPECIFIC_HIGH = 0x18
+        EMTranscodeOutFormat_AUDIO_MC_SPECIFIC_HIGH = 0x18,
+        EMTranscodeOutFormat_None = EMTranscodeOutFormat_Unspecified,
+        EMTranscodeOutNone = EMTranscodeOutFormat_Unspecified,
+        EMTranscodeOutMP4 = EMTranscodeOutFormat_MPEG4,
+        EMTranscodeOutFormat_Video_V1_EXTRA_LOW = EMTranscodeOutFormat_VIDEO_MC_SPECIFIC_LOW,
+        EMTranscodeOutFormat_Video_V1_MEDIUM = EMTranscodeOutFormat_VIDEO_MC_SPECIFIC_MEDIUM,
+        EMTranscodeOutFormat_Video_V1_HIGH = EMTranscodeOutFormat_VIDEO_MC_SPECIFIC_HIGH,
+        EMTranscodeOutFormat_Image_V2_EXTRA_LOW = EMTranscodeOutFormat_IMAGE_MC_SPECIFIC_LOW,
+        EMTranscodeOutFormat_Image_V1_MEDIUM = EMTranscodeOutFormat_IMAGE_MC_SPECIFIC_MEDIUM,
+        EMTranscodeOutFormat_Image_V1_HIGH = EMTranscodeOutFormat_IMAGE_MC_SPECIFIC_HIGH,
+        NPTranscodeOutVideoMin = EMTranscodeOutFormat_VIDEO_MC_SPECIFIC_LOW,
+        NPTranscodeOutVideoMax = EMTranscodeOutFormat_VIDEO_MC_SPECIFIC_MEDIUM,
+        NPTranscodeOutHW = EMTranscodeOutFormat_VIDEO_MC_SPECIFIC_HIGH,
+        NPTranscodeOutImageMin = EMTranscodeOutFormat_IMAGE_MC_SPECIFIC_LOW,
+        NPTranscodeOutImageMax = EMTranscodeOutFormat_IMAGE_MC_SPECIFIC_MEDIUM,
+        NPTranscodeOutLandscapeHD = EMTranscodeOutFormat_IMAGE_MC_SPECIFIC_HIGH
     }
 
     public enum EMTranscodeOutType
@@ -235,62 +252,64 @@ namespace Nokia.MPlatform.MTranscoder
         /// Namespace string used by the component; it is compared as an exact string.
         /// </summary>
         [MarshalAs(UnmanagedType.BStr)]
-        public const string TRANSCODE_NS = "http://www.vendor.example/Me2e/ns/transcode";
+        public const string TRANSCODE_NS = "http://www.nokia.com/Me2e/ns/transcode";
         [MarshalAs(UnmanagedType.BStr)]
         public const string TRANSCODE_VIDEOSTREAM_COUNT = "VideoStreamCount";
     }
 
     /// <summary>
-    /// The COM coclass. Its members are InternalCall externs, so the runtime forwards each call to
-    /// the COM object and no managed body exists.
+    /// A plain class (no COM here): it holds the job for the transcoding stand-in
+    /// (Nokia.MPlatform.TranscodeEngine.TranscodeJob), which the transcoder and the service run.
     /// </summary>
     [ClassInterface(ClassInterfaceType.None), Guid("3F984869-F2A6-44DA-8930-37E666E4FC5E"), TypeLibType(2)]
-    [ComImport]
     public class MTranscodeItemClass : IMTranscodeItem, MTranscodeItem, IMTranscodeItemInt
     {
-        [MethodImpl(MethodImplOptions.InternalCall), DispId(1)]
-        public virtual extern bool Init([In, MarshalAs(UnmanagedType.BStr)] string strInFile, [In, MarshalAs(UnmanagedType.BStr)] string strOutFile, [In] uint nFormat, [Optional, In, MarshalAs(UnmanagedType.Struct)] object varMCProductCode);
-        [MethodImpl(MethodImplOptions.InternalCall), DispId(2)]
-        public virtual extern bool SetVideoParams([In] uint nWidth, [In] uint nHeight, [In] double fFramerate, [In] uint nBitrate);
-        [MethodImpl(MethodImplOptions.InternalCall), DispId(3)]
-        public virtual extern bool SetAudioParams([In] uint nBitrate, [Optional, In, MarshalAs(UnmanagedType.Struct)] object nStreams);
-        [MethodImpl(MethodImplOptions.InternalCall), DispId(4)]
-        public virtual extern bool SetImageParams([In] uint nWidth, [In] uint nHeight);
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern bool IsInited();
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern void Copy([In, MarshalAs(UnmanagedType.Interface)] MTranscodeItem piVal);
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        [return: MarshalAs(UnmanagedType.BStr)]
-        public virtual extern string GetWorkTarget();
+        private Nokia.MPlatform.TranscodeEngine.TranscodeJob _job;
+
+        public virtual bool Init(string strInFile, string strOutFile, uint nFormat, [Optional] object varMCProductCode)
+        {
+            _job = new Nokia.MPlatform.TranscodeEngine.TranscodeJob { InFile = strInFile, OutFile = strOutFile, Format = nFormat, ProductCode = varMCProductCode as string };
+            return true;
+        }
+        public virtual bool SetVideoParams(uint nWidth, uint nHeight, double fFramerate, uint nBitrate)
+        {
+            _job.Width = nWidth; _job.Height = nHeight; _job.Framerate = fFramerate; _job.VideoBitrate = nBitrate;
+            return true;
+        }
+        public virtual bool SetAudioParams(uint nBitrate, [Optional] object nStreams)
+        {
+            _job.AudioBitrate = nBitrate;
+            if (nStreams is int || nStreams is uint)
+                _job.AudioStreams = Convert.ToUInt32(nStreams);
+            return true;
+        }
+        public virtual bool SetImageParams(uint nWidth, uint nHeight)
+        {
+            _job.Width = nWidth; _job.Height = nHeight;
+            return true;
+        }
+        public virtual bool IsInited() { return _job != null; }
+        public virtual void Copy(MTranscodeItem piVal) { _job = Nokia.MPlatform.TranscodeEngine.TranscodeJob.LoadXML(((IMTranscodeItemInt)piVal).SaveXML()); }
+        public virtual string GetWorkTarget() { return _job.OutFile; }
         /// <summary>
         /// Explicit implementation: these setters share names and signatures with the public
         /// IMTranscodeItem ones, so the IMTranscodeItemInt versions are reached only through an
         /// IMTranscodeItemInt reference.
         /// </summary>
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        extern bool IMTranscodeItemInt.SetVideoParams([In] uint nWidth, [In] uint nHeight, [In] double fFramerate, [In] uint nBitrate);
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern void GetVideoParams(out uint nWidth, out uint nHeight, out double fFramerate, out uint nBitrate);
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        extern bool IMTranscodeItemInt.SetAudioParams([In] uint nBitrate, [Optional, In, MarshalAs(UnmanagedType.Struct)] object nStreams);
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern void GetAudioParams(out uint nBitrate, out uint nStreams);
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        extern bool IMTranscodeItemInt.SetImageParams([In] uint nWidth, [In] uint nHeight);
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern void GetImageParams(out uint nWidth, out uint nHeight);
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern bool IsAVC();
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern uint AudioStreams();
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        [return: MarshalAs(UnmanagedType.BStr)]
-        public virtual extern string SaveXML();
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern bool LoadXML([In, MarshalAs(UnmanagedType.BStr)] string strXML);
-        [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern uint GetOutType();
+        bool IMTranscodeItemInt.SetVideoParams(uint nWidth, uint nHeight, double fFramerate, uint nBitrate) { return SetVideoParams(nWidth, nHeight, fFramerate, nBitrate); }
+        public virtual void GetVideoParams(out uint nWidth, out uint nHeight, out double fFramerate, out uint nBitrate)
+        {
+            nWidth = _job.Width; nHeight = _job.Height; fFramerate = _job.Framerate; nBitrate = _job.VideoBitrate;
+        }
+        bool IMTranscodeItemInt.SetAudioParams(uint nBitrate, object nStreams) { return SetAudioParams(nBitrate, nStreams); }
+        public virtual void GetAudioParams(out uint nBitrate, out uint nStreams) { nBitrate = _job.AudioBitrate; nStreams = _job.AudioStreams; }
+        bool IMTranscodeItemInt.SetImageParams(uint nWidth, uint nHeight) { return SetImageParams(nWidth, nHeight); }
+        public virtual void GetImageParams(out uint nWidth, out uint nHeight) { nWidth = _job.Width; nHeight = _job.Height; }
+        public virtual bool IsAVC() { return _job.IsAVC; }
+        public virtual uint AudioStreams() { return _job.AudioStreams; }
+        public virtual string SaveXML() { return _job.SaveXML(); }
+        public virtual bool LoadXML(string strXML) { _job = Nokia.MPlatform.TranscodeEngine.TranscodeJob.LoadXML(strXML); return true; }
+        public virtual uint GetOutType() { return _job.OutType; }
     }
 
     /// <summary>

@@ -17,6 +17,7 @@ namespace Nokia.MPlatform.MSynchronizationService
 	[ComImport]
 	public class MClientSyncProxyClass : IMClientSync, MClientSyncProxy, IMEventListener_Event, IMClientSyncProxy
 	{
+		public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
 		/// <summary>
 		/// InternalCall externs have no managed body; each call is forwarded to the COM object
 		/// named by the class Guid.

@@ -17,6 +17,7 @@ namespace Nokia.MPlatform.MSynchronizationService
 	[ComImport]
 	public class MSingleClickSyncClass : IMSingleClickSync, MSingleClickSync, IMEventListener_Event
 	{
+		public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
 		/// <summary>
 		/// The serial number picks the device; the returned enumeration is what StartSync expects
 		/// as its client list.

@@ -88,6 +88,11 @@ namespace Nokia.MPlatform.MSynchronizationService {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         [DispId(6)]
         void SetRemoteItemDelete([In(), MarshalAs(UnmanagedType.Interface)] MItem piItem, [In(), Optional, MarshalAs(UnmanagedType.Struct)] object nMode);
+        /// <summary>
+        /// Whether items may be received from the transfer (to the PC) in the next Synchronize.
+        /// </summary>
+        [DispId(7)]
+        bool AllowReceive { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         [DispId(8)]
         int Add([In(), MarshalAs(UnmanagedType.Interface)] MItem piItem, [In(), Optional, MarshalAs(UnmanagedType.Struct)] object piTransferItem, [In(), Optional, MarshalAs(UnmanagedType.Struct)] object nFlags);
@@ -120,6 +125,8 @@ namespace Nokia.MPlatform.MSynchronizationService {
     [ComImport, ClassInterface(ClassInterfaceType.None), Guid("8282007E-6F8A-4143-9D2C-D462E76D255C"), TypeLibType(TypeLibTypeFlags.FCanCreate), ComSourceInterfaces("Nokia.MPlatform.MEvent.IMEventListener, Nokia.MPlatform.MEvent, Version=2.4.200.0, Culture=neutral, PublicKeyToken=d59a78cea23b0d7e\0\0")]
     public class M2XServiceClass : IMSynchronization, M2XService, IMEventListener_Event
     {
+        public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
+        public virtual extern bool AllowReceive { set; }
         // Methods
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         [DispId(1)]
@@ -219,13 +226,19 @@ namespace Nokia.MPlatform.MSynchronizationService {
     public enum EMClientSyncCapability
     {
         EMClientSyncCapability_SupportShowConfig = 1,
-        EMClientSyncCapability_SupportShowLog = 2
+        EMClientSyncCapability_SupportShowLog = 2,
+        EMClientSyncCapability_Restore = 3,
+        EMClientSyncCapability_SyncItem = 4
     }
 
     public enum EMClientSyncDirection
     {
         EMClientSyncDirection_PCToMC = 1,
-        EMClientSyncDirection_MCToPC = 2
+        EMClientSyncDirection_MCToPC = 2,
+        MClientSyncOut = EMClientSyncDirection_PCToMC,
+        MClientSyncIn = EMClientSyncDirection_MCToPC,
+        ECSDToMC = EMClientSyncDirection_PCToMC,
+        ECSDToPC = EMClientSyncDirection_MCToPC
     }
 
     public enum EMClientSyncEventType

@@ -19,6 +19,8 @@ namespace Nokia.MPlatform.MSynchronizationService
 	[ComImport]
 	public class MSynchronizationServiceClass : IMSynchronization, MSynchronizationService, IMEventListener_Event
 	{
+		public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
+		public virtual extern bool AllowReceive { set; }
 		/// <summary>
 		/// Binds the service to a data store; the other calls work against that store.
 		/// </summary>

@@ -15,6 +15,7 @@ namespace Nokia.MPlatform.MMTPTransfer {
 	[ComImport]
 	public class MMTPTransferEnumClass: IMMTPTransferEnum, MMTPTransferEnum, IMEventListener_Event, Nokia.MPlatform.MTransfer.IMTransferEnum, Nokia.MPlatform.MTransfer.IMTransferEnum2
 	{
+		public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
 		[System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.InternalCall)]
 		[return: MarshalAs(UnmanagedType.Interface)]
 		public virtual extern Nokia.MPlatform.MItems.MEnum GetTransfers([In, MarshalAs(UnmanagedType.Interface)] Nokia.MPlatform.MItems.MItem piConf);

@@ -16,6 +16,13 @@ namespace Nokia.MPlatform.MMTPTransfer {
 	[Guid("B4EE31F3-0A71-4EF0-87F7-57CD1E7F6122")]
 	public class MMTPTransferClass: Nokia.MPlatform.MMTPTransfer.IMMTPTransfer, Nokia.MPlatform.MMTPTransfer.MMTPTransfer, Nokia.MPlatform.MMTPTransfer.IMEventListener_Event, Nokia.MPlatform.MTransfer.IMTransferInfo, Nokia.MPlatform.MTransfer.IMTransfer, Nokia.MPlatform.MEvent.IMEventControl, Nokia.MPlatform.MMTPTransfer.IMMTPTransferInit
 	{
+		public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
+		extern object Nokia.MPlatform.MTransfer.IMTransferInfo.AcceptedTypes { get; }
+		extern Nokia.MPlatform.MItems.MItem Nokia.MPlatform.MTransfer.IMTransferInfo.Configuration { get; }
+		extern string Nokia.MPlatform.MTransfer.IMTransferInfo.Name { get; }
+		extern string Nokia.MPlatform.MTransfer.IMTransferInfo.Type { get; }
+		extern string Nokia.MPlatform.MTransfer.IMTransferInfo.UID { get; }
+		extern bool Nokia.MPlatform.MTransfer.IMTransferInfo.AllowReceive { set; }
 		/// <summary>
 		/// Init takes the raw device as IUnknown, a configuration item and the PnP ID string. It
 		/// carries DispId 1 to match IMMTPTransfer.Init.

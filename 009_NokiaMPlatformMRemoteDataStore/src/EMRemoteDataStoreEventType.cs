@@ -70,5 +70,15 @@ namespace Nokia.MPlatform.MRemoteDataStore
 		/// </para>
 		/// </summary>
 		EMRemoteDataStoreEventType_ItemErrorTransfer        = 10,
+		// Names the photo program uses (distinct, as they share one switch).
+		ERemoteDataStoreOperationStarted = EMRemoteDataStoreEventType_UpdateStarted,
+		ERemoteDataStoreOperationCompleted = EMRemoteDataStoreEventType_UpdateFinished,
+		ERemoteDataStoreError = EMRemoteDataStoreEventType_UpdateError,
+		ERemoteDataStoreProgressChanged = EMRemoteDataStoreEventType_Progress,
+		ERemoteDataStoreUserActionNeeded = EMRemoteDataStoreEventType_UserInteractionNeeded,
+		ERemoteDataStoreItemIgnored = EMRemoteDataStoreEventType_ItemIgnoredPC,
+		ERemoteDataStoreItemFailedAndSkipped = EMRemoteDataStoreEventType_ItemErrorPC,
+		ERemoteDataStoreItemNotCopied = EMRemoteDataStoreEventType_ItemErrorTransfer,
+		ERemoteDataStoreItemConflictSolved = 11,
 	}
 }

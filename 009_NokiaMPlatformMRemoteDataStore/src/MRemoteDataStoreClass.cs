@@ -179,152 +179,279 @@ namespace Nokia.MPlatform.MRemoteDataStore
 
 	/// <summary>
 	/// <para>Remote datastore implementation.</para>
+	/// <para>
+	///   The phone's items are kept in a store folder of their own (RemoteDataStores\&lt;transfer
+	///   UID&gt; under the PC store's folder, or the path given to Init); Refresh reads them from
+	///   the transfer, DragDropToPC copies them into the PC store and DragDropToTransfer sends PC
+	///   items to the phone.
+	/// </para>
 	/// </summary>
-	[ComImport, ClassInterface(ClassInterfaceType.None)]
+	[ClassInterface(ClassInterfaceType.None)]
 	[Guid("501C1BCF-1CF8-47E4-9713-978B25400896")]
 	[ComSourceInterfaces("Nokia.MPlatform.MEvent.IMEventListener, Nokia.MPlatform.MEvent, Version=2.4.200.0, Culture=neutral, PublicKeyToken=d59a78cea23b0d7e\0\0")]
 	[TypeLibType(TypeLibTypeFlags.FCanCreate)]
 	public class MRemoteDataStoreClass : IMDataStore, MRemoteDataStore, IMEventListener_Event, IMRemoteDataStore
 	{
+		private readonly MDataStoreClass _ds = new MDataStoreClass();
+		private IMDataStore _pcStore;
+		private IMTransfer _transfer;
+		private IMEventListener_OnEventEventHandler _handlers;
+
+		public MRemoteDataStoreClass()
+		{
+			_ds.OnEvent += delegate(object e)
+			{
+				IMEventListener_OnEventEventHandler h = _handlers;
+				if (h != null)
+					h(e);
+			};
+		}
+
+		/// <summary>
+		/// The store's item events and the remote store's own events
+		/// (MRemoteDataStoreConstants.REMOTE_DATASTORE_EVENT_TYPE in REMOTE_DATASTORE_EVENT_NS).
+		/// </summary>
+		public event IMEventListener_OnEventEventHandler OnEvent
+		{
+			add { _handlers += value; }
+			remove { _handlers -= value; }
+		}
+
+		private void Notify(EMRemoteDataStoreEventType type)
+		{
+			IMEventListener_OnEventEventHandler h = _handlers;
+			if (h == null)
+				return;
+			MItemClass e = new MItemClass();
+			e.Properties[MRemoteDataStoreConstants.REMOTE_DATASTORE_EVENT_TYPE, MRemoteDataStoreConstants.REMOTE_DATASTORE_EVENT_NS] = (int)type;
+			h(e);
+		}
+
+		private static MEnumClass Copy(MEnum items)
+		{
+			MEnumClass copies = new MEnumClass();
+			foreach (object o in items)
+			{
+				if (o is IMItem)
+					copies.Add(((IMItem)o).Clone());
+			}
+			return copies;
+		}
+
 		/// <summary>
 		/// This Init overload comes from IMDataStore and takes a storage path, flags and an
 		/// application name. The IMRemoteDataStore overload below takes a transfer object, and C#
 		/// chooses between them by the type of the first argument.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(1)]
-		public virtual extern void Init([MarshalAs(UnmanagedType.Struct), Optional, In] object strDataStorePath, [MarshalAs(UnmanagedType.Struct), Optional, In] object dwFlags, [MarshalAs(UnmanagedType.Struct), Optional, In] object strApplicationName);
-		[MethodImpl(MethodImplOptions.InternalCall)]
+		public virtual void Init([MarshalAs(UnmanagedType.Struct), Optional, In] object strDataStorePath, [MarshalAs(UnmanagedType.Struct), Optional, In] object dwFlags, [MarshalAs(UnmanagedType.Struct), Optional, In] object strApplicationName)
+		{
+			_ds.Init(strDataStorePath, dwFlags, strApplicationName);
+		}
 		[DispId(2)]
 		[return: MarshalAs(UnmanagedType.IDispatch)]
-		public virtual extern object Add([MarshalAs(UnmanagedType.IDispatch), In] object piItemOrEnum, [MarshalAs(UnmanagedType.Struct), Optional, In] object dwFlags);
+		public virtual object Add([MarshalAs(UnmanagedType.IDispatch), In] object piItemOrEnum, [MarshalAs(UnmanagedType.Struct), Optional, In] object dwFlags)
+		{
+			return _ds.Add(piItemOrEnum, dwFlags);
+		}
 		/// <summary>
 		/// Delete returns nothing. Delete2 at DispId 11 takes flags and returns a result object, so
 		/// callers that need the outcome must use Delete2.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(3)]
-		public virtual extern void Delete([MarshalAs(UnmanagedType.IDispatch), In] object piItemOrEnum);
-		[MethodImpl(MethodImplOptions.InternalCall)]
+		public virtual void Delete([MarshalAs(UnmanagedType.IDispatch), In] object piItemOrEnum)
+		{
+			_ds.Delete(piItemOrEnum);
+		}
 		[DispId(4)]
 		[return: MarshalAs(UnmanagedType.IDispatch)]
-		public virtual extern object Update([MarshalAs(UnmanagedType.IDispatch), In] object piItemOrEnum, [MarshalAs(UnmanagedType.Struct), Optional, In] object dwFlags);
-		[MethodImpl(MethodImplOptions.InternalCall)]
+		public virtual object Update([MarshalAs(UnmanagedType.IDispatch), In] object piItemOrEnum, [MarshalAs(UnmanagedType.Struct), Optional, In] object dwFlags)
+		{
+			return _ds.Update(piItemOrEnum, dwFlags);
+		}
 		[DispId(5)]
 		[return: MarshalAs(UnmanagedType.Interface)]
-		public virtual extern MEnum Get([MarshalAs(UnmanagedType.BStr), In] string bstrSchemaType, [MarshalAs(UnmanagedType.Struct), Optional, In] object varQuery, [MarshalAs(UnmanagedType.Struct), Optional, In] object varOrdering);
-		[MethodImpl(MethodImplOptions.InternalCall)]
+		public virtual MEnum Get([MarshalAs(UnmanagedType.BStr), In] string bstrSchemaType, [MarshalAs(UnmanagedType.Struct), Optional, In] object varQuery, [MarshalAs(UnmanagedType.Struct), Optional, In] object varOrdering)
+		{
+			return _ds.Get(bstrSchemaType, varQuery, varOrdering);
+		}
 		[DispId(6)]
-		public virtual extern int GetCount([MarshalAs(UnmanagedType.BStr), In] string bstrItemType, [MarshalAs(UnmanagedType.Struct), Optional, In] object varQuery);
+		public virtual int GetCount([MarshalAs(UnmanagedType.BStr), In] string bstrItemType, [MarshalAs(UnmanagedType.Struct), Optional, In] object varQuery)
+		{
+			return _ds.GetCount(bstrItemType, varQuery);
+		}
 		/// <summary>
-		/// The getter is an extern COM call, so each read goes through interop. Keep the result in
-		/// a local instead of reading the property again inside loops.
+		/// The configuration of the store folder that holds the phone's items.
 		/// </summary>
 		[DispId(7)]
-		public virtual extern MDataStoreConfig Config
+		public virtual MDataStoreConfig Config
 		{
-			[MethodImpl(MethodImplOptions.InternalCall)]
-			[return: MarshalAs(UnmanagedType.Interface)]
-			get;
+			get { return _ds.Config; }
 		}
 		[DispId(8)]
-		public virtual extern MDataStoreTools Tools
+		public virtual MDataStoreTools Tools
 		{
-			[MethodImpl(MethodImplOptions.InternalCall)]
-			[return: MarshalAs(UnmanagedType.Interface)]
-			get;
+			get { return _ds.Tools; }
 		}
 		[DispId(9)]
-		public virtual extern MDataStoreTransaction Transaction
+		public virtual MDataStoreTransaction Transaction
 		{
-			[MethodImpl(MethodImplOptions.InternalCall)]
-			[return: MarshalAs(UnmanagedType.Interface)]
-			get;
+			get { return _ds.Transaction; }
 		}
 		/// <summary>
 		/// Cancel comes from IMDataStore. Refresh and the DragDrop operations report their progress
 		/// through events, and IsBusy shows whether any operation is still running.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(10)]
-		public virtual extern void Cancel();
-		[MethodImpl(MethodImplOptions.InternalCall)]
+		public virtual void Cancel()
+		{
+			_ds.Cancel();
+		}
 		[DispId(11)]
 		[return: MarshalAs(UnmanagedType.IDispatch)]
-		public virtual extern object Delete2([MarshalAs(UnmanagedType.IDispatch), In] object piItemOrEnum, [MarshalAs(UnmanagedType.Struct), Optional, In] object dwFlags);
-		[DispId(12)]
-		public virtual extern MDataStoreDeleteControl DeleteControl
+		public virtual object Delete2([MarshalAs(UnmanagedType.IDispatch), In] object piItemOrEnum, [MarshalAs(UnmanagedType.Struct), Optional, In] object dwFlags)
 		{
-			[MethodImpl(MethodImplOptions.InternalCall)]
-			[return: MarshalAs(UnmanagedType.Interface)]
-			get;
+			return _ds.Delete2(piItemOrEnum, dwFlags);
+		}
+		[DispId(12)]
+		public virtual MDataStoreDeleteControl DeleteControl
+		{
+			get { return _ds.DeleteControl; }
 		}
 		[DispId(13)]
-		public virtual extern MDataStoreSchemaInfo SchemaInfo
+		public virtual MDataStoreSchemaInfo SchemaInfo
 		{
-			[MethodImpl(MethodImplOptions.InternalCall)]
-			[return: MarshalAs(UnmanagedType.Interface)]
-			get;
+			get { return _ds.SchemaInfo; }
 		}
 		/// <summary>
 		/// UnInit belongs to the IMDataStore side. After calling it, Init must be called again
 		/// before the store can be used.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(14)]
-		public virtual extern void UnInit();
+		public virtual void UnInit()
+		{
+			_ds.UnInit();
+		}
 		/// <summary>
 		/// Init from IMRemoteDataStore. Pass null for piTransfer when no transfer object is used.
 		/// This should be called only once, on a store that is not yet initialized, and Config can
 		/// be checked first to see whether it already is.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall)]
-		public virtual extern void Init([MarshalAs(UnmanagedType.Interface), In] IMTransfer piTransfer, [MarshalAs(UnmanagedType.Struct), Optional, In] object varDataStore, [MarshalAs(UnmanagedType.Struct), Optional, In] object nFlags);
+		public virtual void Init([MarshalAs(UnmanagedType.Interface), In] IMTransfer piTransfer, [MarshalAs(UnmanagedType.Struct), Optional, In] object varDataStore, [MarshalAs(UnmanagedType.Struct), Optional, In] object nFlags)
+		{
+			_transfer = piTransfer;
+			_pcStore = varDataStore as IMDataStore;
+			string path = varDataStore as string;
+			if (path == null)
+			{
+				IMTransferInfo info = piTransfer as IMTransferInfo;
+				string basePath = _pcStore != null ? _pcStore.Config.DataStorePath : MDataStoreEngine.DataStoreEngine.DefaultPath;
+				path = System.IO.Path.Combine(System.IO.Path.Combine(basePath, "RemoteDataStores"), info != null && !string.IsNullOrEmpty(info.UID) ? info.UID : "Default");
+			}
+			_ds.Init(path, 0, "");
+		}
 		/// <summary>
 		/// Refresh raises UpdateStarted when it begins and UpdateFinished when it ends. Handlers
 		/// should watch for UpdateError and ConnectionBusy as well, because a refresh may end with
 		/// one of those instead.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall)]
-		public virtual extern void Refresh([MarshalAs(UnmanagedType.Struct), Optional, In] object nFlags);
+		public virtual void Refresh([MarshalAs(UnmanagedType.Struct), Optional, In] object nFlags)
+		{
+			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateStarted);
+			if (_transfer != null)
+			{
+				MEnumClass added = new MEnumClass();
+				foreach (object o in _transfer.Enum(Type.Missing, Type.Missing))
+				{
+					IMItem item = o as IMItem;
+					if (item == null)
+						continue;
+					IMEnum known = item.GUID != null ? _ds.Get("Item*", "Item.GUID = \"" + MDataStoreEngine.DataStoreEngine.QueryStringEscape(item.GUID) + "\"", null)
+						: _ds.Get("Item*", "Item.URI = \"" + MDataStoreEngine.DataStoreEngine.QueryStringEscape(Convert.ToString(item.Properties["URI", MDataStoreEngine.DataStoreEngine.MdeNs])) + "\"", null);
+					if (known.Count > 0)
+					{
+						item.GUID = ((IMItem)known[0]).GUID;
+						_ds.Update(item, 0);
+					}
+					else
+						added.Add(item);
+				}
+				if (added.Count > 0)
+					_ds.Add(added, 0);
+			}
+			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateFinished);
+		}
 		/// <summary>
 		/// Clear empties the items, mappings and errors and removes this store's changes from the
 		/// transfer. It does not touch the PC state; use the hard-delete flag to clean that up.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall)]
-		public virtual extern void Clear([MarshalAs(UnmanagedType.Struct), Optional, In] object nFlags);
+		public virtual void Clear([MarshalAs(UnmanagedType.Struct), Optional, In] object nFlags)
+		{
+			_ds.Delete(_ds.Get("Link", null, null));
+			_ds.Delete(_ds.Get("Item", null, null));
+		}
 		/// <summary>
 		/// Check this before starting a new operation. A store that is already busy may report
 		/// ConnectionBusy.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall)]
-		public virtual extern bool IsBusy();
+		public virtual bool IsBusy()
+		{
+			// Every operation runs to its end before it returns.
+			return false;
+		}
 		/// <summary>
 		/// eTarget is an int rather than the enum type, so pass EMCreateItemSubsetTarget values
 		/// cast to int: 1 for Remote and 2 for Local. The interface gives no meaning to any other
 		/// value.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall)]
 		[return: MarshalAs(UnmanagedType.Interface)]
-		public virtual extern MEnum CreateItemSubset([MarshalAs(UnmanagedType.Interface), In] MEnum piEnum, [In] int eTarget, [MarshalAs(UnmanagedType.Struct), Optional, In] object nFlags);
+		public virtual MEnum CreateItemSubset([MarshalAs(UnmanagedType.Interface), In] MEnum piEnum, [In] int eTarget, [MarshalAs(UnmanagedType.Struct), Optional, In] object nFlags)
+		{
+			MEnumClass subset = new MEnumClass();
+			foreach (object o in piEnum)
+			{
+				IMItem item = o as IMItem;
+				if (item == null)
+					continue;
+				bool onPhone = item.GUID != null && _ds.GetCount("Item", "Item.GUID = \"" + MDataStoreEngine.DataStoreEngine.QueryStringEscape(item.GUID) + "\"") > 0;
+				if (onPhone == (eTarget == (int)EMCreateItemSubsetTarget.EMCreateItemSubsetTarget_Remote))
+					subset.Add(item);
+			}
+			return subset;
+		}
 		/// <summary>
 		/// pItems should be a copy of the subset returned by CreateItemSubset with the Local
 		/// target.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall)]
-		public virtual extern void DragDropToTransfer([MarshalAs(UnmanagedType.Interface), In] MEnum pItems, [MarshalAs(UnmanagedType.Struct), Optional, In] object nFlags);
+		public virtual void DragDropToTransfer([MarshalAs(UnmanagedType.Interface), In] MEnum pItems, [MarshalAs(UnmanagedType.Struct), Optional, In] object nFlags)
+		{
+			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateStarted);
+			if (_transfer != null)
+				_transfer.Send(pItems, Type.Missing);
+			_ds.Add(Copy(pItems), 0);
+			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateFinished);
+		}
 		/// <summary>
 		/// pItems should be a copy of the subset returned by CreateItemSubset with the Remote
 		/// target.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall)]
-		public virtual extern void DragDropToPC([MarshalAs(UnmanagedType.Interface), In] MEnum pItems, [MarshalAs(UnmanagedType.Struct), Optional, In] object nFlags);
+		public virtual void DragDropToPC([MarshalAs(UnmanagedType.Interface), In] MEnum pItems, [MarshalAs(UnmanagedType.Struct), Optional, In] object nFlags)
+		{
+			if (_pcStore == null)
+				throw new InvalidOperationException("The remote data store was initialized without a PC data store.");
+			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateStarted);
+			_pcStore.Add(Copy(pItems), 0);
+			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateFinished);
+		}
 		/// <summary>
 		/// varFlags is deprecated and should be left null. EMAutoImportFlag values are combined
 		/// with a bitwise OR; for example, ForceRefresh | HardDelete gives 3. The transfer must
 		/// also be part of an Auto Import Transaction run by a session engine.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.InternalCall)]
-		public virtual extern void AutoImportFromTransfer([MarshalAs(UnmanagedType.Struct), Optional, In] object varFlags);
+		public virtual void AutoImportFromTransfer([MarshalAs(UnmanagedType.Struct), Optional, In] object varFlags)
+		{
+			Refresh(varFlags);
+			DragDropToPC(_ds.Get("Item*", null, null), varFlags);
+		}
 	}
 }

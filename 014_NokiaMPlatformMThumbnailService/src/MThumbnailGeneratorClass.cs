@@ -22,5 +22,6 @@ namespace Nokia.MPlatform.MThumbnailService
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(2)]
         public virtual extern void Generate([In, MarshalAs(UnmanagedType.BStr)] string strXML, [In, MarshalAs(UnmanagedType.Struct), Optional] object nFlags);
+        public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
     }
 }

@@ -222,6 +222,10 @@ namespace Nokia.MPlatform.MTransfer
         EMTransferMethod_Fetch = 3,
         EMTransferMethod_Delete = 4,
         EMTransferMethod_SetItemStatus = 5,
+        METHOD_SEND = EMTransferMethod_Send,
+        METHOD_ENUM = EMTransferMethod_Enum,
+        METHOD_FETCH = EMTransferMethod_Fetch,
+        METHOD_DELETE = EMTransferMethod_Delete,
     }
     
     public enum EMTransferFlags
@@ -279,6 +283,8 @@ namespace Nokia.MPlatform.MTransfer
     {
         EMTransferEnumCapability_DynamicConnections = 1,
         EMTransferEnumCapability_Asynchronous = 2,
+        EMTransferEnumCapability_UnsubscribedGrouping = 3,
+        EMTransferEnumCapability_SortBySubscriptionStatus = 4,
     }
     
     /// <summary>
@@ -314,6 +320,11 @@ namespace Nokia.MPlatform.MTransfer
         EMTransferCapability_ModifyAcceptedTypes = 7,
         EMTransferCapability_PersistentGUID = 8,
         EMTransferCapability_RemoteID = 9,
+        CAPABILITY_ENUM = EMTransferCapability_EnumAndFetch,
+        CAPABILITY_DELETE = EMTransferCapability_Delete,
+        CAPABILITY_MIME = EMTransferCapability_ModifyAcceptedTypes,
+        CAPABILITY_FETCH = 10,
+        CAPABILITY_CREATE_ADDRESS_BOOK = 11,
     }
     
     /// <summary>
@@ -331,6 +342,11 @@ namespace Nokia.MPlatform.MTransfer
         EMTransferEventType_ItemDeleted = 7,
         EMTransferEventType_ConnectionBusy = 8,
         EMTransferEventType_UserInteractionNeeded = 9,
+        ET_COMPLETE = EMTransferEventType_Completed,
+        ET_PROGRESS = EMTransferEventType_Progress,
+        ET_ERROR = EMTransferEventType_Error,
+        ET_ITEMSENT = EMTransferEventType_ItemSent,
+        ET_ITEMSTATUSUPDATE = 10,
     }
     
     public enum EMTransferFactoryEventType
@@ -347,6 +363,8 @@ namespace Nokia.MPlatform.MTransfer
         EMItemStatus_Error = 2,
         EMItemStatus_Updated = 3,
         EMItemStatus_Ignored = 4,
+        STATUS_SUCCESS = EMItemStatus_Success,
+        STATUS_FAILURE = EMItemStatus_Error,
     }
     
     public enum EMTransferDeviceEvent

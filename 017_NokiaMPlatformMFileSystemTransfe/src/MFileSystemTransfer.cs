@@ -64,6 +64,13 @@ namespace Nokia.MPlatform.MFileSystemTransfer
 	[Guid("FE8E70D8-8542-450F-A1BD-56E917F9E694")]
 	public class MFileSystemTransferClass : IMFileSystemTransferInit, MFileSystemTransfer, IMEventListener_Event, Nokia.MPlatform.MTransfer.IMTransferInfo, Nokia.MPlatform.MTransfer.IMTransferInfo2, Nokia.MPlatform.MTransfer.IMTransfer
 	{
+		public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
+		extern object Nokia.MPlatform.MTransfer.IMTransferInfo.AcceptedTypes { get; }
+		extern Nokia.MPlatform.MItems.MItem Nokia.MPlatform.MTransfer.IMTransferInfo.Configuration { get; }
+		extern string Nokia.MPlatform.MTransfer.IMTransferInfo.Name { get; }
+		extern string Nokia.MPlatform.MTransfer.IMTransferInfo.Type { get; }
+		extern string Nokia.MPlatform.MTransfer.IMTransferInfo.UID { get; }
+		extern bool Nokia.MPlatform.MTransfer.IMTransferInfo.AllowReceive { set; }
 		/// <summary>
 		/// Optional VARIANT parameters such as nFlags may be left out; the interop layer then
 		/// passes a missing-argument marker.
@@ -136,6 +143,7 @@ namespace Nokia.MPlatform.MFileSystemTransfer
 	[ComSourceInterfaces("Nokia.MPlatform.MEvent.IMEventListener, Nokia.MPlatform.MEvent, Version=2.4.200.0, Culture=neutral, PublicKeyToken=d59a78cea23b0d7e\0\0")]
 	public class MFileSystemTransferEnumClass : IMFileSystemTransferEnum, MFileSystemTransferEnum, IMEventListener_Event, Nokia.MPlatform.MTransfer.IMTransferEnum, Nokia.MPlatform.MTransfer.IMTransferEnum2
 	{
+		public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
 		[return: MarshalAs(UnmanagedType.Interface)]
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		public virtual extern Nokia.MPlatform.MItems.MEnum GetTransfers([In][MarshalAs(UnmanagedType.Interface)] Nokia.MPlatform.MItems.MItem piConf);

@@ -11,7 +11,6 @@ using LegacyManagedLib;
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.NPSearchLib;
-using Nokia.NokiaPhotos.NPCOMUtilityObjects;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.NokiaPhotos.DataStoreLib;
@@ -436,7 +435,7 @@ namespace Nokia.LifeblogLegacyLib
                             try
                             {
                                 Nokia.NokiaPhotos.DataStoreLib.MDataStoreUtils.PopulateContextItems(mItem,
-                                       Nokia.NokiaPhotos.DataStoreLib.ENPDataStorePopulateFlags.kENPDataStorePopulateAll,
+                                       Nokia.NokiaPhotos.DataStoreLib.ENPDataStorePopulateFlags.All,
                                        "http://www.nokia.com/nokiaphotos/ns/nokiaphotos#nostore",
                                        m_DS);
 

@@ -25,7 +25,7 @@ namespace Nokia.LifeblogLegacyLib
     {
 
 
-        public LifeblogOldDBConverter() : base(null)
+        public LifeblogOldDBConverter() : this(null)
         {           
         }
 
@@ -35,6 +35,8 @@ namespace Nokia.LifeblogLegacyLib
         public LifeblogOldDBConverter(string dbBasePath)
             : base(dbBasePath)
         {           
+            // The 1.x store keeps its database in DataBase\NokiaLifeblogDataBase.db.
+            ConnectionInfo.DatabasePath = ConnectionInfo.DatabasePath.Replace("DataBase_2\\NokiaLifeblogDataBase.db3", "DataBase\\NokiaLifeblogDataBase.db");
         }
 
         /// <summary>

@@ -129,7 +129,7 @@ namespace Nokia.MPlatform.MOviShareTransfer
 
         public void OnProgressEvent(object sender, ProgressEventArgs e)
         {
-            DispatchEventProgress(EMTransferMethod.METHOD_SEND, e.ProgressPercentage, 100);
+            DispatchEventProgress(EMTransferMethod.METHOD_SEND, (long)e.ProgressPercentage, 100);
         }
 
         private MEventDispatcher GetEventDispatcher()
@@ -285,7 +285,7 @@ namespace Nokia.MPlatform.MOviShareTransfer
 
                 Thread.Sleep(500);
 
-                MediaList mediaList = m_oviShare.GetUsersMediaList(MediaSize.MEDIASIZE_SMALL);
+                MediaList mediaList = m_oviShare.GetUsersMediaList(MediaSize.Thumbnail);
                 // A null media list or list of media is treated as having no pictures, while the
                 // channels found are still returned.
                 if (mediaList != null && mediaList.mediaInfo != null)

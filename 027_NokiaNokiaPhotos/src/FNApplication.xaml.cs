@@ -11,10 +11,7 @@ using System.Windows.Shell;
 //namespaces
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.Controls;
-using Nokia.NokiaPhotos.Model;
-using Nokia.NokiaPhotos.NPControl;
 using Nokia.NokiaPhotos.NPResources;
-using Nokia.NokiaPhotos.Permissions;
 using Nokia.NokiaPhotos.Utilities;
 using Nokia.PCFramework.UI.Controls;
 

@@ -9,10 +9,8 @@ using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.Data;
 using Nokia.NokiaPhotos.NPSyncLib;
 using Nokia.NokiaPhotos.Controllers.BrowseRDS;
-using Nokia.NokiaPhotos.Exceptions;
 using System.Collections.Generic;
 using Nokia.NokiaPhotos.Utilities;
-using Nokia.NokiaPhotos.Controllers.Notifications;
 
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.MPlatform.MDataStore;
@@ -1060,6 +1058,8 @@ namespace Nokia.NokiaPhotos
         /// </summary>
         private void HideItemTypesCommandHandler(object sender, ExecutedRoutedEventArgs e)
         {
+            // The item types are shown and hidden with the check boxes of the show/hide selector.
+            ShowHideCombo.IsDropDownOpen = true;
         }
         #endregion
 

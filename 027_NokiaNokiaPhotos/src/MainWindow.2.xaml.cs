@@ -11,32 +11,19 @@ using Microsoft.VisualBasic.ApplicationServices;
 
 using Nokia.NokiaPhotos.Data;
 using Nokia.NokiaPhotos.Menus;
-using Nokia.NokiaPhotos.UIData;
 using Nokia.NokiaPhotos.Dialogs;
-using Nokia.NokiaPhotos.Tasklet;
 using Nokia.NokiaPhotos.Controls;
-using Nokia.NokiaPhotos.Search;
-using Nokia.NokiaPhotos.Tags;
-using Nokia.NokiaPhotos.Events;
-using Nokia.NokiaPhotos.Base;
-using Nokia.NokiaPhotos.Repository;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.Utilities;
 using Nokia.NokiaPhotos.ClassLibrary;
-using Nokia.NokiaPhotos.Search.InternalSearch;
 
 using Nokia.MPlatform.MItems;
 
 using Nokia.NokiaPhotos.NPResources;
-using Nokia.NokiaPhotos.Search.UI;
-using Nokia.NokiaPhotos.Data.Sources;
-using Nokia.NokiaPhotos.Data.Sources.Internal;
-using Nokia.NokiaPhotos.UIData.Albums;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.Slideshow;
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MRemoteDataStore;
-using Nokia.NokiaPhotos.AddIn;
 
 namespace Nokia.NokiaPhotos
 { 

@@ -10,32 +10,12 @@ using System.Windows.Interop;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-using NPDataLayer;
-using LBBKSERVICELib;
-using LBDOMAINOBJECTSLib;
-using LBENUMLib;
-using LBEVENTLib;
-using LBMLib;
-using LBMSFLib;
-using LBRESOURCELib;
-using LBRULEENGINELib;
-using LBSIGNALLib;
-using LBUIEVENTSRVLib;
-using LBUIEVENTSRVRULESLib;
 
-using MappingControl;
-using MapFlyoutControl;
-using NPResources;
-using Nokia.NokiaPhotos.Constants;
 using Nokia.NokiaPhotos.ClassLibrary;
-using Nokia.NokiaPhotos.DataStore;
 using Nokia.NokiaPhotos.Controls;
 using Nokia.NokiaPhotos.Controllers;
-using Nokia.NokiaPhotos.Services;
 using Nokia.NokiaPhotos.Dialogs;
 using Nokia.NokiaPhotos.Utilities;
-using Nokia.PCFramework.OSI;
-using NPSearchLib;
 using System.Windows.Media.Effects;
 
 namespace Nokia.NokiaPhotos

@@ -10,12 +10,10 @@ using Nokia.NokiaPhotos.Data;
 using Nokia.NokiaPhotos.Dialogs;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.ClassLibrary;
-using Nokia.NokiaPhotos.NokiaEvents;
 using Nokia.NokiaPhotos.Utilities;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.NokiaPhotos.XpressPrint;
 using Nokia.NokiaPhotos.Windows;
-using Nokia.PC.Framework.Ovi.Sharing;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using System.Collections.ObjectModel;
 using System.Windows.Automation.Peers;
@@ -151,7 +149,7 @@ namespace Nokia.NokiaPhotos
             {
                 // Only with no filter is the folder tree used to remember the selection; with a
                 // filter active the remembered item is cleared.
-                if (NPDataLayerController.CurrentFilterType == ENPDataLayerFilterType.NPDL_FILTER_NO_FILTER)
+                if (NPDataLayerController.CurrentFilterType == NPDataLayerController.EFilterType.All)
                 {
                     ExpandTree(item);
                     String strFolderPath = Convert.ToString(item.Properties["FolderPath", "http://www.nokia.com/Me2e/ns/datastore"]);
@@ -433,7 +431,7 @@ namespace Nokia.NokiaPhotos
                     PCSourceItem.RefreshItems();
                 }
 
-                if (NPUIGlobals.CurrentViewType == ENPViewType.GridView)
+                if (NPUIGlobals.CurrentViewType == ENPViewType.OrganizeView)
                 {
                     NPUIGlobals.PageOrganise.InvalidateVisibleItems();
                 }
@@ -727,7 +725,18 @@ namespace Nokia.NokiaPhotos
 
         private void RenameTagCommandHandler(object sender, ExecutedRoutedEventArgs e)
         {
-
+            try
+            {
+                List<NPTagData> selectedTags = TagManager.GetSelectedTags();
+                if (selectedTags.Count > 0)
+                {
+                    NPUIGlobals.TagController.OnRenameTag(selectedTags[0]);
+                }
+            }
+            catch (Exception ex)
+            {
+                NPExceptionHelper.ProcessUnhandledCommandHandlerException(ex);
+            }
         }
 
         private void RemoveTagCommandHandler(object sender, ExecutedRoutedEventArgs e)

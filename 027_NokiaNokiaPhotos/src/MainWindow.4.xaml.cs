@@ -7,7 +7,6 @@ namespace Nokia.NokiaPhotos
     using System.Windows.Controls.Primitives;
     using System.Windows.Media;
     using System.Windows.Input;
-    using MapWrapperLib;
     using Nokia.NokiaPhotos;
     using Microsoft.Win32;
     using System.Printing;
@@ -16,34 +15,24 @@ namespace Nokia.NokiaPhotos
     using System.Windows.Threading;
     using System.Xml;
     using NPResources;
-    using NPSlideshowLib;
     using NPSearchLib;
     using NPSyncLib;
     using NPCOMUtilityObjectsLib;
-    using NPDataStoreLib;
     using Nokia.PCFramework.OviShareNet;
     using Nokia.MPlatform.MItems;
     using Nokia.NokiaPhotos.Controllers;
+    using Nokia.NokiaPhotos.Controllers.DataStoreFilters;
     using Nokia.NokiaPhotos.Data;
     using Nokia.NokiaPhotos.Menus;
     using Nokia.NokiaPhotos.ClassLibrary;
     using Nokia.NokiaPhotos.Dialogs;
-    using Nokia.NokiaPhotos.Wizards;
     using Nokia.NokiaPhotos.Utilities;
     using Nokia.NokiaPhotos.Controls;
-    using Nokia.NokiaPhotos.Data.DataSource;
-    using Nokia.NokiaPhotos.Events;
     using Nokia.NokiaPhotos.Slideshow;
-    using Nokia.NokiaPhotos.Views;
-    using Nokia.NokiaPhotos.NPCommands;
     using Microsoft.VisualBasic;
     using System.Timers;
-    using Nokia.NokiaPhotos.ServiceLayer;
     using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
-    using MediaAccessLib.Controllers;
     using LBTimelineUILib;
-    using Nokia.NokiaPhotos.Session;
-    using Nokia.Mix.Diagnostics.Implementation.Chronometer;
 
     #region Delegates
 
@@ -122,11 +111,6 @@ namespace Nokia.NokiaPhotos
 
             return null;
         }
-
-        /// <summary>
-        /// No parameter delegate.
-        /// </summary>
-        private delegate void NoParamDelegate();
 
         /// <summary>
         /// enable or disable buttons.
@@ -313,7 +297,7 @@ namespace Nokia.NokiaPhotos
                 item.Visibility = Visibility.Visible;
                 item.IsEnabled = true;
             }
-            else if (NPUIGlobals.CurrentViewType == ENPViewType.AllMediaView || NPUIGlobals.CurrentViewType == ENPViewType.MapView)
+            else if (NPUIGlobals.CurrentViewType == ENPViewType.OrganizeView || NPUIGlobals.CurrentViewType == ENPViewType.MapView)
             {
                 if (item.Name == "images" || item.Name == "videos")
                 {
@@ -795,7 +779,7 @@ namespace Nokia.NokiaPhotos
                 }
 
                 // scroll the page return to its home offset
-                if (NPUIGlobals.CurrentViewType == ENPViewType.AllMediaView && NPUIGlobals.PageOrganise != null && NPUIGlobals.PageOrganise.Scroller != null)
+                if (NPUIGlobals.CurrentViewType == ENPViewType.OrganizeView && NPUIGlobals.PageOrganise != null && NPUIGlobals.PageOrganise.Scroller != null)
                 {
                     NPUIGlobals.PageOrganise.Scroller.ScrollToHome();
                 }

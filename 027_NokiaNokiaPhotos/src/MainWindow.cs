@@ -18,45 +18,26 @@ using Microsoft.Win32;
 using Nokia.NokiaPhotos.Controls;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.Menus;
-using Nokia.NokiaPhotos.UIData;
-using Nokia.NokiaPhotos.UIData.Albums;
 using Nokia.NokiaPhotos.Dialogs;
-using Nokia.NokiaPhotos.Tasklet;
 using Nokia.NokiaPhotos.Data;
-using Nokia.NokiaPhotos.Tags;
-using Nokia.NokiaPhotos.Search;
-using Nokia.NokiaPhotos.Events;
-using Nokia.NokiaPhotos.Base;
-using Nokia.NokiaPhotos.Repository;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.Utilities;
-using Nokia.NokiaPhotos.Data.Sources;
-using Nokia.NokiaPhotos.Data.Sources.Internal;
-using Nokia.NokiaPhotos.UIData.Events;
-using Nokia.NokiaPhotos.Data.Sources.PC;
-using Nokia.NokiaPhotos.Data.Sources.Internal.System;
-using Nokia.NokiaPhotos.Data.Sources.Internal.PersonalTimeline;
-using Nokia.NokiaPhotos.Search.InternalSearch;
 using Microsoft.VisualBasic.ApplicationServices;
-using Nokia.NokiaPhotos.Thumbnails;
 using Nokia.NokiaPhotos.Windows;
 using Nokia.MPlatform.MThumbnailService;
 using Nokia.MPlatform.MRemoteDataStore;
 
-using NPClassLibrary;
 using System.IO.Packaging;
 
 using Nokia.NokiaPhotos.NPResources;
-using Nokia.NokiaPhotos.Search.UI;
 
-using Nokia.NokiaPhotos.Timeline;
 
-using Nokia.NokiaPhotos.ContentTypeUtility;
 
 using LBTimelineUILib;
 
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.MPlatform.MDataStore;
+using Nokia.MPlatform.MItems;
 
 
 namespace Nokia.NokiaPhotos
@@ -101,7 +82,7 @@ namespace Nokia.NokiaPhotos
                 {
                     // The show/hide-all checkbox sits inside the combo template; if it is not
                     // found, its Checked handler is simply not attached.
-                    this._showHideAllCheckbox = Utils.ApplicationUtilities.FindNextChildElement(typeof(CheckBox), this.ShowHideCombo) as CheckBox;
+                    this._showHideAllCheckbox = ApplicationUtilities.FindNextChildElement(typeof(CheckBox), this.ShowHideCombo) as CheckBox;
 
                     if (this._showHideAllCheckbox != null)
                     {
@@ -526,7 +507,7 @@ namespace Nokia.NokiaPhotos
             {
                 /// Always Populate the Item before launching DetailView
                 IMItem item = NPUIGlobals.ContentController.Populate(launchGUID,
-                    NPDomainObjects.LBGrammar.KLBItem, ENPDataStorePopulateFlags.ePopulateAll, 
+                    NPDomainObjects.LBGrammar.KLBItem, ENPDataStorePopulateFlags.All, 
                     Nokia.NokiaPhotos.DataStoreLib.MDataStoreUtils.DataStore);
                 if (item != null)
                 {

@@ -236,7 +236,7 @@ namespace Nokia.NokiaPhotos
             // a PageMap.
             if (NPUIGlobals.CurrentView != null && NPUIGlobals.CurrentViewType == ENPViewType.MapView)
             {
-                ((NPUIGlobals.CurrentView as PageMap).CloseAllPopups());
+                (NPUIGlobals.CurrentView as PageMap).CloseAllPopups();
             }
         }
 
@@ -247,7 +247,7 @@ namespace Nokia.NokiaPhotos
         {
             if (NPUIGlobals.CurrentView != null && NPUIGlobals.CurrentViewType == ENPViewType.MapView)
             {
-                ((NPUIGlobals.CurrentView as PageMap).CloseAllPopups());
+                (NPUIGlobals.CurrentView as PageMap).CloseAllPopups();
             }
         }
 

@@ -91,6 +91,24 @@ namespace Nokia.NokiaPhotos
         }
 
         /// <summary>
+        /// Connects the backup service to the library, fills the dialog from the service's first
+        /// events and shows it; returns once the dialog has closed.
+        /// </summary>
+        public void Init()
+        {
+            dialog = new NPBackupDialog(this);
+            dialog.StartBackup += dialog_StartBackup;
+            dialog.CancelBackup += dialog_CancelBackup;
+
+            backupService = new LBBackupService();
+            backupService.OnEvent += backupService_OnEvent;
+            backupService.Init(Nokia.NokiaPhotos.DataStoreLib.MDataStoreUtils.DataStore);
+
+            dialog.Owner = NPUIGlobals.MainWindow;
+            dialog.ShowDialog();
+        }
+
+        /// <summary>
         /// The finalizer only drops references and leaves the service running.
         /// </summary>
         ~NPBackupController()

@@ -3,7 +3,6 @@ using LBContentTypeLib;
 using Nokia.NokiaPhotos.Data;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.Utilities;
-using Nokia.NokiaPhotos.NPDataLayer;
 using Nokia.NokiaPhotos.ClassLibrary;
 
 namespace Nokia.NokiaPhotos

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Collections.Generic;
 using System.Windows.Controls;
 
-using Nokia.NokiaPhotos.Data.Core;
 using Nokia.NokiaPhotos.Utilities;
 using Nokia.MPlatform.MItems;
 using Nokia.MPlatform.MDataStore;

@@ -4,7 +4,7 @@ using System.Windows.Media.Imaging;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.ContentTypes;
 
-namespace Nokia.NokiaPhotos
+namespace Nokia.NokiaPhotos.Data
 {
     /// <summary>
     /// Web feed entry with no stored data store item: it makes a fresh in-memory item with a new

@@ -620,6 +620,16 @@ namespace Nokia.NokiaPhotos
            }
        }
 
+       public static NPSearchController SearchController
+       {
+           get { return mainWindow != null ? mainWindow.SearchController : null; }
+       }
+
+       public static TagManager TagManager
+       {
+           get { return mainWindow.TagManager; }
+       }
+
        public static Dictionary<string, string> CommandLineArgs
        {
            get

@@ -17,13 +17,11 @@ using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.Controllers.DataStoreFilters;
 using Nokia.NokiaPhotos.DataStoreLib;
-using Nokia.NokiaPhotos.UserControls;
 using System.Globalization;
 using System.Runtime.ExceptionServices;
 using Nokia.Photos;
 using Nokia.NokiaPhotos.Utilities;
 using Nokia.NokiaPhotos.Utilities.Detailview;
-using Nokia.NokiaPhotos.ViewModels;
 
 namespace Nokia.NokiaPhotos
 {

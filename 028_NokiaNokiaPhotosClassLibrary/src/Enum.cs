@@ -30,6 +30,8 @@ namespace Nokia.NokiaPhotos.ClassLibrary
     // The Image is shown as it was originally recorded.
     //
     Normal = 1,
+    TopLeft = Normal,
+    eENPExifTiffOrientation_RotatedNormal = Normal,
 
     //
     // 180 degree rotated

@@ -25,6 +25,10 @@ namespace Nokia.NokiaPhotos.ClassLibrary
         /// Check if any inner exceptions exist. If so, add exception type and message to the log.
         /// </summary>
         ExtractAndAddInnerExceptions = 0x0004, 
+        /// <summary>
+        /// The format WriteLogEntry() uses.
+        /// </summary>
+        Default = ExtractAndAddInnerExceptions | AddStackTrace,
     }
 
     /// <summary>

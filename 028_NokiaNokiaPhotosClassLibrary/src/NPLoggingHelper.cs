@@ -70,7 +70,17 @@ namespace Nokia.NokiaPhotos.ClassLibrary
       Error,
       Warning,
       Debug,
-      Trace
+      Trace,
+      // names the callers use
+      Info = Debug,
+      INFO = Debug,
+      ELogLevelInfo = Debug,
+      Normal = Debug,
+      NORMAL = Debug,
+      Log = Debug,
+      kDEBUG = Debug,
+      WARNING = Warning,
+      ELogLevelInfoMax = Trace
     }
 
     /// <summary>

@@ -132,7 +132,8 @@ namespace Nokia.NokiaPhotos.ClassLibrary
         {
             DegreesOnly = 1,
             DegMin = 2,
-            DegMinSec = 3
+            DegMinSec = 3,
+            Decimal = DegreesOnly
         };
 
         /// <summary>

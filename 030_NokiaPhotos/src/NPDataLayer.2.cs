@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
-using Nokia.Photos.SearchLib;
 
 namespace Nokia.Photos
 {
@@ -14,7 +13,13 @@ namespace Nokia.Photos
 	{
 		ReachedStart,
 		ReachedEnd,
-		BatchCompleted
+		BatchCompleted,
+		// names the callers use
+		ENPDataLayerInfo_BeginReached = ReachedStart,
+		ENPDataLayerInfo_EndReached = ReachedEnd,
+		ENPDataLayerInfo_CompleteQuery = BatchCompleted,
+		eFullyPopulated = BatchCompleted,
+		CompletedUpdateCycle = BatchCompleted
 	}
 
 	/// <summary>
@@ -35,7 +40,17 @@ namespace Nokia.Photos
 		CreationDate,
 		ImportDate,
 		Description,
-		_COUNT
+		_COUNT,
+		// names the callers use; there is no modified-date order, it sorts by creation date
+		ENPSortTypes_CreationDate = CreationDate,
+		ENPSortTypes_ImportDate = ImportDate,
+		CompareAscending = CreationDate,
+		CompareImportDate = ImportDate,
+		eAscending = CreationDate,
+		NPDefaultSort = CreationDate,
+		NPTitleSort = Description,
+		NPImportDateSort = ImportDate,
+		NPMDModifiedDateSort = CreationDate
 	}
 
 	public enum ENPItemTypes
@@ -47,7 +62,19 @@ namespace Nokia.Photos
 		Textnote,
 		Blogpost,
 		Audio,
-		_COUNT
+		_COUNT,
+		// names the callers use
+		Photo = Image,
+		Images = Image,
+		Videos = Video,
+		Mms = MMS,
+		Messages = MMS,
+		Sms = SMS,
+		Note = Textnote,
+		TextNote = Textnote,
+		BlogPost = Blogpost,
+		Music = Audio,
+		Recordings = Audio
 	}
 
 	/// <summary>
@@ -59,7 +86,12 @@ namespace Nokia.Photos
 		All = 0,
 		Initial,
 		Before,
-		After
+		After,
+		// names the callers use; Next reloads like Initial
+		ENPGetItemsType_Next,
+		ENPGetItemsType_Initial = Initial,
+		ENPGetItemsType_Prev = Before,
+		ENPGetItemsType_LastItem = After
 	}
 
 	public delegate void GetItemsCompleteDelegate();

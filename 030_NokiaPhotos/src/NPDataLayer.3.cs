@@ -1,8 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using NPDataStoreLib;
-using NPSearchLib;
-using Nokia.NokiaPhotos.NPCOMUtilityObjects;
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
 

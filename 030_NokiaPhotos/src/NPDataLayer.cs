@@ -8,18 +8,11 @@ using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
 using NPCOMUtilityObjectsLib;
 using Nokia.NokiaPhotos.DataStoreLib;
-using Nokia.NokiaPhotos.DataStoreLib.Filter;
 using Nokia.NokiaPhotos.NPSearchLib;
 using Nokia.NokiaPhotos.ClassLibrary;
 
 namespace Nokia.Photos
 {
-    public delegate void NPItemsHandler(Object obj, NPNewItemEventArgs objArgs);
-    public delegate void NPItemGroupsHandler(Object obj, NPNewItemGroupEventArgs objArgs);
-    public delegate void NPInfoHandler(Guid guidGetItems, ENPDataLayerInfo eInfo);
-    public delegate void NPProgressHandler(Guid guidGetItems, double fProgress);
-    public delegate void GetItemsCompleteDelegate();
-
     public class NPDataLayer : INPDataLayer
     {
         #region Members
@@ -220,7 +213,7 @@ namespace Nokia.Photos
             bool? bItemTypeFilterRequired = null;
             // A null geo argument asks for the combined filter. The order field follows the sort
             // type and is always ascending.
-            m_FilterController.GetFilter(ref strFilter, null, ref bItemTypeFilterRequired);
+            if (!m_FilterController.GetFilter(ref strFilter, null, ref bItemTypeFilterRequired)) strFilter = null; // false: nothing can match
             if (strFilter != null)
             {
                 string strOrder = "Order By " + GetHintFieldname(eSortType) + " Asc";
@@ -242,7 +235,7 @@ namespace Nokia.Photos
                 string strCountFunction = "COUNT(" + NPDataStoreUtils.MakeFieldname("Item", "GUID") + ")";
                 string strFilter = null;
                 bool? bItemTypeFilterRequired = null;
-                m_FilterController.GetFilter(ref strFilter, null, ref bItemTypeFilterRequired);
+                if (!m_FilterController.GetFilter(ref strFilter, null, ref bItemTypeFilterRequired)) strFilter = null; // false: nothing can match
                 // A null filter means no items can match, so nothing is queried.
                 if (strFilter == null)
                 {
@@ -264,7 +257,7 @@ namespace Nokia.Photos
             string strFilter = null;
             bool? bItemTypeFilterRequired = null;
             bool? bGeoOnly = false;
-            m_FilterController.GetFilter(ref strFilter, bGeoOnly, ref bItemTypeFilterRequired);
+            if (!m_FilterController.GetFilter(ref strFilter, bGeoOnly, ref bItemTypeFilterRequired)) strFilter = null; // false: nothing can match
             if (strFilter == null)
             {
                 return 0;
@@ -453,6 +446,7 @@ namespace Nokia.Photos
                     {
                         case ENPGetItemsType.All:
                         case ENPGetItemsType.Initial:
+                        case ENPGetItemsType.ENPGetItemsType_Next:
                             guidGetItems = Guid.NewGuid();
                             break;
 
@@ -1582,11 +1576,15 @@ namespace Nokia.Photos
                         (m_FilterController.FilterAlbum.IsFilter &&
                         m_FilterController.FilterAlbum.List.Contains(eventData.FromGuid))))
                     {
-                        if (ENPQueryType._COUNT == m_ItemCache.CacheContains(eventData.ToGuid, m_bRunningSingleQuery))
+                        // The added item is the link target for an album (album -> item) and the
+                        // link source for a tag (item -> tag).
+                        string strAddedItem = (m_FilterController.FilterAlbum.IsFilter &&
+                            m_FilterController.FilterAlbum.List.Contains(eventData.FromGuid)) ? eventData.ToGuid : eventData.FromGuid;
+                        if (ENPQueryType._COUNT == m_ItemCache.CacheContains(strAddedItem, m_bRunningSingleQuery))
                         {
                             MEnum enumItem = DSUtils.DatastoreGet(
                                             GetItemFieldnames(null, true),
-                                            NPDataStoreUtils.MakeFieldname("Item", "GUID") + " = \"" + eventData.ToGuid.Replace("\"", "") + "\"");
+                                            NPDataStoreUtils.MakeFieldname("Item", "GUID") + " = \"" + strAddedItem.Replace("\"", "") + "\"");
                             MItem newItem = enumItem[0] as MItem;
                             if (m_bRunningSingleQuery)
                             {
@@ -2495,6 +2493,7 @@ namespace Nokia.Photos
                 {
                     case ENPGetItemsType.All:
                     case ENPGetItemsType.Initial:
+                    case ENPGetItemsType.ENPGetItemsType_Next:
                         hintAfter = itemData.m_objHint;
                         hintBefore = itemData.m_objHint;
                         break;

@@ -242,6 +242,7 @@ namespace Nokia.Photos
                 if (!(IsEqual(value, m_FilterTags.ListOfLists)))
                 {
                     m_FilterTags.ListOfLists = value;
+                    m_FilterTags.Filter = (value != null) ? GetQueryForTag(value) : null;
                 }
             }
         }
@@ -353,7 +354,7 @@ namespace Nokia.Photos
         private void AppendQueryIfPropExists(ref string strQuery, MEnumProperty props, string strField, string strNS, string strTable)
         {
             int? nVal = new int?();
-            object objVal = props[(object)strField, strNS];
+            object objVal = props[strField, strNS];
             if (objVal != null)
             {
                 nVal = System.Convert.ToInt32(objVal);

@@ -1,6 +1,5 @@
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
-using NPDataStoreLib;
 
 namespace Nokia.Photos
 {
@@ -9,6 +8,14 @@ namespace Nokia.Photos
     /// </summary>
     public class NPItemGroup
     {
+        /// <summary>
+        /// SubType values: an album of type 2 (favourites) is a sub-folder of the favourites.
+        /// </summary>
+        public static class ItemsSubType
+        {
+            public const int ignAlbum = 2;
+        }
+
 
         #region Initialization
 

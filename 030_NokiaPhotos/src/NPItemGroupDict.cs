@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using NPCOMUtilityObjectsLib;
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
-using NPClassLibrary;
 using System.Text;
 
 namespace Nokia.Photos

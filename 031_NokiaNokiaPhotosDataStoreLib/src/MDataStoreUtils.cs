@@ -143,7 +143,7 @@ namespace Nokia.NokiaPhotos.DataStoreLib
                             // file. A null or empty configured path falls back to the default file
                             // location.
                             if (DataStoreInfo.MDataStorePath != null && DataStoreInfo.MDataStorePath.Length > 0) // Check previously created DSs 
-                                m_bNewDatastoreCreated = !System.IO.File.Exists(DataStoreInfo.MDataStorePath);
+                                m_bNewDatastoreCreated = !System.IO.File.Exists(Path.Combine(DataStoreInfo.MDataStorePath, "DataBase\\MDataStore.db3"));
                             else
                                 m_bNewDatastoreCreated = !System.IO.File.Exists(MDataStoreUtils.DefaultDatastoreFullPath);
 
@@ -1502,10 +1502,9 @@ namespace Nokia.NokiaPhotos.DataStoreLib
                 // target.
                 string itemguid = item.GUID;
 
-                // The comparison is against SchemaType, not ItemType, using MIME-type strings.
-                if (item.SchemaType == "application/vnd.nokia.mde.calendarcontext" ||
-                    item.SchemaType == "application/vnd.nokia.mde.contactcontext" || 
-                    item.SchemaType == "application/vnd.nokia.mde.locationcontext")
+                if (item.SchemaType == "CalendarContext" ||
+                    item.SchemaType == "ContactContext" || 
+                    item.SchemaType == "LocationContext")
                 {
                     item.GUID = NewGUID();
                     retEnum.Add(item);
@@ -1546,8 +1545,8 @@ namespace Nokia.NokiaPhotos.DataStoreLib
             {
                 string itemguid = item.GUID;
 
-                if (item.SchemaType == "application/vnd.nokia.mde.calendarcontext" ||
-                    item.SchemaType == "application/vnd.nokia.mde.contactcontext" || item.SchemaType == "application/vnd.nokia.mde.locationcontext")
+                if (item.SchemaType == "CalendarContext" ||
+                    item.SchemaType == "ContactContext" || item.SchemaType == "LocationContext")
                 {
                     item.GUID = NewGUID();
                     retEnum.Add(item);

@@ -138,8 +138,10 @@ namespace Nokia.NokiaPhotos.NPSearchLib
             _months[0] = myCultureInfo.DateTimeFormat.AbbreviatedMonthNames;
             _months[1] = myCultureInfo.DateTimeFormat.MonthNames;
 
-            int lcid = myCultureInfo.LCID;
-            _eShortDateOrder = (NPShortDateOrder)GetLocaleInfo(lcid, NPKeywordManager.LOCALE_IDATE, null, 0);
+            // The LOCALE_IDATE order (0 MDY, 1 DMY, 2 YMD) of the culture's short date pattern.
+            string datePattern = myCultureInfo.DateTimeFormat.ShortDatePattern.ToLowerInvariant();
+            _eShortDateOrder = datePattern.IndexOf('y') < datePattern.IndexOf('m') ? NPShortDateOrder.YYMMDD
+                : (datePattern.IndexOf('d') < datePattern.IndexOf('m') ? NPShortDateOrder.DDMMYY : NPShortDateOrder.MMDDYY);
 
             InitializeDelegates();
             for (int nIndex = 0; nIndex < CONTENT_TYPE_COUNT; nIndex++)

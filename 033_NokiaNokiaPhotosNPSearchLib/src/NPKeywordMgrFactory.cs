@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Nokia.MPlatform.MDataStore;
 using NPCOMUtilityObjectsLib;
-using Nokia.NokiaPhotos.NPDataStoreLib.DataMapper;
 
 namespace Nokia.NokiaPhotos.NPSearchLib
 {

@@ -41,9 +41,9 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             {
                 IMItem eventItem = NPSyncHelper.CreateEventItem("sync_event_parameter_devive", device);
                 NPSyncHelper.AddProp(eventItem, "sync_event_parameter_items", items);
-                // Event handlers can veto the add by returning false. A null result throws on the
-                // cast.
-                canAdd = (bool)FireEvent(ENPSynchronizationEventType.ItemsAdd_UserSettingsNeeded, eventItem);
+                // Event handlers can veto the add by returning false; any other answer lets it go
+                // on.
+                canAdd = FireEvent(ENPSynchronizationEventType.ItemsAdd_UserSettingsNeeded, eventItem) as bool? != false;
 
                 if (canAdd)
                 {
@@ -124,7 +124,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             try
             {
                 NPLoggingHelper.WriteLogEntry(NPLoggingHelper.ENPLoggingLevel.Debug, "Lifeblog Synchronization started");
-                _syncService.Synchronize(device.SyncTransfer, (MEnum)seeds, EMSynchronizeFlags.MSynchronizeNormal);
+                _syncService.Synchronize(device.SyncTransfer, (MEnum)seeds, EMSynchronizeFlags.EMSynchronizeFlags_Asyncronous);
             }
             catch (Exception ex)
             {

@@ -8,14 +8,13 @@ using Nokia.MPlatform.MSynchronizationService;
 using System.Runtime.InteropServices;
 using Nokia.NokiaPhotos.ClassLibrary;
 using System.Globalization;
-using Nokia.NokiaPhotos.NPCOMUtilityObjects;
 using Nokia.NokiaPhotos.NPResources;
 using System.IO;
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MTransfer;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.NPSearchLib;
-using Nokia.NokiaPhotos.NPCOMUtilityObjectsLib;
+using NPCOMUtilityObjectsLib;
 
 namespace Nokia.NokiaPhotos.NPSyncLib
 {
@@ -156,11 +155,11 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                 // stored as the MimeTypes value.
                 if (_transfer2X != null)
                 {
-                    suppTypes = (string[])_transfer2X.AcceptedTypes;
+                    suppTypes = (string[])((IMTransferInfo)_transfer2X).AcceptedTypes;
                 }
                 else if (_transferMDS != null)
                 {
-                    suppTypes = (string[])_transferMDS.AcceptedTypes;
+                    suppTypes = (string[])((IMTransferInfo)_transferMDS).AcceptedTypes;
                 }
                 InitConfig(strSerialNumber, suppTypes);
                 // Both handlers are attached after the managers are created and after InitConfig;
@@ -244,7 +243,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                                     // Done is dispatched before keywords are updated, so listeners
                                     // may see completion while the keyword index is still being
                                     // written; the wait handle is released last.
-                                    DispatchEventType(EMClientSyncEventType.EMClientSyncEventType_Done);
+                                    DispatchEventType(EMClientSyncEventType.EMClientSyncEventType_Completed);
                                     UpdateKeyWords(npSyncRes);
                                     m_syncCompletedEvent.Set();
                                 }
@@ -254,7 +253,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                             case ENPSynchronizationStatus.AbortedByDevice:
                             case ENPSynchronizationStatus.AbortedByPC:
                                 {
-                                    DispatchEventType(EMClientSyncEventType.EMClientSyncEventType_UserCancelled);
+                                    DispatchEventType(EMClientSyncEventType.EMClientSyncEventType_Aborted);
                                     m_syncCompletedEvent.Set();
                                 }
                                 break;
@@ -268,7 +267,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                             // including the keyword update.
                             default:
                                 {
-                                    DispatchEventType(EMClientSyncEventType.EMClientSyncEventType_Done);
+                                    DispatchEventType(EMClientSyncEventType.EMClientSyncEventType_Completed);
                                     UpdateKeyWords(npSyncRes);
                                     m_syncCompletedEvent.Set();
                                 }
@@ -314,7 +313,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                         {
                             case ENPSynchronizationStatus.Completed:
                             {
-                                DispatchEventType(EMClientSyncEventType.EMClientSyncEventType_Done);
+                                DispatchEventType(EMClientSyncEventType.EMClientSyncEventType_Completed);
                                 UpdateKeyWords(npSyncRes);
                                 m_syncCompletedEvent.Set();
                             }
@@ -322,7 +321,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                         case ENPSynchronizationStatus.AbortedByDevice:
                         case ENPSynchronizationStatus.AbortedByPC:
                             {
-                                DispatchEventType(EMClientSyncEventType.EMClientSyncEventType_UserCancelled);
+                                DispatchEventType(EMClientSyncEventType.EMClientSyncEventType_Aborted);
                                 m_syncCompletedEvent.Set();
                             }
                             break;
@@ -334,7 +333,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                             break;
                         default:
                             {
-                                DispatchEventType(EMClientSyncEventType.EMClientSyncEventType_Done);
+                                DispatchEventType(EMClientSyncEventType.EMClientSyncEventType_Completed);
                                 UpdateKeyWords(npSyncRes);
                                 m_syncCompletedEvent.Set();
                             }
@@ -400,7 +399,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                 // subkey written at registration.
                 ienumProp["CLSID", Constants.CLIENTSYNC_CONFIG_NAMESPACE] = "{944422BE-074F-46f9-AB9A-B8B8512FBFA1}";
                 ienumProp["Name", Constants.CLIENTSYNC_CONFIG_NAMESPACE] = Constants.SYNC_NAME;
-                ienumProp["Support", Constants.CLIENTSYNC_CONFIG_NAMESPACE] = EMClientSyncSupportState.EMClientSyncSupportState_Always;
+                ienumProp["Support", Constants.CLIENTSYNC_CONFIG_NAMESPACE] = EMClientSyncSupportState.EMClientSyncSupportState_Supported;
                 ienumProp["MimeTypes", Constants.CLIENTSYNC_CONFIG_NAMESPACE] = suppTypes;
                 Version ver = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
                 ienumProp["Version", Constants.CLIENTSYNC_CONFIG_NAMESPACE] = ver.ToString(3);
@@ -431,13 +430,13 @@ namespace Nokia.NokiaPhotos.NPSyncLib
 
             foreach (IMItem eItem in res.AddedToPC)
             {
-                MDataStoreUtils.PopulateContextItems(eItem, ENPDataStorePopulateFlags.LibraryContext, Constants.NP_NOSTORE_NAMESPACE, _datastore);
+                MDataStoreUtils.PopulateContextItems(eItem, ENPDataStorePopulateFlags.All, Constants.NP_NOSTORE_NAMESPACE, _datastore);
                 _kwMgr.ItemAdded(eItem);
             }
 
             foreach (IMItem eItem in res.UpdatedToPC)
             {
-                MDataStoreUtils.PopulateContextItems(eItem, ENPDataStorePopulateFlags.LibraryContext, Constants.NP_NOSTORE_NAMESPACE, _datastore);
+                MDataStoreUtils.PopulateContextItems(eItem, ENPDataStorePopulateFlags.All, Constants.NP_NOSTORE_NAMESPACE, _datastore);
                 _kwMgr.ItemUpdated(eItem);
             }
         }

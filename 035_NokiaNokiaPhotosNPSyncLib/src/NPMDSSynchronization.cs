@@ -22,6 +22,16 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         private List<IMItem> _links;
         private Dictionary<string, IMItem> _items;
 
+        /// <summary>
+        /// The MDS sync service, with NPMDSSynchronization_OnEvent listening to it.
+        /// </summary>
+        protected override IMSynchronization CreateSyncService()
+        {
+            MSynchronizationService service = new MSynchronizationServiceClass();
+            service.OnEvent += new Nokia.MPlatform.MSynchronizationService.IMEventListener_OnEventEventHandler(NPMDSSynchronization_OnEvent);
+            return service;
+        }
+
         protected bool PreAddItems(INPSyncDevice device, IMEnum items)
         {
             return true;
@@ -372,7 +382,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             this.AlbumRemoveItemDeleteHandler();
             this.ItemRemoveItemDeleteHandler();
             // The null item with ECommit applies all the per-item delete modes set just before.
-            this._syncService.SetRemoteItemDelete(null, EMRemoteItemDeleteMode.ECommit);
+            this._syncService.SetRemoteItemDelete(null, EMRemoteItemDeleteMode.EMRemoteItemDeleteMode_Flush);
             return true;
         }
 
@@ -398,7 +408,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                         if (this._items.ContainsKey(toGuid))
                         {
                             IMItem toItem = this._items[toGuid];
-                            this._syncService.SetRemoteItemDelete(toItem, EMRemoteItemDeleteMode.EKeepOrphaned);
+                            this._syncService.SetRemoteItemDelete((MItem)toItem, EMRemoteItemDeleteMode.EMRemoteItemDeleteMode_NoDelete);
                             this._items.Remove(toGuid);
                         }
                     }
@@ -414,7 +424,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         {
             foreach (IMItem item in this._items.Values)
             {
-                EMRemoteItemDeleteMode eRemoveMode = EMRemoteItemDeleteMode.EKeepOrphaned;
+                EMRemoteItemDeleteMode eRemoveMode = EMRemoteItemDeleteMode.EMRemoteItemDeleteMode_NoDelete;
                 if (NPCTHelper.Instance.IsSupportedVisualType(item))
                 {
                     string mimeType = item.Properties[ConstantsMC.NP_PROPERTY_ITEM_TYPE, ConstantsMC.NP_NS_MPLATFORM] as string;
@@ -430,24 +440,24 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                             {
                                 if ((mimeType == ConstantsMC.NP_MIME_MMS) && this.ItemNeedToBeRemoved(base.SyncParams.syncDev, UserSettingsMC.ENPItemTypeFlags.MMS))
                                 {
-                                    eRemoveMode = EMRemoteItemDeleteMode.EIgnore;
+                                    eRemoveMode = EMRemoteItemDeleteMode.EMRemoteItemDeleteMode_HardDelete;
                                 }
                                 else if ((mimeType == ConstantsMC.NP_MIME_SMS) && this.ItemNeedToBeRemoved(base.SyncParams.syncDev, UserSettingsMC.ENPItemTypeFlags.SMS))
                                 {
-                                    eRemoveMode = EMRemoteItemDeleteMode.EIgnore;
+                                    eRemoveMode = EMRemoteItemDeleteMode.EMRemoteItemDeleteMode_HardDelete;
                                 }
                             }
                             else if (schemaType == "Video")
                             {
                                 if (this.ItemNeedToBeRemoved(base.SyncParams.syncDev, UserSettingsMC.ENPItemTypeFlags.Videos))
                                 {
-                                    eRemoveMode = EMRemoteItemDeleteMode.EIgnore;
+                                    eRemoveMode = EMRemoteItemDeleteMode.EMRemoteItemDeleteMode_HardDelete;
                                 }
                             }
                         }
                         else if (this.ItemNeedToBeRemoved(base.SyncParams.syncDev, UserSettingsMC.ENPItemTypeFlags.Images))
                         {
-                            eRemoveMode = EMRemoteItemDeleteMode.EIgnore;
+                            eRemoveMode = EMRemoteItemDeleteMode.EMRemoteItemDeleteMode_HardDelete;
                         }
                     }
                 }
@@ -455,7 +465,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                 // get their mode.
                 try
                 {
-                    this._syncService.SetRemoteItemDelete(item, eRemoveMode);
+                    this._syncService.SetRemoteItemDelete((MItem)item, eRemoveMode);
                 }
                 catch (Exception exception)
                 {
@@ -593,7 +603,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             if (eventItem.Properties.KeyExists(ConstantsMC.NP_PROPERTY_TYPE, ConstantsMC.NP_NS_MPLATFORM_SYNC_EVENT))
             {
                 EMSyncEventType eventType = (EMSyncEventType)eventItem.Properties[ConstantsMC.NP_PROPERTY_TYPE, ConstantsMC.NP_NS_MPLATFORM_SYNC_EVENT];
-                if (eventType != EMSyncEventType.ECSEItemProgress)
+                if (eventType != EMSyncEventType.EMSyncEventType_Progress)
                 {
                     StringBuilder builder = new StringBuilder();
                     builder.AppendFormat("status = {0}\n", eventType);
@@ -639,11 +649,11 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                 }
                 switch (eventType)
                 {
-                    case EMSyncEventType.ECSEQueryRemoteItemDelete:
+                    case EMSyncEventType.EMSyncEventType_QueryRemoteItemDelete:
                         this.QueryRemoteItemDeleteHandler(eventItem);
                         break;
 
-                    case EMSyncEventType.ECSEFlushRemoteItemDelete:
+                    case EMSyncEventType.EMSyncEventType_FlushRemoteItemDelete:
                         this.FlushRemoteItemDeleteHandler(eventItem);
                         break;
 

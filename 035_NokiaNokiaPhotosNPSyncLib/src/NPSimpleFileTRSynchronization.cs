@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Nokia.MPlatform.MItems;
 using Nokia.MPlatform.MSynchronizationService;
-using Nokia.NokiaPhotos.NPCOMUtilityObjects;
 using System.ComponentModel;
 using Nokia.MPlatform.MTransfer;
 using Nokia.MPlatform.MDataStore;
@@ -12,7 +11,6 @@ using System.IO;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.DataStoreLib;
 using System.Threading;
-using NPResources.Resources;
 
 namespace Nokia.NokiaPhotos.NPSyncLib
 {
@@ -148,7 +146,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         public void Synchronize(INPSyncDevice device, ENPSynchronizationDirection direction, IMEnum syncSet)
         {
             IMItem item = NPSyncHelper.CreateEventItem("sync_event_parameter_devive", device);
-            if ((bool)FireEvent(ENPSynchronizationEventType.SynchronizationStarting, item))
+            if (FireEvent(ENPSynchronizationEventType.SynchronizationStarting, item) as bool? != false)
             {
                 lock (_asyncOperLocker)
                 {
@@ -261,7 +259,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         {
             try
             {
-                string filter = "Item.Size = " + fileSize + " AND Item.URI LIKE \"%\\" + fileName + "\"";
+                string filter = "Item.Size = " + fileSize + " AND Item.URI LIKE \"%" + Path.DirectorySeparatorChar + fileName + "\"";
                 string dsFilter = MDataStoreUtils.ConvertBackSlashes(filter);
                 MEnum items = MDataStoreUtils.DataStore.Get("File.HashMD5", dsFilter, "");
                 return (items.Count != 0);
@@ -435,10 +433,11 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                 {
                     try
                     {
+                        string storagePath = (string)item.Properties["StoragePath", "http://www.nokia.com/Me2e/ns/transfer#item"];
                         RemoveTransferProperties(item);
 
                         IMItem itemWithRightMimeType = (IMItem)_ds.Add(item, EMDataStoreAddFlags.MDataStoreAddFlags_Move);
-                        itemWithRightMimeType.Properties[MC_ITEM_URI, "http://www.nokia.com/nokiaphotos/ns/nokiaphotos#nostore"] = (string)item.Properties["StoragePath", "http://www.nokia.com/Me2e/ns/transfer#item"];
+                        itemWithRightMimeType.Properties[MC_ITEM_URI, "http://www.nokia.com/nokiaphotos/ns/nokiaphotos#nostore"] = storagePath;
                         enumOfAddedItems.Add(itemWithRightMimeType);
                     }
                     catch (Exception ex)
@@ -657,7 +656,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                 completeResults.status = ENPSynchronizationStatus.Completed;
             }
 
-            if (completeResults.status != ENPSynchronizationStatus.Error)
+            if (completeResults.status == ENPSynchronizationStatus.Completed)
             {
                 completeResults.AddedToPC = e.FetchedFiles;
             }
@@ -676,22 +675,22 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             {
                 switch ((EMTransferEventType)eventItem.Properties["EventType", "http://www.nokia.com/Me2e/ns/transfer#event"])
                 {
-                    case EMTransferEventType.MTransferEvent_Abort:
+                    case EMTransferEventType.EMTransferEventType_Aborted:
                         TaskCancelled = true;
                         break;
-                    case EMTransferEventType.MTransferEvent_Error:
+                    case EMTransferEventType.EMTransferEventType_Error:
                         TRItemError(eventItem);
                         break;
-                    case EMTransferEventType.MTransferEvent_ItemDeleted:
+                    case EMTransferEventType.EMTransferEventType_ItemDeleted:
                         TRItemDeleted(eventItem);
                         break;
-                    case EMTransferEventType.MTransferEvent_ItemReceived:
+                    case EMTransferEventType.EMTransferEventType_ItemReceived:
                         TRItemReceived(eventItem);
                         break;
-                    case EMTransferEventType.MTransferEvent_ReportProgress:
+                    case EMTransferEventType.EMTransferEventType_Progress:
                         TRReportProgress(eventItem);
                         break;
-                    case EMTransferEventType.MTransferEvent_UserInteractionNeeded:
+                    case EMTransferEventType.EMTransferEventType_UserInteractionNeeded:
                         TRUserInteractionNeeded();
                         break;
                 }

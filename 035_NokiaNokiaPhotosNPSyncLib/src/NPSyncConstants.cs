@@ -1,5 +1,4 @@
 using System;
-using Nokia.NokiaPhotos.NPClassLibrary;
 
 //
 // this class contains the constants needed for the synchronization process
@@ -51,6 +50,14 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         /// Namespace under which the event parameters above are stored.
         /// </summary>
         public const string NP_SYNCH_EVENT_NS = "http://www.nokia.com/nokiaphotos/ns/nokiaphotos#nostore";
+
+        // The names the 2.x sync manager reads: the sync service's event namespace and the same
+        // parameter keys as above.
+        public const string NP_SYNCEVENT_NAMESPACE = Nokia.MPlatform.MSynchronizationService.MSyncConstants.SYNC_EVENT_NS;
+        public const string NP_SYNCEVENT_PARAM_DONE = NP_SYNCH_EVENT_PARAM_DONE;
+        public const string NP_SYNCEVENT_PARAM_ITEM = NP_SYNCH_EVENT_PARAM_ITEM;
+        public const string NP_SYNCEVENT_PARAM_PROGRESSPERCENT = NP_SYNCH_EVENT_PARAM_PROGRESSPERCENT;
+        public const string NP_SYNCEVENT_PARAM_TOTAL = NP_SYNCH_EVENT_PARAM_TOTAL;
 
 
         public NPSyncConstants()

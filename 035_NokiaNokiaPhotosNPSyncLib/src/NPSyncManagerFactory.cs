@@ -3,14 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
 
-using Microsoft.Synchronization;
-using NPClassLib;
-using NPSearchLib;
 
-using Nokia.NokiaMultimediaTransfer;
-using Nokia.NokiaMultimedia;
 using Nokia.NokiaPhotos.NPResources;
-using NPDataStoreLib;
 
 
 

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using Microsoft.Win32;
 using NPSettings=Nokia.NokiaPhotos.NPSyncLib.SettingsDef;
-using Nokia.NokiaMultimediaTransfer;
 
 namespace Nokia.NokiaPhotos.NPSyncLib
 {

@@ -25,4 +25,9 @@ namespace LBEnumLib
         public void Add(object item) { _items.Add(item); }
         public void Remove(int index) { _items.RemoveAt(index); }
     }
+
+    /// <summary>The enumeration the weblog post dialog fills with post objects; the same list.</summary>
+    public class LBValueObjectEnumClass : LBNormalObjectEnumClass
+    {
+    }
 }

@@ -233,8 +233,7 @@ namespace MDataStoreEngine
                     MItemClass old = (MItemClass)stored.Clone();
                     MItemClass changes = new MItemClass();
                     changes.GUID = stored.GUID;
-                    if (!string.IsNullOrEmpty(item.SchemaType))
-                        stored.SchemaType = item.SchemaType;
+                    // An item keeps the schema type it was added with; a partial item may carry another.
                     changes.SchemaType = stored.SchemaType;
                     foreach (IMProperty p in item.Properties)
                     {

@@ -1,7 +1,8 @@
 // Stand-in for the MPlatform data store server's query language (see DataStoreEngine.cs):
 // field lists (T, T*, T.F, COUNT(T.F), DISTINCT ...), conditions (=, !=, <, <=, >, >=, IN (...),
 // LIKE, ISNULL, AND, OR, NOT, parentheses, COLLATE, LINKS FROM|TO T AS a WHERE ...) and clauses
-// (GROUP BY, ORDER BY ... ASC|DESC, LIMIT, OFFSET), evaluated over the store's items.
+// (GROUP BY, ORDER BY ... ASC|DESC, LIMIT, OFFSET), evaluated over the store's items. Strings are
+// quoted with " or '; \\, \" and \' are escapes, any other backslash is kept as it is.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -712,7 +713,7 @@ namespace MDataStoreEngine
                         if (i >= s.Length)
                             throw Error("unterminated string", start);
                         char c = s[i++];
-                        if (c == '\\' && i < s.Length)
+                        if (c == '\\' && i < s.Length && (s[i] == '\\' || s[i] == '"' || s[i] == '\''))
                             sb.Append(s[i++]);
                         else if (c == ch && i < s.Length && s[i] == ch)
                         {

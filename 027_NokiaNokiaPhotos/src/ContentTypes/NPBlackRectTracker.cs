@@ -6,8 +6,6 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Windows.Media;
 
-using NL = NokiaLifeBase.LBTCodecLib;
-using Nokia.NokiaPhotos.PCFrameworkCommon;
 using System.Windows.Controls.Primitives;
 
 namespace Nokia.NokiaPhotos.ContentTypes

@@ -20,7 +20,6 @@ namespace Nokia.NokiaPhotos.ContentTypes
 
     using LBContentTypeUILib;
     using LBEnumLib;
-    using MSERBAccessorLib;
 
     using LBResourceLib;
     using Nokia.MPlatform.MItems;

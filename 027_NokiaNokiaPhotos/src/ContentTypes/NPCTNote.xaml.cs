@@ -43,6 +43,7 @@ namespace Nokia.NokiaPhotos.ContentTypes
         {
             this.InitializeComponent();
             this.CTTextChanged += new RoutedPropertyChangedEventHandler<string>(NPCTNote_CTTextChanged);
+            this.Loaded += new RoutedEventHandler(OnLoaded);
         }
 
         public override bool QueryCapability(int cap)
@@ -283,7 +284,7 @@ namespace Nokia.NokiaPhotos.ContentTypes
                 return;
             }
             _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/DaldaBex;component/contenttypes/npctnote.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/NokiaPhotos2;component/src/contenttypes/npctnote.xaml", System.UriKind.Relative);
             
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }

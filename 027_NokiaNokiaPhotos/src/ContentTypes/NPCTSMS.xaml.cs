@@ -4,18 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Nokia.NokiaPhotos;
-using Nokia.NokiaPhotos.CustomControls;
 using System.IO;
 using Nokia.NokiaPhotos.DataStoreLib;
-using Nokia.NokiaPhotos.DataModel.EnumTypes;
-using ELBContentIntent = Nokia.NokiaPhotos.DataModel.EnumTypes.ELBContentIntent;
-using ELBContentType = Nokia.NokiaPhotos.DataModel.EnumTypes.ELBContentType;
-using ELBMsgDirection = Nokia.NokiaPhotos.DataModel.EnumTypes.ELBMsgDirection;
-using ELBMsgState = Nokia.NokiaPhotos.DataModel.EnumTypes.ELBMsgState;
-using Nokia.NokiaPhotos.NPCOMUtilityObjects;
-using Nokia.NokiaPhotos.DataModel.Interfaces;
 using Nokia.NokiaPhotos.NPResources;
-using ELBContentTypeEx = Nokia.NokiaPhotos.DataModel.EnumTypes.ELBContentTypeEx;
 
 namespace Nokia.NokiaPhotos.ContentTypes
 {

@@ -3,7 +3,6 @@ using System;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.Data;
-using Nokia.NokiaPhotos.Workers;
 
 using MPlatform = Nokia.MPlatform.MItems;
 using Nokia.MPlatform.MTransfer;

@@ -1,7 +1,6 @@
 using System;
 using Nokia.MPlatform.MItems;
 using System.Windows;
-using Nokia.NokiaPhotos.Common;
 
 namespace Nokia.NokiaPhotos.Controllers
 {

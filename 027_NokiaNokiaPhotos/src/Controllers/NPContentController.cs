@@ -25,10 +25,8 @@ using Nokia.NokiaPhotos.Dialogs;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.NokiaPhotos.NPSyncLib;
-using Nokia.NokiaPhotos.Search;
 using Nokia.NokiaPhotos.Slideshow;
 using Nokia.NokiaPhotos.Utilities;
-using Nokia.NokiaPhotos.ViewModel;
 using Nokia.PCFramework.UI.Windows;
 using Nokia.NokiaPhotos.Controls;
 using Timer = System.Timers.Timer;
@@ -1052,6 +1050,44 @@ namespace Nokia.NokiaPhotos.Controllers
             timer.Interval = EVENTHANDLING_QUEUE_TIME;
             timer.Enabled = false;
             timer.Elapsed += new System.Timers.ElapsedEventHandler(timer_Elapsed);
+        }
+
+        /// <summary>
+        /// Subscribes to the data store's events (again, after StopEventHandling).
+        /// </summary>
+        public void StartEventHandling()
+        {
+            if (!_eventHandling && _datastore != null)
+            {
+                _datastore.OnEvent += datastore_OnEvent;
+                _eventHandling = true;
+            }
+        }
+
+        /// <summary>
+        /// Stops listening to the data store, e.g. while a restore replaces its content.
+        /// </summary>
+        public void StopEventHandling()
+        {
+            if (_eventHandling)
+            {
+                _datastore.OnEvent -= datastore_OnEvent;
+                _eventHandling = false;
+            }
+        }
+
+        protected void DeInitializeDSEventListening()
+        {
+            StopEventHandling();
+            timer.Enabled = false;
+            lock (m_QueuedEventWorkerLock)
+            {
+                if (m_QueuedEventWorker != null)
+                {
+                    m_QueuedEventWorker.Dispose();
+                    m_QueuedEventWorker = null;
+                }
+            }
         }
 
         protected void HandleItemEvent(object sender, DSEventArgs e)

@@ -45,7 +45,16 @@ namespace Nokia.NokiaPhotos.Controllers
         /// OrderDescending = 34.
         /// </summary>
         OrderAscending = 0,
-        OrderDescending = 2
+        OrderDescending = 2,
+        // Other names the views and settings use for the same flags.
+        FlagsNone = OrderAscending,
+        DescOrder = OrderDescending,
+        OrderByDateTimeTaken = CompareLastModifiedDate,
+        OrderByMetadataModified = CompareLastModifiedDate,
+        CompareCreationDate = CompareLastModifiedDate,
+        OrderByImportDate = CompareImportDate,
+        OrderByHumanName = CompareDescription,
+        NotDefaultSort = CompareDescription
     }
 
     /// <summary>

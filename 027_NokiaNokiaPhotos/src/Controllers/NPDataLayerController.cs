@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Threading;
 using Nokia.MPlatform.MItems;
 using Nokia.MPlatform.MDataStore;
-using Nokia.MPlatform.MPersonalization;
-using Nokia.PCFramework.SimpleEvents;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.NokiaPhotos.Utilities;
 

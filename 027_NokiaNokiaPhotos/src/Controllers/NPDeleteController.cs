@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Nokia.NokiaPhotos.Data;
-using Nokia.MPlatform.MItems.MActions;
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.Utilities;
-using Nokia.MPlatform.MItems.MPConstants;
 using Nokia.NokiaPhotos.Dialogs;
 using System.Windows;
 using Nokia.NokiaPhotos.DataStoreLib;
@@ -55,7 +53,7 @@ namespace Nokia.NokiaPhotos.Controllers
             {
                 NPUIGlobals.CurrentView.ClearSelection();
                 // A slideshow does not move to a neighbouring item after removal.
-                if (NPUIGlobals.CurrentViewType != ENPViewType.SlideShow)
+                if (NPUIGlobals.CurrentViewType != ENPViewType.FullscreenView)
                 {
                     NPUIGlobals.CurrentView.SelectAfterRemoval();
                 }
@@ -229,7 +227,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     else
                     {
                         NPWatchFolderType wt = NPUIGlobals.FolderWatchController.GetWatchType(folderPath);
-                        if (NPWatchFolderType.NPWatchFolderNone == wt)
+                        if (NPWatchFolderType.None == wt)
                         {
                             _selectedItems.Add(item, item.GUID);
                         }

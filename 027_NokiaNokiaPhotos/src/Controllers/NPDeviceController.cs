@@ -10,7 +10,6 @@ using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.Controllers.DataStoreFilters;
 using Nokia.NokiaPhotos.Dialogs;
 using Nokia.NokiaPhotos.NPResources;
-using Nokia.NokiaPhotos.Framework;
 using System.Windows.Forms;
 
 namespace Nokia.NokiaPhotos.Controllers

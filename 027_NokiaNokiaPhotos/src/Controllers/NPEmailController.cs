@@ -46,7 +46,7 @@ namespace Nokia.NokiaPhotos.Controllers
             string subject = NPResourceUtilities.GetUIString("IDS_EMAIL_SUBJECT");
             //In TP email exe does not exit after closing email client,
             // fire and forget and maintain the reference as long as email client is running
-            emailService.Send(items, subject);
+            emailService.Send(suitableItems, subject);
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace Nokia.NokiaPhotos.Controllers
         private const string NamespaceDataStore = "http://www.nokia.com/Me2e/ns/datastore";
         private const string NamespaceGeo = "http://www.w3.org/2003/01/geo/wgs84_pos#";
 
-        private List<string> _fileExtensions;
+        private static List<string> _fileExtensions;
         private ImportStatusController _statuscontroller = null;
        
         DateTime m_LastDate = DateTime.MinValue;
@@ -338,7 +338,7 @@ namespace Nokia.NokiaPhotos.Controllers
 
         bool _AskDeleteAfterImport = false;
 
-        private bool IsFileSupported(FileInfo fileInfo)
+        internal static bool IsFileSupported(FileInfo fileInfo)
         {
             if (FileExtensions.Contains(fileInfo.Extension.ToLower())) {
                 return true;
@@ -392,7 +392,7 @@ namespace Nokia.NokiaPhotos.Controllers
             return false;
         }
 
-        private List<string> FileExtensions
+        private static List<string> FileExtensions
         {
             get
             {

@@ -2,22 +2,15 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using Microsoft.Win32;
-using Nokia.NokiaPhotos.Controllers.DataStoreLib;
-using Nokia.NokiaPhotos.Framework.ContentTypes;
 using Nokia.NokiaPhotos.Controllers.ThumbnailConversion;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.Dialogs;
 using Nokia.NokiaPhotos.ClassLibrary;
-using Nokia.NokiaPhotos.Framework;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.PCFramework.UI.Windows;
 using Nokia.MPlatform.MItems;
-using Nokia.NokiaPhotos.DataStoreFacade;
 using Nokia.MPlatform.MDataStore;
-using Nokia.NokiaPhotos.SearchLib;
-using Nokia.NokiaPhotos.SearchLibUI;
 using System.Windows.Threading;
-using Nokia.NokiaPhotos.NPSearchLibUI;
 
 namespace Nokia.NokiaPhotos.Controllers
 {

@@ -739,18 +739,18 @@ namespace Nokia.NokiaPhotos.Controllers
          * diff between the location tags in the property and original tags, */
         private void SaveLocationTagsData()
         {
-            List<string> orgLocationTags = _dlg.GetOriginalLocationTags().StringToList();
-            List<string> newLocationTags = _dlg.location_tags.Text.StringToList();
+            List<string> orgLocationTags = StringUtilities.StringToList(_dlg.GetOriginalLocationTags());
+            List<string> newLocationTags = StringUtilities.StringToList(_dlg.location_tags.Text);
             // Tags present originally but absent from the edited text are detached first, then
             // tags only in the edited text are attached. Tags in both lists are left alone.
-            var missingTags = orgLocationTags.MissingStrings(newLocationTags);
+            var missingTags = StringUtilities.MissingStrings(orgLocationTags, newLocationTags);
             List<string> guids = new List<string>();
             guids.Add(CurrentItem.GUID);
             foreach (var tag in missingTags)
             {
                 NPUIGlobals.TagController.DetachLocationTagToItems(tag, guids);
             }
-            missingTags = newLocationTags.MissingStrings(orgLocationTags);
+            missingTags = StringUtilities.MissingStrings(newLocationTags, orgLocationTags);
             foreach (var tag in missingTags)
             {
                 NPUIGlobals.TagController.AttachLocationTagToItems(tag, guids);
@@ -763,18 +763,18 @@ namespace Nokia.NokiaPhotos.Controllers
         private void SaveContentTagsData()
         {
 
-            List<string> orgContentTags = _dlg.GetOriginalContentTags().StringToList();
-            List<string> newContentTags = _dlg.content_tags.Text.StringToList();
+            List<string> orgContentTags = StringUtilities.StringToList(_dlg.GetOriginalContentTags());
+            List<string> newContentTags = StringUtilities.StringToList(_dlg.content_tags.Text);
             // This uses the same two-way diff as the location tags, applied to content tags on
             // this single item.
-            var missingTags = orgContentTags.MissingStrings(newContentTags);
+            var missingTags = StringUtilities.MissingStrings(orgContentTags, newContentTags);
             List<string> guids = new List<string>();
             guids.Add(CurrentItem.GUID);
             foreach (var tag in missingTags)
             {
                 NPUIGlobals.TagController.DetachContentTagToItems(tag, guids);
             }
-            missingTags = newContentTags.MissingStrings(orgContentTags);
+            missingTags = StringUtilities.MissingStrings(newContentTags, orgContentTags);
             foreach (var tag in missingTags)
             {
                 NPUIGlobals.TagController.AttachContentTagToItems(tag, guids);
@@ -787,15 +787,15 @@ namespace Nokia.NokiaPhotos.Controllers
          * diff between the albums in the property and original albums, */
         private void SaveAlbumsData()
         {
-            List<string> orgAlbums = _dlg.GetOriginalAlbums().StringToList();
-            List<string> newAlbums = _dlg.belongs_to_albums.Text.StringToList();
+            List<string> orgAlbums = StringUtilities.StringToList(_dlg.GetOriginalAlbums());
+            List<string> newAlbums = StringUtilities.StringToList(_dlg.belongs_to_albums.Text);
             List<string> GUIDs = new List<string>();
             GUIDs.Add(CurrentItem.GUID);
             // Albums in the original list but not in the edited text lose the item, and names only
             // in the edited text gain it. For example, original "A, B" and edited "B, C" remove
             // the item from A and add it to C.
-            var missingAlbums = orgAlbums.MissingStrings(newAlbums);
-            var newlyAdded = newAlbums.MissingStrings(orgAlbums);
+            var missingAlbums = StringUtilities.MissingStrings(orgAlbums, newAlbums);
+            var newlyAdded = StringUtilities.MissingStrings(newAlbums, orgAlbums);
             var albums = NPUIGlobals.Sources.PCSource.Albums;
             List<string> newAlbumsList = new List<string>();
             //adding new albums

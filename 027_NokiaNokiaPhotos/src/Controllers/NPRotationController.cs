@@ -10,14 +10,14 @@ using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.Utilities;
 using LBContentTypeLib;
-using MPlatform = Nokia.MPlatform.MItems;
-using MPlatformEnum = Nokia.MPlatform.MItems.IMEnum;
-using MPlatformItem = Nokia.MPlatform.MItems.IMItem;
 
 #endregion
 
 namespace Nokia.NokiaPhotos.Controllers
 {
+    using MPlatform = Nokia.MPlatform.MItems;
+    using MPlatformEnum = Nokia.MPlatform.MItems.IMEnum;
+    using MPlatformItem = Nokia.MPlatform.MItems.IMItem;
     #region Class NPRotationController
 
     /// <summary>

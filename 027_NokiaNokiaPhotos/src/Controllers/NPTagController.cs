@@ -7,7 +7,6 @@ using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.Controllers.DataStoreFilters;
 using Nokia.NokiaPhotos.NPResources;
-using Nokia.NokiaPhotos.Views.DataModel;
 using System.Collections.ObjectModel;
 using Nokia.NokiaPhotos.Dialogs;
 using System.Collections.Generic;

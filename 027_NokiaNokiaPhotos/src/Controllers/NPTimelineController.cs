@@ -1723,7 +1723,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 objContentType = contentTypeFactory.Create((IMItem)selectedItems[i], true);
                 if (objContentType is ILBCTRotate)
                 {
-                    ENPRotationTypes eRotate = ((ILBCTRotate)objContentType).RotateType();
+                    ENPRotationTypes eRotate = (ENPRotationTypes)((ILBCTRotate)objContentType).RotateType();
                     if (eRotate != ENPRotationTypes.ENPRotationType_None)
                     {
                         ((IMItem)selectedItems[i]).Properties["DrawRotation", NPConstants.UPnP_nokia_photos_namespace] = iRotation;

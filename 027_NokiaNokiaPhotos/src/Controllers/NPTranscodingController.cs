@@ -7,14 +7,12 @@ using IMItem = Nokia.MPlatform.MItems.IMItem;
 using IMEnum = Nokia.MPlatform.MItems.IMEnum;
 using IMEnumProperty = Nokia.MPlatform.MItems.IMEnumProperty;
 using MItem = Nokia.MPlatform.MItems.MItem;
-using MItems = Nokia.MPlatform.MItems.MItems;
 using IMTranscodeService = Nokia.MPlatform.MTranscodeServer.IMTranscodeService;
 using EMTranscodeOutFormat = Nokia.MPlatform.MTranscoder.EMTranscodeOutFormat;
 using MDataStoreUtils = Nokia.NokiaPhotos.DataStoreLib.MDataStoreUtils;
 using IMTranscodeItem = Nokia.MPlatform.MTranscoder.IMTranscodeItem;
 using MTranscodeItemClass = Nokia.MPlatform.MTranscoder.MTranscodeItemClass;
 using MTranscodeItem = Nokia.MPlatform.MTranscoder.MTranscodeItem;
-using NPTranscodeItem = Nokia.NokiaPhotos.DataStoreLib.NPTranscodeItem;
 using System.Threading;
 using Nokia.MPlatform.MTranscodeServer;
 using Nokia.MPlatform.MItems;
@@ -25,8 +23,6 @@ using System.ComponentModel;
 using EMTranscodeFormatInfo =Nokia.MPlatform.MTranscoder.EMTranscodeFormatInfo;
 using ENPDatastoreLinkTypes=Nokia.NokiaPhotos.DataStoreLib.MDSConstants.ENPDatastoreLinkTypes;
 
-using IMTransferService=Nokia.MPlatform.MTransfer.IMTransferService;
-using MTransferServiceClass=Nokia.MPlatform.MTransfer.MTransferServiceClass;
 
 using System.Runtime.CompilerServices;
 using Nokia.NokiaPhotos.ClassLibrary;

@@ -2,15 +2,9 @@ using System;
 using System.Collections;
 using System.Windows.Threading;
 using System.Windows;
-using Nokia.NokiaPhotos.ViewModels;
 using Nokia.NokiaPhotos.NPResources;
-using Nokia.PCFramework.DataLayer;
 using Nokia.PCFramework.UI.Windows;
-using Nokia.PCFramework.DspManager;
-using Nokia.NokiaPhotos.ImportController;
 using System.Globalization;
-using Nokia.NokiaPhotos.DataLayer.Queries;
-using Nokia.NokiaPhotos.DataLayer;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 
 using Nokia.NokiaPhotos.Dialogs;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 using System.Windows.Forms;
 using System.ComponentModel;
-using Nokia.NokiaPhotos.Logger;
 
 namespace Nokia.NokiaPhotos.Controllers
 {

@@ -9,11 +9,8 @@ using System.ComponentModel;
 using MapWrapper;
 using Nokia.NokiaPhotos.Utilities;
 using System.Threading;
-using Nokia.NokiaPhotos.Common;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.NPResources;
-using Nokia.NokiaPhotos.ImageLib;
-using NP.Utilities;
 using Nokia.PCFramework.UI.Windows;
 using System.Windows.Media.Animation;
 

@@ -1,5 +1,4 @@
 using Nokia.NokiaPhotos.ClassLibrary;
-using Nokia.NokiaPhotos.Logic;
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;

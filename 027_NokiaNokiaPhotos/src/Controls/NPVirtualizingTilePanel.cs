@@ -10,7 +10,6 @@ using System.Diagnostics;
 using Nokia.NokiaPhotos.Data;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.Utilities;
-using Nokia.NokiaPhotos.NPDataStoreLib;
 using System.Windows.Interop;
 
 namespace Nokia.NokiaPhotos.Controls

@@ -3,9 +3,6 @@ using System.Windows;
 
 using MPlatform = Nokia.MPlatform;
 using Nokia.MPlatform.MItems;
-using Nokia.NokiaPhotos.Common;
-using Nokia.NokiaPhotos.NPLogger;
-using Nokia.NokiaPhotos.NPCOMUtilityObjects;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.ClassLibrary;

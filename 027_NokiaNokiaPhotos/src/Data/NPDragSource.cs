@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Nokia.NokiaPhotos.Utilities;
-using Nokia.NokiaPhotos.NPDataStoreLib;
 using Nokia.MPlatform.MDataStore;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.NPSyncLib;

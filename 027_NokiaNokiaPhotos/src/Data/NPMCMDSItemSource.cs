@@ -13,17 +13,12 @@ using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.Controllers.BrowseRDS;
 using Nokia.NokiaPhotos.Controllers.DataStoreFilters;
-using Nokia.NokiaPhotos.Controllers.Interface;
-using Nokia.NokiaPhotos.Controllers.Link;
 using Nokia.NokiaPhotos.Dialogs;
 using Nokia.NokiaPhotos.DataStoreLib;
-using Nokia.NokiaPhotos.NPCOMUtilityObjects;
 using Nokia.NokiaPhotos.NPResources;
-using Nokia.NokiaPhotos.Sync;
 using Nokia.NokiaPhotos.Utilities;
 using System.ComponentModel;
 using Nokia.NokiaPhotos.NPSyncLib;
-using Nokia.PCFramework.ScreenInfoDecoders;
 using System.Windows.Threading;
 using System.Reflection;
 

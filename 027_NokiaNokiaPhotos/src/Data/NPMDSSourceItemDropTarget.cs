@@ -1,10 +1,8 @@
 using System.Windows;
-using Nokia.NokiaPhotos.Commands;
 using Nokia.NokiaPhotos.Controls;
 using Nokia.NokiaPhotos.NPSyncLib;
 using Nokia.NokiaPhotos.Utilities;
 using System.Collections.Generic;
-using DaldaBex.Data;
 
 namespace Nokia.NokiaPhotos.Data
 {

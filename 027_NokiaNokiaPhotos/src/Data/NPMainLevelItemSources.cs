@@ -219,7 +219,7 @@ namespace Nokia.NokiaPhotos.Data
             {
                 // When a watched folder is removed, its subfolders are added as watched folders
                 // before the parent is unwatched, so they stay watched.
-                if ((NPUIGlobals.FolderWatchController.GetWatchType(item.Location) & (ENPFolderWatchType.Watched)) > 0)
+                if ((NPUIGlobals.FolderWatchController.GetWatchType(item.Location) & (NPWatchFolderType.RootFolder)) > 0)
                 {
                     if (item.SubItems != null)
                     {

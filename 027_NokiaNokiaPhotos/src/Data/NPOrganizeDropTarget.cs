@@ -5,13 +5,8 @@ using Nokia.NokiaPhotos.Utilities;
 using System.Windows.Controls;
 
 using System.IO;
-using Nokia.NokiaPhotos.MetadataLib;
-using Nokia.NokiaPhotos.Boundary.CommandCenter;
-using Nokia.NokiaPhotos.Common;
-using Nokia.NokiaPhotos.Boundary;
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
-using Nokia.NokiaPhotos.Data.Core;
 
 
 namespace Nokia.NokiaPhotos.Data

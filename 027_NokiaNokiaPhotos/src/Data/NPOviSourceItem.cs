@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 
-using Nokia.NokiaPhotos.Diagnostics;
 
 namespace Nokia.NokiaPhotos.Data
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Nokia.NokiaPhotos.Utilities;
-using Nokia.NokiaPhotos.NPDataStoreLib;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.MPlatform.MItems;

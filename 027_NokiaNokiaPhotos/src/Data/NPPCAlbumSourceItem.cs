@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
-using Nokia.MPlatform.Services;
 using Nokia.MPlatform.MItems;
 using Nokia.MPlatform.MDataStore;
 using Nokia.NokiaPhotos.Utilities;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Nokia.MPlatform.Services;
 using Nokia.MPlatform.MItems;
 using Nokia.MPlatform.MDataStore;
 using Nokia.NokiaPhotos.NPResources;

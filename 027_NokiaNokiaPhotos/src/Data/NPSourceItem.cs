@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using System.IO;
 using System.Windows;
 
-using Nokia.NokiaPhotos.UpdateLib;
 
 using Nokia.NokiaPhotos.ClassLibrary;
 
@@ -16,36 +15,19 @@ using Nokia.NokiaPhotos.Data;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.DataStoreLib;
 
-using Nokia.NokiaPhotos.Scripting;
-using Nokia.NokiaPhotos.Scripting.ViewModel.Common;
 
-using Nokia.NokiaPhotos.Transfer;
 
-using Nokia.NokiaPhotos.TimelineController;
-using Nokia.NokiaPhotos.Widgets;
 
-using Nokia.NokiaPhotos.WebLog;
-using Nokia.NokiaPhotos.EMail;
-using Nokia.NokiaPhotos.LBContentType;
-using Nokia.NokiaPhotos.LBContentTypeUI;
 
-using Nokia.NokiaPhotos.Timeline;
 
-using Nokia.NokiaPhotos.PhotoHandler;
 
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
 
-using Nokia.Mapping;
 
 
-using Nokia.NokiaPhotos.Service.SphereClient;
-using Nokia.NokiaPhotos.Service.PlaceClient;
 using Nokia.MPlatform.MThumbnailService;
-using Nokia.NokiaPhotos.Place;
 
-using Nokia.NokiaPhotos.Applications;
-using Nokia.NokiaPhotos.Service.CaptionServiceClient;
 using System.Windows.Data;
 using Application = System.Windows.Application;
 using Binding = System.Windows.Data.Binding;
@@ -71,8 +53,6 @@ using Clipboard = System.Windows.Clipboard;
 using DataFormat = System.Windows.DataFormat;
 
 using Nokia.MPlatform.MTransfer;
-using Nokia.NokiaPhotos.Common.Utils.ServicesCommon.ServiceRuntimeMonitoring;
-using Nokia.MPlatform.MItems.Common;
 
 namespace Nokia.NokiaPhotos.Data
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Nokia.MPlatform.MItems;
-using Nokia.NokiaPhotos.Data.Core;
 using Nokia.NokiaPhotos.Utilities;
 
 namespace Nokia.NokiaPhotos.Data

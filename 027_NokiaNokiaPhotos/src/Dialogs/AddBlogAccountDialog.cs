@@ -7,8 +7,6 @@ using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.Controls;
 using Nokia.NokiaPhotos.NPResources;
-using Nokia.NokiaPhotos.Upload.Weblog;
-using DS = Nokia.NokiaPhotos.DataStore;
 
 namespace Nokia.NokiaPhotos.Dialogs
 {

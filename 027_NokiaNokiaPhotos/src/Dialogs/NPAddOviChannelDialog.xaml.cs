@@ -4,7 +4,6 @@ using System.Windows.Input;
 
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.Utilities;
-using Nokia.NokiaPhotos.Resources;
 using Nokia.MPlatform.MDataStore;
 using Nokia.PCFramework.OviShareNet;
 

@@ -160,7 +160,7 @@ namespace Nokia.NokiaPhotos.Dialogs
                 }
 
                 ENPTagType type = _isLocationTagDlg ?
-                    ENPTagType.E_NP_TAG_TYPE_LOCATION : ENPTagType.E_NP_TAG_TYPE_USER;
+                    ENPTagType.LocationTag : ENPTagType.ContentTag;
 
                 NPTagData tag = NPUIGlobals.TagController.CreateNewEmptyTag(tagName, type, null);
 

@@ -343,7 +343,7 @@ namespace Nokia.NokiaPhotos.Dialogs
             // appear in the page view, and will thus not be found amongst the
             // current selection. In this case we still want to use the current
             // selection.
-            if (NPUIGlobals.CurrentViewType == ENPViewType.PageView && NPUIGlobals.PageOrganise.SortedItemsInView.Count > 0)
+            if (NPUIGlobals.CurrentViewType == ENPViewType.OrganizeView && NPUIGlobals.PageOrganise.SortedItemsInView.Count > 0)
             {
                 // Matches in selection order, and each selected id is added at most once because
                 // of the break.

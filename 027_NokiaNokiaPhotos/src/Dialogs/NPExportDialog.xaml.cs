@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.IO;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.Utilities;
-using Nokia.NokiaPhotos.Resources;
 
 namespace Nokia.NokiaPhotos.Dialogs
 {

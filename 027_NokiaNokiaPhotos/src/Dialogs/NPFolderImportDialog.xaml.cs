@@ -8,16 +8,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using Nokia.NokiaPhotos;
-using Nokia.NokiaPhotos.Common;
-using Nokia.PCFramework.Common;
-using Nokia.NokiaPhotos.MetadataLib;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.NokiaPhotos.Data;
-using Nokia.NokiaPhotos.NotificationUtility;
-using Nokia.NokiaPhotos.Boundary;
-using Nokia.NokiaPhotos.Boundary.CommandCenter;
-using Nokia.NokiaPhotos.EventManagement;
 using Nokia.PCFramework;
 using Nokia.PCFramework.UI;
 using Nokia.PCFramework.UI.Controls;

@@ -11,8 +11,6 @@ using Nokia.NokiaPhotos.Utilities;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.NokiaPhotos.ClassLibrary;
 using LBDomainObjectsLib;
-using Nokia.NokiaPhotos.Controllers.ZoomControlManager;
-using Nokia.PCFramework.UI.Effects;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 
 

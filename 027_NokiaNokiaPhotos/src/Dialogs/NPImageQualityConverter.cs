@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 
-using Nokia.NokiaPhotos.NPSyncLib.UserSettingsMC;
+using static Nokia.NokiaPhotos.NPSyncLib.UserSettingsMC;
 
 namespace Nokia.NokiaPhotos.Dialogs
 {

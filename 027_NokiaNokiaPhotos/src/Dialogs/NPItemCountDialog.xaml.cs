@@ -7,7 +7,6 @@ using System;
 using System.Windows.Controls;
 
 using Nokia.MPlatform.MItems;
-using Nokia.MPlatform.IDExternalLib;
 using LBContentTypeLib;
 using Nokia.NokiaPhotos.ClassLibrary;
 

@@ -5,18 +5,6 @@ using Nokia.NokiaPhotos.NPResources;
 
 namespace Nokia.NokiaPhotos.Dialogs
 {
-    /// <summary>
-    /// Each member takes its numeric value from NotificationIcons, so a cast between the two enums
-    /// keeps the same icon; a new member needs a matching NotificationIcons value.
-    /// </summary>
-    public enum ENPMessageBoxIcon : int
-    {
-        IconExclamation = NotificationIcons.Warning,
-        IconCancel = NotificationIcons.Error,
-        IconAlert = NotificationIcons.Alert,
-        IconForeignCloud = NotificationIcons.ForeignCloud,
-    };
-
     public partial class NPMessageBox : NPDialogBase
     {
         // Return the result of the last dialog opened

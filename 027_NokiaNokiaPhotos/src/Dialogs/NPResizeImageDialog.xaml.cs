@@ -3,7 +3,7 @@ using System.Windows;
 using Nokia.NokiaPhotos.ClassLibrary;
 using System.Windows.Forms;
 using Nokia.NokiaPhotos.NPSyncLib;
-using Nokia.NokiaPhotos.NPSyncLib.UserSettingsMC;
+using static Nokia.NokiaPhotos.NPSyncLib.UserSettingsMC;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.PCFramework.UI.Controls;
 using System.ComponentModel;

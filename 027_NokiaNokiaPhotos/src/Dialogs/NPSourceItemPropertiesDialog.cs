@@ -4,10 +4,8 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Input;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
-using Nokia.MPlatform.Services;
 using Nokia.PCFramework.UI;
 using Nokia.PCFramework.UI.Controls;
-using Nokia.NokiaPhotos.NPCOMUtilityObjects;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.Utilities;
 

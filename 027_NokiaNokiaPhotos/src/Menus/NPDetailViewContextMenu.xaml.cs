@@ -1,4 +1,3 @@
-using Nokia.NokiaPhotos.Commands;
 
 namespace Nokia.NokiaPhotos.Menus
 {

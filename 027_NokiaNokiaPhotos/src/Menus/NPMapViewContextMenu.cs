@@ -115,7 +115,7 @@ namespace Nokia.NokiaPhotos.Menus {
                 return;
             }
             _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/DaldaBex;component/menus/npmapviewcontextmenu.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/NokiaPhotos2;component/menus/npmapviewcontextmenu.xaml", System.UriKind.Relative);
             
             #line 1 "..\..\..\Menus\NPMapViewContextMenu.xaml"
             System.Windows.Application.LoadComponent(this, resourceLocater);

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Nokia.NokiaPhotos.Resources;
 using System.Windows.Interop;
 
 namespace Nokia.NokiaPhotos.Menus

@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Nokia.NokiaPhotos.ViewModels.Filtering;
-using Nokia.NokiaPhotos.ViewModels.Adaptors;
-using Nokia.NokiaPhotos.HelperClasses;
 
 namespace Nokia.NokiaPhotos.Menus
 {

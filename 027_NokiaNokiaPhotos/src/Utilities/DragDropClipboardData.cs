@@ -5,7 +5,6 @@ namespace Nokia.NokiaPhotos.Utilities
     using System.Windows.Interop;
     using System.Windows.Controls;
     using Nokia.NokiaPhotos.ClassLibrary;
-    using Nokia.NokiaPhotos.LBContentTypeUI;
     using System.Windows.Threading;
     using LBContentCOMInterop = LBContentTypeLib;
     using System.Windows.Controls.Primitives;

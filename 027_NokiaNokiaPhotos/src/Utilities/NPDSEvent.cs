@@ -3,11 +3,9 @@ namespace Nokia.NokiaPhotos.Utilities
     using System.Collections.Generic;
     using System.Linq;
 
-    using NPDataLayer;
     
     using System.Windows.Threading;
     using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
-    using Nokia.NokiaPhotos.Common;
     using Nokia.NokiaPhotos.NPSyncLib;
 
     /// <summary>

@@ -3,7 +3,6 @@ namespace Nokia.NokiaPhotos.Utilities
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;
-    using Nokia.NokiaPhotos.Common;
     using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
     using Nokia.NokiaPhotos.Data;
 

@@ -5,11 +5,9 @@ using System.Windows.Controls;
 
 using Nokia.NokiaPhotos.Controls;
 using Nokia.NokiaPhotos.ClassLibrary;
-using Nokia.NokiaPhotos.Model;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.Data;
 using Nokia.NokiaPhotos.NPResources;
-using Nokia.NokiaPhotos.Model.ViewStateCommandInvokers;
 
 
 namespace Nokia.NokiaPhotos.Windows

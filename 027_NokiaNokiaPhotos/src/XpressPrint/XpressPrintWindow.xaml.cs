@@ -788,7 +788,7 @@ namespace Nokia.NokiaPhotos.XpressPrint
                         NPMessageBox.Show(this, _xpController.LastServerResponse.MessageToUser,
                             NPResourceUtilities.GetUIString("IDS_OP_NOKIA_EXPRESSPRINT"),
                             _xpController.LastServerResponse.Success
-                                ? ENPMessageBoxIcon.IconInformation
+                                ? ENPMessageBoxIcon.IconNone
                                 : ENPMessageBoxIcon.IconExclamation);
                     }
                     // if error is 602 - show credit card payment page

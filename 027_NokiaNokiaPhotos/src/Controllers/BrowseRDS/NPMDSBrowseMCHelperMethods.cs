@@ -8,9 +8,6 @@ using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.NPResources;
-using Nokia.NokiaPhotos.PCFrameworkCommon;
-using NL = NokiaLifeBase.LBTCodecLib;
-using TU = Nokia.NokiaPhotos.TelemetryUtilities;
 using Nokia.PCFramework.UI.Windows;
 
 namespace Nokia.NokiaPhotos.Controllers.BrowseRDS

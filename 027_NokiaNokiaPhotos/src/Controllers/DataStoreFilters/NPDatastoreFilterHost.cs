@@ -274,10 +274,10 @@ namespace Nokia.NokiaPhotos.Controllers.DataStoreFilters
 
             foreach (INPDatastoreFilter filter in _filters)
             {
-                // The System view takes only system filters. Unknown takes none. Every other view
+                // The System view takes only system filters. None takes none. Every other view
                 // takes all filters.
                 if ((filter.IsSystemFilter && view == ENPViewTypeFilter.System) ||
-                    (view != ENPViewTypeFilter.System && view != ENPViewTypeFilter.Unknown))
+                    (view != ENPViewTypeFilter.System && view != ENPViewTypeFilter.None))
                 {
                     if (filter.GetItemType(view).Length > 0)
                     {
@@ -304,7 +304,7 @@ namespace Nokia.NokiaPhotos.Controllers.DataStoreFilters
             foreach (INPDatastoreFilter filter in _filters)
             {
                 if ((filter.IsSystemFilter && view == ENPViewTypeFilter.System) ||
-                    (view != ENPViewTypeFilter.System && view != ENPViewTypeFilter.Unknown))
+                    (view != ENPViewTypeFilter.System && view != ENPViewTypeFilter.None))
                 {
                     qry = filter.GetQuery(view);
 
@@ -335,7 +335,7 @@ namespace Nokia.NokiaPhotos.Controllers.DataStoreFilters
             foreach (INPDatastoreFilter filter in _filters)
             {
                 if ((filter.IsSystemFilter && view == ENPViewTypeFilter.System) ||
-                    (view != ENPViewTypeFilter.System && view != ENPViewTypeFilter.Unknown))
+                    (view != ENPViewTypeFilter.System && view != ENPViewTypeFilter.None))
                 {
                     desc = filter.GetDescription(view);
 

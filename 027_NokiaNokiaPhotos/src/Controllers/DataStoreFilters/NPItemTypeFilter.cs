@@ -517,13 +517,13 @@ namespace Nokia.NokiaPhotos.Controllers.DataStoreFilters
         /// True means the item is hidden, that is its ItemType is not among the enabled mime types
         /// for the view.
         /// </summary>
-        public bool IsFiltered(Nokia.MPlatform.MItems.IMItem item, Controllers.ENPViewTypeFilter view)
+        public bool IsFiltered(Nokia.MPlatform.MItems.IMItem item, ENPViewTypeFilter view)
         {
             List<string> types = GetItemTypes(view);
             return !(types.Contains((string)item.Properties["ItemType", "http://sw.nokia.com/MdE"]));
         }
 
-        public Nokia.MPlatform.MItems.IMEnum FilterItems(Nokia.MPlatform.MItems.IMEnum items, Controllers.ENPViewTypeFilter view)
+        public Nokia.MPlatform.MItems.IMEnum FilterItems(Nokia.MPlatform.MItems.IMEnum items, ENPViewTypeFilter view)
         {
             Nokia.MPlatform.MItems.IMEnum enmFiltered = new Nokia.MPlatform.MItems.MEnumClass();
             List<string> types = GetItemTypes(view);

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using Nokia.MPlatform.MItems;
-using Nokia.NokiaPhotos.Common;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.NPResources;
-using Nokia.NokiaPhotos.DataAccessLayer;
 namespace Nokia.NokiaPhotos.Controllers.DataStoreFilters
 {
     /// <summary>

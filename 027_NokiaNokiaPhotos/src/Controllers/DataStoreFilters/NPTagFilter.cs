@@ -4,8 +4,6 @@ using System.ComponentModel;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.MPlatform.MDataStore;
 using Nokia.NokiaPhotos.DataStoreLib;
-using Nokia.NokiaPhotos.Controllers.DataStoreLib;
-using Nokia.NokiaPhotos.DataStoreFacade;
 using Nokia.MPlatform.MItems;
 
 namespace Nokia.NokiaPhotos.Controllers.DataStoreFilters

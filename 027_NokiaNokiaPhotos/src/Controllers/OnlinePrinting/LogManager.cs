@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.MPlatform.MDataStore;
-using Nokia.NokiaPhotos.Views;
 
 namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
 {

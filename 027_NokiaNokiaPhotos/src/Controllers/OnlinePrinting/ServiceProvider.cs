@@ -3,16 +3,11 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
     using System;
     using System.Windows.Controls;
     using Microsoft.Win32;
-    using MimeTypes;
-    using NPDataLayer;
     using NPResources;
-    using NPResources.Properties;
     using System.Xml;
     using System.Printing;
     using Nokia.NokiaPhotos.Controls;
-    using Nokia.NokiaPhotos.Pages;
     using System.Windows;
-    using Nokia.NokiaPhotos.Controllers.Navigation;
 
     /// <summary>
     /// Class providing common services for all providers

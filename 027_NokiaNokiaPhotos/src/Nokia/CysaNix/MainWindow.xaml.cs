@@ -6,23 +6,23 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using Nokia.CysaNix;
-using Nokia.CysaNix.ClassLibrary;
-using Nokia.CysaNix.Controllers;
-using Nokia.CysaNix.Controllers.DataStoreFilters;
-using Nokia.CysaNix.Data;
-using Nokia.CysaNix.Dialogs;
-using Nokia.CysaNix.NPResources;
-using Nokia.CysaNix.NPSyncLib;
-using Nokia.CysaNix.Slideshow;
-using Nokia.CysaNix.Utilities;
+using Nokia.NokiaPhotos;
+using Nokia.NokiaPhotos.ClassLibrary;
+using Nokia.NokiaPhotos.Controllers;
+using Nokia.NokiaPhotos.Controllers.DataStoreFilters;
+using Nokia.NokiaPhotos.Data;
+using Nokia.NokiaPhotos.Dialogs;
+using Nokia.NokiaPhotos.NPResources;
+using Nokia.NokiaPhotos.NPSyncLib;
+using Nokia.NokiaPhotos.Slideshow;
+using Nokia.NokiaPhotos.Utilities;
 using Nokia.MPlatform.MItems;
 using Nokia.MPlatform.MDataStore;
-using Nokia.CysaNix.DataStoreLib;
-using Nokia.CysaNix.Controls;
+using Nokia.NokiaPhotos.DataStoreLib;
+using Nokia.NokiaPhotos.Controls;
 using Nokia.PCFramework.UI.Controls;
 
-namespace Nokia.CysaNix
+namespace Nokia.NokiaPhotos
 {
     public partial class MainWindow : Window, INPCancelInterface
     {
@@ -312,7 +312,13 @@ namespace Nokia.CysaNix
         {
             try
             {
-                MessageBox.Show("Open item full screen");
+                if (NPUIGlobals.GetCurrentSelection().Count < 1)
+                {
+                    return;
+                }
+                // The item opens in the detail view with the window filling the screen.
+                NPUIGlobals.CurrentView.OpenSubView(ENPViewType.DetailedView);
+                WindowState = WindowState.Maximized;
             }
             catch (Exception ex)
             {
@@ -590,7 +596,14 @@ namespace Nokia.CysaNix
 
         private void MakeItemFavouriteCommandHandler(object sender, ExecutedRoutedEventArgs e)
         {
-            MessageBox.Show("Make favourite");
+            try
+            {
+                NPUIGlobals.Sources.PCSource.FavouriteSourceItem.AddItemsFromGUIDs(NPUIGlobals.GetCurrentSelection());
+            }
+            catch (Exception ex)
+            {
+                NPExceptionHelper.ProcessUnhandledCommandHandlerException(ex);
+            }
         }
 
         private void CloseCommandHandler(object sender, ExecutedRoutedEventArgs e)

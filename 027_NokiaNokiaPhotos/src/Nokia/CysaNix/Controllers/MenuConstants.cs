@@ -1,4 +1,4 @@
-namespace Nokia.CysaNix.Controllers
+namespace Nokia.NokiaPhotos.Controllers
 {
     using Microsoft.VisualBasic;
 

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Nokia.CysaNix.Controls
+namespace Nokia.NokiaPhotos.Controls
 {
     public class DateTimePickerControl : UserControl
     {

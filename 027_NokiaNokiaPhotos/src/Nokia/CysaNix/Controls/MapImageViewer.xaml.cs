@@ -10,16 +10,14 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
-using Nokia.CysaNix.Controllers;
-using Nokia.CysaNix.Dialogs;
-using Nokia.CysaNix.Utilities;
-using Nokia.CysaNix.Menus;
+using Nokia.NokiaPhotos.Controllers;
+using Nokia.NokiaPhotos.Dialogs;
+using Nokia.NokiaPhotos.Utilities;
+using Nokia.NokiaPhotos.Menus;
 
-using Nokia.NPDomainObjectsLib;
 
-using Nokia.MPlatform.Utilities.VisualUtilities;
 
-namespace Nokia.CysaNix.Controls
+namespace Nokia.NokiaPhotos.Controls
 {
     // Interaction logic for MapImageViewer.xaml
     public partial class MapImageViewer : UserControl, INotifyPropertyChanged, IDisposable
@@ -85,7 +83,7 @@ namespace Nokia.CysaNix.Controls
 
         private void OnHelp(object sender, RoutedEventArgs e)
         {
-            CysaNix.Utilities.WinHelp.ShowCysaNixHelp(CysaNix.Utilities.NPHelpTopicIDs.ID_HELP_STACK_VIEWER);
+            NokiaPhotos.Utilities.WinHelp.ShowNokiaPhotosHelp(NokiaPhotos.Utilities.NPHelpTopicIDs.ID_HELP_STACK_VIEWER);
         }
 
         private void image_ContextMenuClosing(Object sender, ContextMenuEventArgs e)

@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using MDataStoreEngine;
+using Microsoft.Win32;
+using Nokia.MPlatform.MItems;
+using Nokia.MPlatform.MTransfer;
+using Nokia.MPlatform.PhoneDevice;
+using Nokia.NokiaPhotos.ClassLibrary;
+using Nokia.NokiaPhotos.DataStoreLib;
+using Nokia.NokiaPhotos.NPSyncLib;
+using NPCOMUtilityObjectsLib;
+using Xunit;
+
+namespace NokiaPhotos.Tests.Sync
+{
+    /// <summary>
+    /// Phones as the photo program finds them (NPDeviceManager, over the transfer factory and the
+    /// phone-folder stand-in) and the plain file import from a phone into the store. One class,
+    /// as the device manager, the manager factory and MDataStoreUtils are static.
+    /// </summary>
+    public class PhoneImportTests : IDisposable
+    {
+        private const string MdE = "http://sw.nokia.com/MdE";
+        private const string CfgNs = "http://www.nokia.com/Me2e/ns/transfer#config";
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "sync-" + Guid.NewGuid().ToString("N"));
+        private readonly string _serial;
+
+        public PhoneImportTests()
+        {
+            _serial = "3544" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            INPConnectionInfo info = new NPConnectionInfoClass();
+            info.ApplicationName = "Photos";
+            info.MDataStorePath = Path.Combine(_dir, "Store");
+            info.MSearchDataStorePath = Path.Combine(_dir, "Keywords");
+            MDataStoreUtils.DataStoreInfo = info;
+
+            // The image and video content types, as the installer registers them.
+            using (RegistryKey ct = Registry.LocalMachine.CreateSubKey(NPUtilities.NP_HKEY_LOCAL_MACHINE + @"\ContentTypes"))
+            {
+                using (RegistryKey k = ct.CreateSubKey("{C1B6DBC4-C3C6-446b-A8D4-1A88E5B8645D}")) k.SetValue("0", "image/jpeg");
+                using (RegistryKey k = ct.CreateSubKey("{7F088518-940D-4314-AFAF-11FAAA992FC2}")) k.SetValue("0", "video/mp4");
+            }
+            NPCTHelper.Init(info);
+
+            // A phone with a memory card holding two pictures, a video and a text file.
+            string phone = Path.Combine(_dir, "Phones", "N95");
+            Directory.CreateDirectory(Path.Combine(phone, "E", "Images", "2009"));
+            File.WriteAllText(Path.Combine(phone, "E", "Images", "2009", "a.jpg"), "picture a");
+            File.WriteAllText(Path.Combine(phone, "E", "Images", "b.jpg"), "picture bb");
+            File.WriteAllText(Path.Combine(phone, "E", "clip.mp4"), "video");
+            File.WriteAllText(Path.Combine(phone, "E", "notes.txt"), "text");
+            IMItem config = new MItemClass();
+            config.Properties["SerialNumber", CfgNs] = _serial;
+            config.Properties["Model", CfgNs] = "N95";
+            config.Properties["ProductCode", CfgNs] = "0536451";
+            config.Properties["Name", CfgNs] = "My N95";
+            config.Properties["TransferTypes", CfgNs] = "storage";
+            File.WriteAllText(Path.Combine(phone, "phone.xml"), config.ToString(0));
+            PhoneTransferEnum.Register(Path.Combine(_dir, "Phones"));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Path.Combine(_dir, "Phones"), true);
+            NPDeviceManager.Init();
+            DataStoreEngine.CloseAll();
+            Directory.Delete(_dir, true);
+        }
+
+        private INPSyncDevice ConnectPhone()
+        {
+            INPSyncDevice found = null;
+            DeviceEventDelegate added = d => { if (((INPDevice)d).SerialNumber == _serial) found = (INPSyncDevice)d; };
+            NPDeviceManager.DeviceAddedEvent += added;
+            NPDeviceManager.Init();
+            NPDeviceManager.DeviceAddedEvent -= added;
+            Assert.NotNull(found);
+            return found;
+        }
+
+        /// <summary>Runs the import as NPSyncController does and returns the finished event's result.</summary>
+        private static NPSynchronizationResult Import(INPSyncDevice device, Action<INPSynchronizationManager> onProgress)
+        {
+            INPSynchronizationManager mgr = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr(device);
+            mgr.Init(MDataStoreUtils.DataStore);
+            NPSynchronizationResult result = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            NPSynchronizationDelegate handler = (type, item) =>
+            {
+                if (type == ENPSynchronizationEventType.SynchronizationProgress && onProgress != null)
+                    onProgress(mgr);
+                if (type == ENPSynchronizationEventType.SynchronizationFinished)
+                {
+                    result = (NPSynchronizationResult)item.Properties[NPConstants.SYNC_EVENT_PARAMETER_SYNCRESULT, NPConstants.NPSYNC_SCHEMA_INTERNALURI];
+                    done.Set();
+                }
+                return null;
+            };
+            mgr.SynchronizationEvent += handler;
+            try
+            {
+                mgr.Synchronize(device, ENPSynchronizationDirection.ToPC, null);
+                Assert.True(done.WaitOne(20000), "the import did not finish");
+            }
+            finally
+            {
+                mgr.SynchronizationEvent -= handler;
+            }
+            return result;
+        }
+
+        private static List<string> StoredTitles()
+        {
+            return MDataStoreUtils.DataStore.Get("Item", "", "").Cast<IMItem>()
+                .Select(i => i.Properties["Title", MdE] as string).Where(t => t != null).OrderBy(t => t).ToList();
+        }
+
+        [Fact]
+        public void FileImport_CopiesThePhonesPicturesAndVideosIntoTheStore_Once()
+        {
+            INPSyncDevice phone = ConnectPhone();
+            Assert.Equal(ENPTransferType.File, phone.TransferType);
+
+            NPSynchronizationResult result = Import(phone, null);
+
+            Assert.Equal(ENPSynchronizationStatus.Completed, result.status);
+            Assert.Equal(3, result.AddedToPC.Count);
+            Assert.Equal(new[] { "a", "b", "clip" }, StoredTitles());
+            IMItem a = result.AddedToPC.Cast<IMItem>().Single(i => (string)i.Properties["Title", MdE] == "a");
+            Assert.Equal("picture a", File.ReadAllText((string)a.Properties["URI", MdE]));
+            Assert.True(File.Exists(Path.Combine(_dir, "Phones", "N95", "E", "Images", "b.jpg")));
+
+            // The same files again (same name and size) are not imported twice.
+            NPSynchronizationResult again = Import(phone, null);
+            Assert.Equal(ENPSynchronizationStatus.Completed, again.status);
+            Assert.Equal(0, again.AddedToPC.Count);
+            Assert.Equal(3, StoredTitles().Count);
+        }
+
+        [Fact]
+        public void FileImport_RemovesTheImportedPicturesFromThePhone_WhenTheSettingsSaySo()
+        {
+            INPSyncDevice phone = ConnectPhone();
+            phone.DeviceSettings.RemoveItemTypesFromMC = UserSettingsMC.ENPItemTypeFlags.Images;
+
+            NPSynchronizationResult result = Import(phone, null);
+
+            Assert.Equal(ENPSynchronizationStatus.Completed, result.status);
+            Assert.False(File.Exists(Path.Combine(_dir, "Phones", "N95", "E", "Images", "b.jpg")));
+            Assert.False(File.Exists(Path.Combine(_dir, "Phones", "N95", "E", "Images", "2009", "a.jpg")));
+            Assert.True(File.Exists(Path.Combine(_dir, "Phones", "N95", "E", "clip.mp4")));
+        }
+
+        [Fact]
+        public void FileImport_CancelledAtTheStart_FinishesAsAbortedByPC_AndAddsNothing()
+        {
+            INPSyncDevice phone = ConnectPhone();
+
+            NPSynchronizationResult result = Import(phone, mgr => mgr.CancelSync());
+
+            Assert.Equal(ENPSynchronizationStatus.AbortedByPC, result.status);
+            Assert.Empty(StoredTitles());
+        }
+
+        [Fact]
+        public void PhoneSettings_AreKeptPerPhone_AndReadBackWhenThePhoneComesAgain()
+        {
+            INPSyncDevice phone = ConnectPhone();
+            Assert.Equal("My N95", phone.DeviceSettings.Name);
+            Assert.Equal(new[] { "E" }, phone.DeviceSettings.arMemoryIDs);
+            phone.DeviceSettings.ImageResizeQuality = UserSettingsMC.ENPQuality.Medium;
+            phone.DeviceSettings.CopyItemTypesFromMC = UserSettingsMC.ENPItemTypeFlags.Videos;
+            ((INPStorage)phone).PreferredDrive = "E";
+            phone.SaveDeviceSettings();
+
+            Directory.Move(Path.Combine(_dir, "Phones", "N95"), Path.Combine(_dir, "N95"));
+            NPDeviceManager.Init();
+            Directory.Move(Path.Combine(_dir, "N95"), Path.Combine(_dir, "Phones", "N95"));
+            INPSyncDevice again = ConnectPhone();
+
+            Assert.NotSame(phone, again);
+            Assert.Equal(UserSettingsMC.ENPQuality.Medium, again.DeviceSettings.ImageResizeQuality);
+            Assert.Equal(UserSettingsMC.ENPItemTypeFlags.Videos, again.DeviceSettings.CopyItemTypesFromMC);
+            Assert.Equal("E", ((INPStorage)again).PreferredDrive);
+            Assert.Equal("N95", again.DeviceSettings.Model);
+        }
+    }
+}
