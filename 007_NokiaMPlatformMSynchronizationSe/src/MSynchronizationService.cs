@@ -118,64 +118,33 @@ namespace Nokia.MPlatform.MSynchronizationService {
     }
 
     /// <summary>
-    /// Coclass that runs a sync. The event source string is a null-separated list of interfaces
+    /// The 2.x sync service: a plain class (no COM here) over the sync stand-in. The event source string is a null-separated list of interfaces
     /// ending in a double null, so the trailing "\0\0" must stay. Each entry must name the
     /// assembly-qualified type exactly or event hookup fails at run time.
     /// </summary>
-    [ComImport, ClassInterface(ClassInterfaceType.None), Guid("8282007E-6F8A-4143-9D2C-D462E76D255C"), TypeLibType(TypeLibTypeFlags.FCanCreate), ComSourceInterfaces("Nokia.MPlatform.MEvent.IMEventListener, Nokia.MPlatform.MEvent, Version=2.4.200.0, Culture=neutral, PublicKeyToken=d59a78cea23b0d7e\0\0")]
+    [ClassInterface(ClassInterfaceType.None), Guid("8282007E-6F8A-4143-9D2C-D462E76D255C"), TypeLibType(TypeLibTypeFlags.FCanCreate), ComSourceInterfaces("Nokia.MPlatform.MEvent.IMEventListener, Nokia.MPlatform.MEvent, Version=2.4.200.0, Culture=neutral, PublicKeyToken=d59a78cea23b0d7e\0\0")]
     public class M2XServiceClass : IMSynchronization, M2XService, IMEventListener_Event
     {
-        public virtual extern event IMEventListener_OnEventEventHandler OnEvent;
-        public virtual extern bool AllowReceive { set; }
-        // Methods
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        [DispId(1)]
-        public virtual extern void Init([In(), MarshalAs(UnmanagedType.Interface)] MDataStore piDS, [In(), Optional, MarshalAs(UnmanagedType.Struct)] object nFlags);
+        private readonly Nokia.MPlatform.SyncEngine.SyncEngine _engine;
 
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        [return: MarshalAs(UnmanagedType.Interface)]
-        [DispId(5)]
-        public virtual extern MItem GetTransferItem([In(), MarshalAs(UnmanagedType.Interface)] IMTransfer piTransfer);
+        public M2XServiceClass()
+        {
+            _engine = new Nokia.MPlatform.SyncEngine.SyncEngine(e => { IMEventListener_OnEventEventHandler h = OnEvent; if (h != null) h(e); });
+        }
 
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        [return: MarshalAs(UnmanagedType.Interface)]
-        [DispId(12)]
-        public virtual extern MItem GetTransferItemFromUID([In(), MarshalAs(UnmanagedType.BStr)] string strTransferUID);
-
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        [return: MarshalAs(UnmanagedType.Interface)]
-        [DispId(9)]
-        public virtual extern MItem MergeItems([In(), MarshalAs(UnmanagedType.Interface)] MItem piLeftItem, [In(), MarshalAs(UnmanagedType.Interface)] MItem piRightItem, [In()] int nFlags);
-
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        [DispId(2)]
-        [return: MarshalAs(UnmanagedType.Interface)]
-        public virtual extern MEnum PrepareForSynchronize([In(), MarshalAs(UnmanagedType.Interface)] IMTransfer piTransfer, [In(), MarshalAs(UnmanagedType.Interface)] MEnum piEnum, [In(), Optional, MarshalAs(UnmanagedType.Struct)] object nFlags);
-
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        [DispId(6)]
-        public virtual extern void SetRemoteItemDelete([In(), MarshalAs(UnmanagedType.Interface)] MItem piItem, [In(), Optional, MarshalAs(UnmanagedType.Struct)] object nMode);
-
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        [DispId(11)]
-        public virtual extern void SetItemSyncState([In(), MarshalAs(UnmanagedType.Interface)] MItem piTransferItem, [In(), MarshalAs(UnmanagedType.Interface)] MItem piItem, [In()] DateTime dtSync, [In(), Optional, MarshalAs(UnmanagedType.Struct)] object bDelete);
-
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        [DispId(3)]
-        public virtual extern void Synchronize([In(), MarshalAs(UnmanagedType.Interface)] IMTransfer piTransfer, [In(), MarshalAs(UnmanagedType.Interface)] MEnum piEnum, [In(), Optional, MarshalAs(UnmanagedType.Struct)] object nFlags);
-
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        [DispId(4)]
-        public virtual extern void Abort();
-
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        [DispId(8)]
-        public virtual extern int Add([In(), MarshalAs(UnmanagedType.Interface)] MItem piItem, [In(), Optional, MarshalAs(UnmanagedType.Struct)] object piTransferItem, [In(), Optional, MarshalAs(UnmanagedType.Struct)] object nFlags);
-
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        [DispId(10)]
-        [return: MarshalAs(UnmanagedType.Interface)]
-        public virtual extern MEnum CreateSyncSubset([In(), MarshalAs(UnmanagedType.Interface)] MItem piTransferItem, [In(), MarshalAs(UnmanagedType.Interface)] MEnum piEnum, [In(), Optional, MarshalAs(UnmanagedType.Struct)] object nFlags);
+        public virtual event IMEventListener_OnEventEventHandler OnEvent;
+        public virtual bool AllowReceive { set { _engine.AllowReceive = value; } }
+        public virtual void Init(Nokia.MPlatform.MDataStore.MDataStore piDS, [Optional] object nFlags) { _engine.Init(piDS); }
+        public virtual Nokia.MPlatform.MItems.MEnum PrepareForSynchronize(IMTransfer piTransfer, Nokia.MPlatform.MItems.MEnum piEnum, [Optional] object nFlags) { return _engine.PrepareForSynchronize(piTransfer, piEnum); }
+        public virtual void Synchronize(IMTransfer piTransfer, Nokia.MPlatform.MItems.MEnum piEnum, [Optional] object nFlags) { _engine.Synchronize(piTransfer, piEnum, nFlags is int || nFlags is Enum ? System.Convert.ToInt32(nFlags) : 0); }
+        public virtual void Abort() { _engine.Abort(); }
+        public virtual Nokia.MPlatform.MItems.MItem GetTransferItem(IMTransfer piTransfer) { return _engine.GetTransferItem(piTransfer); }
+        public virtual void SetRemoteItemDelete(Nokia.MPlatform.MItems.MItem piItem, [Optional] object nMode) { _engine.SetRemoteItemDelete(piItem, nMode is int || nMode is Enum ? System.Convert.ToInt32(nMode) : 0); }
+        public virtual int Add(Nokia.MPlatform.MItems.MItem piItem, [Optional] object piTransferItem, [Optional] object nFlags) { return _engine.Add(piItem, (Nokia.MPlatform.MItems.IMItem)piTransferItem); }
+        public virtual Nokia.MPlatform.MItems.MItem MergeItems(Nokia.MPlatform.MItems.MItem piLeftItem, Nokia.MPlatform.MItems.MItem piRightItem, int nFlags) { return _engine.MergeItems(piLeftItem, piRightItem); }
+        public virtual Nokia.MPlatform.MItems.MEnum CreateSyncSubset(Nokia.MPlatform.MItems.MItem piTransferItem, Nokia.MPlatform.MItems.MEnum piEnum, [Optional] object nFlags) { return _engine.CreateSyncSubset(piTransferItem, piEnum); }
+        public virtual void SetItemSyncState(Nokia.MPlatform.MItems.MItem piTransferItem, Nokia.MPlatform.MItems.MItem piItem, DateTime dtSync, [Optional] object bDelete) { _engine.SetItemSyncState(piTransferItem, piItem, dtSync); }
+        public virtual Nokia.MPlatform.MItems.MItem GetTransferItemFromUID(string strTransferUID) { return _engine.GetTransferItemFromUID(strTransferUID); }
     }
 
     /// <summary>

@@ -17,6 +17,16 @@ namespace Nokia.NokiaPhotos.DataStoreLib
         /// All sets the low sixteen bits, so it includes every flag above; combine others with
         /// bitwise OR.
         /// </summary>
-        All = 0xffff
+        All = 0xffff,
+        // Names the callers use.
+        None = 0,
+        ImportantProperties = 0x20,
+        DateTaken = 0x40,
+        ItemsThumbnailSmall = 0x80,
+        AllProperties = All,
+        POP_ALL_TYPES = All,
+        NPCDSPF_PopulateAll = All,
+        ENPDSPopulateFlags_ALL = All,
+        kENPDataStorePopulateAll = All
     }
 }

@@ -935,7 +935,7 @@ namespace Nokia.NokiaPhotos.DataStoreLib
         /// be part of the list of favourites
         /// </summary>
         /// <param name="item">The item object to be a favourite/non-favourite</param>
-        public static void SetNPItemFavoriteState(IEnumerable<string> itemGUIDs, bool IgnoreLastModifiedDate, bool? overrideValue, IMDataStore datastore)
+        public static void SetNPItemFavoriteState(IEnumerable<string> itemGUIDs, bool IgnoreLastModifiedDate, bool? overrideValue, IMDataStore datastore = null)
         {
             IMDataStore ds = datastore != null ? datastore : DataStore;
             IMEnum spItems = ds.Get("Item", MakeInQuery("Item", "GUID", itemGUIDs));

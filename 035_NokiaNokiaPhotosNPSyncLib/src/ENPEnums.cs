@@ -41,6 +41,8 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         Error = 5,
         Preparing = 6,
         DeviceIsBusy = 7,
+        // Reported by the photo program's sync controller; no manager here sets it.
+        ESyncDone_FailedToSync = 8,
     }
 
     /// <summary>
@@ -116,6 +118,15 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         /// Item related event.
         /// </summary>
         ItemEvent = 16,
+        // Event types the photo program's controllers handle; no manager here raises them.
+        EDB_Transaction_Begin = 17,
+        EDB_Transaction_Commit = 18,
+        ESyncNotified_AlreadyExistingResults = 19,
+        ESyncCancelNotifyReply = 20,
+        EESKeyToPCHasChanged = 21,
+        NP_STARTED_EVENT = 22,
+        NP_SENDWAITCOMPLETED_EVENT = 23,
+        NP_ITEMPROCESSED_EVENT = 24,
     }
 
     /// <summary>

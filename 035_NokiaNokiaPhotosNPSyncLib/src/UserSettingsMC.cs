@@ -31,6 +31,8 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             Best = 1,
             Medium = 2,
             Low = 3,
+            // Not chosen yet; shown as Original.
+            None = 4,
         }
 
         // Registry entry name for these settings (maybe not internal)

@@ -65,6 +65,7 @@ namespace LBWeblogServiceLib
         private const string MdeNs = "http://sw.nokia.com/MdE";
 
         private volatile bool _cancel;
+        private SynchronizationContext _context;
 
         public event ILBWeblogPostingServiceEvents_OnEventEventHandler OnEvent;
 
@@ -88,6 +89,9 @@ namespace LBWeblogServiceLib
         public void PostObjects(object weblogPost)
         {
             _cancel = false;
+            // Like the COM server's events, progress reaches the caller through its own thread's
+            // message loop, so a listener attached right after this call misses nothing.
+            _context = SynchronizationContext.Current;
             ILBWeblogPost post = (ILBWeblogPost)weblogPost;
             Thread worker = new Thread(delegate() { Post(post); });
             worker.IsBackground = true;
@@ -158,6 +162,19 @@ namespace LBWeblogServiceLib
         }
 
         private void Raise(object piEvent)
+        {
+            SynchronizationContext context = _context;
+            if (context != null)
+            {
+                context.Post(delegate { RaiseNow(piEvent); }, null);
+            }
+            else
+            {
+                RaiseNow(piEvent);
+            }
+        }
+
+        private void RaiseNow(object piEvent)
         {
             ILBWeblogPostingServiceEvents_OnEventEventHandler handler = OnEvent;
             if (handler != null)

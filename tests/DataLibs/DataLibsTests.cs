@@ -265,6 +265,41 @@ namespace DataLibs.Tests
     }
 
     [Collection("DataLibs")]
+    public class KeywordIndexTests
+    {
+        private readonly DataLibsFixture f;
+
+        public KeywordIndexTests(DataLibsFixture fixture)
+        {
+            f = fixture;
+        }
+
+        [Fact]
+        public void ARenamedItemIsFoundByItsNewTitleOnlyAndADeletedItemNoMore()
+        {
+            INPKeywordManager manager = NPKeywordMgrFactory.CreateKeywordManager(f.Store, f.KeywordStore, f.Info);
+            INPKeywordSearch search = (INPKeywordSearch)manager;
+            IMItem item = new MItemClass();
+            item.GUID = MDataStoreUtils.NewGUID();
+            item.SchemaType = "Image";
+            item.Properties["Title", DataLibsFixture.MdE] = "Lighthouse";
+            item.Properties["ItemType", DataLibsFixture.MdE] = "image/jpeg";
+            item.Properties["CreationDate", DataLibsFixture.MdE] = new DateTime(2001, 1, 1);
+            f.Store.Add(item, 0);
+            manager.ItemAdded(item);
+
+            item.Properties["Title", DataLibsFixture.MdE] = "Windmill";
+            manager.ItemUpdated(item);
+            Assert.Empty(search.Search("lighthouse"));
+            Assert.Equal(new[] { item.GUID }, search.Search("windmill"));
+
+            f.Store.Delete(item);
+            manager.ItemDeleted(item);
+            Assert.Empty(search.Search("windmill"));
+        }
+    }
+
+    [Collection("DataLibs")]
     public class KeywordDateSearchTests
     {
         private readonly DataLibsFixture f;

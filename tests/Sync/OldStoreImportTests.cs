@@ -19,6 +19,7 @@ namespace NokiaPhotos.Tests.Sync
     /// LifeblogDBConverter as the program's import dialog runs it, over a small database written
     /// here in the tables the stand-in mapper reads.
     /// </summary>
+    [Collection("MDataStoreUtils")]
     public class OldStoreImportTests : IDisposable
     {
         private const string MdE = "http://sw.nokia.com/MdE";
@@ -32,6 +33,9 @@ namespace NokiaPhotos.Tests.Sync
             _info.MDataStorePath = Path.Combine(_dir, "Store");
             _info.MSearchDataStorePath = Path.Combine(_dir, "Keywords");
             MDataStoreUtils.DataStoreInfo = _info;
+            // The UI language the installer records (Mono knows no "en-uk", the default).
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Nokia\NokiaPhotos"))
+                key.SetValue("Culture", "en-GB");
             // The UI strings live in the WPF program; the import only needs some text for each.
             Nokia.NokiaPhotos.NPResources.NPResourceUtilities.ResourceMgr = new Strings();
         }

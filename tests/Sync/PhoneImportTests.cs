@@ -21,14 +21,14 @@ namespace NokiaPhotos.Tests.Sync
     /// phone-folder stand-in) and the plain file import from a phone into the store. One class,
     /// as the device manager, the manager factory and MDataStoreUtils are static.
     /// </summary>
-    public class PhoneImportTests : IDisposable
+    public abstract class PhoneTestsBase : IDisposable
     {
-        private const string MdE = "http://sw.nokia.com/MdE";
+        protected const string MdE = "http://sw.nokia.com/MdE";
         private const string CfgNs = "http://www.nokia.com/Me2e/ns/transfer#config";
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "sync-" + Guid.NewGuid().ToString("N"));
+        protected readonly string _dir = Path.Combine(Path.GetTempPath(), "sync-" + Guid.NewGuid().ToString("N"));
         private readonly string _serial;
 
-        public PhoneImportTests()
+        protected PhoneTestsBase(string transferTypes)
         {
             _serial = "3544" + Guid.NewGuid().ToString("N").Substring(0, 8);
             INPConnectionInfo info = new NPConnectionInfoClass();
@@ -57,9 +57,14 @@ namespace NokiaPhotos.Tests.Sync
             config.Properties["Model", CfgNs] = "N95";
             config.Properties["ProductCode", CfgNs] = "0536451";
             config.Properties["Name", CfgNs] = "My N95";
-            config.Properties["TransferTypes", CfgNs] = "storage";
+            config.Properties["TransferTypes", CfgNs] = transferTypes;
             File.WriteAllText(Path.Combine(phone, "phone.xml"), config.ToString(0));
             PhoneTransferEnum.Register(Path.Combine(_dir, "Phones"));
+        }
+
+        protected string PhoneFile(params string[] path)
+        {
+            return Path.Combine(Path.Combine(_dir, "Phones", "N95"), Path.Combine(path));
         }
 
         public void Dispose()
@@ -70,7 +75,7 @@ namespace NokiaPhotos.Tests.Sync
             Directory.Delete(_dir, true);
         }
 
-        private INPSyncDevice ConnectPhone()
+        protected INPSyncDevice ConnectPhone()
         {
             INPSyncDevice found = null;
             DeviceEventDelegate added = d => { if (((INPDevice)d).SerialNumber == _serial) found = (INPSyncDevice)d; };
@@ -82,7 +87,7 @@ namespace NokiaPhotos.Tests.Sync
         }
 
         /// <summary>Runs the import as NPSyncController does and returns the finished event's result.</summary>
-        private static NPSynchronizationResult Import(INPSyncDevice device, Action<INPSynchronizationManager> onProgress)
+        protected static NPSynchronizationResult Import(INPSyncDevice device, Action<INPSynchronizationManager> onProgress)
         {
             INPSynchronizationManager mgr = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr(device);
             mgr.Init(MDataStoreUtils.DataStore);
@@ -103,6 +108,7 @@ namespace NokiaPhotos.Tests.Sync
             try
             {
                 mgr.Synchronize(device, ENPSynchronizationDirection.ToPC, null);
+                // The managers' Synchronize returns at once; the run goes on in the background.
                 Assert.True(done.WaitOne(20000), "the import did not finish");
             }
             finally
@@ -112,10 +118,18 @@ namespace NokiaPhotos.Tests.Sync
             return result;
         }
 
-        private static List<string> StoredTitles()
+        protected static List<string> StoredTitles()
         {
             return MDataStoreUtils.DataStore.Get("Item", "", "").Cast<IMItem>()
                 .Select(i => i.Properties["Title", MdE] as string).Where(t => t != null).OrderBy(t => t).ToList();
+        }
+    }
+
+    [Collection("MDataStoreUtils")]
+    public class PhoneImportTests : PhoneTestsBase
+    {
+        public PhoneImportTests() : base("storage")
+        {
         }
 
         [Fact]
@@ -131,7 +145,7 @@ namespace NokiaPhotos.Tests.Sync
             Assert.Equal(new[] { "a", "b", "clip" }, StoredTitles());
             IMItem a = result.AddedToPC.Cast<IMItem>().Single(i => (string)i.Properties["Title", MdE] == "a");
             Assert.Equal("picture a", File.ReadAllText((string)a.Properties["URI", MdE]));
-            Assert.True(File.Exists(Path.Combine(_dir, "Phones", "N95", "E", "Images", "b.jpg")));
+            Assert.True(File.Exists(PhoneFile("E", "Images", "b.jpg")));
 
             // The same files again (same name and size) are not imported twice.
             NPSynchronizationResult again = Import(phone, null);
@@ -149,9 +163,9 @@ namespace NokiaPhotos.Tests.Sync
             NPSynchronizationResult result = Import(phone, null);
 
             Assert.Equal(ENPSynchronizationStatus.Completed, result.status);
-            Assert.False(File.Exists(Path.Combine(_dir, "Phones", "N95", "E", "Images", "b.jpg")));
-            Assert.False(File.Exists(Path.Combine(_dir, "Phones", "N95", "E", "Images", "2009", "a.jpg")));
-            Assert.True(File.Exists(Path.Combine(_dir, "Phones", "N95", "E", "clip.mp4")));
+            Assert.False(File.Exists(PhoneFile("E", "Images", "b.jpg")));
+            Assert.False(File.Exists(PhoneFile("E", "Images", "2009", "a.jpg")));
+            Assert.True(File.Exists(PhoneFile("E", "clip.mp4")));
         }
 
         [Fact]
@@ -186,6 +200,30 @@ namespace NokiaPhotos.Tests.Sync
             Assert.Equal(UserSettingsMC.ENPItemTypeFlags.Videos, again.DeviceSettings.CopyItemTypesFromMC);
             Assert.Equal("E", ((INPStorage)again).PreferredDrive);
             Assert.Equal("N95", again.DeviceSettings.Model);
+        }
+    }
+
+    /// <summary>The same phone seen through its MPlatform sync transfer (an MDS device).</summary>
+    [Collection("MDataStoreUtils")]
+    public class PhoneSyncTests : PhoneTestsBase
+    {
+        public PhoneSyncTests() : base("sync,storage")
+        {
+        }
+
+        [Fact]
+        public void MdsSync_ReceivesThePhonesFiles_AndDeletesThePicturesOnThePhone_WhenTheSettingsSaySo()
+        {
+            INPSyncDevice phone = ConnectPhone();
+            Assert.Equal(ENPTransferType.MDS, phone.TransferType);
+            phone.DeviceSettings.RemoveItemTypesFromMC = UserSettingsMC.ENPItemTypeFlags.Images;
+
+            NPSynchronizationResult result = Import(phone, null);
+
+            Assert.Equal(ENPSynchronizationStatus.Completed, result.status);
+            Assert.Equal(new[] { "a", "b", "clip" }, StoredTitles());
+            Assert.False(File.Exists(PhoneFile("E", "Images", "b.jpg")));
+            Assert.True(File.Exists(PhoneFile("E", "clip.mp4")));
         }
     }
 }

@@ -192,11 +192,11 @@ namespace Nokia.NokiaPhotos.ContentTypes
 
 
                 //now read the body
-                LegacyManagedLib.TBpfError error = LegacyManagedLib.TBpfError.EBpfErrNone;
+                LegacyManagedLib.TBpfError error = LegacyManagedLib.TBpfError.EBpfNoError;
                 int bpfItem = 0;
                 int bpfGroup = 0;
                 
-                LegacyManagedLib.THooverFileType type = LegacyManagedLib.THooverFileType.EHooverFileNone;
+                LegacyManagedLib.THooverFileType type = LegacyManagedLib.THooverFileType.EInvalid;
                 // Walks the post's groups in order, bpfGroup counting up from 0. The loop stops on
                 // the end tag or on the first error returned by GetType, so a damaged file yields
                 // the items read before the error rather than an exception.
@@ -208,7 +208,7 @@ namespace Nokia.NokiaPhotos.ContentTypes
                 // pictures from an earlier item would stay in the list.
                 postObjects.Clear();
 
-                while (bpfItem != TAG_END && error == LegacyManagedLib.TBpfError.EBpfErrNone)
+                while (bpfItem != TAG_END && error == LegacyManagedLib.TBpfError.EBpfNoError)
                 {        
                     //get item's type
                     error = reader.GetType(ref bpfItem, ref type, bpfGroup);

@@ -237,13 +237,13 @@ namespace Nokia.NokiaPhotos.Controllers
         {
             switch (_quality)
             {
-                case UserSettingsMC.ENPQuality.eNPVGAQuality:
+                case UserSettingsMC.ENPQuality.Low:
                     return 640;
 
-                case UserSettingsMC.ENPQuality.eNPHigh2MPQuality:
+                case UserSettingsMC.ENPQuality.Medium:
                     return 1024;
 
-                case UserSettingsMC.ENPQuality.eNPOriginalQuality:
+                case UserSettingsMC.ENPQuality.Original:
                     return -1;
 
                 default:

@@ -118,13 +118,13 @@ namespace Nokia.NokiaPhotos.Controllers
         {
             switch (quality)
             {
-                case NPSyncLib.UserSettingsMC.ENPQuality.EXTRA_LOW:
+                case NPSyncLib.UserSettingsMC.ENPQuality.Low:
                     return EMTranscodeOutFormat.EMTranscodeOutFormat_Image_V2_EXTRA_LOW;
-                case NPSyncLib.UserSettingsMC.ENPQuality.HIGH:
+                case NPSyncLib.UserSettingsMC.ENPQuality.Best:
                     return EMTranscodeOutFormat.EMTranscodeOutFormat_Image_V1_HIGH;
-                case NPSyncLib.UserSettingsMC.ENPQuality.MEDIUM:
+                case NPSyncLib.UserSettingsMC.ENPQuality.Medium:
                     return EMTranscodeOutFormat.EMTranscodeOutFormat_Image_V1_MEDIUM;
-                case NPSyncLib.UserSettingsMC.ENPQuality.ORIGINAL:
+                case NPSyncLib.UserSettingsMC.ENPQuality.Original:
                 default:
                     return EMTranscodeOutFormat.EMTranscodeOutFormat_None;
             }
@@ -135,13 +135,13 @@ namespace Nokia.NokiaPhotos.Controllers
             switch (format)
             {
                 case EMTranscodeOutFormat.EMTranscodeOutFormat_Image_V2_EXTRA_LOW:
-                    return NPSyncLib.UserSettingsMC.ENPQuality.EXTRA_LOW;
+                    return NPSyncLib.UserSettingsMC.ENPQuality.Low;
                 case EMTranscodeOutFormat.EMTranscodeOutFormat_Image_V1_HIGH:
-                    return NPSyncLib.UserSettingsMC.ENPQuality.HIGH;
+                    return NPSyncLib.UserSettingsMC.ENPQuality.Best;
                 case EMTranscodeOutFormat.EMTranscodeOutFormat_Image_V1_MEDIUM:
-                    return NPSyncLib.UserSettingsMC.ENPQuality.MEDIUM;
+                    return NPSyncLib.UserSettingsMC.ENPQuality.Medium;
                 default:
-                    return NPSyncLib.UserSettingsMC.ENPQuality.ORIGINAL;
+                    return NPSyncLib.UserSettingsMC.ENPQuality.Original;
             }
         }
 
@@ -150,14 +150,14 @@ namespace Nokia.NokiaPhotos.Controllers
             string uri = DataStoreLib.MDataStoreUtils.GetStringProperty(item, "URI", "http://sw.nokia.com/MdE");
             if (uri != null)
             {
-                if (mcSettings.ImageResizeQuality != NPSyncLib.UserSettingsMC.ENPQuality.ORIGINAL)
+                if (mcSettings.ImageResizeQuality != NPSyncLib.UserSettingsMC.ENPQuality.Original)
                 {
                     return CreateTrItem(item, config, trHelper, mcSettings.ImageResizeQuality);
                 }
                 else
                     if (trHelper.MustBeTranscoded(item, config) && trHelper.IsSupportedViaTranscoding(item, config))
                     {
-                        return CreateTrItem(item, config, trHelper, NPSyncLib.UserSettingsMC.ENPQuality.EXTRA_LOW);
+                        return CreateTrItem(item, config, trHelper, NPSyncLib.UserSettingsMC.ENPQuality.Low);
                     }
             }
 
@@ -176,13 +176,13 @@ namespace Nokia.NokiaPhotos.Controllers
         {
             switch (quality)
             {
-                case NPSyncLib.UserSettingsMC.ENPQuality.EXTRA_LOW:
+                case NPSyncLib.UserSettingsMC.ENPQuality.Low:
                     return EMTranscodeOutFormat.EMTranscodeOutFormat_Video_V1_EXTRA_LOW;
-                case NPSyncLib.UserSettingsMC.ENPQuality.HIGH:
+                case NPSyncLib.UserSettingsMC.ENPQuality.Best:
                     return EMTranscodeOutFormat.EMTranscodeOutFormat_Video_V1_HIGH;
-                case NPSyncLib.UserSettingsMC.ENPQuality.MEDIUM:
+                case NPSyncLib.UserSettingsMC.ENPQuality.Medium:
                     return EMTranscodeOutFormat.EMTranscodeOutFormat_Video_V1_MEDIUM;
-                case NPSyncLib.UserSettingsMC.ENPQuality.ORIGINAL:
+                case NPSyncLib.UserSettingsMC.ENPQuality.Original:
                 default:
                     return EMTranscodeOutFormat.EMTranscodeOutFormat_None;
             }
@@ -193,13 +193,13 @@ namespace Nokia.NokiaPhotos.Controllers
             switch (format)
             {
                 case EMTranscodeOutFormat.EMTranscodeOutFormat_Video_V1_EXTRA_LOW:
-                    return NPSyncLib.UserSettingsMC.ENPQuality.EXTRA_LOW;
+                    return NPSyncLib.UserSettingsMC.ENPQuality.Low;
                 case EMTranscodeOutFormat.EMTranscodeOutFormat_Video_V1_HIGH:
-                    return NPSyncLib.UserSettingsMC.ENPQuality.HIGH;
+                    return NPSyncLib.UserSettingsMC.ENPQuality.Best;
                 case EMTranscodeOutFormat.EMTranscodeOutFormat_Video_V1_MEDIUM:
-                    return NPSyncLib.UserSettingsMC.ENPQuality.MEDIUM;
+                    return NPSyncLib.UserSettingsMC.ENPQuality.Medium;
                 default:
-                    return NPSyncLib.UserSettingsMC.ENPQuality.ORIGINAL;
+                    return NPSyncLib.UserSettingsMC.ENPQuality.Original;
             }
         }
 
@@ -208,14 +208,14 @@ namespace Nokia.NokiaPhotos.Controllers
             string uri = DataStoreLib.MDataStoreUtils.GetStringProperty(item, "URI", "http://sw.nokia.com/MdE");
             if (uri != null)
             {
-                if (mcSettings.VideoQuality != NPSyncLib.UserSettingsMC.ENPQuality.ORIGINAL)
+                if (mcSettings.VideoQuality != NPSyncLib.UserSettingsMC.ENPQuality.Original)
                 {
                     return CreateTrItem(item, config, trHelper, mcSettings.VideoQuality);
                 }
                 else
                     if (trHelper.MustBeTranscoded(item, config) && trHelper.IsSupportedViaTranscoding(item, config))
                     {
-                        return CreateTrItem(item, config, trHelper, NPSyncLib.UserSettingsMC.ENPQuality.EXTRA_LOW);
+                        return CreateTrItem(item, config, trHelper, NPSyncLib.UserSettingsMC.ENPQuality.Low);
                     }
             }
 
@@ -237,7 +237,7 @@ namespace Nokia.NokiaPhotos.Controllers
 
         public NPSyncLib.UserSettingsMC.ENPQuality ConvertTranscodeOutFormatToNPQuality(EMTranscodeOutFormat format)
         {
-            return NPSyncLib.UserSettingsMC.ENPQuality.ORIGINAL;
+            return NPSyncLib.UserSettingsMC.ENPQuality.Original;
         }
 
         public NPTranscodeItem CreateTranscodeItem(IMItem item, IMItem config, NPSyncLib.UserSettingsMC mcSettings, INPTrancodeController trHelper)

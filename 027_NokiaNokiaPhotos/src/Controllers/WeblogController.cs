@@ -283,6 +283,20 @@ namespace Nokia.NokiaPhotos.Controllers
             }
         }
         public delegate void NoParamDelegate();
+
+        /// <summary>
+        /// Listens to the posting service for one post of totalCount items; progressText is shown
+        /// until the first item is done.
+        /// </summary>
+        public PostingListener(LBWeblogServiceLib.LBWeblogPostingServiceClass poster, int totalCount, string progressText)
+        {
+            this.poster = poster;
+            this.totalCount = totalCount;
+            this.progString = progressText;
+            this.postingInProgress = 1;
+            this.poster.OnEvent += poster_OnEvent;
+        }
+
         /// <summary>
         /// Called by the posting service, possibly on another thread. Fields shared with Work are
         /// set with Interlocked so the polling loop sees them. Setting postingInProgress to 0 is
@@ -412,6 +426,7 @@ namespace Nokia.NokiaPhotos.Controllers
 
         public override void Dispose()
         {
+            poster.OnEvent -= poster_OnEvent;
         }
     }
 }

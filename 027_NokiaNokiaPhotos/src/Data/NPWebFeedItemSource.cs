@@ -153,7 +153,7 @@ namespace Nokia.NokiaPhotos.Data
                     mimeType = "application/rss+xml";
                     break;
 
-                case ENPWebFeedType.ATOM:
+                case ENPWebFeedType.Atom:
                     mimeType = "application/atom+xml";
                     break;
 

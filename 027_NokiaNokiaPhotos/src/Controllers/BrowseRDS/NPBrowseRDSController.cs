@@ -36,13 +36,13 @@ namespace Nokia.NokiaPhotos.Controllers.BrowseRDS
         /// its own query below (USERPREDEF_QUERY, FAVORITE_QUERY, CAPTURED_QUERY). The type numbers
         /// are taken from the enum at type initialisation.
         /// </summary>
-        private static readonly string ALBUM_QUERY = " (( Album.Type != " + Convert.ToInt32(EMAlbumType.EFavourites) + " AND Album.Type != " + Convert.ToInt32(EMAlbumType.ELucky) + " AND Album.Type != " + Convert.ToInt32(EMAlbumType.ECapturedVideos) + " ) OR Album.Type isnull AND Item.ItemType = \"" + ApplicationUtilities.ALBUM_ITEM_TYPE + "\")";
+        private static readonly string ALBUM_QUERY = " (( Album.Type != " + Convert.ToInt32(EMAlbumType.EFavourites) + " AND Album.Type != " + Convert.ToInt32(EMAlbumType.ELucky) + " AND Album.Type != " + Convert.ToInt32(EMAlbumType.ECapturedVideos) + " ) OR Album.Type isnull AND Item.ItemType = \"" + MDSConstants.M_ALBUM_MIMETYPE + "\")";
         /// <summary>
         /// Lucky-type albums, except the item whose GUID is the picture message GUID constant.
         /// </summary>
-        private static readonly string USERPREDEF_QUERY = " ( Album.Type = " + Convert.ToInt32(EMAlbumType.ELucky) + " AND Item.ItemType = \"" + ApplicationUtilities.ALBUM_ITEM_TYPE + "\" AND Item.GUID != \"" + MDataStoreConstants.C_PICTURE_MESSAGE_GUID + "\" )";
-        private static readonly string FAVORITE_QUERY = " ( Album.Type = " + Convert.ToInt32(EMAlbumType.EFavourites) + " AND Item.ItemType = \"" + ApplicationUtilities.ALBUM_ITEM_TYPE + "\")";
-        private static readonly string CAPTURED_QUERY = " ( Album.Type = " + Convert.ToInt32(EMAlbumType.ECapturedVideos) + " AND Item.ItemType = \"" + ApplicationUtilities.ALBUM_ITEM_TYPE + "\")";
+        private static readonly string USERPREDEF_QUERY = " ( Album.Type = " + Convert.ToInt32(EMAlbumType.ELucky) + " AND Item.ItemType = \"" + MDSConstants.M_ALBUM_MIMETYPE + "\" AND Item.GUID != \"" + MDataStoreConstants.C_PICTURE_MESSAGE_GUID + "\" )";
+        private static readonly string FAVORITE_QUERY = " ( Album.Type = " + Convert.ToInt32(EMAlbumType.EFavourites) + " AND Item.ItemType = \"" + MDSConstants.M_ALBUM_MIMETYPE + "\")";
+        private static readonly string CAPTURED_QUERY = " ( Album.Type = " + Convert.ToInt32(EMAlbumType.ECapturedVideos) + " AND Item.ItemType = \"" + MDSConstants.M_ALBUM_MIMETYPE + "\")";
 
         private NPCOMUtilityObjectsLib.INPConnectionInfo _ci;
         private Nokia.MPlatform.MRemoteDataStore.MRemoteDataStore _rds;
@@ -270,7 +270,7 @@ namespace Nokia.NokiaPhotos.Controllers.BrowseRDS
                 }
 
                 // Narrows the set to items the device side reports as ready to send.
-                items = _irds.CreateItemSubset(items, EMRDSItemSubsetType.EREADYSENDITEMS);
+                items = _irds.CreateItemSubset(items, (int)EMRDSItemSubsetType.EREADYSENDITEMS);
 
                 if (TaskCancelled)
                 {
@@ -413,7 +413,7 @@ namespace Nokia.NokiaPhotos.Controllers.BrowseRDS
                 }
 
                 if (TaskCancelled) { Cancel(); return false; }
-                MEnum items = _irds.CreateItemSubset(copyItems, EMRDSItemSubsetType.EREADYRECIEVEITEMS);
+                MEnum items = _irds.CreateItemSubset(copyItems, (int)EMRDSItemSubsetType.EREADYRECIEVEITEMS);
 
                 if (TaskCancelled) { Cancel(); return false; }
 
@@ -441,7 +441,7 @@ namespace Nokia.NokiaPhotos.Controllers.BrowseRDS
                 }
                 // The latest-items source ends up holding only the GUIDs that were actually handed
                 // to the transfer, for example 3 of 5 selected when 2 were not ready to receive.
-                NPUIGlobals.Sources.PCSource.LatestItemsSourceItem.ReplaceContents(pcGuids);
+                NPUIGlobals.Sources.PCSource.LatestItemsSourceItem.ReplaceContents(pcGuids, MDataStoreUtils.DataStore);
 
                 // Marshalled to the UI thread; runs only on a successful transfer.
                 SelectLatestAlbum();
@@ -1262,7 +1262,7 @@ namespace Nokia.NokiaPhotos.Controllers.BrowseRDS
             if (!NPCTHelper.IsLink(item) && !NPCTHelper.Instance.IsSupportedVisualType(item))
             {
                 string itemType = MDataStoreUtils.GetStringProperty(item, MDataStoreConstants.C_PROPERTY_ITEMTYPE, MDataStoreConstants.C_MOBILE_DEVICE_NAMESPACE_URI);
-                if (itemType != null && itemType == ApplicationUtilities.ALBUM_ITEM_TYPE && item.Properties.KeyExists(NPDataConstants.C_PROPERTY_ALBUM_TYPE, MDataStoreConstants.C_MOBILE_DEVICE_NAMESPACE_URI))
+                if (itemType != null && itemType == MDSConstants.M_ALBUM_MIMETYPE && item.Properties.KeyExists(NPDataConstants.C_PROPERTY_ALBUM_TYPE, MDataStoreConstants.C_MOBILE_DEVICE_NAMESPACE_URI))
                 {
                     EMAlbumType type = (EMAlbumType)MDataStoreUtils.GetIntProperty(item, NPDataConstants.C_PROPERTY_ALBUM_TYPE, MDataStoreConstants.C_MOBILE_DEVICE_NAMESPACE_URI);
                     switch (type)
@@ -1351,7 +1351,7 @@ namespace Nokia.NokiaPhotos.Controllers.BrowseRDS
             if (_storage is INPSyncDevice)
             {
                 INPSyncDevice dev = _storage as INPSyncDevice;
-                return (dev.DeviceSettings.VideoQuality != ENPQuality.Off || dev.DeviceSettings.ImageResizeQuality != ENPQuality.Off); ;
+                return (dev.DeviceSettings.VideoQuality != ENPQuality.Original || dev.DeviceSettings.ImageResizeQuality != ENPQuality.Original); ;
             }
             return false;
         }

@@ -104,7 +104,7 @@ namespace Nokia.NokiaPhotos.Controllers.BrowseRDS
 
         public bool HasUnsupportedItems(IMEnum items)
         {
-            MTranscoderSupport_Struct[] appAcceptedTypes = _device.OriginalAcceptedTypes;
+            string[] appAcceptedTypes = _device.OriginalAcceptedTypes;
 
             for (int i = 0; i < items.Count; ++i )
             {

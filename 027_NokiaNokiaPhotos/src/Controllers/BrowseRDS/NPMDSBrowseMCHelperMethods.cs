@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Nokia.NokiaPhotos.NPSyncLib;
 using Nokia.MPlatform.MItems;
+using Nokia.MPlatform.MDataStore;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.NPResources;
