@@ -6,9 +6,8 @@ namespace Nokia.MPlatform.MTranscodeServer
     using System.Runtime.InteropServices;
     
     /// <summary>
-    /// A plain class (no COM here): a queue of transcode jobs run one at a time on a worker
-    /// thread by the transcoding stand-in (Nokia.MPlatform.TranscodeEngine). Each job reports
-    /// Started, Progress and Completed (or Aborted/Error) events in the transcode namespace.
+    /// A plain class (no COM here): a client of the transcode server stand-in
+    /// (Nokia.MPlatform.TranscodeEngine.TranscodeServer), whose job events it raises.
     /// </summary>
     [GuidAttribute("28B01A0B-A3C3-4FAE-A58E-30FCEFC9104C")]
     [ClassInterfaceAttribute(ClassInterfaceType.None)]
@@ -17,13 +16,12 @@ namespace Nokia.MPlatform.MTranscodeServer
         ", Culture=neutral, PublicKeyToken=d59a78cea23b0d7e\0\0")]
     public class MTranscodeServiceClass : IMTranscodeService, MTranscodeService, IMEventListener_Event, IMTranscodeServiceAdmin, IMTranscodeServiceCtrl, IMTranscodeInfo {
 
-        private const string NS = Nokia.MPlatform.MTranscoder.MTranscodeConstants.TRANSCODE_NS;
-        private readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, Nokia.MPlatform.TranscodeEngine.TranscodeJob>> _queue = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, Nokia.MPlatform.TranscodeEngine.TranscodeJob>>();
-        private int _nextId = 1;
-        private int _current = -1;
-        private bool _abortCurrent;
-        private bool _paused;
-        private System.Threading.Thread _worker;
+        private static Nokia.MPlatform.TranscodeEngine.TranscodeServer Server { get { return Nokia.MPlatform.TranscodeEngine.TranscodeServer.Instance; } }
+
+        public MTranscodeServiceClass()
+        {
+            Server.Event += e => { IMEventListener_OnEventEventHandler handler = OnEvent; if (handler != null) handler(e); };
+        }
 
         public event IMEventListener_OnEventEventHandler OnEvent;
 
@@ -33,7 +31,7 @@ namespace Nokia.MPlatform.MTranscodeServer
         /// </summary>
         public virtual int Add(Nokia.MPlatform.MTranscoder.MTranscodeItem piTCItem, int nPriority)
         {
-            return Enqueue(Nokia.MPlatform.TranscodeEngine.TranscodeJob.LoadXML(((Nokia.MPlatform.MTranscoder.IMTranscodeItemInt)piTCItem).SaveXML()));
+            return Server.Add(Nokia.MPlatform.TranscodeEngine.TranscodeJob.LoadXML(((Nokia.MPlatform.MTranscoder.IMTranscodeItemInt)piTCItem).SaveXML()), null);
         }
 
         /// <summary>
@@ -43,7 +41,7 @@ namespace Nokia.MPlatform.MTranscodeServer
         /// </summary>
         public virtual int AddFile(string strSrcURL, string strDestURL, int nPriority, uint nOutFormat, [OptionalAttribute()] object varMCProductCode)
         {
-            return Enqueue(new Nokia.MPlatform.TranscodeEngine.TranscodeJob { InFile = strSrcURL, OutFile = strDestURL, Format = nOutFormat, ProductCode = varMCProductCode as string });
+            return Server.Add(new Nokia.MPlatform.TranscodeEngine.TranscodeJob { InFile = strSrcURL, OutFile = strDestURL, Format = nOutFormat, ProductCode = varMCProductCode as string }, null);
         }
 
         /// <summary>
@@ -51,21 +49,19 @@ namespace Nokia.MPlatform.MTranscodeServer
         /// </summary>
         public virtual bool Remove(int nId)
         {
-            lock (_queue)
-                return _queue.RemoveAll(j => j.Key == nId) > 0;
+            return Server.Remove(nId);
         }
 
-        public virtual int GetCount() { lock (_queue) return _queue.Count + (_current >= 0 ? 1 : 0); }
+        public virtual int GetCount() { return Server.Count; }
 
-        public virtual int GetState() { return _paused ? 4 : _current >= 0 ? 3 : 2; }
+        public virtual int GetState() { return Server.Paused ? 4 : Server.Current >= 0 ? 3 : 2; }
 
         public virtual string GetContent()
         {
-            lock (_queue)
-                return string.Join(",", _queue.ConvertAll(j => j.Key.ToString()).ToArray());
+            return string.Join(",", Server.Queued.ConvertAll(j => j.Key.ToString()).ToArray());
         }
 
-        public virtual int GetCurrent() { return _current; }
+        public virtual int GetCurrent() { return Server.Current; }
 
         /// <summary>
         /// Returns a VARIANT whose runtime type depends on the service. The out flag is set
@@ -89,7 +85,7 @@ namespace Nokia.MPlatform.MTranscodeServer
             return type == 1 ? ".mp4" : type == 2 ? ".m4a" : type == 3 ? ".jpg" : null;
         }
 
-        public virtual int GetNext() { lock (_queue) return _queue.Count > 0 ? _queue[0].Key : -1; }
+        public virtual int GetNext() { var queued = Server.Queued; return queued.Count > 0 ? queued[0].Key : -1; }
 
         /// <summary>
         /// Not given a DispId, so this member binds through its interface's vtable slot rather than
@@ -98,12 +94,11 @@ namespace Nokia.MPlatform.MTranscodeServer
         /// </summary>
         public virtual void Init(string strProfileConfigFilename, string strQueueSaveFilename, [OptionalAttribute()] object nFlags) { }
 
-        public virtual void Close(bool bSave) { Abort(); lock (_queue) _queue.Clear(); }
+        public virtual void Close(bool bSave) { Abort(); Server.Clear(); }
 
         public virtual bool SaveQueue(string strFilename)
         {
-            lock (_queue)
-                System.IO.File.WriteAllLines(strFilename, _queue.ConvertAll(j => j.Value.SaveXML()).ToArray());
+            System.IO.File.WriteAllLines(strFilename, Server.Queued.ConvertAll(j => j.Value.SaveXML()).ToArray());
             return true;
         }
 
@@ -114,17 +109,17 @@ namespace Nokia.MPlatform.MTranscodeServer
         public virtual bool LoadQueue(string strFilename, bool bAppend)
         {
             if (!bAppend)
-                lock (_queue) _queue.Clear();
+                Server.Clear();
             foreach (string line in System.IO.File.ReadAllLines(strFilename))
-                Enqueue(Nokia.MPlatform.TranscodeEngine.TranscodeJob.LoadXML(line));
+                Server.Add(Nokia.MPlatform.TranscodeEngine.TranscodeJob.LoadXML(line), null);
             return true;
         }
 
-        public virtual bool Pause() { _paused = true; return true; }
+        public virtual bool Pause() { Server.Pause(); return true; }
 
-        public virtual bool Continue() { _paused = false; StartWorker(); return true; }
+        public virtual bool Continue() { Server.Continue(); return true; }
 
-        public virtual bool Abort() { _abortCurrent = _current >= 0; return _abortCurrent; }
+        public virtual bool Abort() { return Server.Abort(); }
 
         /// <summary>
         /// Explicit implementation for the IMTranscodeInfo interface. It uses the same signature as
@@ -175,83 +170,6 @@ namespace Nokia.MPlatform.MTranscodeServer
         public virtual object GetOutputFormatsForItem(string strMCProductCode, Nokia.MPlatform.MItems.MItem piItem, out bool pbMustBeTranscoded)
         {
             return GetOutputFormatsForFile(strMCProductCode, piItem.Properties["URI", "http://sw.nokia.com/MdE"] as string, out pbMustBeTranscoded);
-        }
-
-        private int Enqueue(Nokia.MPlatform.TranscodeEngine.TranscodeJob job)
-        {
-            int id;
-            lock (_queue)
-            {
-                id = _nextId++;
-                _queue.Add(new System.Collections.Generic.KeyValuePair<int, Nokia.MPlatform.TranscodeEngine.TranscodeJob>(id, job));
-            }
-            StartWorker();
-            return id;
-        }
-
-        private void StartWorker()
-        {
-            lock (_queue)
-            {
-                if (_paused || (_worker != null && _worker.IsAlive))
-                    return;
-                _worker = new System.Threading.Thread(Work) { IsBackground = true };
-                _worker.Start();
-            }
-        }
-
-        private void Work()
-        {
-            while (!_paused)
-            {
-                System.Collections.Generic.KeyValuePair<int, Nokia.MPlatform.TranscodeEngine.TranscodeJob> job;
-                lock (_queue)
-                {
-                    if (_queue.Count == 0)
-                        break;
-                    job = _queue[0];
-                    _queue.RemoveAt(0);
-                    _current = job.Key;
-                    _abortCurrent = false;
-                }
-                Raise(EMTranscodeServiceEvent.EMTranscodeServiceStarted, job, 0, 0, null);
-                try
-                {
-                    bool done = job.Value.Run(() => _abortCurrent, (d, t) => Raise(EMTranscodeServiceEvent.EMTranscodeServiceProgress, job, d, t, null));
-                    Raise(done ? EMTranscodeServiceEvent.EMTranscodeServiceCompleted : EMTranscodeServiceEvent.EMTranscodeServiceAborted, job, 0, 0, null);
-                }
-                catch (System.Exception e)
-                {
-                    Raise(EMTranscodeServiceEvent.EMTranscodeServiceError, job, 0, 0, e.Message);
-                }
-                _current = -1;
-            }
-            Raise(EMTranscodeServiceEvent.NPTranscodeProcessCompleted, new System.Collections.Generic.KeyValuePair<int, Nokia.MPlatform.TranscodeEngine.TranscodeJob>(-1, null), 0, 0, null);
-        }
-
-        private void Raise(EMTranscodeServiceEvent type, System.Collections.Generic.KeyValuePair<int, Nokia.MPlatform.TranscodeEngine.TranscodeJob> job, long done, long total, string error)
-        {
-            IMEventListener_OnEventEventHandler handler = OnEvent;
-            if (handler == null)
-                return;
-            Nokia.MPlatform.MItems.MItem e = new Nokia.MPlatform.MItems.MItemClass();
-            e.Properties["Type", NS] = (int)type;
-            e.Properties["ItemID", NS] = job.Key;
-            e.Properties["TimeStamp", NS] = System.Environment.TickCount;
-            if (job.Value != null)
-            {
-                e.Properties["InFile", NS] = job.Value.InFile;
-                e.Properties["OutFile", NS] = job.Value.OutFile;
-                e.Properties["OutFormat", NS] = (int)job.Value.Format;
-            }
-            if (total > 0)
-            {
-                e.Properties["Done", NS] = (int)done;
-                e.Properties["Total", NS] = (int)total;
-            }
-            if (error != null)
-                e.Properties["ErrorDescription", NS] = error;
-            handler(e);
         }
     }
 }

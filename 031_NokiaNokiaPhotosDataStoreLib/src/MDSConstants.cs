@@ -20,6 +20,10 @@ namespace Nokia.NokiaPhotos.DataStoreLib
             /// Copied with its item by the duplication; must differ from Normal.
             /// </summary>
             NPCDSLTExtended,
+            /// <summary>
+            /// Links an item to an alternative of it (e.g. its transcoded copy).
+            /// </summary>
+            ListAlternativeItem,
             // Names the callers use for ordinary links.
             kENPDatastoreLinkTypeWeak = Normal,
             ELinkTypeCollection = Normal,

@@ -374,14 +374,14 @@ namespace Nokia.NokiaPhotos.NPSyncLib
 
         /// <summary>
         /// Order matters. Album links are resolved first so their targets leave _items with
-        /// EKeepOrphaned, the remaining items get their per-type mode, and the commit call comes
+        /// NoDelete, the remaining items get their per-type mode, and the commit call comes
         /// last.
         /// </summary>
         private bool FlushRemoteItemDeleteHandler(IMItem eventItem)
         {
             this.AlbumRemoveItemDeleteHandler();
             this.ItemRemoveItemDeleteHandler();
-            // The null item with ECommit applies all the per-item delete modes set just before.
+            // The null item with Flush applies all the per-item delete modes set just before.
             this._syncService.SetRemoteItemDelete(null, EMRemoteItemDeleteMode.EMRemoteItemDeleteMode_Flush);
             return true;
         }
@@ -417,7 +417,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         }
 
         /// <summary>
-        /// Each collected item defaults to EKeepOrphaned. It becomes EIgnore only when the device
+        /// Each collected item defaults to NoDelete. It becomes HardDelete only when the device
         /// settings ask for its type to be removed from the phone.
         /// </summary>
         private void ItemRemoveItemDeleteHandler()

@@ -25,6 +25,24 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         public const string NPSYNC_SCHEMA_LOCAL = "http://sw.nokia.com/MdE";
         public const string MDATASTORE_EXTERNAL_PROP_TITLE = "Title";
 
+        // Item fields and namespaces the photo program's controllers read through this class.
+        public const string NS_MdE = "http://sw.nokia.com/MdE";
+        public const string UPnP_item_namespace = NS_MdE;
+        public const string NokiaPhotosSchemaUri = "http://www.nokia.com/nokiaphotos/ns/nokiaphotos";
+        public const string UPnP_nokia_photos_namespace = NokiaPhotosSchemaUri;
+        public const string PropName_Title = "Title";
+        public const string PropName_ItemType = "ItemType";
+        public const string NPItemPropertyGuid = "Item.GUID";
+        public const string NPItemPropertyTitle = "Item.Title";
+        public const string NPProperties_FileFolderPath = "File.FolderPath";
+        public const string NPProperties_PlainFileFolderPath = "FolderPath";
+
+        public static class ENPItemSchema
+        {
+            public const string Item = "Item";
+            public const string MediaItem = "MediaItem";
+        }
+
         public const string SYNC_EVENT_PARAMETER_PROGRESSPERCENT = NPSyncConstants.NP_SYNCH_EVENT_PARAM_PROGRESSPERCENT;
         public const string SYNC_EVENT_PARAMETER_ITEM = NPSyncConstants.NP_SYNCH_EVENT_PARAM_ITEM;
         public const string SYNC_EVENT_PARAMETER_ITEMS = NPSyncConstants.NP_SYNCH_EVENT_PARAM_ITEMS;

@@ -120,7 +120,7 @@ namespace MThumbnailEngine
                 lock (_lock)
                 {
                     thumb = Find(item.GUID, size);
-                    string file = item.Properties.KeyExists("URI", MdeNs) ? item.Properties["URI", MdeNs] as string : null;
+                    string file = item.Properties.KeyExists("URI", MdeNs) ? item.Properties["URI", MdeNs] as string : StoredFile(item.GUID);
                     bool fresh = thumb != null && (file == null || !File.Exists(file)
                         || Convert.ToDateTime(thumb.Properties["LastModifiedDate", ThumbnailNs]) >= File.GetLastWriteTime(file));
                     if (!fresh && !metaDataOnly)
@@ -178,6 +178,15 @@ namespace MThumbnailEngine
                 }
             }
             return items;
+        }
+
+        /// <summary>
+        /// The file of the item as the main store has it (callers may pass an item with few properties).
+        /// </summary>
+        private string StoredFile(string itemGuid)
+        {
+            MEnum stored = _main.Get("Item", "Item.GUID = \"" + itemGuid + "\"", "");
+            return stored != null && stored.Count > 0 ? ((IMItem)stored[0]).Properties["URI", MdeNs] as string : null;
         }
 
         private IMItem Find(string itemGuid, int size)

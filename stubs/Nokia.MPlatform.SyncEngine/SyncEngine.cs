@@ -2,13 +2,14 @@
 // synchronization service behind Nokia.MPlatform.MSynchronizationService): a two-way file sync
 // between the photo store and a phone's transfer. Receiving adds the phone's files that are not
 // yet in the store; sending copies the items linked ("related") from the phone's transfer item to
-// the phone. Events go out in the sync event namespace as the services raise them.
+// the phone (their transcoded copies, when the sync had them transcoded at the transcode server). Events go out in the sync event namespace as the services raise them.
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
 using Nokia.MPlatform.MTransfer;
+using Nokia.MPlatform.TranscodeEngine;
 
 namespace Nokia.MPlatform.SyncEngine
 {
@@ -30,6 +31,7 @@ namespace Nokia.MPlatform.SyncEngine
         private volatile bool _aborted;
         private readonly Dictionary<string, IMItem> _received = new Dictionary<string, IMItem>();
         private readonly List<IMItem> _toDelete = new List<IMItem>();
+        private static readonly Dictionary<string, string> _transcoded = new Dictionary<string, string>();
 
         /// <param name="raise">Raises an event item to the service's listeners.</param>
         public SyncEngine(Action<object> raise)
@@ -77,13 +79,30 @@ namespace Nokia.MPlatform.SyncEngine
             return subset;
         }
 
-        /// <summary>The phone plays everything, so no item must be transcoded.</summary>
+        /// <summary>
+        /// First pass: the phone plays everything, so no item must be transcoded. Second pass:
+        /// items given a TranscodeToFormat are queued at the transcode server, their job ID goes on
+        /// the item, and the transcoded file is what a later sync sends.
+        /// </summary>
         public MEnum PrepareForSynchronize(IMTransfer transfer, IMEnum items)
         {
             MEnum prepared = new MEnumClass();
             foreach (IMItem item in items)
             {
-                item.Properties["MustBeTranscoded", "http://www.nokia.com/Me2e/ns/transcode"] = false;
+                object format = item.Properties["TranscodeToFormat", TranscodeServer.Ns];
+                string uri = item.Properties["URI", MdeNs] as string;
+                if (format != null && uri != null)
+                {
+                    TranscodeJob job = new TranscodeJob { InFile = uri, Format = Convert.ToUInt32(format) };
+                    string folder = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "SyncEngine"), item.GUID.Trim('{', '}'));
+                    job.OutFile = System.IO.Path.Combine(folder, System.IO.Path.GetFileNameWithoutExtension(uri) + (job.OutType == 1 ? ".mp4" : System.IO.Path.GetExtension(uri)));
+                    _transcoded[item.GUID] = job.OutFile;
+                    item.Properties["TranscodingJobID", SyncNs] = TranscodeServer.Instance.Add(job, item);
+                }
+                else
+                {
+                    item.Properties["MustBeTranscoded", TranscodeServer.Ns] = false;
+                }
                 prepared.Add(item, Type.Missing);
             }
             return prepared;
@@ -238,17 +257,23 @@ namespace Nokia.MPlatform.SyncEngine
             if (seeds == null)
                 guids.AddRange(LinkedGuids(GetTransferItem(_transfer)));
             MEnum toSend = new MEnumClass();
-            foreach (string guid in guids)
+            foreach (IMItem item in (IMEnum)_ds.Get("Item", "", ""))
             {
-                foreach (IMItem item in (IMEnum)_ds.Get("Item", "Item.GUID = \"" + guid + "\"", ""))
-                {
-                    if (item.Properties["SentTo", SyncNs] as string != ((IMTransferInfo)_transfer).UID && item.Properties["URI", MdeNs] != null)
-                        toSend.Add(item, Type.Missing);
-                }
+                if (guids.Contains(item.GUID) && item.Properties["SentTo", SyncNs] as string != ((IMTransferInfo)_transfer).UID && item.Properties["URI", MdeNs] != null)
+                    toSend.Add(item, Type.Missing);
             }
             if (toSend.Count == 0)
                 return;
-            _transfer.Send(toSend, Type.Missing);
+            MEnum files = new MEnumClass();
+            foreach (IMItem item in toSend)
+            {
+                string transcoded;
+                MItem file = item.Clone();
+                if (_transcoded.TryGetValue(item.GUID, out transcoded) && System.IO.File.Exists(transcoded))
+                    file.Properties["URI", MdeNs] = transcoded;
+                files.Add(file, Type.Missing);
+            }
+            _transfer.Send(files, Type.Missing);
             foreach (IMItem item in toSend)
             {
                 item.Properties["SentTo", SyncNs] = ((IMTransferInfo)_transfer).UID;

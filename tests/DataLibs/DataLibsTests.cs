@@ -79,7 +79,7 @@ namespace DataLibs.Tests
                 image.Properties["ItemType", MdE] = "image/jpeg";
                 image.Properties["URI", MdE] = "/photos/img" + i + ".jpg";
                 image.Properties["CreationDate", MdE] = Day1.AddDays(i);
-                image.Properties["ImportDate", MdE] = Day1.AddDays(10);
+                image.Properties["ImportDate", "http://www.nokia.com/Me2e/ns/datastore"] = Day1.AddDays(10);
                 Store.Add(image, 0);
                 Images[i] = image.GUID;
             }

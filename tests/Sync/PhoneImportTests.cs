@@ -221,9 +221,69 @@ namespace NokiaPhotos.Tests.Sync
             NPSynchronizationResult result = Import(phone, null);
 
             Assert.Equal(ENPSynchronizationStatus.Completed, result.status);
-            Assert.Equal(new[] { "a", "b", "clip" }, StoredTitles());
+            Assert.Equal(new[] { "a", "b", "clip" }, result.AddedToPC.Cast<IMItem>().Select(i => (string)i.Properties["Title", MdE]).OrderBy(t => t));
             Assert.False(File.Exists(PhoneFile("E", "Images", "b.jpg")));
             Assert.True(File.Exists(PhoneFile("E", "clip.mp4")));
+        }
+    }
+
+    /// <summary>The same phone as an older (2.x) sync phone: the "copy to phone" queue.</summary>
+    [Collection("MDataStoreUtils")]
+    public class PhoneCopyToPhoneTests : PhoneTestsBase
+    {
+        public PhoneCopyToPhoneTests() : base("lifeblog,storage")
+        {
+        }
+
+        [Fact]
+        public void CopyToPhone_QueuesThePicture_AndTheNextSyncSendsIt()
+        {
+            CopyToPhone(UserSettingsMC.ENPQuality.Original);
+        }
+
+        [Fact]
+        public void CopyToPhone_WithAResizeSetting_HasThePictureTranscodedFirst()
+        {
+            CopyToPhone(UserSettingsMC.ENPQuality.Medium);
+        }
+
+        private void CopyToPhone(UserSettingsMC.ENPQuality resize)
+        {
+            INPSyncDevice phone = ConnectPhone();
+            phone.DeviceSettings.ImageResizeQuality = resize;
+            Assert.Equal(ENPTransferType.Lifeblog, phone.TransferType);
+            string file = Path.Combine(_dir, "party.jpg");
+            File.WriteAllText(file, "party");
+            IMItem picture = new MItemClass();
+            picture.SchemaType = "Image";
+            picture.Properties["Title", MdE] = "party";
+            picture.Properties["ItemType", MdE] = "image/jpeg";
+            picture.Properties["URI", MdE] = file;
+            picture = (IMItem)MDataStoreUtils.DataStore.Add(picture);
+            INPSynchronizationManager mgr = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr(phone);
+            mgr.Init(MDataStoreUtils.DataStore);
+            IMEnum items = new MEnumClass();
+            items.Add(picture);
+
+            // The program's handlers answer null to the settings question.
+            System.Threading.ManualResetEvent transcoded = new System.Threading.ManualResetEvent(false);
+            NPSynchronizationDelegate answerNull = (type, item) =>
+            {
+                if (type == ENPSynchronizationEventType.TranscodingFinished)
+                    transcoded.Set();
+                return null;
+            };
+            mgr.SynchronizationEvent += answerNull;
+            mgr.AddItems(phone, items);
+            Assert.Equal(resize != UserSettingsMC.ENPQuality.Original, transcoded.WaitOne(resize == UserSettingsMC.ENPQuality.Original ? 0 : 20000));
+            mgr.SynchronizationEvent -= answerNull;
+            Assert.True(MDataStoreUtils.LinkExists(mgr.GetTransferItem(phone).GUID, picture.GUID, MDataStoreUtils.DataStore));
+
+            NPSynchronizationResult result = Import(phone, null);
+
+            Assert.Equal(ENPSynchronizationStatus.Completed, result.status);
+            Assert.Equal("party", File.ReadAllText(PhoneFile("E", "party.jpg")));
+            Assert.Equal(1, result.AddedToMC.Count);
         }
     }
 }

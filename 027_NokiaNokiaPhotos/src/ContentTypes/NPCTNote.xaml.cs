@@ -284,7 +284,7 @@ namespace Nokia.NokiaPhotos.ContentTypes
                 return;
             }
             _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/NokiaPhotos2;component/src/contenttypes/npctnote.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/NokiaPhotos2;component/contenttypes/npctnote.xaml", System.UriKind.Relative);
             
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }

@@ -26,6 +26,7 @@ namespace Nokia.NokiaPhotos.Controllers
         private string _userName = "";
         private string _password = "";
         private int _imageSize;
+        private string _serviceUrl = NPOviController.OVI_SHARE_URI;
         private List<NPOviChannel> _channels = new List<NPOviChannel>();
 
         public NPOviAccount()
@@ -39,7 +40,7 @@ namespace Nokia.NokiaPhotos.Controllers
             {
                 if (_oviShare == null)
                 {
-                    _oviShare = new OviShareNet();
+                    _oviShare = NPOviController.CreateOviShare(_serviceUrl);
                 }
                 return _oviShare;
             }
@@ -129,6 +130,15 @@ namespace Nokia.NokiaPhotos.Controllers
             set { _imageSize = value; }
         }
 
+        /// <summary>
+        /// Address of the sharing service's REST API (ending in "/"), stored with the account
+        /// </summary>
+        public string ServiceUrl
+        {
+            get { return _serviceUrl; }
+            set { _serviceUrl = value; }
+        }
+
     }
 
     [Serializable]
@@ -138,6 +148,22 @@ namespace Nokia.NokiaPhotos.Controllers
 
     public class NPOviController
     {
+        // Sharing-service developer credentials and default address, as the transfer plugin uses them
+        internal const string OVI_SHARE_API_KEY = "YOUR_OVI_SHARE_API_KEY";
+        internal const string OVI_SHARE_SECRET_KEY = "YOUR_OVI_SHARE_SECRET_KEY";
+        internal const string OVI_SHARE_URI = "http://share.qa.ovi.com/api/rest/1.0/";
+        private const int SERVER_RESPONSE_TIMEOUT = 100000000;
+
+        /// <summary>
+        /// Creates a sharing-service client for the given service address; every call needs Initialize first
+        /// </summary>
+        internal static OviShareNet CreateOviShare(string serviceUrl)
+        {
+            OviShareNet oviShare = new OviShareNet();
+            oviShare.Initialize(OVI_SHARE_API_KEY, OVI_SHARE_SECRET_KEY, serviceUrl, SERVER_RESPONSE_TIMEOUT);
+            return oviShare;
+        }
+
         private string _accountFile = "";
         private OviAccounts _accounts;
 
@@ -161,8 +187,8 @@ namespace Nokia.NokiaPhotos.Controllers
             {
                 if (_oviShare == null)
                 {
-                    _oviShare = new OviShareNet();
-                    
+                    // Registration and captcha go to the address of the first stored account, if any
+                    _oviShare = CreateOviShare(_accounts.Count > 0 ? _accounts[0].ServiceUrl : OVI_SHARE_URI);
                 }
                 return _oviShare;
             }

@@ -9,6 +9,7 @@ using System.Windows;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.PCFramework.UI.Windows;
 using Nokia.NokiaPhotos.NPResources;
+using Nokia.NokiaPhotos.NPSyncLib;
 
 namespace Nokia.NokiaPhotos.Controllers
 {

@@ -213,7 +213,7 @@ namespace Nokia.NokiaPhotos.Controllers
                             MessageBoxResult always = NPMessageBox.ShowWithCheckBox(NPUIGlobals.MainWindow,
                                                                                     NPResourceUtilities.GetUIString("IDS_START_AUTO_ITEM_TRANSFER"),
                                                                                     NPResourceUtilities.GetUIString("IDS_AUTO_ITEM_TRANSFER"), MessageBoxButton.YesNo, ENPMessageBoxIcon.IconNone,
-                                                                                    NPResourceUtilities.GetUIString("IDS_DONT_SHOW_AGAIN"), out dontShowAgain);
+                                                                                    NPResourceUtilities.GetUIString("IDS_DONT_SHOW_AGAIN"), ref dontShowAgain);
                             // Ticking the box stores the answer: asking stops, and automatic copy
                             // is set to match Yes or No.
                             if (dontShowAgain == true)

@@ -21,6 +21,7 @@ using Nokia.PCFramework;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.Photos;
+using Nokia.NokiaPhotos.NPSyncLib;
 
 namespace Nokia.NokiaPhotos.Controllers
 {

@@ -5,6 +5,7 @@ using System.Windows;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.PCFramework.UI.Windows;
 using System.Globalization;
+using Microsoft.Win32;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 
 using Nokia.NokiaPhotos.Dialogs;
@@ -30,6 +31,8 @@ namespace Nokia.NokiaPhotos.Controllers
         // Release update server URL
         private const string RELEASE_UPDATE_SERVER_URL = "http://updates.example/files/support/software/";
         private const string UPDATE_FILE_PHOTOS = "nokia_photos_update.xml";
+        // Registry value (under HKCU\Software\Nokia\NokiaPhotos) overriding the list URL above
+        private const string UPDATE_URL_OVERRIDE = "UpdateUrlOverride";
 
         // WebUpdate instance
         WebUpdate update;
@@ -48,6 +51,16 @@ namespace Nokia.NokiaPhotos.Controllers
             try
             {
                 string szReleaseUpdateURL = RELEASE_UPDATE_SERVER_URL + UPDATE_FILE_PHOTOS;
+
+                // The program's registry key may name another list URL (for example a local server)
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\Nokia\\NokiaPhotos"))
+                {
+                    string szOverride = key != null ? key.GetValue(UPDATE_URL_OVERRIDE) as string : null;
+                    if (!String.IsNullOrEmpty(szOverride))
+                    {
+                        szReleaseUpdateURL = szOverride;
+                    }
+                }
 
                 if (!String.IsNullOrEmpty(szReleaseUpdateURL))
                 {
@@ -107,7 +120,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     ProgramUpdateInfo installStatus = update.GetUpdateStatus(PROGRAM_WEB_UPDATE_ID);
 
                     // See status
-                    if (installStatus.UpdateStatus == ProgramUpdateStatus.MANDATORY_UPDATE_AVAILABLE)                // Mandatory update is available, inform the user
+                    if (installStatus.UpdateStatus == ProgramUpdateStatus.MandatoryUpdateAvailable)                // Mandatory update is available, inform the user
                     {
                         NPUIGlobals.UiDispatcher.Invoke(DispatcherPriority.Normal, new NoParamDelegete(delegate()
                         {

@@ -6,6 +6,7 @@ using Nokia.NokiaPhotos.NPResources;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.DataStoreLib;
 using System.ComponentModel;
+using Nokia.NokiaPhotos.NPSyncLib;
 
 namespace Nokia.NokiaPhotos.Controllers.DataStoreFilters
 {

@@ -1,4 +1,6 @@
+using System;
 using System.Xml;
+using Microsoft.Win32;
 
 namespace Nokia.NokiaPhotos.Controllers.ServiceDiscovery
 {
@@ -11,6 +13,22 @@ namespace Nokia.NokiaPhotos.Controllers.ServiceDiscovery
         private XmlDocument _countrytable;
 
         private string _CdbUrl = "http://configuration.example/protocol/configuration";
+
+        /// <summary>
+        /// The configuration service address: the "CdbUrl" value of the service discovery settings
+        /// key (HKCU\Software\Nokia\NokiaPhotos\SD) when set, else _CdbUrl.
+        /// </summary>
+        private string CdbUrl
+        {
+            get
+            {
+                using (RegistryKey registry = Registry.CurrentUser.OpenSubKey(@"Software\Nokia\NokiaPhotos\SD"))
+                {
+                    string strUrl = registry != null ? registry.GetValue("CdbUrl") as string : null;
+                    return String.IsNullOrEmpty(strUrl) ? _CdbUrl : strUrl;
+                }
+            }
+        }
 
         private string _strCountryCodes =
             "<country_list>" +

@@ -590,7 +590,7 @@ namespace Nokia.NokiaPhotos.Controllers.ServiceDiscovery
         private bool GetOnlineShareData(string strLang)
         {
             byte[] request = CreateOnlineShareRequest(strLang);
-            HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(_CdbUrl);
+            HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(CdbUrl);
             httpRequest.Method = "POST";
             // ContentLength must equal the byte count of the UTF-8 body, not the string length.
             httpRequest.ContentLength = request.Length;
