@@ -23,6 +23,14 @@ namespace LBTimelineUILib
         /// <summary>
         /// One past the highest event value, 0x11 (17); values 0 to 17 are contiguous.
         /// </summary>
-        ELBTimelineEventCOUNT = 0x12
+        ELBTimelineEventCOUNT = 0x12,
+        /// <summary>
+        /// Events the photo program's timeline controller has cases for (doing nothing but stop
+        /// playback) that this control does not raise; numbered past COUNT to stay distinct.
+        /// </summary>
+        ELBTimelineEvent_OpenStack = 0x13,
+        ELBTimelineEvent_StackExpandAll = 0x14,
+        ELBTimelineEvent_StackCollapseAll = 0x15,
+        ELBTimelineEvent_AddTags = 0x16
     }
 }

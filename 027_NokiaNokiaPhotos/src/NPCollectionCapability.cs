@@ -4,6 +4,8 @@ using Nokia.NokiaPhotos.Data;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.Utilities;
 using Nokia.NokiaPhotos.ClassLibrary;
+using Nokia.NokiaPhotos.DataStoreLib;
+using Nokia.NokiaPhotos.NPSyncLib;
 
 namespace Nokia.NokiaPhotos
 {
@@ -149,17 +151,16 @@ namespace Nokia.NokiaPhotos
                         if (NPCTHelper.Instance.MimeTypeToSchemaType.Contains(mimeType))
                         {
                             string typename = NPCTHelper.Instance.MimeTypeToSchemaType[mimeType] as string;
-                            // Looks up the schema type name but stores the MIME type, so the check
-                            // does not skip types already seen.
+                            // Each schema type is checked once.
                             if (!mimeList.Contains(typename))
                             {
-                                mimeList.Add(mimeType);
-                                foreach (int capability in NPCTHelper.Instance.Capabilities)
+                                mimeList.Add(typename);
+                                foreach (int cap in NPCTHelper.Instance.Capabilities)
                                 {
-                                    if (!this.TypeSupports(selectedTypes[i], capability))
+                                    if (!this.TypeSupports(selectedTypes[i], cap))
                                     {
-                                        if (this.intersectionCapabilites.Contains(capability))
-                                            this.intersectionCapabilites.Remove(capability);
+                                        if (this.intersectionCapabilites.Contains(cap))
+                                            this.intersectionCapabilites.Remove(cap);
                                     }
                                 }
                             }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading;
-using MDataStoreEngine;
 using Nokia.MPlatform.MDataStore;
 using Nokia.NokiaPhotos.Controllers;
 using Xunit;
@@ -32,7 +31,7 @@ namespace NokiaPhotos.Tests.Controllers
         {
             _watch.RemoveAllFolders();
             _watch.Dispose();
-            DataStoreEngine.CloseAll();
+            _store.UnInit();
             Directory.Delete(_dir, true);
         }
 

@@ -25,6 +25,7 @@ namespace Nokia.NokiaPhotos.ContentTypes
     using Nokia.MPlatform.MItems;
     using Nokia.NokiaPhotos.ClassLibrary;
     using Nokia.NokiaPhotos.DataStoreLib;
+    using Nokia.NokiaPhotos.NPSyncLib;
     using Nokia.NokiaPhotos.Utilities;
 
     using NPCOMUtilityObjectsLib;

@@ -1042,8 +1042,8 @@ namespace Nokia.NokiaPhotos.Controllers
             switch (pEvent.Type)
             {
                 // normal item
-                case (int)ELBTimelineEvent.ELBTimelineEvent_ItemClick:
-                case (int)ELBTimelineEvent.ELBTimelineEvent_ItemDblClick:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_ContextMenuRequested:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_OpenStackMenuRequested:
 
 
                     if (NPUIGlobals.CurrentView != null)
@@ -1066,7 +1066,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     CanRender = false;
                     ncm.ContextMenu.IsOpen = true;
                     break;
-                case (int)ELBTimelineEvent.ELBTimelineEvent_Background: {
+                case (int)ELBTimelineEvent.ELBTimelineEvent_BackgroundMenuRequested: {
 
                         if (NPUIGlobals.CurrentView != null) {
                             NPUIGlobals.CurrentView.Stop();
@@ -1086,7 +1086,7 @@ namespace Nokia.NokiaPhotos.Controllers
                         break;
 
                     }
-                case (int)ELBTimelineEvent.ELBTimelineEvent_StackClick:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_ClosedStackMenuRequested:
                     {
                         menuOnObjectGuid = pEvent.Data as String;
                         NPStackContextMenu nscm = new NPStackContextMenu();
@@ -1104,7 +1104,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     }
                 // Imports files dropped on the timeline when the import controller allows it.
                 // Current playback is stopped first.
-                case (int)ELBTimelineEvent.ELBTimelineEvent_Drop:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_FilesDropped:
 
                     if (NPUIGlobals.FileImportController.CanImport)
                     {
@@ -1157,7 +1157,7 @@ namespace Nokia.NokiaPhotos.Controllers
 
 
                     break;
-                case (int)ELBTimelineEvent.ELBTimelineEvent_StartDragSelect:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_StartDrag:
 
                     // do drag here
                     string[] items = (string[])pEvent.Data;
@@ -1175,13 +1175,13 @@ namespace Nokia.NokiaPhotos.Controllers
                     break;
                 case (int)ELBTimelineEvent.ELBTimelineEvent_StackCollapseAll:
                     break;
-                case (int)ELBTimelineEvent.ELBTimelineEvent_EditTitle:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_EditLabel:
 
                     if (!CanRender) break;
 
                     try
                     {
-                        // ELBTimelineEvent_EditTitle event data is a string array which is set as following:
+                        // ELBTimelineEvent_EditLabel event data is a string array which is set as following:
                         // pData[0] = Item guid
                         // pData[1] = Text location left 
                         // pData[2] = Text location top
@@ -1240,7 +1240,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     }
                     break;
                 // Timeline has been reached end or beginning, get more objects from data store
-                case (int)ELBTimelineEvent.ELBTimelineEvent_TimelineOutOfContent:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_NeedMoreData:
 
                     // make sure if query was successful in the first instance, if not, return
                     if (m_bBatchCompleted == true &&
@@ -1266,7 +1266,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     break;
 
                 // Handle item selection change
-                case (int)ELBTimelineEvent.ELBTimelineEvent_SelectionChanged:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_ItemSelectionChanged:
 
                     if (NPUIGlobals.CurrentView != null)
                     {
@@ -1304,7 +1304,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     UpdateSelection(selectedItems, true);
                     
                     break;
-                case (int)ELBTimelineEvent.ELBTimelineEvent_ClearSelection:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_ItemSelectionCleared:
 
                     if (NPUIGlobals.CurrentView != null)
                     {
@@ -1316,7 +1316,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     UpdateSelection(selectedItems, true);
                     
                     break;
-                case (int)ELBTimelineEvent.ELBTimelineEvent_SelectRange:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_RangeSelected:
 
                     if (NPUIGlobals.CurrentView != null)
                     {
@@ -1351,7 +1351,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     UpdateSelection(selectedItems, true);
                     break;
                 // Handle item opening
-                case (int)ELBTimelineEvent.ELBTimelineEvent_OpenObject:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_DoubleClickOnItem:
 
                     if (NPUIGlobals.CurrentView != null)
                     {
@@ -1371,7 +1371,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     break;
 
                 //Handle zoom +/-
-                case (int)ELBTimelineEvent.ELBTimelineEvent_ZoomScroll:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_MouseWheel:
                     // A negative wheel value zooms in, a positive one zooms out, and 0 does
                     // nothing.
                     int scrollvalue = Convert.ToInt32(pEvent.Data);
@@ -1402,7 +1402,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     }
                 case (int)ELBTimelineEvent.ELBTimelineEvent_AddTags:
                     break;
-                case (int)ELBTimelineEvent.ELBTimelineEvent_ShowTags:
+                case (int)ELBTimelineEvent.ELBTimelineEvent_FlipSelected:
                     FlipSelected();
                     break;
             }

@@ -226,6 +226,7 @@ namespace Nokia.NokiaPhotos.Controllers
             _accountFile = accountFile;
             postService = service ?? new LBWeblogPostingServiceClass();
             LoadAccounts();
+            RebuildWeblogs();
         }
 
         /// <summary>
@@ -326,6 +327,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 {
                     NPExceptionHelper.ProcessUnhandledExceptionLogOnly(ex);
                     LoadAccounts();
+                    RebuildWeblogs();
                     return false;
                 }
             }
@@ -336,7 +338,7 @@ namespace Nokia.NokiaPhotos.Controllers
 
         /// <summary>
         /// Reads the accounts and each account's weblogs from its server in the background, and
-        /// raises RefreshAccountsCompleted on the caller's thread. An account whose server cannot
+        /// raises RefreshAccountsCompleted on the caller's thread, where Weblogs is rebuilt. An account whose server cannot
         /// be reached keeps the weblogs saved before.
         /// </summary>
         public void RefreshAccountsAsync(string id)
@@ -501,7 +503,6 @@ namespace Nokia.NokiaPhotos.Controllers
                 NPExceptionHelper.ProcessUnhandledExceptionLogOnly(ex);
                 _accounts = new WeblogAccounts();
             }
-            RebuildWeblogs();
         }
 
         private void SaveAccounts()

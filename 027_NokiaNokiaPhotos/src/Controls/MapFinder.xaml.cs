@@ -674,12 +674,6 @@ namespace Nokia.NokiaPhotos.Controls
             else
             {
                 string info = "";
-                // Reads STREET_NUMBER, which SimpleSearchButton_Click never sets. Only
-                // HOUSE_NUMBER is filled from the form.
-                if (locInfoAdvanced.get(LocationInfo.Field.STREET_NUMBER) != "")
-                {
-                    info += locInfoAdvanced.get(LocationInfo.Field.STREET_NUMBER);
-                }
                 if (locInfoAdvanced.get(LocationInfo.Field.CITY) != "")
                 {
                     if (info != "")

@@ -18,15 +18,15 @@ namespace Nokia.NokiaPhotos.Converters
             ENPDeviceMemoryType memType = (ENPDeviceMemoryType)value;
             switch ( memType )
 	        {
-		        case ENPDeviceMemoryType.PHONEMEMORY:
+		        case ENPDeviceMemoryType.Device:
                // Icons are looked up from the main window's resources, so one must exist when this
                // runs.
                return  Application.Current.MainWindow.FindResource("DeviceMemoryIcon");                    
 
-		        case ENPDeviceMemoryType.MASSMEMORY:
+		        case ENPDeviceMemoryType.Mass:
             return Application.Current.MainWindow.FindResource("MassMemoryIcon");
                     
-		        case ENPDeviceMemoryType.MEMORYCARD:
+		        case ENPDeviceMemoryType.Card:
             return Application.Current.MainWindow.FindResource("CardMemoryIcon");
                     
 		        default:

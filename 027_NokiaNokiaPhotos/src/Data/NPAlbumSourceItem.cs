@@ -5,6 +5,7 @@ using MPlatform = Nokia.MPlatform;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.NokiaPhotos.Controllers;
+using DataStoreFilters = Nokia.NokiaPhotos.Controllers.DataStoreFilters;
 using Nokia.NokiaPhotos.ClassLibrary;
 
 namespace Nokia.NokiaPhotos.Data

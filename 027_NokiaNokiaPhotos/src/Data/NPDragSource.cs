@@ -127,7 +127,7 @@ namespace Nokia.NokiaPhotos.Data
                 List<string> fileList = new List<string>();
                 // The file list comes from the selected objects in the device's data store, not
                 // from the GUIDs in selItems.
-                ObservableCollection<NPObject> objects = NPUIGlobals.ContentController.GetSelectedNPObjects("Item", (ipTransfer as INPStorage).DataStore);
+                ObservableCollection<NPObject> objects = NPUIGlobals.ContentController.GetSelectedNPObjects("Item", (ipTransfer as INPStorage).DataStore as IMDataStore);
                 foreach (NPObject obj in objects)
                 {
                     fileList.Add(obj.FileInfo.FullPathName);

@@ -309,7 +309,7 @@ namespace Nokia.NokiaPhotos.Data
                 {
                     // Wrapped in a one-element enumeration because sub items take enumerations.
                     IMEnum added= new MEnumClass();
-                    added.Add(item, Type.Missing);
+                    added.Add(item, System.Type.Missing);
                     foreach (NPSourceItem npSource in SubItems)
                     {
                         npSource.ItemsAdded(added);
@@ -374,7 +374,7 @@ namespace Nokia.NokiaPhotos.Data
             if (SubItems != null)
             {
                 IMEnum update = new MEnumClass();
-                update.Add(item, Type.Missing);
+                update.Add(item, System.Type.Missing);
                 foreach (NPSourceItem npSource in SubItems)
                 {
                     npSource.ItemsUpdated(update);
@@ -440,7 +440,7 @@ namespace Nokia.NokiaPhotos.Data
                 if (SubItems != null)
                 {
                     IMEnum deletedItems = new MEnumClass();
-                    deletedItems.Add(item, Type.Missing);
+                    deletedItems.Add(item, System.Type.Missing);
                     foreach (NPSourceItem npSource in SubItems)
                     {
                         npSource.ItemsDeleted(deletedItems);
@@ -731,7 +731,7 @@ namespace Nokia.NokiaPhotos.Data
             if (NPCTHelper.IsLink(item))
             {
                 IMEnum added = new MEnumClass();
-                added.Add(item, Type.Missing);
+                added.Add(item, System.Type.Missing);
                 RDSLinksAdded(added);
             }
             else
@@ -745,7 +745,7 @@ namespace Nokia.NokiaPhotos.Data
             if (NPCTHelper.IsLink(item))
             {
                 IMEnum added = new MEnumClass();
-                added.Add(item, Type.Missing);
+                added.Add(item, System.Type.Missing);
                 RDSLinksUpdated(added);
             }
             else
@@ -759,7 +759,7 @@ namespace Nokia.NokiaPhotos.Data
             if (NPCTHelper.IsLink(item))
             {
                 IMEnum added = new MEnumClass();
-                added.Add(item, Type.Missing);
+                added.Add(item, System.Type.Missing);
                 RDSLinksDeleted(added);
             }
             else

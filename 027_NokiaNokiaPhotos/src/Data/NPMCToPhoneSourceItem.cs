@@ -30,6 +30,32 @@ namespace Nokia.NokiaPhotos.Data
     {
         IMItem _syncItem;
 
+        /// <summary>
+        /// The to-phone album of a 2.x phone source: lists the parent's sync set, whose links go
+        /// from the parent's transfer item, and follows the sync controller and the data store.
+        /// </summary>
+        public NPMCToPhoneSourceItem(string name, NPSourceItem parent)
+            : base(name, parent)
+        {
+            m_eType = ENPSourceItemType.MCToPhone;
+            m_bCanAddItems = true;
+            _syncItem = (parent as NP2xItemSource).ToPhoneItem;
+            _objects = new ObservableCollection<NPObjectContainer>();
+            (parent as NPMCItemSource).SyncController.PropertyChanged += SyncController_PropertyChanged;
+            ((MDataStoreClass)MDataStoreUtils.DataStore).OnEvent += NPMCToPhoneSourceItem_OnEvent;
+            PopulateObjects();
+        }
+
+        public override void Dispose(bool disposing)
+        {
+            if (disposing && _parent != null)
+            {
+                (_parent as NPMCItemSource).SyncController.PropertyChanged -= SyncController_PropertyChanged;
+                ((MDataStoreClass)MDataStoreUtils.DataStore).OnEvent -= NPMCToPhoneSourceItem_OnEvent;
+            }
+            base.Dispose(disposing);
+        }
+
 
         #region NPSourceItem methods
 

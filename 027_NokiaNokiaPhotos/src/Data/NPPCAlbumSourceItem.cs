@@ -59,7 +59,7 @@ namespace Nokia.NokiaPhotos.Data
                     }
                     else
                     {
-                        newLinks.Add(MDataStoreUtils.AddItemToAlbum(guid, ItemGroup.UniqueId), Type.Missing);
+                        newLinks.Add(MDataStoreUtils.AddItemToAlbum(guid, ItemGroup.UniqueId), System.Type.Missing);
                     }
                 }
                 ShowExistingItemNote(alreadyExists);

@@ -378,7 +378,7 @@ namespace Nokia.NokiaPhotos.Data
                         ENPDataStorePopulateFlags.DateTaken |
                         ENPDataStorePopulateFlags.ItemsThumbnailSmall,
                         this.DataStore);
-                    itemsToAdd.Add(refItem, Type.Missing);
+                    itemsToAdd.Add(refItem, System.Type.Missing);
                 }
                 //add the enum to this source item
                 NPUIGlobals.ContentController.AddItems(itemsToAdd, (int)Nokia.NokiaPhotos.DataStoreLib.ENPPopulateType.EPopulateTNAlbumId, this.DataStore);

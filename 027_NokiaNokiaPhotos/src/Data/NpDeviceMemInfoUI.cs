@@ -67,13 +67,13 @@ namespace Nokia.NokiaPhotos.Data
 		{
 			switch(type)
 			{
-				case ENPDeviceMemoryType.MemoryCard:
+				case ENPDeviceMemoryType.Card:
     				return NPResourceUtilities.GetUIString("IDS_SETTINGS_MEM_MMC");
 				
-				case ENPDeviceMemoryType.HardDrive:
+				case ENPDeviceMemoryType.Mass:
     				return NPResourceUtilities.GetUIString("IDS_SETTINGS_MEM_HD");
 				
-				case ENPDeviceMemoryType.Other:
+				case ENPDeviceMemoryType.Device:
     				return NPResourceUtilities.GetUIString("IDS_SETTINGS_MEM_DEV");
 
 				default:

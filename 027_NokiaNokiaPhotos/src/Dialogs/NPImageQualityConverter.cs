@@ -44,9 +44,8 @@ namespace Nokia.NokiaPhotos.Dialogs
 				return null;
 			}
 
-			// The ConverterParameter string, such as "Medium", is turned into the ENPQuality value
-			// by the binding's type conversion.
-			return parameter;
+			// The ConverterParameter string, such as "Medium", is turned into its ENPQuality value.
+			return Enum.Parse(typeof(ENPQuality), (string)parameter);
 		}		
 		
 	}

@@ -268,7 +268,7 @@ namespace Nokia.NokiaPhotos.Dialogs
         {
             // With no GPS data the location tab is hidden. If that tab was selected, the file tab
             // is selected first so a hidden tab is not left selected.
-            if (_controller.HasGPSData == EGpsDataAvailability.Available)
+            if (_controller.HasGPSData == Visibility.Visible)
                 location_tab.Visibility = Visibility.Visible;
             else
             {
