@@ -204,8 +204,8 @@ namespace MDataStoreEngine
                     DateTime now = DateTime.Now;
                     if (!stored.Properties.KeyExists("LastModifiedDate", MdeNs))
                         stored.Properties["LastModifiedDate", MdeNs] = now;
-                    if (stored.SchemaType != "Link" && !stored.Properties.KeyExists("ImportDate", MdeNs))
-                        stored.Properties["ImportDate", MdeNs] = now;
+                    if (stored.SchemaType != "Link" && !stored.Properties.KeyExists("ImportDate", DatastoreNs))
+                        stored.Properties["ImportDate", DatastoreNs] = now;
                     MItemClass old;
                     if (_items.TryGetValue(stored.GUID, out old))
                         _list.Remove(old);

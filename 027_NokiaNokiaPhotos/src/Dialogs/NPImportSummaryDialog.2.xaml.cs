@@ -207,7 +207,9 @@ namespace Nokia.NokiaPhotos.Dialogs
         public Visibility ShowDeleteCheckBox
         {
             get { return _showDeleteCheckBox; }
-            set { _showDeleteCheckBox = value; }
+            // The binding read the value once when the DataContext was set in the constructor,
+            // before the caller sets this, so the box is shown or hidden here.
+            set { _showDeleteCheckBox = value; checkBoxDelete.Visibility = value; }
         }
 
         #endregion Properties 

@@ -2,17 +2,20 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Nokia.NokiaPhotos.ClassLibrary;
+using Nokia.NokiaPhotos.Controllers;
 using Nokia.PCFramework.UI.Windows;
 
 namespace Nokia.NokiaPhotos.Dialogs
 {
     /// <summary>
     /// The program options, edited on NPUIGlobals.OptionsController: OK saves them to the registry
-    /// and tells the map of its categories; Cancel reads them back from the registry.
+    /// and tells the map of its categories; Cancel reads them back from the registry. The web
+    /// accounts tab hosts the web account manager, whose edits OK saves.
     /// </summary>
     public partial class NPOptionsDialog : NPDialogBase
     {
         private readonly NPOptionsController _options;
+        private readonly WebAccountManagerDialog _webAccounts;
 
         public NPOptionsDialog()
         {
@@ -23,6 +26,10 @@ namespace Nokia.NokiaPhotos.Dialogs
                 NPOptionsController.ENPCoordinateFormat.DegMin,
                 NPOptionsController.ENPCoordinateFormat.DegMinSec };
             DataContext = _options;
+            NPWeblogController weblogController = new NPWeblogController();
+            weblogController.Init(null, null);
+            _webAccounts = new WebAccountManagerDialog(weblogController, NPUIGlobals.OviController);
+            WebAccountsFrame.Content = _webAccounts;
         }
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
@@ -30,6 +37,7 @@ namespace Nokia.NokiaPhotos.Dialogs
             try
             {
                 _options.SaveData();
+                _webAccounts.UpdateAccounts();
                 _options.SetMapCategories();
                 NPUIGlobals.TimelineController.SearchPhonebookEntries = _options.SearchPhonebookEntries;
                 NPDialogResult = System.Windows.Forms.DialogResult.OK;

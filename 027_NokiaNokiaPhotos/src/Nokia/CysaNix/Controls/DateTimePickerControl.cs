@@ -8,7 +8,7 @@ namespace Nokia.NokiaPhotos.Controls
     public class DateTimePickerControl : UserControl
     {
         private IContainer components = null;
-        private MonthCalendar monthCalendar1;
+        private System.Windows.Forms.MonthCalendar monthCalendar1;
 
         public DateTimePickerControl()
         {
@@ -26,7 +26,7 @@ namespace Nokia.NokiaPhotos.Controls
 
         private void InitializeComponent()
         {
-            this.monthCalendar1 = new MonthCalendar();
+            this.monthCalendar1 = new System.Windows.Forms.MonthCalendar();
             base.SuspendLayout();
             this.monthCalendar1.Dock = DockStyle.Fill;
             this.monthCalendar1.Name = "monthCalendar1";
