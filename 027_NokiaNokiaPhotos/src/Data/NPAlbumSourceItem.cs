@@ -89,6 +89,14 @@ namespace Nokia.NokiaPhotos.Data
         {
             // set the where string
             string strWhere = "links from Album as mt where mt.GUID=\"" + this.ItemGroup.UniqueId + "\"";
+            return GetItemCountString(strWhere, DataStore);
+        }
+
+        /// <summary>
+        /// Counts the images and videos the where clause selects in the data store.
+        /// </summary>
+        internal static string GetItemCountString(string strWhere, MPlatform.MDataStore.IMDataStore DataStore)
+        {
 
             // get the content type count
             int imageCount = NPUIGlobals.ContentController.GetItemCount("Image", strWhere, "", DataStoreFilters.ENPViewTypeFilter.None, DataStore);

@@ -638,7 +638,7 @@ namespace Nokia.NokiaPhotos
             // what it held.
             if (_slideshowView != null)
             {
-                _slideshowView.Clear();
+                _slideshowView.Dispose();
                 System.GC.Collect();
             }
         }

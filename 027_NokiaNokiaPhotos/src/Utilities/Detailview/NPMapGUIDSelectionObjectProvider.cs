@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace Nokia.NokiaPhotos.Utilities.Detailview
+{
+    /// <summary>
+    /// Browses the items of a map location (or the map's selection) by GUID. The map's items are
+    /// read from the program's data store like any other GUID selection, so the view that opened
+    /// the browse needs nothing of its own here.
+    /// </summary>
+    public class NPMapGUIDSelectionObjectProvider : NPGUIDSelectionObjectProvider
+    {
+        public NPMapGUIDSelectionObjectProvider(List<string> guids, int selectedIndex, INPView view)
+            : base(guids, selectedIndex)
+        {
+        }
+    }
+}
