@@ -111,9 +111,17 @@ namespace Nokia.NokiaPhotos
             }
         }
 
+        /// <summary>
+        /// Closes the view and returns to the parent view.
+        /// </summary>
         public void Close()
         {
-            OnCloseCmd(null, null);
+            if (LeaveItem())
+            {
+                Clear();
+                if (ParentView != null)
+                    ParentView.ShowMainView();
+            }
         }
 
         public void OnNextCmd(object sender, ExecutedRoutedEventArgs e)
@@ -128,13 +136,13 @@ namespace Nokia.NokiaPhotos
                 ShowItem(_provider.PreviousItem());
         }
 
+        /// <summary>
+        /// Ends the view (after offering to save edits); the caller shows its main view again.
+        /// </summary>
         public void OnCloseCmd(object sender, ExecutedRoutedEventArgs e)
         {
-            if (!LeaveItem())
-                return;
+            LeaveItem();
             Clear();
-            if (ParentView != null)
-                ParentView.ShowMainView();
         }
 
         #region INPSubView
@@ -147,18 +155,20 @@ namespace Nokia.NokiaPhotos
             return items;
         }
 
+        /// <summary>
+        /// The deleted current item leaves the view: the next (or, at the end, the previous) item
+        /// is shown, and the view closes when it was the only one.
+        /// </summary>
         public void OnDeleteCommand()
         {
             if (_current == null || _provider == null)
                 return;
-            NPObject deleted = _current;
-            bool hadNext = _provider.HasNextItem();
-            _provider.RemoveItem(deleted);
-            NPObject next = _provider.CurrentItem;
-            if (next == null || (!hadNext && !_provider.HasPreviousItem() && next.GUID == deleted.GUID))
-                OnCloseCmd(null, null);
+            bool onlyItem = !_provider.HasNextItem() && !_provider.HasPreviousItem();
+            _provider.RemoveItem(_current);
+            if (onlyItem)
+                Close();
             else
-                ShowItem(next);
+                ShowItem(_provider.CurrentItem);
         }
 
         public bool IsEditingNewItem()
@@ -269,7 +279,7 @@ namespace Nokia.NokiaPhotos
 
         private void PrevButton_Click(object sender, RoutedEventArgs e) { OnPrevCmd(sender, null); }
         private void NextButton_Click(object sender, RoutedEventArgs e) { OnNextCmd(sender, null); }
-        private void CloseButton_Click(object sender, RoutedEventArgs e) { OnCloseCmd(sender, null); }
+        private void CloseButton_Click(object sender, RoutedEventArgs e) { Close(); }
         private void EditButton_Click(object sender, RoutedEventArgs e) { StartEditing(); }
 
         private INPCTEditImage EditImage

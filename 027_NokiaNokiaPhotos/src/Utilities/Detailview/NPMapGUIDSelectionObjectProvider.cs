@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using Nokia.NokiaPhotos.Utilities.Detailview;
 
-namespace Nokia.NokiaPhotos.Utilities.Detailview
+// In the map view's namespace, where PageMap creates it.
+namespace Nokia.NokiaPhotos
 {
     /// <summary>
     /// Browses the items of a map location (or the map's selection) by GUID. The map's items are
