@@ -8,6 +8,7 @@ using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.ContentTypes;
 using Nokia.NokiaPhotos.Dialogs;
+using Nokia.NokiaPhotos.Menus;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.NokiaPhotos.Utilities;
 using Nokia.NokiaPhotos.Utilities.Detailview;
@@ -250,7 +251,7 @@ namespace Nokia.NokiaPhotos
             bool dirty = (image != null && image.IsEditing && image.IsDirty) || (note != null && note.IsDirty);
             if (!dirty)
                 return true;
-            MessageBoxResult answer = NPMessageBox.Show(Window.GetWindow(this), NPResourceUtilities.GetUIString("IDS_CONFIRM_SAVE"),
+            MessageBoxResult answer = NPMessageBox.Show(Window.GetWindow(this), ((INPCTMessage)_contentType).GetMessage(ENPCTMessageType.eMessageTypeSaveConfirmation),
                 NPResourceUtilities.GetUIString("IDS_APPLICATION_NAME"), MessageBoxButton.YesNoCancel, ENPMessageBoxIcon.IconExclamation);
             if (answer == MessageBoxResult.Cancel)
                 return false;
@@ -273,6 +274,26 @@ namespace Nokia.NokiaPhotos
             {
                 SavePending = false;
             }
+        }
+
+        /// <summary>
+        /// The detail view's context menu, configured for the shown item; its commands go to the
+        /// main window.
+        /// </summary>
+        private void OnContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            if (_current == null)
+            {
+                e.Handled = true;
+                return;
+            }
+            ContextMenu menu = new NPDetailViewContextMenu().ContextMenu;
+            menu.Name = "DetailViewContextMenu";
+            NPUIGlobals.MainWindow.MenuController.ConfigurePopupMenu(menu, IsPlaying ? _current : null, _current.GUID);
+            NPUIGlobals.MainWindow.SetCommandTarget(menu);
+            menu.PlacementTarget = this;
+            menu.IsOpen = true;
+            e.Handled = true;
         }
 
         #region Buttons and editing tools

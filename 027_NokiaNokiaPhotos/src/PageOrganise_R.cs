@@ -2351,7 +2351,7 @@ namespace Nokia.NokiaPhotos
 			if(null != toolTip)
 			{
 				DoubleAnimation anim = new DoubleAnimation(0.0, 1.0, TimeSpan.FromMilliseconds(500));
-				toolTip.BeginAnimation(ToolTip.OpacityProperty, anim);
+				toolTip.BeginAnimation(System.Windows.Controls.ToolTip.OpacityProperty, anim);
 			}
 		}
 			

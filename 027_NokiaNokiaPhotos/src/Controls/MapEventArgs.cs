@@ -12,7 +12,7 @@ namespace Nokia.NokiaPhotos.Controls
 
         public Point GeoLocation { get; set; }
         public Point PointTo { get; set; }
-        public int Scale { get; set; }
+        public uint Scale { get; set; }
     }
 
     /// <summary>

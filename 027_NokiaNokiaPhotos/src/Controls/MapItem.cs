@@ -30,6 +30,7 @@ namespace Nokia.NokiaPhotos.Controls
         private const double POINTER_HEIGHT = 10;
         private const double BALLOON_WIDTH = 260;
         private const double BALLOON_HEIGHT = 270;
+        private const string GEO_NAMESPACE = "http://www.w3.org/2003/01/geo/wgs84_pos#";
 
         public double lat;
         public double lon;
@@ -400,13 +401,21 @@ namespace Nokia.NokiaPhotos.Controls
         }
 
         /// <summary>
-        /// A store item of the stack changed: its thumbnail is shown afresh.
+        /// A store item of the stack changed: its thumbnail is shown afresh, and the pin follows
+        /// its head to a new position.
         /// </summary>
         public void UpdateItem(MItem item)
         {
             if (item.GUID == _guid)
             {
                 _thumb.Source = NPThumbnailController.GetThumbnailBitmap(_guid);
+                object newLat = item.Properties["lat", GEO_NAMESPACE];
+                object newLon = item.Properties["long", GEO_NAMESPACE];
+                if (newLat != null && newLon != null)
+                {
+                    lat = (double)newLat;
+                    lon = (double)newLon;
+                }
             }
             if (_npObjects != null)
             {

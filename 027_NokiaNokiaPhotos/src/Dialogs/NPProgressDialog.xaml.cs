@@ -16,6 +16,7 @@ namespace Nokia.NokiaPhotos.Dialogs
         private NPWorkerClient _client;
         private BackgroundWorker _worker;
         private bool _isModal = true;
+        private bool? _finished;
 
         /// <summary>
         /// Raised when the user cancels.
@@ -30,6 +31,7 @@ namespace Nokia.NokiaPhotos.Dialogs
         public NPProgressDialog()
         {
             InitializeComponent();
+            ContentRendered += delegate { if (_finished.HasValue) Finish(); };
         }
 
         public NPProgressDialog(bool isModal)
@@ -129,17 +131,23 @@ namespace Nokia.NokiaPhotos.Dialogs
             if (BackgroundWorkCompleted != null)
                 BackgroundWorkCompleted(this, e);
             NPDialogResult = ok ? System.Windows.Forms.DialogResult.OK : System.Windows.Forms.DialogResult.Cancel;
+            _finished = ok;
+            // Work that ends before the dialog is shown closes it as soon as it shows.
             if (IsVisible)
+                Finish();
+        }
+
+        private void Finish()
+        {
+            // Setting DialogResult closes a dialog shown with ShowDialog; one shown with Show is
+            // closed directly.
+            try
             {
-                // Setting DialogResult closes a dialog shown with ShowDialog; a shown one is closed.
-                try
-                {
-                    DialogResult = ok;
-                }
-                catch (System.InvalidOperationException)
-                {
-                    Close();
-                }
+                DialogResult = _finished.Value;
+            }
+            catch (System.InvalidOperationException)
+            {
+                Close();
             }
         }
 
