@@ -258,8 +258,8 @@ namespace Nokia.NokiaPhotos
                 {
                     switch (((INPStorage)e.Parameter).TransferType)
                     {
-                        case (ENPTransferType.ENPWMDRMTransferType):  
-                        case (ENPTransferType.ENPMassStorageTransferType):
+                        case (ENPTransferType.MDS):  
+                        case (ENPTransferType.File):
                             // confirm dialog
                             INPStorage storage = (e.Parameter as INPStorage);
                             if (storage != null)
@@ -268,7 +268,7 @@ namespace Nokia.NokiaPhotos
                                 controller.CopyToMCAsync(NPUIGlobals.GetCurrentSelection());
                             }
                             break;
-                        case (ENPTransferType.ENPCopyToPhoneTransferType):
+                        case (ENPTransferType.Lifeblog):
                             NPUIGlobals.SyncController.AddItemsToSyncSet(e.Parameter as INPSyncDevice, NPUIGlobals.GetCurrentSelection());
                             break;
                     }

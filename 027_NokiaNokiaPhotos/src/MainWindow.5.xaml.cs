@@ -259,15 +259,15 @@ namespace Nokia.NokiaPhotos
             // A transfer type not listed here leaves newSource null, and the transfer is ignored.
             switch (dev.TransferType)
             {
-                case ENPTransferType.WMDRM10:
+                case ENPTransferType.MDS:
                     // The "as" cast gives null when the transfer does not implement INPSyncDevice.
                     // That null is passed on to the constructor unchanged.
                     newSource = new NPMCMDSItemSource(NPUIGlobals.SyncController, dev as INPSyncDevice);
                     break;
-                case ENPTransferType.LifeblogLegacy:
+                case ENPTransferType.Lifeblog:
                     newSource = new NP2xItemSource(NPUIGlobals.SyncController, dev as INPSyncDevice);
                     break;
-                case ENPTransferType.FileStorage:
+                case ENPTransferType.File:
                     newSource = new NPFileTransferSourceItem(dev as INPFileStorage, NPUIGlobals.SyncController);
                     break;
             }

@@ -81,6 +81,29 @@ namespace LBContentTypeLib
         }
 
         /// <summary>
+        /// The installed content types with ObjectCount set to the number of items of their MIME
+        /// types in DataStore (0 without a store).
+        /// </summary>
+        public object InformationWithCount
+        {
+            get
+            {
+                MEnumClass result = new MEnumClass();
+                foreach (ContentTypeInfo info in Infos)
+                {
+                    int count = 0;
+                    if (DataStore != null && info.MimeTypes.Length > 0)
+                    {
+                        MEnum items = DataStore.Get("Item", "Item.ItemType IN (\"" + string.Join("\",\"", info.MimeTypes) + "\")", "");
+                        count = items != null ? items.Count : 0;
+                    }
+                    result.Add(new ContentTypeInfo(info.DisplayName, info.MimeTypes, info.ContentKeywordType) { ObjectCount = count });
+                }
+                return result;
+            }
+        }
+
+        /// <summary>
         /// Null for a MIME type no installed content type supports.
         /// </summary>
         public INPContentType CreateBasedOnMimeType(string mimeType)
@@ -147,7 +170,7 @@ namespace LBContentTypeLib
             public string DisplayName { get; private set; }
             public string[] MimeTypes { get; private set; }
             public int ContentKeywordType { get; private set; }
-            public int ObjectCount { get { return 0; } }
+            public int ObjectCount { get; set; }
             public object SupportedMimeTypes { get { return MimeTypes; } }
         }
 

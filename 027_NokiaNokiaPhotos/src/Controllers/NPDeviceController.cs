@@ -90,12 +90,12 @@ namespace Nokia.NokiaPhotos.Controllers
             }
             switch (transfer.TransferType)
             {
-                case ENPTransferType.basicsync:
-                case ENPTransferType.deltasync:
+                case ENPTransferType.Lifeblog:
+                case ENPTransferType.MDS:
                 // Other transfer types are ignored. A known TransferID is simply replaced, with no
                 // dialogs and no change notification. A new one goes through the first-connection
                 // flow.
-                case ENPTransferType.mtp:
+                case ENPTransferType.File:
                     INPSyncDevice dev = transfer as INPSyncDevice;
                     if (!_devices.ContainsKey(dev.TransferID))
                     {
@@ -139,7 +139,7 @@ namespace Nokia.NokiaPhotos.Controllers
             }
             switch (type)
             {
-                case ENPSynchronizationEventType.NP_UIPROMPT_EVENT:
+                case ENPSynchronizationEventType.UserInteractionNeeded:
                     if (NPUIGlobals.IsBackupRestoreInProgress == false)
                     {
                         string info = NPResourceUtilities.GetUIString("IDS_SYNCHRONIZE_USER_INTERACTION_NEEDED");
@@ -253,12 +253,12 @@ namespace Nokia.NokiaPhotos.Controllers
 
 
         /// <summary>
-        /// Applies only to basicsync devices. It appends the GUIDs of timeline items to the sync
+        /// Applies only to Lifeblog (2.x) devices. It appends the GUIDs of timeline items to the sync
         /// set. A null list adds nothing.
         /// </summary>
         void SetSyncSetItems(INPSyncDevice device)
         {
-            if (device.TransferType == ENPTransferType.basicsync)
+            if (device.TransferType == ENPTransferType.Lifeblog)
             {
                 INPSyncDevice sync = device;
                 ObservableCollection<NPObject> itemsizeCalcList = NPUIGlobals.SyncController.GetSyncSetItems(sync, ENPViewTypeFilter.Timeline);
@@ -282,8 +282,8 @@ namespace Nokia.NokiaPhotos.Controllers
         {
             switch (dev.TransferType)
             {
-                case ENPTransferType.basicsync:
-                case ENPTransferType.deltasync:
+                case ENPTransferType.Lifeblog:
+                case ENPTransferType.MDS:
                     INPSyncDevice device = dev as INPSyncDevice;
                     IMItem item = NPUIGlobals.SyncController.GetTransferItem(device);
                     if (item == null)
@@ -291,7 +291,7 @@ namespace Nokia.NokiaPhotos.Controllers
                         return false;                        
                     }
                     return true;
-                case ENPTransferType.mtp:
+                case ENPTransferType.File:
                     return true;
                 default:
                     return false;

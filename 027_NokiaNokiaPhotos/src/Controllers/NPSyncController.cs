@@ -111,7 +111,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     // The 2x manager is first initialized with the caller's data store and then
                     // initialized again with the store created from the connection info. The MDS
                     // and FileTransfer managers use only the created store.
-                    _syncMgr2X = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr( ENPTransferType.E2XSync );
+                    _syncMgr2X = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr( ENPTransferType.Lifeblog );
                     _syncMgr2X.Init( ds );
                 }
                 _datastore = MDataStoreUtils.CreateDS( ci, ds, true );
@@ -120,14 +120,14 @@ namespace Nokia.NokiaPhotos.Controllers
 
                 using (var timer = new NPPerformanceTimer("MDS sync manager init."))
                 {
-                    _syncMgrMDS = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr(ENPTransferType.EMTPSync);
+                    _syncMgrMDS = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr(ENPTransferType.MDS);
                     _syncMgrMDS.Init(_datastore);
                     _syncMgrMDS.SynchronizationEvent += new NPSynchronizationDelegate(_syncMgrMDS_SynchronizationEvent);
                 }
 
                 using ( var timer = new NPPerformanceTimer( "FileTransfer sync manager init." ) )
                 {
-                    _syncMgrFileTR = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr( ENPTransferType.EFileTransfer );
+                    _syncMgrFileTR = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr( ENPTransferType.File );
                     _syncMgrFileTR.Init(_datastore);
                     _syncMgrFileTR.SynchronizationEvent += new NPSynchronizationDelegate( _syncMgrFileTR_SynchronizationEvent );
                 }
@@ -196,7 +196,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 // Reset only after the user has confirmed the paths, so progress events from this
                 // sync can show the status bar again after an earlier close.
                 _StatusBarClosed = false;
-                newSynMan.Synchronize( dev, ENPSynchronizationDirection.ESyncBoth, null );
+                newSynMan.Synchronize( dev, ENPSynchronizationDirection.Both, null );
             }
         }
         public void AddItemsToSyncSet( INPSyncDevice dev, List<string> guids )
@@ -373,19 +373,19 @@ namespace Nokia.NokiaPhotos.Controllers
                 NPSynchronizationResult syncRes = (NPSyncLib.NPSynchronizationResult)eventItem.Properties[NPSyncLib.NPConstants.SYNC_EVENT_PARAMETER_SYNCRESULT, NPSyncLib.NPConstants.NPSYNC_SCHEMA_INTERNALURI];
                 switch ( syncRes.status )
                 {
-                    case ENPSynchronizationStatus.ESyncFailed:
+                    case ENPSynchronizationStatus.Error:
                     case ENPSynchronizationStatus.ESyncDone_FailedToSync:
                         ReportError( syncRes );
                         break;
-                    case ENPSynchronizationStatus.ESyncDone_Cancelled:
-                    case ENPSynchronizationStatus.ESyncDone_CancelledSyncedSome:
+                    case ENPSynchronizationStatus.AbortedByPC:
+                    case ENPSynchronizationStatus.AbortedByDevice:
                         {
                             string msg = NPResourceUtilities.GetUIString( "IDS_SYNCHRONIZATION_CANCELLED" );
                             NPUIGlobals.MainWindow.ShowInformationNote( msg );
                             break;
                         }
                     
-                    case ENPSynchronizationStatus.ESyncDone_Success:
+                    case ENPSynchronizationStatus.Completed:
                         {
                             // The short note is shown only when nothing failed or was ignored in
                             // either direction. Any failure or ignore switches to the full
@@ -422,7 +422,7 @@ namespace Nokia.NokiaPhotos.Controllers
                             }
                             break;
                         }
-                    case ENPSynchronizationStatus.ESyncDone_Busy:
+                    case ENPSynchronizationStatus.DeviceIsBusy:
                         {
                             string msg = NPResourceUtilities.GetUIString( "IDS_SYNCHRONIZATION_BUSY" );
                             NPMessageBox.Show( NPUIGlobals.MainWindow, msg );
@@ -595,7 +595,7 @@ namespace Nokia.NokiaPhotos.Controllers
             NPLoggingHelper.WriteLogEntry( NPLoggingHelper.ENPLoggingLevel.ELogLevelInfo, "NPSyncController Mgr2X event: {0}", type );
             switch ( type )
             {
-                case ENPSynchronizationEventType.ERemoveResult:
+                case ENPSynchronizationEventType.ItemsAdd_ItemsIgnored:
                     {
                         // The items collection is assumed to be present; a missing key fails the
                         // cast or the loop. Only items that carry an ignore reason are reported.
@@ -608,9 +608,9 @@ namespace Nokia.NokiaPhotos.Controllers
                                 ENPSynchronizationItemIgnoreReasons reason = (ENPSynchronizationItemIgnoreReasons)MDataStoreUtils.GetIntProperty( item, NPConstants.SYNC_EVENT_PARAMETER_IGNOREREASON, NPConstants.NPSYNC_SCHEMA_INTERNALURI );
                                 switch ( reason )
                                 {
-                                    case ENPSynchronizationItemIgnoreReasons.EReasonNoErrors:
+                                    case ENPSynchronizationItemIgnoreReasons.unknown:
                                         break;
-                                    case ENPSynchronizationItemIgnoreReasons.EReasonFileNotFound:
+                                    case ENPSynchronizationItemIgnoreReasons.file_missing:
                                         {
                                             string strfileName = MDataStoreUtils.GetStringProperty( fullItem, "URI", NPConstants.NPSYNC_SCHEMA_LOCAL );
                                             if ( strfileName != null )
@@ -630,7 +630,7 @@ namespace Nokia.NokiaPhotos.Controllers
                                             }
                                         }
                                         break;
-                                    case ENPSynchronizationItemIgnoreReasons.EReasonFirstPictureFolder:
+                                    case ENPSynchronizationItemIgnoreReasons.item_already_in_syncset:
                                         {
                                             string strfileName = (string)fullItem.Properties["URI", NPConstants.NPSYNC_SCHEMA_LOCAL];
                                             if ( strfileName != null )
@@ -717,7 +717,7 @@ namespace Nokia.NokiaPhotos.Controllers
             NPLoggingHelper.WriteLogEntry( NPLoggingHelper.ENPLoggingLevel.ELogLevelInfo, "NPSyncController MgrMDS: {0}", type );
             switch ( type )
             {
-                case ENPSynchronizationEventType.ERemoveResult:
+                case ENPSynchronizationEventType.ItemsAdd_ItemsIgnored:
                     {
                         items = (IMEnum)npEventItem.Properties[NPConstants.SYNC_EVENT_PARAMETER_ITEMS, NPConstants.NPSYNC_SCHEMA_INTERNALURI];
                         string completeMsg = NPResourceUtilities.GetUIString("IDS_FILE_EXISTS_ALREADY_IN_ALBUM");
@@ -786,7 +786,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     return true;
 
                 case ENPSynchronizationEventType.EDB_Transaction_Commit:
-                case ENPSynchronizationEventType.ESyncNotified_WorkComplete:
+                case ENPSynchronizationEventType.SynchronizationFinished:
                     // SyncCompleted may show modal dialogs or throw. The finally block always
                     // clears IsSynchronizing, but EndBatchOperation only runs if SyncCompleted
                     // returns normally.
@@ -807,7 +807,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     IMEnum transferedItems = (IMEnum)npEventItem.Properties[NPConstants.SYNC_EVENT_PARAMETER_ITEMS, NPConstants.NPSYNC_SCHEMA_INTERNALURI];                      
                     return true;
 
-                case ENPSynchronizationEventType.ESyncNotified_TransferComplete:
+                case ENPSynchronizationEventType.DeviceContentChanged:
                     INPSyncDevice dev = (INPSyncDevice)npEventItem.Properties[NPConstants.SYNC_EVENT_PARAMETER_DEVICE, NPConstants.NPSYNC_SCHEMA_INTERNALURI];                
                     ObservableCollection<NPObject> npObjs = GetSyncSetItems( dev, ENPViewTypeFilter.Timeline );
                     if ( npObjs != null )
@@ -826,15 +826,15 @@ namespace Nokia.NokiaPhotos.Controllers
                     // manager receives this value from the event.
                     return null;
 
-                case ENPSynchronizationEventType.ESyncNotified_WorkStatus:
+                case ENPSynchronizationEventType.StatusChanged:
                     if ( npEventItem.Properties.KeyExists( NPConstants.SYNC_EVENT_PARAMETER_STATUS, NPConstants.NPSYNC_SCHEMA_INTERNALURI ) )
                     {
                         ENPSynchronizationStatus status = (ENPSynchronizationStatus)MDataStoreUtils.GetIntProperty( npEventItem, NPConstants.SYNC_EVENT_PARAMETER_STATUS, NPConstants.NPSYNC_SCHEMA_INTERNALURI );
 
                         switch ( status )
                         {
-                            case ENPSynchronizationStatus.ESyncStarting:
-                            case ENPSynchronizationStatus.ESyncing:
+                            case ENPSynchronizationStatus.Preparing:
+                            case ENPSynchronizationStatus.Synchronizing:
                                 IsSynchronizing = true;
                                 break;
 
@@ -848,7 +848,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     }
                     return true;
 
-                case ENPSynchronizationEventType.ESyncProgress:
+                case ENPSynchronizationEventType.SynchronizationProgress:
                     INPSyncDevice dev2 = (INPSyncDevice)npEventItem.Properties[NPConstants.SYNC_EVENT_PARAMETER_DEVICE, NPConstants.NPSYNC_SCHEMA_INTERNALURI];
                     msg = string.Format( NPResourceUtilities.GetUIString( "IDS_SYNCHRONIZING_DEVICE" ), dev2 != null ? dev2.Name : "" );
                     // Queued with BeginInvoke rather than called directly, so the sync thread is
@@ -864,7 +864,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 case ENPSynchronizationEventType.EESKeyToPCHasChanged:
                     return true;
 
-                case ENPSynchronizationEventType.EAdditionalInteractionNeeded:
+                case ENPSynchronizationEventType.UserInteractionNeeded:
                     {
                         // do not show a messagebox while doing restore (the dialog would mess up this process)
                         if ( !NPUIGlobals.IsBackupRestoreInProgress )
@@ -875,33 +875,33 @@ namespace Nokia.NokiaPhotos.Controllers
                     }
                     return true;
 
-                case ENPSynchronizationEventType.ESyncTranscodingCancelled:
+                case ENPSynchronizationEventType.TranscodingAborted:
                     IsTranscoding = false;
                     CloseStatusBar();
                     msg = NPResourceUtilities.GetUIString( "IDS_TRANSCODING_ABORTED" );
                     NPUIGlobals.MainWindow.ShowInformationNote( msg );
                     return true;
 
-                case ENPSynchronizationEventType.ESyncTranscodingError:
+                case ENPSynchronizationEventType.TranscodingError:
                     IsTranscoding = false;
                     CloseStatusBar();
                     msg = NPResourceUtilities.GetUIString( "IDS_TRANSCODING_ERROR" );
                     NPMessageBox.Show( NPUIGlobals.MainWindow, msg );
                     return true;
 
-                case ENPSynchronizationEventType.ESyncTranscodingReady:
+                case ENPSynchronizationEventType.TranscodingFinished:
                     IsTranscoding = false;
                     CloseStatusBar();
                     msg = NPResourceUtilities.GetUIString( "IDS_TRANSCODING_FINISHED" );
                     NPUIGlobals.MainWindow.ShowInformationNote( msg );
                     return true;
                     
-                case ENPSynchronizationEventType.ESyncTranscodingProgress:
+                case ENPSynchronizationEventType.TranscodingProgress:
                     msg = NPResourceUtilities.GetUIString( "IDS_TRANSCODING_PROGRESS" );
                     ReportProgress( npEventItem, msg );
                     return true;
 
-                case ENPSynchronizationEventType.ESyncTranscodingStarted:
+                case ENPSynchronizationEventType.TranscodingStarted:
                     IsTranscoding = true;
                     // A progress item is built here with 0 percent and no current item, so the
                     // status bar appears at once in progress mode before the first real

@@ -42,8 +42,8 @@ namespace Nokia.NokiaPhotos.Controllers.BrowseRDS
                         helper = new NPMDSBrowseMCHelperMethods(device as NPSyncDevice);
                         break;
 
-                    case ENPTransferType.MTransfer2:
-                    case ENPTransferType.iSync4:
+                    case ENPTransferType.File:
+                    case ENPTransferType.Lifeblog:
                         helper = new NPFileTransferBrowseMCHelperMethods(device as INPSyncDevice);
                         break;
                 }
