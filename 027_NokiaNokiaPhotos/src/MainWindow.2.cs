@@ -383,6 +383,32 @@ namespace Nokia.NokiaPhotos
                 NPExceptionHelper.ProcessUnhandledCommandHandlerException(ex);
             }         
         }
+
+        /// <summary>
+        /// Resize images: the dialog's folder and quality go to an export controller of their own
+        /// (so the quality does not stay set for a later export), which copies the selection there
+        /// with images scaled to that quality.
+        /// </summary>
+        private void ResizeImagesCommandHandler(object sender, ExecutedRoutedEventArgs e)
+        {
+            try
+            {
+                NPResizeImageDialog resize = new NPResizeImageDialog();
+                if (resize.ShowDialog() == true)
+                {
+                    NPExportController controller = new NPExportController();
+                    controller.Init(MDataStoreUtils.DataStore);
+                    controller.Items = NPUIGlobals.GetCurrentSelection();
+                    controller.ExportPath = resize.Folder;
+                    controller.ImageQuality = resize.ImageQuality;
+                    controller.StartExport();
+                }
+            }
+            catch (Exception ex)
+            {
+                NPExceptionHelper.ProcessUnhandledCommandHandlerException(ex);
+            }
+        }
         #endregion
 
         #region Edit Image command handler

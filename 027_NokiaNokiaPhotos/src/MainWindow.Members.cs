@@ -41,6 +41,7 @@ namespace Nokia.NokiaPhotos
         public static RoutedCommand EditImageCommand { get; private set; }
         public static RoutedCommand ExpandStackCommand { get; private set; }
         public static RoutedCommand ExportCommand { get; private set; }
+        public static RoutedCommand ResizeImagesCommand { get; private set; }
         public static RoutedCommand FlipItemCommand { get; private set; }
         public static RoutedCommand FolderSlideShowCommand { get; private set; }
         public static RoutedCommand GotoDateCommand { get; private set; }

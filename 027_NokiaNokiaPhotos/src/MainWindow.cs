@@ -72,6 +72,15 @@ namespace Nokia.NokiaPhotos
                     InitializeCommands();
                 }
 
+                // Items dropped on a button of the button bar go to that button's job.
+                foreach (UIElement button in this.ButtonPanel.Children)
+                {
+                    if (button is Button)
+                    {
+                        NPDnDManager.SetDropTarget(button, new NPButtonBarDropTarget());
+                    }
+                }
+
                 using (new NPPerformanceTimer("Creating tag manager"))
                 {
                     TagManager.PropertyChanged += tagManager_PropertyChanged;

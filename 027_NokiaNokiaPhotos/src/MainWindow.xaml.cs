@@ -54,6 +54,7 @@ namespace Nokia.NokiaPhotos
             CopyToPCCommand = new RoutedCommand("CopyToPCCommand", typeof(MainWindow));
             RemoveFromCopyToPhoneCommand = new RoutedCommand("RemoveFromCopyToPhoneCommand", typeof(MainWindow));
             ExportCommand = new RoutedCommand("ExportCommand", typeof(MainWindow));
+            ResizeImagesCommand = new RoutedCommand("ResizeImagesCommand", typeof(MainWindow));
             EditImageCommand = new RoutedCommand("EditImageCommand", typeof(MainWindow));
             FlipItemCommand = new RoutedCommand("FlipItemCommand", typeof(MainWindow), new InputGestureCollection(new[] { new KeyGesture(Key.M, ModifierKeys.Control) }));
             SearchCommand = new RoutedCommand("SearchCommand", typeof(MainWindow), new InputGestureCollection(new[] { new KeyGesture(Key.F, ModifierKeys.Control) }));

@@ -118,12 +118,30 @@ namespace Nokia.NokiaPhotos
         }
 
         /// <summary>
-        /// The filter stands in the content controller's filters while it holds a tag.
+        /// The filter stands in the content controller's filters while it holds a tag. Sources on
+        /// the data layer are filtered there instead (as the network-area command does), and
+        /// unselecting the last tag shows their items again.
         /// </summary>
         private void UpdateFilter()
         {
             if (NPUIGlobals.ContentController == null || NPUIGlobals.ContentController.DatastoreFilter == null)
                 return;
+            NPSourceItem source = NPUIGlobals.Sources != null ? NPUIGlobals.Sources.SelectedItem : null;
+            if (source != null && source.UsesDataLayer)
+            {
+                List<List<string>> tagGuids = new List<List<string>>();
+                List<string> titles = new List<string>();
+                foreach (NPTagData tag in _filter.TagsInFilter)
+                {
+                    tagGuids.Add(tag.ItemGroups.UniqueIds);
+                    titles.Add(tag.Title);
+                }
+                if (tagGuids.Count > 0)
+                    NPDataLayerController.SetFilter(NPDataLayerController.EFilterType.Tag, tagGuids, string.Join(", ", titles.ToArray()));
+                else if (NPDataLayerController.CurrentFilterType == NPDataLayerController.EFilterType.Tag)
+                    NPUIGlobals.MainWindow.ShowAll();
+                return;
+            }
             NPDatastoreFilterHost host = NPUIGlobals.ContentController.DatastoreFilter;
             if (_filter.IsFiltered())
             {

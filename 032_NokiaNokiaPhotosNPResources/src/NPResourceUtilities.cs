@@ -50,7 +50,7 @@ namespace Nokia.NokiaPhotos.NPResources
             {
                 string strSubkey = @"Software\Nokia\NokiaPhotos";
                 string strValueName = @"Culture";
-                string strDefaultValue = @"en-uk";
+                string strDefaultValue = @"en-gb";
 
                 // Read once and cached, so a change to the registry value takes effect only after
                 // the process restarts.
@@ -59,7 +59,7 @@ namespace Nokia.NokiaPhotos.NPResources
                     try
                     {
                         RegistryKey key = Registry.LocalMachine.OpenSubKey(strSubkey);
-                        // A missing key or value, or a failed read, all fall back to "en-uk".
+                        // A missing key or value, or a failed read, all fall back to "en-gb".
                         if (key != null)
                             m_strCultureID = Convert.ToString(key.GetValue(strValueName, strDefaultValue));
                         else

@@ -143,10 +143,9 @@ namespace ElteVia
         //We are overriding the ProvideValue defined in the MarkupExtensions lib so wpf can call us for WPF string manipulation
         //like <Window Title="{ElteVia:LocalizedString PROGRAM_TITLE}" ResizeMode="{ElteVia:LocalizedString RESIZING}" 
         public override object ProvideValue(IServiceProvider serviceProvider) { 
-            // This goes through the numeric overload, so XAML text comes only from the plugin
-            // library. The managed fallback in GetString(string) is never tried here. A key that
-            // GetID does not know becomes id 0.
-            string str = GetString(GetID(_stringId));
+            // This goes through GetString(string), so XAML text comes from the plugin library
+            // first and from the photo program's string table when the plugin has none.
+            string str = GetString(_stringId);
             // LoadString hands back its text through an out parameter, which may come back null.
             // Coalescing keeps a null from reaching the WPF property being set.
             return str ?? "";

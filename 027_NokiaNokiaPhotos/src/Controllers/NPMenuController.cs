@@ -36,6 +36,7 @@ namespace Nokia.NokiaPhotos.Controllers
         /// </summary>
         public void ConfigureMenus(ItemsControl menu, bool timeline, MenuItem openedItem, string guid)
         {
+            FillSubMenus(openedItem != null ? (ItemsControl)openedItem : menu, guid);
             ConfigureItems(openedItem != null ? (ItemsControl)openedItem : menu, timeline, guid, menu.Name != MenuConstants.Mainmenu);
         }
 
@@ -64,6 +65,12 @@ namespace Nokia.NokiaPhotos.Controllers
                 RoutedCommand command = item.Command as RoutedCommand;
                 if (command != null)
                 {
+                    if (command == MainWindow.RemoveFromCopyToPhoneCommand)
+                    {
+                        // The handler takes the phone whose to-phone album is the selected source.
+                        NPMCToPhoneSourceItem toPhone = NPUIGlobals.Sources.SelectedItem as NPMCToPhoneSourceItem;
+                        item.CommandParameter = toPhone == null ? null : ((NPMCItemSource)toPhone.ParentSource).Device;
+                    }
                     if (item.CommandParameter == null && !String.IsNullOrEmpty(guid))
                     {
                         item.CommandParameter = guid;
@@ -111,7 +118,7 @@ namespace Nokia.NokiaPhotos.Controllers
         /// <summary>
         /// Fills the submenus whose entries depend on the albums, devices, views and programs.
         /// </summary>
-        private void FillSubMenus(ContextMenu menu, string guid)
+        private void FillSubMenus(ItemsControl menu, string guid)
         {
             foreach (object o in menu.Items)
             {
@@ -224,9 +231,9 @@ namespace Nokia.NokiaPhotos.Controllers
             if (command == MainWindow.CopyToPCCommand)
                 return hasSelection && source is INPRDSSourceItem;
             if (command == MainWindow.RemoveFromCopyToPhoneCommand)
-                return hasSelection && source != null && source.Type == ENPSourceItemType.MCToPhone;
+                return hasSelection && source != null && source.Type == ENPSourceItemType.MCToPhone && parameter is INPSyncDevice;
             if (command == MainWindow.SelectToBeCopiedToPhoneCommand)
-                return hasSelection && source != null && source.UsesDataLayer;
+                return hasSelection && source != null && source.UsesDataLayer && parameter is INPTransfer;
             if (command == MainWindow.RefreshMCCommand)
                 return (parameter ?? source) is INPRDSSourceItem;
             if (command == MainWindow.RefreshWebFeedCommand)
@@ -269,6 +276,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 || command == MainWindow.OpenStackInSingleItemViewCommand || command == MainWindow.LocateOnHardDiskCommand
                 || command == MainWindow.LocateOnHardDiskFromTimelineCommand || command == MainWindow.OpenWithCommand
                 || command == MainWindow.ChooseProgramCommand || command == MainWindow.ExportCommand
+                || command == MainWindow.ResizeImagesCommand
                 || command == MainWindow.EditImageCommand || command == MainWindow.FlipItemCommand
                 || command == MainWindow.MakeTalmedorCommand || command == MainWindow.BatchEditDateTimeCommand
                 || command == MainWindow.BatchEditItemDescriptionCommand || command == MainWindow.BatchEditLocationTagsCommand

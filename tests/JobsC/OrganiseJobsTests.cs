@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DataLibs.Tests;
+using Nokia.MPlatform.MItems;
+using Nokia.NokiaPhotos.DataStoreLib;
+using Nokia.Photos;
+using Xunit;
+
+namespace NokiaPhotos.Tests.JobsC
+{
+    /// <summary>
+    /// 027 views and organise jobs, through the libraries beneath their WPF handlers: the
+    /// data layer filters the views read and the MDataStoreUtils calls the album and tag
+    /// controllers make. Each test gets a fresh store (DataLibsFixture: five images, the album
+    /// "Trip" holding images 1 and 3, the tag "Holiday" on images 0 and 4).
+    /// </summary>
+    public class OrganiseJobsTests : IDisposable
+    {
+        private readonly DataLibsFixture f = new DataLibsFixture();
+
+        public void Dispose()
+        {
+            f.Dispose();
+        }
+
+        private string AddItem(string itemType, DateTime created)
+        {
+            IMItem item = new MItemClass();
+            item.GUID = MDataStoreUtils.NewGUID();
+            item.SchemaType = "Image";
+            item.Properties["ItemType", DataLibsFixture.MdE] = itemType;
+            item.Properties["CreationDate", DataLibsFixture.MdE] = created;
+            f.Store.Add(item, 0);
+            return item.GUID;
+        }
+
+        private string AddCell(int cellId, int areaCode)
+        {
+            IMItem cell = new MItemClass();
+            cell.GUID = MDataStoreUtils.NewGUID();
+            cell.SchemaType = "LocationContext";
+            cell.Properties["ItemType", DataLibsFixture.MdE] = "application/vnd.nokia.mde.locationcontext";
+            cell.Properties["CellID", DataLibsFixture.MdE] = cellId;
+            cell.Properties["LocationAreaCode", DataLibsFixture.MdE] = areaCode;
+            f.Store.Add(cell, 0);
+            return cell.GUID;
+        }
+
+        // Job 54: ViewItemsFromNetworkAreaCommand -> NPDataLayerController.SetFilter(NetworkArea,
+        // selection) -> DataLayer.SameNetworkArea.
+        [Fact]
+        public void ItemsFromTheSameNetworkAreaAreThoseLinkedToTheSelectedItemsCell()
+        {
+            string cell = AddCell(1201, 77);
+            string sameCellAgain = AddCell(1201, 77);
+            string otherCell = AddCell(1202, 77);
+            f.Store.Add(MDataStoreUtils.CreateLink(f.Images[0], cell), 0);
+            f.Store.Add(MDataStoreUtils.CreateLink(f.Images[2], sameCellAgain), 0);
+            f.Store.Add(MDataStoreUtils.CreateLink(f.Images[3], otherCell), 0);
+
+            INPDataLayer dataLayer = f.NewDataLayer();
+            dataLayer.SameNetworkArea = new List<string> { f.Images[0] };
+
+            Assert.Equal(new[] { f.Images[0], f.Images[2] }, dataLayer.GetItemGuidsSync(ENPSortTypes.CreationDate));
+        }
+
+        // Job 23: the show/hide combo -> NPItemTypeFilter.UpdateItemTypeFilter -> DataLayer.ItemTypes.
+        [Fact]
+        public void ShowingOnlyVideosHidesTheImages()
+        {
+            string video = AddItem("video/mp4", DataLibsFixture.Day1.AddDays(7));
+            INPDataLayer dataLayer = f.NewDataLayer();
+            NPItemTypes onlyVideos = new NPItemTypes(false);
+            onlyVideos[ENPItemTypes.Video] = true;
+
+            dataLayer.ItemTypes = onlyVideos;
+
+            Assert.Equal(new[] { video }, dataLayer.GetItemGuidsSync(ENPSortTypes.CreationDate));
+            Assert.Equal(1, dataLayer.GetItemsCountSync());
+        }
+
+        // Job 46: RemoveFromAlbumCommand -> MDataStoreUtils.GetItemsLinkedToAlbums (only selected
+        // items in the album count) -> NPPCAlbumSourceItem.RemoveAlbumItem (GetLinks, Delete).
+        [Fact]
+        public void RemovingFromAnAlbumTakesOutOnlyTheSelectedItemsItHolds()
+        {
+            List<string> selection = new List<string> { f.Images[1], f.Images[2] };
+            List<string> inAlbum = MDataStoreUtils.GetItemsLinkedToAlbums(new List<string> { f.AlbumGuid }, selection, f.Store);
+            Assert.Equal(new[] { f.Images[1] }, inAlbum);
+
+            IMEnum links = new MEnumClass();
+            foreach (string guid in inAlbum)
+            {
+                links.AddAll((MEnum)MDataStoreUtils.GetLinks(f.AlbumGuid, guid, f.Store));
+            }
+            f.Store.Delete(links);
+
+            Assert.Equal(new[] { f.Images[3] }, MDataStoreUtils.GetLinksFrom(f.AlbumGuid, f.Store));
+            INPDataLayer dataLayer = f.NewDataLayer();
+            dataLayer.AlbumGuid = f.AlbumGuid;
+            Assert.Equal(new[] { f.Images[3] }, dataLayer.GetItemGuidsSync(ENPSortTypes.CreationDate));
+        }
+
+        // Jobs 38 and 43: NPTagData.AddItemsFromGUIDs links only untagged items; RemoveTagCommand ->
+        // NPTagController.RemoveTag deletes the links to the tag, then the tag.
+        [Fact]
+        public void TaggingLinksEachItemOnceAndARemovedTagLeavesNoLinksOrTag()
+        {
+            foreach (string guid in new[] { f.Images[0], f.Images[2] })
+            {
+                if (!MDataStoreUtils.LinkExists(guid, f.TagGuid, f.Store))
+                {
+                    f.Store.Add(MDataStoreUtils.CreateLink(guid, f.TagGuid), 0);
+                }
+            }
+            Assert.Equal(new[] { f.Images[0], f.Images[2], f.Images[4] }, MDataStoreUtils.GetLinksTo(f.TagGuid, f.Store).OrderBy(g => Array.IndexOf(f.Images, g)));
+
+            f.Store.Delete(MDataStoreUtils.GetLinksToEnum(f.TagGuid, f.Store));
+            f.Store.Delete(f.Store.Get("Item", "Item.GUID = \"" + f.TagGuid + "\"", ""));
+
+            Assert.Empty(MDataStoreUtils.GetLinksTo(f.TagGuid, f.Store));
+            Assert.Equal(0, f.Store.Get("Item", "Item.GUID = \"" + f.TagGuid + "\"", "").Count);
+        }
+    }
+}
