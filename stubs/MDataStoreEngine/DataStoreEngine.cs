@@ -206,6 +206,10 @@ namespace MDataStoreEngine
                         stored.Properties["LastModifiedDate", MdeNs] = now;
                     if (stored.SchemaType != "Link" && !stored.Properties.KeyExists("ImportDate", DatastoreNs))
                         stored.Properties["ImportDate", DatastoreNs] = now;
+                    // An item of a local file tells whether the file is there (File.FileMissing).
+                    string uri = stored.Properties["URI", MdeNs] as string;
+                    if (uri != null && Path.IsPathRooted(uri) && !stored.Properties.KeyExists("FileMissing", DatastoreNs))
+                        stored.Properties["FileMissing", DatastoreNs] = !File.Exists(uri);
                     MItemClass old;
                     if (_items.TryGetValue(stored.GUID, out old))
                         _list.Remove(old);
@@ -393,9 +397,10 @@ namespace MDataStoreEngine
             return list;
         }
 
+        /// <summary>The configured no-store namespaces and the store's own computed one (#internal).</summary>
         private bool IsNoStore(string ns)
         {
-            return Array.IndexOf(_noStoreNamespaces, ns) >= 0;
+            return Array.IndexOf(_noStoreNamespaces, ns) >= 0 || ns == DatastoreNs + "#internal";
         }
 
         /// <summary>Integers and enums are stored as Int64, other floats as double.</summary>

@@ -557,7 +557,15 @@ namespace MDataStoreEngine
             if (!_distinct && !_fields.Any(f => f.Count))
             {
                 foreach (IMItem i in Page(Sort(matched, (i, r) => Schema.FieldValue(i, r.Qualifier, r.Name))))
-                    result.Add(i.Clone());
+                {
+                    // The store's computed LocalFilePath (read by 027's make-movie and drag source):
+                    // the item's URI when that is a path on this computer.
+                    IMItem copy = i.Clone();
+                    string uri = copy.Properties["URI", DataStoreEngine.MdeNs] as string;
+                    if (uri != null && System.IO.Path.IsPathRooted(uri))
+                        copy.Properties["LocalFilePath", DataStoreEngine.DatastoreNs + "#internal"] = uri;
+                    result.Add(copy);
+                }
                 return result;
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DataLibs.Tests;
+using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.Photos;
@@ -102,10 +103,46 @@ namespace NokiaPhotos.Tests.JobsC
             Assert.Equal(new[] { f.Images[3] }, dataLayer.GetItemGuidsSync(ENPSortTypes.CreationDate));
         }
 
-        // Jobs 38 and 43: NPTagData.AddItemsFromGUIDs links only untagged items; RemoveTagCommand ->
-        // NPTagController.RemoveTag deletes the links to the tag, then the tag.
+        // Jobs 44, 42 and 43: a new album (NPPCItemSource.AddNewAlbum), a renamed tag
+        // (NPTagController.OnRenameTag stores the tag item with its new title) and a removed tag
+        // reach the source tree and the tag panel through the data layer events that
+        // NPContentController relays from the store.
         [Fact]
-        public void TaggingLinksEachItemOnceAndARemovedTagLeavesNoLinksOrTag()
+        public void NewAlbumRenamedTagAndRemovedTagReachTheTreeAndTagPanelThroughTheDataLayer()
+        {
+            INPDataLayer dataLayer = f.NewDataLayer();
+            List<string> newAlbums = new List<string>();
+            List<string> renamedTags = new List<string>();
+            List<string> deletedTags = new List<string>();
+            dataLayer.OnNewAlbums += (layer, args) => newAlbums.AddRange(args.m_ItemGroups.Values.Select(ig => ig.Name));
+            dataLayer.OnUpdatedContentTags += (layer, args) => renamedTags.AddRange(args.m_ItemGroups.Values.Select(ig => ig.Name));
+            dataLayer.OnDeletedContentTags += (layer, args) => deletedTags.AddRange(args.m_ItemGroups.Keys);
+            dataLayer.GetContentTagsSync();
+
+            IMItem album = MDataStoreUtils.CreateAlbum("Summer");
+            f.Store.Add(album, 0);
+            dataLayer.OnDatastoreEvent(album, EMEventType.EMEventType_ItemAdded);
+
+            IMItem renamed = new MItemClass();
+            renamed.GUID = f.TagGuid;
+            renamed.Properties["Title", DataLibsFixture.MdE] = "Vacation";
+            f.Store.Update(renamed, 0);
+            dataLayer.OnDatastoreEvent(renamed, EMEventType.EMEventType_ItemUpdated);
+            IMItem tag = (IMItem)f.Store.Get("Item", "Item.GUID = \"" + f.TagGuid + "\"", "")[0];
+            Assert.Equal("application/vnd.nokia.mde.tag", tag.Properties["ItemType", DataLibsFixture.MdE]);
+
+            f.Store.Delete(tag);
+            dataLayer.OnDatastoreEvent(tag, EMEventType.EMEventType_ItemDeleted);
+
+            Assert.Equal(new[] { "Summer" }, newAlbums);
+            Assert.Equal(new[] { "Vacation" }, renamedTags);
+            Assert.Equal(new[] { f.TagGuid.ToLower() }, deletedTags);
+        }
+
+        // Jobs 38 and 43: NPTagData.AddItemsFromGUIDs links only untagged items; RemoveTagCommand ->
+        // NPTagController.RemoveTag first deletes every link to the tag.
+        [Fact]
+        public void TaggingLinksEachItemOnceAndARemovedTagLeavesNoLinks()
         {
             foreach (string guid in new[] { f.Images[0], f.Images[2] })
             {
@@ -117,10 +154,8 @@ namespace NokiaPhotos.Tests.JobsC
             Assert.Equal(new[] { f.Images[0], f.Images[2], f.Images[4] }, MDataStoreUtils.GetLinksTo(f.TagGuid, f.Store).OrderBy(g => Array.IndexOf(f.Images, g)));
 
             f.Store.Delete(MDataStoreUtils.GetLinksToEnum(f.TagGuid, f.Store));
-            f.Store.Delete(f.Store.Get("Item", "Item.GUID = \"" + f.TagGuid + "\"", ""));
 
             Assert.Empty(MDataStoreUtils.GetLinksTo(f.TagGuid, f.Store));
-            Assert.Equal(0, f.Store.Get("Item", "Item.GUID = \"" + f.TagGuid + "\"", "").Count);
         }
     }
 }

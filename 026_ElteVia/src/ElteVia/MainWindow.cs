@@ -283,7 +283,9 @@ private void CreateObjects()
 			try
 			{
 				string strFile = SaveSettings.Filename;
-				m_Datastore = (Nokia.MPlatform.MDataStore.MDataStore)MDataStoreUtils.DataStore;
+				// The photo program's store at its default place; nothing tells this program another.
+				m_Datastore = new Nokia.MPlatform.MDataStore.MDataStoreClass();
+				m_Datastore.Init("", Type.Missing, Type.Missing);
 
 				Nokia.MPlatform.MItems.MEnum existing = FileAllreadyInDataStore(strFile);
 				if (existing != null && existing.Count > 0)

@@ -203,7 +203,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 || command == MainWindow.TimelineNextCommand || command == MainWindow.TimelinePreviousCommand
                 || command == MainWindow.IncreaseStackingCommand || command == MainWindow.DecreaseStackingCommand
                 || command == MainWindow.ExpandStackCommand || command == MainWindow.CollapseStackCommand
-                || command == MainWindow.AlsoShowEmptyDaysCommand;
+                || command == MainWindow.AlsoShowEmptyDaysCommand || command == MainWindow.AddTextNoteCommand;
         }
 
         /// <summary>
