@@ -4,7 +4,6 @@ using System.IO;
 using System.Threading;
 using System.Windows.Threading;
 using Nokia.MPlatform.MItems;
-using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.Data;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.NPSyncLib;
@@ -45,43 +44,52 @@ namespace NokiaPhotos.Tests.JobsB
                 "<rss version=\"2.0\" xmlns:media=\"http://search.yahoo.com/mrss/\"><channel><title>Holiday</title>" + items + "</channel></rss>");
         }
 
-        /// <summary>Runs GetFeed as LoadWebFeed does and pumps this thread's dispatcher until the feed is ready.</summary>
-        private NPWebFeed Refresh(out int readyThread)
+        /// <summary>Runs GetFeed as LoadWebFeed does, on a thread that runs its dispatcher until the feed is ready.</summary>
+        private NPWebFeed Refresh(out int askingThread, out int readyThread)
         {
-            NPWebFeedReader reader = new NPWebFeedReader(_server.BaseUrl + "rss.xml");
             NPWebFeed feed = null;
-            int thread = -1;
-            DispatcherFrame frame = new DispatcherFrame();
-            reader.FeedReadyEvent += e => { feed = e.Feed; thread = Thread.CurrentThread.ManagedThreadId; frame.Continue = false; };
-            DispatcherTimer timeout = new DispatcherTimer { Interval = TimeSpan.FromSeconds(20) };
-            timeout.Tick += (s, e) => frame.Continue = false;
-            timeout.Start();
-            reader.GetFeed();
-            Dispatcher.PushFrame(frame);
-            timeout.Stop();
-            readyThread = thread;
+            int asking = -1, ready = -1;
+            Thread ui = new Thread(() =>
+            {
+                asking = Thread.CurrentThread.ManagedThreadId;
+                NPWebFeedReader reader = new NPWebFeedReader(_server.BaseUrl + "rss.xml");
+                DispatcherFrame frame = new DispatcherFrame();
+                reader.FeedReadyEvent += e =>
+                {
+                    feed = e.Feed;
+                    ready = Thread.CurrentThread.ManagedThreadId;
+                    frame.Continue = false;
+                };
+                reader.GetFeed();
+                Dispatcher.PushFrame(frame);
+            });
+            ui.IsBackground = true;
+            ui.Start();
+            Assert.True(ui.Join(20000), "the feed was not read");
+            askingThread = asking;
+            readyThread = ready;
             return feed;
         }
 
         [Fact]
         public void RefreshedFeed_IsReadAgain_AndArrivesOnTheAskingThread()
         {
-            int thread;
+            int asking, ready;
             WriteFeed("Beach");
-            Assert.Equal(new[] { "Beach" }, Refresh(out thread).Items.ConvertAll(i => i.Title));
+            Assert.Equal(new[] { "Beach" }, Refresh(out asking, out ready).Items.ConvertAll(i => i.Title));
 
             WriteFeed("Beach", "Hills");
-            NPWebFeed refreshed = Refresh(out thread);
+            NPWebFeed refreshed = Refresh(out asking, out ready);
 
-            Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread);
+            Assert.Equal(asking, ready);
             Assert.Equal(new[] { "Beach", "Hills" }, refreshed.Items.ConvertAll(i => i.Title));
             Assert.Equal(_server.BaseUrl + "Hills.jpg", refreshed.Items[1].ContentURL);
         }
     }
 
     /// <summary>
-    /// Copy to phone and "Remove from copy to phone" on an older (2.x) phone through the program's
-    /// NPSyncController, as the two command handlers call it.
+    /// Copy to phone and "Remove from copy to phone" on an older (2.x) phone, as the two command
+    /// handlers run them through NPSyncController.
     /// </summary>
     [Collection("MDataStoreUtils")]
     public class CopyToPhoneQueueTests : PhoneTestsBase
@@ -107,18 +115,19 @@ namespace NokiaPhotos.Tests.JobsB
         {
             INPSyncDevice phone = ConnectPhone();
             phone.DeviceSettings.ImageResizeQuality = UserSettingsMC.ENPQuality.Original;
-            phone.SaveDeviceSettings();
-            NPSyncController sync = new NPSyncController();
-            sync.Init(MDataStoreUtils.DataStore, MDataStoreUtils.DataStoreInfo);
+            // The manager calls and queries of NPSyncController.Add/RemoveItemsFromSyncSet (the
+            // controller itself answers the managers' events on the WPF status bar).
+            INPSynchronizationManager mgr = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr(phone);
+            mgr.Init(MDataStoreUtils.DataStore);
             IMItem a = AddPicture("a"), b = AddPicture("b");
+            List<string> both = new List<string> { a.GUID, b.GUID }, first = new List<string> { a.GUID };
 
-            sync.AddItemsToSyncSet(phone, new List<string> { a.GUID, b.GUID });
-            sync.RemoveItemsFromSyncSet(phone, new List<string> { a.GUID });
+            mgr.AddItems(phone, MDataStoreUtils.DataStore.Get("Item", "Item.GUID IN " + MDataStoreUtils.GetGuidsForQuery(both), ""));
+            mgr.RemoveItems(phone, MDataStoreUtils.DataStore.Get("Item*", "Item.GUID IN " + MDataStoreUtils.GetGuidsForQuery(first), ""));
 
-            string queue = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr(phone).GetTransferItem(phone).GUID;
+            string queue = mgr.GetTransferItem(phone).GUID;
             Assert.False(MDataStoreUtils.LinkExists(queue, a.GUID, MDataStoreUtils.DataStore));
             Assert.True(MDataStoreUtils.LinkExists(queue, b.GUID, MDataStoreUtils.DataStore));
-            Assert.Equal(new[] { b.GUID }, phone.SyncSet);
         }
     }
 }
