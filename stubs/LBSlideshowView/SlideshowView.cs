@@ -96,6 +96,17 @@ public struct CLBSlideshowView
         return true;
     }
 
+    /// <summary>Lets go of the items the view holds; the window stays.</summary>
+    public void Clear()
+    {
+        SlideshowWindow window = SlideshowWindow.Find(m_hwnd);
+        if (window != null)
+        {
+            window.Order = new List<string>();
+            window.Current = 0;
+        }
+    }
+
     public void Dispose()
     {
         lock (SlideshowWindow.Windows)

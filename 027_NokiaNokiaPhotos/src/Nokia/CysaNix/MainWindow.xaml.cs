@@ -638,7 +638,7 @@ namespace Nokia.NokiaPhotos
             // what it held.
             if (_slideshowView != null)
             {
-                _slideshowView.Dispose();
+                _slideshowView.Clear();
                 System.GC.Collect();
             }
         }

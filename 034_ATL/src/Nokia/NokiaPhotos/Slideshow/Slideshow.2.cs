@@ -38,6 +38,13 @@ namespace Nokia.NokiaPhotos.Slideshow
             pSlideshowView->Init(guids, startAtCurrentEvent, startGuid, shuffle);
         }
 
+        /// <summary>Clears what the view holds (the photo program calls it when its window closes).</summary>
+        unsafe public void Clear()
+        {
+            if (pSlideshowView != null)
+                pSlideshowView->Clear();
+        }
+
         protected virtual unsafe void Dispose(bool disposing)
         {
             var p = pSlideshowView;
