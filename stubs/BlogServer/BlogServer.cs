@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
+using LocalHttpServer;
 using System.Text;
 using System.Threading;
 using LBWeblogServiceLib;
@@ -34,7 +34,6 @@ namespace BlogServer
     public class WeblogServer : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
-        private readonly Thread _thread;
         private readonly string _user;
         private readonly string _password;
         private readonly string[] _blogNames;
@@ -48,13 +47,7 @@ namespace BlogServer
             _user = user;
             _password = password;
             _blogNames = blogNames;
-            int port = FreePort();
-            BaseUrl = "http://127.0.0.1:" + port + "/";
-            _listener.Prefixes.Add(BaseUrl);
-            _listener.Start();
-            _thread = new Thread(Serve);
-            _thread.IsBackground = true;
-            _thread.Start();
+            BaseUrl = LocalHttp.Start(_listener, "", Serve);
         }
 
         public string BaseUrl { get; private set; }
@@ -62,52 +55,31 @@ namespace BlogServer
         /// <summary>The XML-RPC endpoint an account's URL names.</summary>
         public string ApiUrl { get { return BaseUrl + "xmlrpc"; } }
 
-        private static int FreePort()
+        private void Serve(HttpListenerContext context)
         {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
+            string reply;
+            try
             {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                string reply;
-                try
-                {
-                    string body;
-                    using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                        body = reader.ReadToEnd();
-                    string method;
-                    object[] args = XmlRpc.ReadCall(body, out method);
-                    reply = XmlRpc.WriteResponse(Call(method, args));
-                }
-                catch (XmlRpcFaultException fault)
-                {
-                    reply = XmlRpc.WriteFault(fault.Code, fault.Message);
-                }
-                catch (Exception ex)
-                {
-                    reply = XmlRpc.WriteFault(1, ex.Message);
-                }
-                byte[] bytes = Encoding.UTF8.GetBytes(reply);
-                context.Response.ContentType = "text/xml";
-                context.Response.ContentLength64 = bytes.Length;
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
+                string body;
+                using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                    body = reader.ReadToEnd();
+                string method;
+                object[] args = XmlRpc.ReadCall(body, out method);
+                reply = XmlRpc.WriteResponse(Call(method, args));
             }
+            catch (XmlRpcFaultException fault)
+            {
+                reply = XmlRpc.WriteFault(fault.Code, fault.Message);
+            }
+            catch (Exception ex)
+            {
+                reply = XmlRpc.WriteFault(1, ex.Message);
+            }
+            byte[] bytes = Encoding.UTF8.GetBytes(reply);
+            context.Response.ContentType = "text/xml";
+            context.Response.ContentLength64 = bytes.Length;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
         }
 
         private object Call(string method, object[] args)

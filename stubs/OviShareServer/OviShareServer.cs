@@ -6,10 +6,9 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
+using LocalHttpServer;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using System.Web;
 using System.Xml.Linq;
 
@@ -38,14 +37,7 @@ namespace OviShareServer
         {
             this.apiKey = apiKey;
             this.secret = secret;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            BaseUrl = "http://127.0.0.1:" + port + "/api/rest/1.0/";
-            listener.Prefixes.Add(BaseUrl);
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            BaseUrl = LocalHttp.Start(listener, "api/rest/1.0/", Serve);
         }
 
         public void AddAccount(string user, string password)
@@ -58,22 +50,16 @@ namespace OviShareServer
             listener.Close();
         }
 
-        private void Serve()
+        private void Serve(HttpListenerContext context)
         {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); }
-                catch (Exception) { return; }
-                string reply;
-                int status = 200;
-                lock (this) reply = Handle(context.Request, ref status);
-                byte[] body = Encoding.UTF8.GetBytes(reply ?? "");
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "text/xml; charset=utf-8";
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            }
+            string reply;
+            int status = 200;
+            lock (this) reply = Handle(context.Request, ref status);
+            byte[] body = Encoding.UTF8.GetBytes(reply ?? "");
+            context.Response.StatusCode = status;
+            context.Response.ContentType = "text/xml; charset=utf-8";
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
         }
 
         private string Handle(HttpListenerRequest request, ref int status)

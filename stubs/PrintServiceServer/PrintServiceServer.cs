@@ -10,9 +10,8 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
+using LocalHttpServer;
 using System.Text;
-using System.Threading;
 using System.Xml.Linq;
 
 namespace PrintServiceServer
@@ -64,14 +63,7 @@ namespace PrintServiceServer
 
         public PrintServer()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            BaseUrl = "http://127.0.0.1:" + port + "/";
-            _listener.Prefixes.Add(BaseUrl);
-            _listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            BaseUrl = LocalHttp.Start(_listener, "", Serve);
         }
 
         public string BaseUrl { get; private set; }
@@ -91,31 +83,25 @@ namespace PrintServiceServer
             _listener.Close();
         }
 
-        private void Serve()
+        private void Serve(HttpListenerContext context)
         {
-            while (_listener.IsListening)
+            int status = 200;
+            string reply;
+            try
             {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                int status = 200;
-                string reply;
-                try
-                {
-                    lock (this) reply = Handle(context.Request, ref status);
-                }
-                catch (Exception e)
-                {
-                    status = 500;
-                    reply = Response(699, e.Message);
-                }
-                byte[] body = Encoding.UTF8.GetBytes(reply);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "text/xml; charset=utf-8";
-                context.Response.ContentLength64 = body.Length;
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
+                lock (this) reply = Handle(context.Request, ref status);
             }
+            catch (Exception e)
+            {
+                status = 500;
+                reply = Response(699, e.Message);
+            }
+            byte[] body = Encoding.UTF8.GetBytes(reply);
+            context.Response.StatusCode = status;
+            context.Response.ContentType = "text/xml; charset=utf-8";
+            context.Response.ContentLength64 = body.Length;
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
         }
 
         private string Handle(HttpListenerRequest request, ref int status)

@@ -3,8 +3,7 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Threading;
+using LocalHttpServer;
 
 namespace UpdateServer
 {
@@ -12,20 +11,11 @@ namespace UpdateServer
     {
         private readonly string _root;
         private readonly HttpListener _listener = new HttpListener();
-        private readonly Thread _thread;
 
         public LocalUpdateServer(string rootDirectory)
         {
             _root = Path.GetFullPath(rootDirectory);
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            BaseUrl = "http://127.0.0.1:" + port + "/";
-            _listener.Prefixes.Add(BaseUrl);
-            _listener.Start();
-            _thread = new Thread(Serve) { IsBackground = true };
-            _thread.Start();
+            BaseUrl = LocalHttp.Start(_listener, "", Serve);
         }
 
         /// <summary>
@@ -33,32 +23,20 @@ namespace UpdateServer
         /// </summary>
         public string BaseUrl { get; private set; }
 
-        private void Serve()
+        private void Serve(HttpListenerContext context)
         {
-            while (_listener.IsListening)
+            using (HttpListenerResponse response = context.Response)
             {
-                HttpListenerContext context;
-                try
+                string relative = Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/');
+                string path = Path.GetFullPath(Path.Combine(_root, relative));
+                if (!path.StartsWith(_root + Path.DirectorySeparatorChar) || !File.Exists(path))
                 {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
+                    response.StatusCode = 404;
                     return;
                 }
-                using (HttpListenerResponse response = context.Response)
-                {
-                    string relative = Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/');
-                    string path = Path.GetFullPath(Path.Combine(_root, relative));
-                    if (!path.StartsWith(_root + Path.DirectorySeparatorChar) || !File.Exists(path))
-                    {
-                        response.StatusCode = 404;
-                        continue;
-                    }
-                    byte[] body = File.ReadAllBytes(path);
-                    response.ContentLength64 = body.Length;
-                    response.OutputStream.Write(body, 0, body.Length);
-                }
+                byte[] body = File.ReadAllBytes(path);
+                response.ContentLength64 = body.Length;
+                response.OutputStream.Write(body, 0, body.Length);
             }
         }
 
