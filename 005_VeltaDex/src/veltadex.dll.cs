@@ -247,7 +247,7 @@ namespace VeltaDex
 		[DispId(21)]
 		[return: MarshalAs(UnmanagedType.BStr)]
 		public virtual string GetStyleUpgradeURL()
-		{ return ""; }
+		{ return _engine.StyleUpgradeURL; }
 
 		[DispId(22)]
 		public virtual int AllowMagicSpot()

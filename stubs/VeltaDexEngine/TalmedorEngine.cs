@@ -1,6 +1,6 @@
 // Stands in for the Talmedor movie generator engine (veltadex.dll, also run as the MVPluginServer
 // generation server). There is no renderer here: the engine keeps the media list, lists the styles
-// and themes installed beside it, "makes" a movie by stepping through the media with progress
+// and themes installed beside it (its Styles folder is where "more styles" points), "makes" a movie by stepping through the media with progress
 // events, writes a plain description of the movie as the output file and simulates preview playback.
 using System;
 using System.Collections.Generic;
@@ -56,6 +56,9 @@ namespace VeltaDexEngine
 
         public List<FolderEntry> Styles { get { return ListFolders("Styles"); } }
         public List<FolderEntry> Themes { get { return ListFolders("Themes"); } }
+
+        /// <summary>Where more styles are found: the Styles folder beside the engine, as a file URL.</summary>
+        public string StyleUpgradeURL { get { return new Uri(Path.GetFullPath(Path.Combine(Folder ?? "", "Styles"))).AbsoluteUri; } }
 
         List<FolderEntry> ListFolders(string sub)
         {

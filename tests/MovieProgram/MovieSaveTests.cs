@@ -63,6 +63,8 @@ namespace NokiaPhotos.Tests.MovieProgram
             MVPluginServerLib.ITalmedorGenerator server = CreateServer(0);
             string output = Path.Combine(dir, "movie.mp4");
             VeltaDex.TalmedorSaveSettingsClass settings = Configure(server, output);
+            // A style picked from the shipped list, as ConfigureTalmedor sends _currentStyle.
+            server.CurrentStyle = MovieStartTests.ShippedStyle(1);
 
             server.MakeTalmedor(settings);
             server.SaveTalmedorEx(settings);
@@ -71,6 +73,7 @@ namespace NokiaPhotos.Tests.MovieProgram
             Assert.Equal(VeltaDex.ETalmedorFormat.eMF_MPEG4_PAL, settings.Format);
             Assert.Equal(14.0, server.MadeMoveeLength);
             string movie = File.ReadAllText(output);
+            Assert.Contains("Style: Slideshow", movie);
             Assert.Contains("a.jpg", movie);
             Assert.Contains("song.mp3", movie);
         }

@@ -57,6 +57,48 @@ namespace NokiaPhotos.Tests.MovieProgram
             Assert.Equal("", ElteVia.LocalizedString.GetString("IDS_NO_SUCH_STRING"));
         }
 
+        /// <summary>As MainWindow.PopulateStyles: the generator initialised with the exe's folder.</summary>
+        static VeltaDex.TalmedorGeneratorClass StartInOutputFolder()
+        {
+            VeltaDex.TalmedorGeneratorClass generator = new VeltaDex.TalmedorGeneratorClass();
+            // CodeBase, not Location: the test runner runs a shadow copy of ElteVia.exe.
+            generator.Initialise(Path.GetDirectoryName(new Uri(typeof(ElteVia.CGeneralUtils).Assembly.CodeBase).LocalPath), 1033, "");
+            return generator;
+        }
+
+        /// <summary>A shipped style as the style list hands it to MainWindow.</summary>
+        internal static VeltaDex.TalmedorStyle ShippedStyle(int index)
+        {
+            return (VeltaDex.TalmedorStyle)StartInOutputFolder().get_Style(index);
+        }
+
+        [Fact]
+        public void TheStyleListHoldsTheShippedStylesEachWithAPicture()
+        {
+            VeltaDex.TalmedorGeneratorClass generator = StartInOutputFolder();
+
+            Assert.Equal(2, generator.StylesCount);
+            for (int i = 0; i < 2; i++)
+            {
+                VeltaDex.TalmedorStyle style = (VeltaDex.TalmedorStyle)generator.get_Style(i);
+                Assert.Equal(i == 0 ? "Basic" : "Slideshow", style.LocalName);
+                // ImageListItem loads IconPath as a picture; OnSelectedStyleChanged needs its folder.
+                Assert.True(System.IO.File.Exists(style.IconPath));
+            }
+            LBEnumLib.LBNormalObjectEnum themes = (LBEnumLib.LBNormalObjectEnum)generator.Themes;
+            Assert.Equal(1, themes.GetCount());
+            Assert.True(System.IO.File.Exists(((VeltaDex.MVTheme)themes.GetAt(0)).SampleImage));
+        }
+
+        [Fact]
+        public void MoreStylesGivesAnAddressThatExists()
+        {
+            Uri url = new Uri(((VeltaDex.ITalmedorGenerator)StartInOutputFolder()).GetStyleUpgradeURL());
+
+            Assert.True(url.IsFile);
+            Assert.True(Directory.Exists(url.LocalPath));
+        }
+
         [Fact]
         public void UpgradeChecksStayInForceWithoutTheUpgrade()
         {
