@@ -1,13 +1,17 @@
 // Stand-in for the sharing service's REST API 1.0 (the server 024 OviShareNet talks to): a local HTTP server
 // on 127.0.0.1 that checks each request's MD5 signature and answers login, contributable channels, channel
-// creation and media upload from the accounts, channels and media it holds.
+// creation, media upload, the user's media list and media details from the accounts, channels and media it
+// holds; it serves each picture (unsigned, as the client fetches it) in full and as a thumbnail.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Net;
 using LocalHttpServer;
 using System.Security.Cryptography;
+using System.Linq;
 using System.Text;
 using System.Web;
 using System.Xml.Linq;
@@ -22,6 +26,7 @@ namespace OviShareServer
 
     public sealed class OviShareServer : IDisposable
     {
+        private const int ThumbnailSide = 120; // long side in pixels of a thumbnail
         private readonly string apiKey, secret;
         private readonly HttpListener listener = new HttpListener();
         private readonly Dictionary<string, string> passwords = new Dictionary<string, string>();
@@ -52,19 +57,55 @@ namespace OviShareServer
 
         private void Serve(HttpListenerContext context)
         {
-            string reply;
+            string reply = null;
             int status = 200;
-            lock (this) reply = Handle(context.Request, ref status);
-            byte[] body = Encoding.UTF8.GetBytes(reply ?? "");
+            byte[] body;
+            lock (this) body = Picture(context.Request, ref status);
+            if (body == null)
+            {
+                lock (this) reply = Handle(context.Request, ref status);
+                body = Encoding.UTF8.GetBytes(reply ?? "");
+            }
             context.Response.StatusCode = status;
-            context.Response.ContentType = "text/xml; charset=utf-8";
+            context.Response.ContentType = reply == null ? "image/jpeg" : "text/xml; charset=utf-8";
             context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
         }
 
+        private string PathOf(HttpListenerRequest request)
+        {
+            return request.Url.AbsolutePath.Substring(new Uri(BaseUrl).AbsolutePath.Length);
+        }
+
+        // GET images/{size}/{media}: the picture at that size (a thumbnail fits in ThumbnailSide, any other size is
+        // the picture as uploaded); null for any other request.
+        private byte[] Picture(HttpListenerRequest request, ref int status)
+        {
+            string[] parts = PathOf(request).Split('/');
+            if (request.HttpMethod != "GET" || parts.Length != 3 || parts[0] != "images") return null;
+            UploadedMedia media = Media.Find(m => m.MediaName == parts[2]);
+            if (media == null)
+            {
+                status = 404;
+                return new byte[0];
+            }
+            if (parts[1] != "thumbnail") return media.Data;
+            using (Image image = Image.FromStream(new MemoryStream(media.Data)))
+            {
+                double scale = Math.Min(1.0, (double)ThumbnailSide / Math.Max(image.Width, image.Height));
+                if (scale == 1.0) return media.Data;
+                using (Bitmap thumbnail = new Bitmap(image, Math.Max(1, (int)(image.Width * scale)), Math.Max(1, (int)(image.Height * scale))))
+                using (MemoryStream jpeg = new MemoryStream())
+                {
+                    thumbnail.Save(jpeg, ImageFormat.Jpeg);
+                    return jpeg.ToArray();
+                }
+            }
+        }
+
         private string Handle(HttpListenerRequest request, ref int status)
         {
-            string path = request.Url.AbsolutePath.Substring(new Uri(BaseUrl).AbsolutePath.Length);
+            string path = PathOf(request);
             byte[] body;
             using (var m = new MemoryStream()) { request.InputStream.CopyTo(m); body = m.ToArray(); }
 
@@ -114,6 +155,19 @@ namespace OviShareServer
             {
                 return new XElement("channels", channels.FindAll(c => channelOwners[c] == parts[1])).ToString();
             }
+            // GET members/{user}/media: one page of the user's media
+            if (method == "GET" && parts.Length == 3 && parts[0] == "members" && parts[2] == "media")
+            {
+                int count = int.Parse(fields["count"]), page = int.Parse(fields["page"]);
+                return new XElement("mediaList", Media.FindAll(m => m.Owner == parts[1]).Skip((page - 1) * count).Take(count)
+                    .Select(m => MediaElement(m, fields["size"]))).ToString();
+            }
+            // GET media/{media}
+            if (method == "GET" && parts.Length == 2 && parts[0] == "media")
+            {
+                UploadedMedia media = Media.Find(m => m.MediaName == parts[1]);
+                return media == null ? Error(105, "MediaNotFound", "No media " + parts[1]) : MediaElement(media, "large").ToString();
+            }
             // PUT channels/{user}.public_{name} or .private_{name}
             if (method == "PUT" && parts.Length == 2 && parts[0] == "channels" && parts[1].StartsWith(user + "."))
             {
@@ -142,11 +196,16 @@ namespace OviShareServer
                 file.Owner = user;
                 file.Title = fields["title"];
                 Media.Add(file);
-                return new XElement("media", new XElement("mediaName", file.MediaName), new XElement("mediaTitle", file.Title),
-                    new XElement("channelName", file.ChannelName)).ToString();
+                return MediaElement(file, "large").ToString();
             }
             status = 404;
             return Error(404, "NotFound", method + " " + path);
+        }
+
+        private XElement MediaElement(UploadedMedia media, string size)
+        {
+            return new XElement("media", new XElement("mediaName", media.MediaName), new XElement("mediaTitle", media.Title),
+                new XElement("channelName", media.ChannelName), new XElement("imageMediaUrl", BaseUrl + "images/" + size + "/" + media.MediaName));
         }
 
         private XElement FindChannel(string channelName)

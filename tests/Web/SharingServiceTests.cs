@@ -1,41 +1,99 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using Microsoft.Win32;
 using Nokia.NokiaPhotos.Controllers;
 using Xunit;
 
 namespace NokiaPhotos.Tests.Web
 {
     /// <summary>
-    /// A sharing-service account of the photo program (NPOviAccount) lists its channels from the
-    /// service address stored with the account, against the local sharing service.
+    /// The sharing service against the local stand-in, reached through the program's registry setting
+    /// OviShareUrlOverride: a new account of the photo program (NPOviAccount) and 021's transfer plug-in run
+    /// by the host example (stubs/MOviShareTransferHost).
     /// </summary>
     public class SharingServiceTests : IDisposable
     {
+        private const string PhotosKey = @"Software\Nokia\NokiaPhotos";
         private readonly global::OviShareServer.OviShareServer _server =
             new global::OviShareServer.OviShareServer(NPOviController.OVI_SHARE_API_KEY, NPOviController.OVI_SHARE_SECRET_KEY);
 
         public SharingServiceTests()
         {
             _server.AddAccount("alice", "pw");
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(PhotosKey))
+                key.SetValue("OviShareUrlOverride", _server.BaseUrl);
         }
 
         public void Dispose()
         {
             _server.Dispose();
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(PhotosKey, true))
+                key.DeleteValue("OviShareUrlOverride", false);
         }
 
+        /// <summary>
+        /// NPOviController.AddAccount and NPOviAccount.AddChannel end by refreshing the organise page
+        /// (NPUIGlobals, WPF, which does not load under Mono): this runs their steps before that refresh.
+        /// </summary>
         [Fact]
-        public void AccountListsTheChannelsItCanContributeTo()
+        public void NewAccountLogsInCreatesAndListsChannelsAtTheSetAddress()
         {
-            var owner = new global::Nokia.PCFramework.OviShareNet.OviShareNet();
-            owner.Initialize(NPOviController.OVI_SHARE_API_KEY, NPOviController.OVI_SHARE_SECRET_KEY, _server.BaseUrl, 10000);
-            Assert.True(owner.LogIn("alice", "pw"));
-            owner.CreateChannel("holiday", false);
-            owner.CreateChannel("family", true);
+            NPOviAccount account = new NPOviAccount("alice", "pw", 0);
+            Assert.True(account.LogIn());
+            account.LogOut();
 
-            NPOviAccount account = new NPOviAccount("alice", "pw", 0) { ServiceUrl = _server.BaseUrl };
+            var client = NPOviController.CreateOviShare(account.ServiceUrl);
+            client.LogIn("alice", "pw");
+            Assert.True(client.CreateChannel("holiday", false));
+            client.SignOut();
             account.LoadChannels();
 
-            Assert.Equal(new[] { "holiday", "family" }, account.GetChannels().ConvertAll(c => c.Name));
+            Assert.Equal(new[] { "holiday" }, account.GetChannels().ConvertAll(c => c.Name));
+        }
+
+        /// <summary>
+        /// 021's Fetch saves the picture it receives re-encoded as JPEG; a picture of flat areas comes out of
+        /// that re-encoding unchanged, so the fetched bytes are the sent ones.
+        /// </summary>
+        [Fact]
+        public void TransferHostExampleSendsListsAndFetchesBackAPicture()
+        {
+            string picture = Path.Combine(Path.GetTempPath(), "beach-" + Guid.NewGuid().ToString("N") + ".jpg");
+            using (Bitmap bitmap = new Bitmap(64, 48))
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    g.Clear(Color.SteelBlue);
+                    g.FillRectangle(Brushes.Khaki, 0, 32, 64, 16);
+                }
+                bitmap.Save(picture, ImageFormat.Jpeg);
+            }
+            var owner = NPOviController.CreateOviShare(_server.BaseUrl);
+            owner.LogIn("alice", "pw");
+            owner.CreateChannel("holiday", false);
+            TextWriter stdout = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                MOviShareTransferHost.Program.Main(new[] { _server.BaseUrl, "alice", "pw", "holiday", picture });
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+            }
+
+            string[] lines = output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            var stored = Assert.Single(_server.Media);
+            Assert.Equal("alice.public_holiday", stored.ChannelName);
+            Assert.Equal(File.ReadAllBytes(picture), stored.Data);
+            Assert.Contains("listed image/jpeg " + stored.MediaName + " " + Path.GetFileNameWithoutExtension(picture), lines);
+            Assert.StartsWith("fetched ", lines[lines.Length - 1]);
+            byte[] fetched = File.ReadAllBytes(lines[lines.Length - 1].Substring(8));
+            File.Delete(picture);
+            Assert.Equal(stored.Data, fetched);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Microsoft.Win32;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.PCFramework.OviShareNet;
 
@@ -26,7 +27,7 @@ namespace Nokia.NokiaPhotos.Controllers
         private string _userName = "";
         private string _password = "";
         private int _imageSize;
-        private string _serviceUrl = NPOviController.OVI_SHARE_URI;
+        private string _serviceUrl = NPOviController.DefaultServiceUrl;
         private List<NPOviChannel> _channels = new List<NPOviChannel>();
 
         public NPOviAccount()
@@ -153,6 +154,24 @@ namespace Nokia.NokiaPhotos.Controllers
         internal const string OVI_SHARE_SECRET_KEY = "YOUR_OVI_SHARE_SECRET_KEY";
         internal const string OVI_SHARE_URI = "http://share.qa.ovi.com/api/rest/1.0/";
         private const int SERVER_RESPONSE_TIMEOUT = 100000000;
+        // Registry value (under HKCU\Software\Nokia\NokiaPhotos) overriding the address above
+        private const string OVI_SHARE_URI_OVERRIDE = "OviShareUrlOverride";
+
+        /// <summary>
+        /// The address of new accounts and of the registration client: the program's registry key may name
+        /// another one (for example a local server)
+        /// </summary>
+        internal static string DefaultServiceUrl
+        {
+            get
+            {
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\Nokia\\NokiaPhotos"))
+                {
+                    string szOverride = key != null ? key.GetValue(OVI_SHARE_URI_OVERRIDE) as string : null;
+                    return String.IsNullOrEmpty(szOverride) ? OVI_SHARE_URI : szOverride;
+                }
+            }
+        }
 
         /// <summary>
         /// Creates a sharing-service client for the given service address; every call needs Initialize first
@@ -188,7 +207,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 if (_oviShare == null)
                 {
                     // Registration and captcha go to the address of the first stored account, if any
-                    _oviShare = CreateOviShare(_accounts.Count > 0 ? _accounts[0].ServiceUrl : OVI_SHARE_URI);
+                    _oviShare = CreateOviShare(_accounts.Count > 0 ? _accounts[0].ServiceUrl : DefaultServiceUrl);
                 }
                 return _oviShare;
             }
