@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -7,6 +8,8 @@ using LBContentTypeLib;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.ContentTypes;
+using Nokia.NokiaPhotos.Controllers;
+using Nokia.NokiaPhotos.Converters;
 using Nokia.NokiaPhotos.Dialogs;
 using Nokia.NokiaPhotos.Menus;
 using Nokia.NokiaPhotos.NPResources;
@@ -223,6 +226,17 @@ namespace Nokia.NokiaPhotos
             EditButton.IsEnabled = _contentType is NPCTImage || _contentType is NPCTNote;
             PrevButton.IsEnabled = _provider != null && _provider.HasPreviousItem();
             NextButton.IsEnabled = _provider != null && _provider.HasNextItem();
+
+            // The slider zooms the shown item: 0..100 (DetailViewZoomValueConverter: 1x..5x), each item starts unzoomed.
+            NPUIGlobals.ZoomSliderController.RegisterClient(this, 0, 100, 10, 1, 1, 0, ZoomSliderHandler);
+            NPUIGlobals.ZoomSliderController.Activate(this);
+        }
+
+        private void ZoomSliderHandler(object sender, ZoomSliderEventArgs e)
+        {
+            ILBCTZoom zoom = _contentType as ILBCTZoom;
+            if (zoom != null)
+                zoom.ZoomFactor = (double)new DetailViewZoomValueConverter().Convert(e.Current, typeof(double), null, CultureInfo.InvariantCulture);
         }
 
         private void UnloadContent()

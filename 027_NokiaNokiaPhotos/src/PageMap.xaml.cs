@@ -341,8 +341,8 @@ namespace Nokia.NokiaPhotos
 
 			NPUIGlobals.MainWindow.EnableButtons();
 
-			// register client for zoom slider events
-			NPUIGlobals.ZoomSliderController.Activate(this);
+			// register client for zoom slider events; an open detail view keeps the slider
+			NPUIGlobals.ZoomSliderController.Activate((GetActiveSubView() as Page) ?? this);
 
 			// update sel state (is not automatically updated as it is done in other views at as different point of time)
 			NPUIGlobals.SelectionChanged();
@@ -3784,7 +3784,7 @@ namespace Nokia.NokiaPhotos
 		}
 
 		/// <summary>
-		/// Merges by Guid. A loaded place is added when it is unknown or newer by LastModifiedTime.
+		/// Merges by Guid. A loaded place is added when it is unknown, and replaces the present one when newer by LastModifiedTime.
 		/// The additions are posted to the dispatcher so that the bound collection changes on the
 		/// UI thread.
 		/// </summary>
@@ -3799,7 +3799,7 @@ namespace Nokia.NokiaPhotos
 				if (!currentPlaces.ContainsKey(loadedPlace.Guid) || loadedPlace.LastModifiedTime > currentPlaces[loadedPlace.Guid].LastModifiedTime)
 				{
 					toAddPlaces.Add(loadedPlace);
-					currentPlaces.Add(loadedPlace.Guid, loadedPlace);
+					currentPlaces[loadedPlace.Guid] = loadedPlace;
 				}
 			}
 
@@ -3809,7 +3809,12 @@ namespace Nokia.NokiaPhotos
 				{
 					foreach (MapVisitedPlace placeToAdd in toAddPlaces)
 					{
-						Places.Add(placeToAdd);
+						// A newer copy replaces the place with its Guid.
+						int index = Places.IndexOf(Places.FirstOrDefault(p => p.Guid == placeToAdd.Guid));
+						if (index >= 0)
+							Places[index] = placeToAdd;
+						else
+							Places.Add(placeToAdd);
 					}
 				}
 				catch (Exception ex)
@@ -4389,6 +4394,7 @@ namespace Nokia.NokiaPhotos
 			NPUIGlobals.LayoutController.ShowMainView();
 			DetailViewFrame.Visibility = Visibility.Hidden;
 			currentSubView = ENPViewType.None;
+			NPUIGlobals.ZoomSliderController.Activate(this);
 			PhotosList.Visibility = Visibility.Visible;
 			if (reopenStackViewer)
 			{

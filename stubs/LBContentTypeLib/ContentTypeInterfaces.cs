@@ -35,6 +35,7 @@ namespace LBContentTypeLib
 
     public interface ILBCTZoom
     {
+        double ZoomFactor { get; set; }
     }
 
     public enum ENPRotationTypes

@@ -1,6 +1,6 @@
 // Stand-in for the native C++ map engine ngeo: map model, colour scheme, location records and the
-// finder (geocoding). The stand-in holds no map data: a search ends with no results and nothing is
-// downloaded. State that cannot live in an unmanaged struct sits in a managed table keyed by a
+// finder (geocoding). The stand-in holds no map data and downloads nothing; the finder searches a
+// small place list (Places.cs). State that cannot live in an unmanaged struct sits in a managed table keyed by a
 // handle field.
 using System.Collections.Generic;
 
@@ -168,8 +168,9 @@ namespace ngeo
         public void Dispose() { reset(); }
     }
 
-    /// <summary>One forward and one reverse search at a time; a poll ends the search. The stand-in
-    /// has no map data to search, so every search ends with no results.</summary>
+    /// <summary>One forward and one reverse search at a time; a poll ends the search. A forward
+    /// search finds the places whose name starts with the search string (an advanced search: the
+    /// city); a reverse search names the nearest place.</summary>
     public struct Finder
     {
         public unsafe FinderListener* m_geocoding;
@@ -183,19 +184,23 @@ namespace ngeo
 
         public unsafe int begin_geocoding(LocationInfo* location, FinderListener* listener)
         {
-            listener->reset();
-            m_geocoding = listener;
-            return 0;
+            return begin_geocoding(location, null, listener);
         }
 
+        /// <summary>With a hint, the places nearest it come first.</summary>
         public unsafe int begin_geocoding(LocationInfo* location, GeoCoordinates* location_hint, FinderListener* listener)
         {
-            return begin_geocoding(location, listener);
+            listener->reset();
+            LocationInfo.Field field = location->has(LocationInfo.Field.SEARCH_STRING) ? LocationInfo.Field.SEARCH_STRING : LocationInfo.Field.ADDR_CITY_NAME;
+            Places.report(listener, Places.starting_with(System.Text.Encoding.Unicode.GetString(location->get(field)), location_hint));
+            m_geocoding = listener;
+            return 0;
         }
 
         public unsafe int begin_reverse_geocoding(GeoCoordinates* position, FinderListener* listener)
         {
             listener->reset();
+            Places.report(listener, Places.nearest(position));
             m_reverse_geocoding = listener;
             return 0;
         }

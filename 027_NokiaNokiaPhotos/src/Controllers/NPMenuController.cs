@@ -257,7 +257,7 @@ namespace Nokia.NokiaPhotos.Controllers
             if (command == MainWindow.ViewItemsByCaptureTimeCommand || command == MainWindow.ViewItemsByImportTimeCommand
                 || command == MainWindow.ViewItemsByDescriptionCommand || command == MainWindow.ViewItemsSortAscendingCommand
                 || command == MainWindow.ViewItemsSortDescendingCommand)
-                return view == ENPViewType.OrganizeView;
+                return view == ENPViewType.OrganizeView || view == ENPViewType.TimelineView;
             if (command == MainWindow.SaveLocationCommand)
                 return view == ENPViewType.MapView;
             if (IsSelectionCommand(command))
