@@ -227,7 +227,8 @@ namespace Nokia.NokiaPhotos
             PrevButton.IsEnabled = _provider != null && _provider.HasPreviousItem();
             NextButton.IsEnabled = _provider != null && _provider.HasNextItem();
 
-            // The slider zooms the shown item: 0..100 (DetailViewZoomValueConverter: 1x..5x), each item starts unzoomed.
+            // The zoom slider zooms the shown item, 0..100 (DetailViewZoomValueConverter: 1x..5x);
+            // each item starts unzoomed.
             NPUIGlobals.ZoomSliderController.RegisterClient(this, 0, 100, 10, 1, 1, 0, ZoomSliderHandler);
             NPUIGlobals.ZoomSliderController.Activate(this);
         }

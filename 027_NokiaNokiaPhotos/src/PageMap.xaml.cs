@@ -3784,9 +3784,9 @@ namespace Nokia.NokiaPhotos
 		}
 
 		/// <summary>
-		/// Merges by Guid. A loaded place is added when it is unknown, and replaces the present one when newer by LastModifiedTime.
-		/// The additions are posted to the dispatcher so that the bound collection changes on the
-		/// UI thread.
+		/// Merges by Guid. A loaded place is added when it is unknown, and replaces the present one
+		/// when newer by LastModifiedTime. The additions are posted to the dispatcher so that the
+		/// bound collection changes on the UI thread.
 		/// </summary>
 		public void LoadPlaces(string strPlacesFile)
 		{

@@ -1,7 +1,7 @@
 // Stand-in for the native C++ map engine ngeo: map model, colour scheme, location records and the
 // finder (geocoding). The stand-in holds no map data and downloads nothing; the finder searches a
-// small place list (Places.cs). State that cannot live in an unmanaged struct sits in a managed table keyed by a
-// handle field.
+// small place list (Places.cs). State that cannot live in an unmanaged struct sits in a managed
+// table keyed by a handle field.
 using System.Collections.Generic;
 
 namespace ngeo
