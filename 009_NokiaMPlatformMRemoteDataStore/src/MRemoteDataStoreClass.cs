@@ -366,7 +366,10 @@ namespace Nokia.MPlatform.MRemoteDataStore
 					IMItem item = o as IMItem;
 					if (item == null)
 						continue;
+					// A phone's file is known by its StoragePath (transfer#item), a store item by GUID or URI.
+					string storagePath = item.Properties[MTransferConstants.TRANSFER_ITEM_PROPERTY_STORAGEPATH, MTransferConstants.TRANSFER_ITEM_NS] as string;
 					IMEnum known = item.GUID != null ? _ds.Get("Item*", "Item.GUID = \"" + MDataStoreEngine.DataStoreEngine.QueryStringEscape(item.GUID) + "\"", null)
+						: storagePath != null ? _ds.Get("Item*", "Item.StoragePath = \"" + MDataStoreEngine.DataStoreEngine.QueryStringEscape(storagePath) + "\"", null)
 						: _ds.Get("Item*", "Item.URI = \"" + MDataStoreEngine.DataStoreEngine.QueryStringEscape(Convert.ToString(item.Properties["URI", MDataStoreEngine.DataStoreEngine.MdeNs])) + "\"", null);
 					if (known.Count > 0)
 					{
@@ -413,9 +416,10 @@ namespace Nokia.MPlatform.MRemoteDataStore
 				IMItem item = o as IMItem;
 				if (item == null)
 					continue;
-				bool onPhone = item.GUID != null && _ds.GetCount("Item", "Item.GUID = \"" + MDataStoreEngine.DataStoreEngine.QueryStringEscape(item.GUID) + "\"") > 0;
-				if (onPhone == (eTarget == (int)EMCreateItemSubsetTarget.EMCreateItemSubsetTarget_Remote))
-					subset.Add(item);
+				MEnum stored = item.GUID == null ? new MEnumClass() : _ds.Get("Item*", "Item.GUID = \"" + MDataStoreEngine.DataStoreEngine.QueryStringEscape(item.GUID) + "\"", null);
+				// The phone's items are handed back as the phone store holds them.
+				if ((stored.Count > 0) == (eTarget == (int)EMCreateItemSubsetTarget.EMCreateItemSubsetTarget_Remote))
+					subset.Add(stored.Count > 0 ? stored[0] : item);
 			}
 			return subset;
 		}
@@ -440,7 +444,8 @@ namespace Nokia.MPlatform.MRemoteDataStore
 			if (_pcStore == null)
 				throw new InvalidOperationException("The remote data store was initialized without a PC data store.");
 			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateStarted);
-			_pcStore.Add(Copy(pItems), 0);
+			// The files come through the transfer; the PC store reads them and keeps them in its folders.
+			_pcStore.Add(Copy(_transfer != null ? _transfer.Fetch(pItems, Type.Missing) : pItems), EMDataStoreAddFlags.EMDataStoreAddFlags_MoveFiles);
 			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateFinished);
 		}
 		/// <summary>

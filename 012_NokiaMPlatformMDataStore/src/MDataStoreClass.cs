@@ -93,7 +93,8 @@ namespace Nokia.MPlatform.MDataStore
         [return: MarshalAs(UnmanagedType.IDispatch)]
         public virtual object Add([In, MarshalAs(UnmanagedType.IDispatch)] object piItemOrEnum, [In, Optional, MarshalAs(UnmanagedType.Struct)] object dwFlags)
         {
-            return CheckedEngine.Add(piItemOrEnum);
+            int flags = IsMissing(dwFlags) ? 0 : Convert.ToInt32(dwFlags);
+            return CheckedEngine.Add(piItemOrEnum, (flags & (int)EMDataStoreAddFlags.EMDataStoreAddFlags_MoveFiles) != 0, (flags & (int)EMDataStoreAddFlags.EMDataStoreAddFlags_CopyFiles) != 0);
         }
         [DispId(3)]
         public virtual void Delete([In, MarshalAs(UnmanagedType.IDispatch)] object piItemOrEnum)

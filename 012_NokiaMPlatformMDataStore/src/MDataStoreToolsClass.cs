@@ -77,16 +77,7 @@ namespace Nokia.MPlatform.MDataStore
         [DispId(7)]
         public virtual MItem ReadFileMetadata([In, MarshalAs(UnmanagedType.BStr)] string strFilePath, [In, Optional, MarshalAs(UnmanagedType.Struct)] object vFlags)
         {
-            System.IO.FileInfo fi = new System.IO.FileInfo(strFilePath);
-            MItemClass item = new MItemClass();
-            item.SchemaType = "File";
-            item.Properties["URI", MDataStoreEngine.DataStoreEngine.MdeNs] = fi.FullName;
-            item.Properties["Title", MDataStoreEngine.DataStoreEngine.MdeNs] = fi.Name;
-            item.Properties["Size", MDataStoreEngine.DataStoreEngine.MdeNs] = fi.Length;
-            item.Properties["CreationDate", MDataStoreEngine.DataStoreEngine.MdeNs] = fi.CreationTime;
-            item.Properties["LastModifiedDate", MDataStoreEngine.DataStoreEngine.MdeNs] = fi.LastWriteTime;
-            item.Properties["FolderPath", MDataStoreEngine.DataStoreEngine.DatastoreNs] = fi.DirectoryName;
-            return item;
+            return MDataStoreEngine.FileMetadata.Read(strFilePath);
         }
         /// <summary>
         /// No DispId, so this call is not available through late binding.

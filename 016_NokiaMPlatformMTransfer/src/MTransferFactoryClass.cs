@@ -9,7 +9,7 @@ namespace Nokia.MPlatform.MTransfer
     /// A plain class (no COM here). GetTransfers asks every registered transfer enumerator
     /// (Software\Nokia\MPlatform\Transfers\{CLSID}, with the class found as regasm records it
     /// under Software\Classes\CLSID\{CLSID}\InprocServer32) for its transfers.
-    /// Events are raised through IMEventListener_Event.
+    /// Events are raised through IMEventListener_Event, among them the enumerators' device events.
     /// </summary>
     [Guid("65DE03EA-179B-4C38-8601-D46F23A99AB0"), TypeLibType(TypeLibTypeFlags.FCanCreate), ClassInterface(ClassInterfaceType.None), ComSourceInterfaces("Nokia.MPlatform.MEvent.IMEventListener, Nokia.MPlatform.MEvent, Version=2.4.200.0, Culture=neutral, PublicKeyToken=d59a78cea23b0d7e\0\0")]
     public class MTransferFactoryClass : IMTransferFactory, MTransferFactory, IMEventListener_Event
@@ -17,6 +17,7 @@ namespace Nokia.MPlatform.MTransfer
         private const string TransfersKey = "Software\\Nokia\\MPlatform\\Transfers";
 
         private bool _cancelled;
+        private readonly System.Collections.Generic.Dictionary<string, object> _enumerators = new System.Collections.Generic.Dictionary<string, object>();
 
         public event IMEventListener_OnEventEventHandler OnEvent;
 
@@ -47,13 +48,30 @@ namespace Nokia.MPlatform.MTransfer
                     {
                         if (_cancelled)
                             return result;
-                        IMTransferEnum transferEnum = CreateRegistered(clsid) as IMTransferEnum;
+                        IMTransferEnum transferEnum = Enumerator(clsid) as IMTransferEnum;
                         if (transferEnum != null)
                             result.AddAll(transferEnum.GetTransfers(piConfig));
                     }
                 }
             }
             return result;
+        }
+
+        /// <summary>
+        /// One enumerator per registered class; the device arrival and removal events an
+        /// enumerator raises (TRANSFER_EVENT_PROPERTY_DEVICE) reach this factory's listeners.
+        /// </summary>
+        private object Enumerator(string clsid)
+        {
+            object created;
+            if (!_enumerators.TryGetValue(clsid, out created))
+            {
+                _enumerators[clsid] = created = CreateRegistered(clsid);
+                IMEventListener_Event events = created as IMEventListener_Event;
+                if (events != null)
+                    events.OnEvent += e => { IMEventListener_OnEventEventHandler h = OnEvent; if (h != null) h(e); };
+            }
+            return created;
         }
 
         private static object CreateRegistered(string clsid)

@@ -3,7 +3,9 @@
 // One engine per store folder: items live in memory and are persisted in the SQLite file
 // <folder>\DataBase\MDataStore.db3 (table MDSItem holds each item as XML; each schema type also
 // gets a plain table, e.g. Link and SearchKeyword, whose columns are the item's properties, for
-// readers that run raw SQL on the file). Listeners get add, update and delete events.
+// readers that run raw SQL on the file). Listeners get add, update and delete events. A commit by
+// another connection to the file (another process) is noticed before each read and write, and the
+// items are read again.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -40,6 +42,7 @@ namespace MDataStoreEngine
         private readonly Dictionary<string, string> _storagePaths = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private SqliteConnection _db;
         private SqliteTransaction _tx;
+        private long _dataVersion;
         private string[] _noStoreNamespaces = new string[0];
 
         public string StorePath { get; private set; }
@@ -112,6 +115,8 @@ namespace MDataStoreEngine
         {
             _items.Clear();
             _list.Clear();
+            _tables.Clear();
+            _dataVersion = DataVersion();
             using (SqliteCommand cmd = new SqliteCommand("SELECT Xml FROM MDSItem ORDER BY rowid", _db))
             using (SqliteDataReader r = cmd.ExecuteReader())
             {
@@ -123,6 +128,20 @@ namespace MDataStoreEngine
                     _list.Add(item);
                 }
             }
+        }
+
+        /// <summary>Changes when another connection to the file (another process) commits.</summary>
+        private long DataVersion()
+        {
+            using (SqliteCommand cmd = new SqliteCommand("PRAGMA data_version", _db, _tx))
+                return Convert.ToInt64(cmd.ExecuteScalar(), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Reads the items again when another connection has committed since they were read.</summary>
+        private void ReloadIfChanged()
+        {
+            if (_tx == null && DataVersion() != _dataVersion)
+                Load();
         }
 
         public static string NewGuid() { return Guid.NewGuid().ToString("B"); }
@@ -182,12 +201,19 @@ namespace MDataStoreEngine
 
         // ----------------------------------------------------------------- writes
 
-        /// <summary>Adds an item or every item of an enum; an item without GUID gets one in place.</summary>
-        public object Add(object itemOrEnum)
+        /// <summary>
+        /// Adds an item or every item of an enum (an item without GUID gets one in place) and
+        /// returns the stored items, an item for an item and an enum for an enum. An item of a local
+        /// file gets what the file tells (FileMetadata) where it has no value; with moveFiles or
+        /// copyFiles the file is first moved or copied into the storage folder of its MIME type.
+        /// </summary>
+        public object Add(object itemOrEnum, bool moveFiles = false, bool copyFiles = false)
         {
             List<IMItem> events = new List<IMItem>();
+            MEnumClass added = new MEnumClass();
             lock (_lock)
             {
+                ReloadIfChanged();
                 foreach (IMItem item in ItemsOf(itemOrEnum))
                 {
                     if (string.IsNullOrEmpty(item.GUID))
@@ -201,11 +227,39 @@ namespace MDataStoreEngine
                         if (v != null && !IsNoStore(p.Namespace))
                             stored.Properties[p.Name, p.Namespace] = v;
                     }
+                    string file = stored.Properties["URI", MdeNs] as string;
+                    if (file != null && Path.IsPathRooted(file) && File.Exists(file))
+                    {
+                        string folder = moveFiles || copyFiles ? GetItemStoragePath(stored.Properties["ItemType", MdeNs] as string ?? FileMetadata.MimeOf(file)) : null;
+                        if (!string.IsNullOrEmpty(folder) && !string.Equals(Path.GetDirectoryName(Path.GetFullPath(file)), Path.GetFullPath(folder)))
+                        {
+                            Directory.CreateDirectory(folder);
+                            string target = Path.Combine(folder, Path.GetFileName(file));
+                            for (int n = 2; File.Exists(target); n++)
+                                target = Path.Combine(folder, Path.GetFileNameWithoutExtension(file) + " (" + n + ")" + Path.GetExtension(file));
+                            if (moveFiles)
+                                File.Move(file, target);
+                            else
+                                File.Copy(file, target);
+                            stored.Properties["URI", MdeNs] = file = target;
+                        }
+                        MItemClass read = FileMetadata.Read(file);
+                        if (stored.SchemaType == null)
+                            stored.SchemaType = read.SchemaType;
+                        foreach (IMProperty p in read.Properties)
+                        {
+                            if (!stored.Properties.KeyExists(p.Name, p.Namespace))
+                                stored.Properties[p.Name, p.Namespace] = Normalise(p.Value);
+                        }
+                    }
                     DateTime now = DateTime.Now;
                     if (!stored.Properties.KeyExists("LastModifiedDate", MdeNs))
                         stored.Properties["LastModifiedDate", MdeNs] = now;
                     if (stored.SchemaType != "Link" && !stored.Properties.KeyExists("ImportDate", DatastoreNs))
                         stored.Properties["ImportDate", DatastoreNs] = now;
+                    // An item of a content type without a file of its own (a text note) is dated when added.
+                    if (stored.Properties.KeyExists("ItemType", MdeNs) && !stored.Properties.KeyExists("CreationDate", MdeNs))
+                        stored.Properties["CreationDate", MdeNs] = now;
                     // An item of a local file tells whether the file is there (File.FileMissing).
                     string uri = stored.Properties["URI", MdeNs] as string;
                     if (uri != null && Path.IsPathRooted(uri) && !stored.Properties.KeyExists("FileMissing", DatastoreNs))
@@ -217,10 +271,11 @@ namespace MDataStoreEngine
                     _list.Add(stored);
                     Persist(stored, old);
                     events.Add(MakeEvent(EventItemAdded, stored.Clone()));
+                    added.Add(stored.Clone(), Type.Missing);
                 }
             }
             Raise(events);
-            return itemOrEnum;
+            return itemOrEnum is IMItem ? added[0] : added;
         }
 
         /// <summary>Merges the properties of each given item into the stored item with its GUID.</summary>
@@ -229,6 +284,7 @@ namespace MDataStoreEngine
             List<IMItem> events = new List<IMItem>();
             lock (_lock)
             {
+                ReloadIfChanged();
                 foreach (IMItem item in ItemsOf(itemOrEnum))
                 {
                     MItemClass stored;
@@ -275,6 +331,7 @@ namespace MDataStoreEngine
             List<IMItem> events = new List<IMItem>();
             lock (_lock)
             {
+                ReloadIfChanged();
                 List<string> guids = new List<string>();
                 foreach (IMItem item in ItemsOf(itemOrEnum))
                     guids.Add(item.GUID);
@@ -314,7 +371,10 @@ namespace MDataStoreEngine
         {
             Query q = Query.Parse(fields, AsText(where), AsText(order));
             lock (_lock)
+            {
+                ReloadIfChanged();
                 return q.Run(_list, _items);
+            }
         }
 
         public int GetCount(string fields, object where)

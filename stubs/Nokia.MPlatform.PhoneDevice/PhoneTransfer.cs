@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using MDataStoreEngine;
 using Nokia.MPlatform.MItems;
 using Nokia.MPlatform.MTransfer;
 
@@ -16,13 +17,6 @@ namespace Nokia.MPlatform.PhoneDevice
         private const string ItemNs = MTransferConstants.TRANSFER_ITEM_NS;
         private const string EventNs = MTransferConstants.TRANSFER_EVENT_NS;
         private const string MdeNs = "http://sw.nokia.com/MdE";
-
-        private static readonly Dictionary<string, string> MimeTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
-        {
-            { ".jpg", "image/jpeg" }, { ".jpeg", "image/jpeg" }, { ".png", "image/png" }, { ".gif", "image/gif" },
-            { ".bmp", "image/bmp" }, { ".mp4", "video/mp4" }, { ".3gp", "video/3gpp" }, { ".avi", "video/avi" },
-            { ".mp3", "audio/mpeg" }, { ".aac", "audio/aac" }, { ".txt", "text/plain" },
-        };
 
         private readonly string _folder;
         private readonly MItem _config;
@@ -41,7 +35,7 @@ namespace Nokia.MPlatform.PhoneDevice
             if (!_config.Properties.KeyExists(MTransferConstants.TRANSFER_CONFIG_PROPERTY_NAME, CfgNs))
                 _config.Properties[MTransferConstants.TRANSFER_CONFIG_PROPERTY_NAME, CfgNs] = Path.GetFileName(_folder);
             if (!_config.Properties.KeyExists(MTransferConstants.TRANSFER_CONFIG_PROPERTY_ACCEPTEDTYPES, CfgNs))
-                _config.Properties[MTransferConstants.TRANSFER_CONFIG_PROPERTY_ACCEPTEDTYPES, CfgNs] = new List<string>(MimeTypes.Values).ToArray();
+                _config.Properties[MTransferConstants.TRANSFER_CONFIG_PROPERTY_ACCEPTEDTYPES, CfgNs] = new List<string>(FileMetadata.MimeTypes.Values).ToArray();
             Refresh(null);
         }
 
@@ -87,7 +81,7 @@ namespace Nokia.MPlatform.PhoneDevice
             {
                 foreach (string file in Directory.GetFiles(dir, "*", option))
                 {
-                    string mime = MimeOf(file);
+                    string mime = FileMetadata.MimeOf(file);
                     if (filter.Count > 0 && !filter.Contains(mime))
                         continue;
                     MItem item = new MItemClass();
@@ -174,12 +168,6 @@ namespace Nokia.MPlatform.PhoneDevice
 
         public void SetItemStatus(MEnum pItems, object nStatusArray)
         {
-        }
-
-        public static string MimeOf(string file)
-        {
-            string mime;
-            return MimeTypes.TryGetValue(Path.GetExtension(file), out mime) ? mime : "application/octet-stream";
         }
 
         private static string SchemaOf(string mime)

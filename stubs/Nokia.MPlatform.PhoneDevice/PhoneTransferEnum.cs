@@ -3,7 +3,8 @@
 // configuration item (transfer#config SerialNumber, Model, ProductCode, Name, and TransferTypes,
 // a comma separated list such as "storage" or "sync,storage"); each sub folder is one of its
 // memories, holding its files. This enumerator is registered like a transfer plug-in, and the
-// folder that holds the phones is its registry value "Folder".
+// folder that holds the phones is its registry value "Folder"; it watches that folder and raises a
+// device event when a phone folder appears or goes away.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +16,7 @@ using Nokia.MPlatform.MTransfer;
 namespace Nokia.MPlatform.PhoneDevice
 {
     [Guid("6D1C4E2A-8B3F-4F1A-9C5D-2E7B8A9F0C31"), ComVisible(true)]
-    public class PhoneTransferEnum : IMTransferEnum, IMTransferEnum2
+    public class PhoneTransferEnum : IMTransferEnum, IMTransferEnum2, IMEventListener_Event
     {
         public const string CLSID = "{6D1C4E2A-8B3F-4F1A-9C5D-2E7B8A9F0C31}";
         private const string TransfersKey = @"Software\Nokia\MPlatform\Transfers\" + CLSID;
@@ -39,6 +40,38 @@ namespace Nokia.MPlatform.PhoneDevice
             }
         }
 
+        private FileSystemWatcher _watcher;
+
+        /// <summary>A phone folder appeared or went away (transfer#event DeviceEvent).</summary>
+        public event IMEventListener_OnEventEventHandler OnEvent;
+
+        /// <summary>Watches the folder that holds the phones for phone folders and their phone.xml.</summary>
+        private void Watch(string root)
+        {
+            lock (this)
+            {
+                if (_watcher != null && _watcher.Path == root)
+                    return;
+                if (_watcher != null)
+                    _watcher.Dispose();
+                _watcher = new FileSystemWatcher(root) { IncludeSubdirectories = true };
+                FileSystemEventHandler changed = (sender, e) =>
+                {
+                    IMEventListener_OnEventEventHandler handler = OnEvent;
+                    if (handler == null || (Path.GetDirectoryName(e.FullPath) != root && Path.GetFileName(e.FullPath) != PhoneTransfer.ConfigFileName))
+                        return;
+                    MItem evt = new MItemClass();
+                    evt.Properties[MTransferConstants.TRANSFER_EVENT_PROPERTY_DEVICE, MTransferConstants.TRANSFER_EVENT_NS] =
+                        (int)(e.ChangeType == WatcherChangeTypes.Deleted ? EMTransferDeviceEvent.EMTransferDeviceEvent_Disconnected : EMTransferDeviceEvent.EMTransferDeviceEvent_Connected);
+                    handler(evt);
+                };
+                _watcher.Created += changed;
+                _watcher.Deleted += changed;
+                _watcher.Renamed += (sender, e) => changed(sender, e);
+                _watcher.EnableRaisingEvents = true;
+            }
+        }
+
         public MEnum GetTransfers(MItem piConf)
         {
             return GetTransfers2(piConf, null);
@@ -59,6 +92,8 @@ namespace Nokia.MPlatform.PhoneDevice
             }
             if (root == null || !Directory.Exists(root))
                 return result;
+            root = Path.GetFullPath(root).TrimEnd(Path.DirectorySeparatorChar);
+            Watch(root);
             string wanted = piConf == null ? null : piConf.Properties[MTransferConstants.TRANSFER_CONFIG_PROPERTY_TRANSFERTYPE, MTransferConstants.TRANSFER_CONFIG_NS] as string;
             foreach (string folder in Directory.GetDirectories(root))
             {
