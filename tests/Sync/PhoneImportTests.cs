@@ -5,7 +5,9 @@ using System.Linq;
 using System.Threading;
 using MDataStoreEngine;
 using Microsoft.Win32;
+using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
+using Nokia.MPlatform.MRemoteDataStore;
 using Nokia.MPlatform.MTransfer;
 using Nokia.MPlatform.PhoneDevice;
 using Nokia.NokiaPhotos.ClassLibrary;
@@ -75,12 +77,21 @@ namespace NokiaPhotos.Tests.Sync
             Directory.Delete(_dir, true);
         }
 
-        protected INPSyncDevice ConnectPhone()
+        /// <summary>
+        /// The phone as the device manager reports it: at the program's start (Init), or when
+        /// plugIn connects it later (the phone stand-in's device event).
+        /// </summary>
+        protected INPSyncDevice ConnectPhone(Action plugIn = null)
         {
             INPSyncDevice found = null;
-            DeviceEventDelegate added = d => { if (((INPDevice)d).SerialNumber == _serial) found = (INPSyncDevice)d; };
+            ManualResetEvent seen = new ManualResetEvent(false);
+            DeviceEventDelegate added = d => { if (((INPDevice)d).SerialNumber == _serial) { found = (INPSyncDevice)d; seen.Set(); } };
             NPDeviceManager.DeviceAddedEvent += added;
-            NPDeviceManager.Init();
+            if (plugIn != null)
+                plugIn();
+            else
+                NPDeviceManager.Init();
+            seen.WaitOne(10000);
             NPDeviceManager.DeviceAddedEvent -= added;
             Assert.NotNull(found);
             return found;
@@ -179,6 +190,65 @@ namespace NokiaPhotos.Tests.Sync
             Assert.Empty(StoredTitles());
         }
 
+        // Job: phone sync (NPSyncController.Synchronize: ConfigureDSPaths, then the manager adds
+        // the fetched files with the move flag).
+        [Fact]
+        public void FileImport_MovesThePhonesFilesIntoTheSyncFolders()
+        {
+            INPSyncDevice phone = ConnectPhone();
+            NPOptionsController options = new NPOptionsController();
+            options.Init();
+            options.SyncImageFolder = Path.Combine(_dir, "Pictures");
+            options.SyncVideoFolder = Path.Combine(_dir, "Videos");
+            options.SaveData();
+            Assert.True(NPUtilities.ConfigureDSPaths(MDataStoreUtils.DataStore, new[] { "Image", "Video" }));
+
+            Assert.Equal(ENPSynchronizationStatus.Completed, Import(phone, null).status);
+
+            Dictionary<string, string> uris = MDataStoreUtils.DataStore.Get("Item", "", "").Cast<IMItem>()
+                .ToDictionary(i => (string)i.Properties["Title", MdE], i => (string)i.Properties["URI", MdE]);
+            Assert.Equal(Path.Combine(_dir, "Pictures", "a.jpg"), uris["a"]);
+            Assert.Equal(Path.Combine(_dir, "Videos", "clip.mp4"), uris["clip"]);
+            Assert.Equal("picture bb", File.ReadAllText(uris["b"]));
+        }
+
+        // Jobs: browse a phone and refresh it (NPBrowseRDSController.GetItems/RefreshAsync ->
+        // Refresh), then CopyToPCCommand -> CopyToPC: GUID-only items -> CreateItemSubset -> DragDropToPC.
+        [Fact]
+        public void PhoneBrowse_RefreshListsEachFileOnce_AndCopyToPCBringsTheFileWithWhatTheStoreReads()
+        {
+            IMRemoteDataStore rds = ((INPStorage)ConnectPhone()).DataStore;
+            rds.Refresh(0);
+            rds.Refresh(0);
+            IMEnum onPhone = ((IMDataStore)rds).Get("Item", "", "");
+            Assert.Equal(4, onPhone.Count);
+
+            MEnum copy = new MEnumClass();
+            copy.Add(new MItemClass { GUID = onPhone.Cast<IMItem>().Single(i => (string)i.Properties["Title", MdE] == "a").GUID });
+            rds.DragDropToPC(rds.CreateItemSubset(copy, (int)EMRDSItemSubsetType.EREADYRECIEVEITEMS));
+
+            IMItem onPC = (IMItem)MDataStoreUtils.DataStore.Get("Item", "Item.GUID = \"" + ((IMItem)copy[0]).GUID + "\"", "")[0];
+            Assert.Equal("picture a", File.ReadAllText((string)onPC.Properties["URI", MdE]));
+            Assert.Equal("image/jpeg", onPC.Properties["ItemType", MdE]);
+            Assert.IsType<DateTime>(onPC.Properties["CreationDate", MdE]);
+        }
+
+        // Job: a phone connected or disconnected while the program runs (NPDeviceManager hears
+        // the transfer factory's device events).
+        [Fact]
+        public void APhoneUnpluggedAndPluggedInAgain_IsReportedGoneAndBack()
+        {
+            ConnectPhone();
+            ManualResetEvent removed = new ManualResetEvent(false);
+            DeviceRemovedEventDelegate onRemoved = uid => removed.Set();
+            NPDeviceManager.DeviceRemovedEvent += onRemoved;
+            Directory.Move(Path.Combine(_dir, "Phones", "N95"), Path.Combine(_dir, "N95"));
+            Assert.True(removed.WaitOne(10000));
+            NPDeviceManager.DeviceRemovedEvent -= onRemoved;
+
+            ConnectPhone(() => Directory.Move(Path.Combine(_dir, "N95"), Path.Combine(_dir, "Phones", "N95")));
+        }
+
         [Fact]
         public void PhoneSettings_AreKeptPerPhone_AndReadBackWhenThePhoneComesAgain()
         {
@@ -192,8 +262,7 @@ namespace NokiaPhotos.Tests.Sync
 
             Directory.Move(Path.Combine(_dir, "Phones", "N95"), Path.Combine(_dir, "N95"));
             NPDeviceManager.Init();
-            Directory.Move(Path.Combine(_dir, "N95"), Path.Combine(_dir, "Phones", "N95"));
-            INPSyncDevice again = ConnectPhone();
+            INPSyncDevice again = ConnectPhone(() => Directory.Move(Path.Combine(_dir, "N95"), Path.Combine(_dir, "Phones", "N95")));
 
             Assert.NotSame(phone, again);
             Assert.Equal(UserSettingsMC.ENPQuality.Medium, again.DeviceSettings.ImageResizeQuality);
