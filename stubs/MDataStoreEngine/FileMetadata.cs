@@ -18,6 +18,10 @@ namespace MDataStoreEngine
             { ".jpg", "image/jpeg" }, { ".jpeg", "image/jpeg" }, { ".png", "image/png" }, { ".gif", "image/gif" },
             { ".bmp", "image/bmp" }, { ".mp4", "video/mp4" }, { ".3gp", "video/3gpp" }, { ".avi", "video/avi" },
             { ".mp3", "audio/mpeg" }, { ".aac", "audio/aac" }, { ".txt", "text/plain" },
+            // the other files the photo program imports (NPFileImportController)
+            { ".jif", "image/jpeg" }, { ".tif", "image/tiff" }, { ".tiff", "image/tiff" }, { ".3gpp", "video/3gpp" },
+            { ".wmv", "video/x-ms-wmv" }, { ".mpg", "video/mpeg" }, { ".mpeg", "video/mpeg" }, { ".mpe", "video/mpeg" },
+            { ".amr", "audio/amr" },
         };
 
         public static string MimeOf(string file)
