@@ -204,7 +204,7 @@ namespace Nokia.Photos
         #region Item Count Events
         bool m_bRunningSingleQuery = false;
 
-        private int? m_nItemsCount = 0;
+        private int? m_nItemsCount = null;
 
         List<string> INPDataLayer.GetItemGuidsSync(ENPSortTypes eSortType)
         {
@@ -228,8 +228,7 @@ namespace Nokia.Photos
 
         int INPDataLayer.GetItemsCountSync()
         {
-            // The count is cached until the filter changes, and the check does not update the
-            // snapshot. So this only sees changes against the filter saved by the last GetItems.
+            // The count is cached until a filter setter forgets it.
             if (HaveFiltersChanged(false) || !m_nItemsCount.HasValue)
             {
                 string strCountFunction = "COUNT(" + NPDataStoreUtils.MakeFieldname("Item", "GUID") + ")";
@@ -731,6 +730,7 @@ namespace Nokia.Photos
             {
                 try
                 {
+                    m_nItemsCount = null;
                     m_FilterController.ItemTypes = value;
                 }
                 catch (Exception ex)
@@ -1129,6 +1129,7 @@ namespace Nokia.Photos
                     // Changing a filter turns off live adding of new items until the next GetItems
                     // run.
                     m_bGetItemsCalled = false;
+                    m_nItemsCount = null;
                     List<string> albumGuids = null;
                     // Accepts a single guid string or a list. Any other type becomes null, which
                     // clears the album filter.
@@ -1157,6 +1158,7 @@ namespace Nokia.Photos
                 try
                 {
                     m_bGetItemsCalled = false;
+                    m_nItemsCount = null;
                     m_FilterController.Folder = value;
                 }
                 catch (Exception ex)
@@ -1185,6 +1187,7 @@ namespace Nokia.Photos
                 try
                 {
                     m_bGetItemsCalled = false;
+                    m_nItemsCount = null;
                     m_FilterController.Keywords = value;
                 }
                 catch (Exception ex)
@@ -1201,6 +1204,7 @@ namespace Nokia.Photos
                 try
                 {
                     m_bGetItemsCalled = false;
+                    m_nItemsCount = null;
                     m_FilterController.TagGuids = value;                    
                 }
                 catch (Exception ex)
@@ -1217,6 +1221,7 @@ namespace Nokia.Photos
                 try
                 {
                     m_bGetItemsCalled = false;
+                    m_nItemsCount = null;
                     m_FilterController.SameNetworkArea = value;
                 }
                 catch (Exception ex)

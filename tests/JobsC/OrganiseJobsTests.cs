@@ -66,6 +66,21 @@ namespace NokiaPhotos.Tests.JobsC
             Assert.Equal(new[] { f.Images[0], f.Images[2] }, dataLayer.GetItemGuidsSync(ENPSortTypes.CreationDate));
         }
 
+        // The timeline (PageTimeline.ItemCount) reads GetItemsCountSync right after each
+        // GetItems request: first for an album, then with the album filter cleared.
+        [Fact]
+        public void TheItemCountAfterEachRequestIsThatOfTheCurrentFilter()
+        {
+            INPDataLayer dataLayer = f.NewDataLayer();
+            dataLayer.AlbumGuid = f.AlbumGuid;
+            DataLibsFixture.GetItemBatches(dataLayer, dl => dl.GetAllItems(Guid.Empty, DateTime.MinValue, ENPSortTypes.CreationDate, false, true));
+            Assert.Equal(2, dataLayer.GetItemsCountSync());
+
+            dataLayer.AlbumGuid = null;
+            DataLibsFixture.GetItemBatches(dataLayer, dl => dl.GetAllItems(Guid.Empty, DateTime.MinValue, ENPSortTypes.CreationDate, false, true));
+            Assert.Equal(5, dataLayer.GetItemsCountSync());
+        }
+
         // Job 23: the show/hide combo -> NPItemTypeFilter.UpdateItemTypeFilter -> DataLayer.ItemTypes.
         [Fact]
         public void ShowingOnlyVideosHidesTheImages()
