@@ -50,15 +50,16 @@ namespace LBContentTypeLib
         private const string DefaultRegistryKey = @"Software\Nokia\NokiaPhotos";
 
         // The installed content types (HKLM <RegistryKey>\ContentTypes\{CLSID}, values = MIME types),
-        // their names and the keyword type of their own content.
+        // their display names (the texts of the main window's show/hide boxes, which the item
+        // count dialog matches) and the keyword type of their own content.
         private static readonly object[][] ContentTypes = new object[][]
         {
-            new object[] { "{C1B6DBC4-C3C6-446b-A8D4-1A88E5B8645D}", "Image Photo", 9 },
-            new object[] { "{7F088518-940D-4314-AFAF-11FAAA992FC2}", "Video", 10 },
-            new object[] { "{26EA8756-7D2B-43e3-8813-3A7017EC7F83}", "Note", 0 },
-            new object[] { "{5656A651-62A2-400f-928D-7A0D00C94C05}", "MMS Message", 12 },
-            new object[] { "{64641BCA-D9A8-4f0f-8567-BB128D91DE66}", "SMS Message", 12 },
-            new object[] { "{72F550A3-E8F3-4209-A84C-FC5E3E3DA178}", "Blog post", 13 },
+            new object[] { "{C1B6DBC4-C3C6-446b-A8D4-1A88E5B8645D}", "Images", 9 },
+            new object[] { "{7F088518-940D-4314-AFAF-11FAAA992FC2}", "Videos", 10 },
+            new object[] { "{26EA8756-7D2B-43e3-8813-3A7017EC7F83}", "Text notes", 0 },
+            new object[] { "{5656A651-62A2-400f-928D-7A0D00C94C05}", "Multimedia messages", 12 },
+            new object[] { "{64641BCA-D9A8-4f0f-8567-BB128D91DE66}", "Text messages", 12 },
+            new object[] { "{72F550A3-E8F3-4209-A84C-FC5E3E3DA178}", "Blog posts", 13 },
             new object[] { "{99DD40BF-5F4C-4598-B503-F475835949CD}", "Audio", 11 },
         };
 

@@ -1,9 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using DataLibs.Tests;
+using LBContentTypeLib;
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
+using Nokia.NokiaPhotos.Controllers;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.Photos;
 using Xunit;
@@ -79,6 +84,53 @@ namespace NokiaPhotos.Tests.JobsC
             dataLayer.AlbumGuid = null;
             DataLibsFixture.GetItemBatches(dataLayer, dl => dl.GetAllItems(Guid.Empty, DateTime.MinValue, ENPSortTypes.CreationDate, false, true));
             Assert.Equal(5, dataLayer.GetItemsCountSync());
+        }
+
+        // ViewItemsFromNetworkAreaCommand is enabled (NPMenuController.IsCommandEnabled) only for
+        // a selection whose location context has network codes for the filter to match.
+        [Fact]
+        public void TheNetworkAreaCommandNeedsASelectedItemWithCellInformation()
+        {
+            IMItem noCodes = new MItemClass();
+            noCodes.GUID = MDataStoreUtils.NewGUID();
+            noCodes.SchemaType = "LocationContext";
+            noCodes.Properties["ItemType", DataLibsFixture.MdE] = "application/vnd.nokia.mde.locationcontext";
+            noCodes.Properties["Latitude", DataLibsFixture.MdE] = 60.17;
+            f.Store.Add(noCodes, 0);
+            f.Store.Add(MDataStoreUtils.CreateLink(f.Images[1], noCodes.GUID), 0);
+            f.Store.Add(MDataStoreUtils.CreateLink(f.Images[0], AddCell(1201, 77)), 0);
+
+            Assert.False(NPMenuController.HasNetworkArea(new List<string> { f.Images[1] }, f.Store));
+            Assert.False(NPMenuController.HasNetworkArea(new List<string> { f.Images[2] }, f.Store));
+            Assert.True(NPMenuController.HasNetworkArea(new List<string> { f.Images[0] }, f.Store));
+        }
+
+        // View > Item count (NPItemCountDialog) lists the counts of the content types
+        // (NPCTFactoryClass.InformationWithCount) whose DisplayName is the text of a show/hide
+        // check box of the main window.
+        [Fact]
+        public void TheItemCountDialogFindsEveryContentTypeAmongTheShowHideBoxes()
+        {
+            AddItem("video/mp4", DataLibsFixture.Day1);
+            AddItem("video/mp4", DataLibsFixture.Day1);
+            AddItem("text/plain", DataLibsFixture.Day1);
+            string xaml = File.ReadAllText(Path.Combine(Path.GetDirectoryName(ThisFile()), "../../027_NokiaNokiaPhotos/src/MainWindow.xaml"));
+            List<string> shown = Regex.Matches(xaml, @"<CheckBox x:Name=""cb_\w+"" Content=""([^""]+)""").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+
+            NPCTFactoryClass factory = new NPCTFactoryClass();
+            factory.ConnectionInfo = f.Info;
+            factory.DataStore = f.Store;
+            Dictionary<string, int> counts = ((IMEnum)factory.InformationWithCount).Cast<ILBContentTypeInfo>().ToDictionary(t => t.DisplayName, t => t.ObjectCount);
+
+            Assert.Equal(shown.OrderBy(n => n), counts.Keys.OrderBy(n => n));
+            Assert.Equal(5, counts["Images"]);
+            Assert.Equal(2, counts["Videos"]);
+            Assert.Equal(1, counts["Text notes"]);
+        }
+
+        private static string ThisFile([CallerFilePath] string path = "")
+        {
+            return path;
         }
 
         // Job 23: the show/hide combo -> NPItemTypeFilter.UpdateItemTypeFilter -> DataLayer.ItemTypes.

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Win32;
+using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.Data;
 using Nokia.NokiaPhotos.DataStoreLib;
@@ -70,6 +71,14 @@ namespace Nokia.NokiaPhotos.Controllers
                         // The handler takes the phone whose to-phone album is the selected source.
                         NPMCToPhoneSourceItem toPhone = NPUIGlobals.Sources.SelectedItem as NPMCToPhoneSourceItem;
                         item.CommandParameter = toPhone == null ? null : ((NPMCItemSource)toPhone.ParentSource).Device;
+                    }
+                    if (command == MainWindow.SyncCommand)
+                    {
+                        // The handler takes the device of the selected source or of the device
+                        // source above it, as the source tree's sync button does.
+                        NPSourceItem syncSource = NPUIGlobals.Sources.SelectedItem;
+                        while (syncSource != null && !(syncSource is INPSynchronizationSourceItem)) syncSource = syncSource.ParentSource;
+                        item.CommandParameter = syncSource == null ? null : ((INPSynchronizationSourceItem)syncSource).Device;
                     }
                     if (item.CommandParameter == null && !String.IsNullOrEmpty(guid))
                     {
@@ -154,6 +163,7 @@ namespace Nokia.NokiaPhotos.Controllers
                                 }
                             }
                         }
+                        item.IsEnabled = item.Items.Count > 0;
                         break;
                     case "ShowItemInViewMenu":
                     case "ShowItemInViewMenu2":
@@ -234,6 +244,12 @@ namespace Nokia.NokiaPhotos.Controllers
                 return hasSelection && source != null && source.Type == ENPSourceItemType.MCToPhone && parameter is INPSyncDevice;
             if (command == MainWindow.SelectToBeCopiedToPhoneCommand)
                 return hasSelection && source != null && source.UsesDataLayer && parameter is INPTransfer;
+            if (command == MainWindow.SyncCommand)
+                return parameter is INPSyncDevice && !((INPSyncDevice)parameter).IsSynchronizing;
+            if (command == MainWindow.ViewItemsFromNetworkAreaCommand)
+                return hasSelection && NPUIGlobals.CurrentView != null && HasNetworkArea(selection, NPUIGlobals.CurrentView.GetDS());
+            if (command == MainWindow.BurnDVDCommand)
+                return hasSelection && NPUIGlobals.IsAPEInstalled();
             if (command == MainWindow.RefreshMCCommand)
                 return (parameter ?? source) is INPRDSSourceItem;
             if (command == MainWindow.RefreshWebFeedCommand)
@@ -284,6 +300,28 @@ namespace Nokia.NokiaPhotos.Controllers
                 || command == MainWindow.PrintImagesCommand || command == MainWindow.AddDuplicateItemCommand
                 || command == MainWindow.ShowItemInViewCommand || command == MainWindow.OrderPrintsCommand
                 || command == MainWindow.BurnDVDCommand;
+        }
+
+        /// <summary>
+        /// Whether the selection links to a location context with network codes: the network-area
+        /// filter (030 NPFilterController.GetQueryForNetworkArea) matches those of the first one.
+        /// </summary>
+        public static bool HasNetworkArea(List<string> selection, IMDataStore ds)
+        {
+            IMEnum contexts = ds.Get("LocationContext", "LINKS FROM Item AS selectedItem WHERE selectedItem.GUID IN " + MDataStoreUtils.GetGuidsForQuery(selection), "");
+            if (contexts == null || contexts.Count == 0)
+            {
+                return false;
+            }
+            IMEnumProperty props = (IMEnumProperty)((IMItem)contexts[0]).Properties;
+            foreach (string code in new string[] { "CellID", "LocationAreaCode", "CountryCode", "NetworkCode" })
+            {
+                if (props.KeyExists(code, MDSConstants.M_MDE_NS))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>

@@ -1054,6 +1054,8 @@ namespace Nokia.NokiaPhotos.Controllers
                     menuOnObjectGuid = pEvent.Data as String;
                     NPObjectContextMenu ncm = new NPObjectContextMenu();
                     ncm.ContextMenu.Name = "TimelineContextMenu";
+                    // On the timeline the item under the pointer (the menu's guid) is located.
+                    ncm.LocateOnHardDisk.Command = MainWindow.LocateOnHardDiskFromTimelineCommand;
 
                     menuController.ConfigurePopupMenu(ncm.ContextMenu,
                                                        objCurrentlyPlaying, menuOnObjectGuid);
