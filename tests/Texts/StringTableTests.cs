@@ -17,6 +17,8 @@ namespace NokiaPhotos.Tests.Texts
         public void EveryValueIsARealText_WithItsPlaceholdersAndFilterForm()
         {
             string faults = "";
+            // Back to the program's own table, should an earlier test have set another one.
+            NPResourceUtilities.ResourceMgr = null;
             var set = NPResourceUtilities.ResourceMgr.GetResourceSet(CultureInfo.InvariantCulture, true, true);
             foreach (DictionaryEntry entry in set)
             {
