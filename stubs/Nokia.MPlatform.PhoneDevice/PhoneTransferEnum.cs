@@ -2,8 +2,8 @@
 // them (MTP, mass storage, PC Suite sync). A phone is a folder: phone.xml holds its
 // configuration item (transfer#config SerialNumber, Model, ProductCode, Name, and TransferTypes,
 // a comma separated list such as "storage" or "sync,storage"); each sub folder is one of its
-// memories, holding its files. This enumerator is registered like a transfer plug-in, and the
-// folder that holds the phones is its registry value "Folder".
+// memories, holding its files. This enumerator is registered like a transfer plug-in (027's
+// NokiaPhotos.reg), and the folder that holds the phones is its registry value "Folder".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,25 +19,6 @@ namespace Nokia.MPlatform.PhoneDevice
     {
         public const string CLSID = "{6D1C4E2A-8B3F-4F1A-9C5D-2E7B8A9F0C31}";
         private const string TransfersKey = @"Software\Nokia\MPlatform\Transfers\" + CLSID;
-
-        /// <summary>
-        /// Registers the enumerator for the current user, as regasm and the plug-in's own
-        /// registration would: the class under Software\Classes\CLSID and the plug-in under
-        /// Software\Nokia\MPlatform\Transfers with the folder that holds the phones.
-        /// </summary>
-        public static void Register(string phonesFolder)
-        {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Classes\CLSID\" + CLSID + @"\InprocServer32"))
-            {
-                key.SetValue("Class", typeof(PhoneTransferEnum).FullName);
-                key.SetValue("Assembly", typeof(PhoneTransferEnum).Assembly.FullName);
-            }
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(TransfersKey))
-            {
-                key.SetValue("Name", "Phone folders");
-                key.SetValue("Folder", phonesFolder);
-            }
-        }
 
         public MEnum GetTransfers(MItem piConf)
         {

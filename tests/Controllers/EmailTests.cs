@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Microsoft.Win32;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.Controllers;
@@ -22,11 +21,8 @@ namespace NokiaPhotos.Tests.Controllers
         public EmailTests()
         {
             Directory.CreateDirectory(_dir);
-            // the installed content types of images and text messages, as the installer registers them
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Nokia\NokiaPhotos\ContentTypes\{C1B6DBC4-C3C6-446b-A8D4-1A88E5B8645D}"))
-                key.SetValue("0", "image/jpeg");
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Nokia\NokiaPhotos\ContentTypes\{64641BCA-D9A8-4f0f-8567-BB128D91DE66}"))
-                key.SetValue("0", "application/vnd.nokia.mde.sms");
+            // the installed content types, as the installer registers them
+            InstallSettings.Import();
             NPCTHelper.Init(new NPConnectionInfoClass { ApplicationName = "NokiaPhotos", MDataStorePath = _dir, RegistryKey = @"Software\Nokia\NokiaPhotos" });
         }
 

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using Microsoft.Win32;
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.ClassLibrary;
@@ -37,23 +36,7 @@ namespace DataLibs.Tests
 
         public DataLibsFixture()
         {
-            string[][] contentTypes =
-            {
-                new[] { "{C1B6DBC4-C3C6-446b-A8D4-1A88E5B8645D}", "image/jpeg" },
-                new[] { "{7F088518-940D-4314-AFAF-11FAAA992FC2}", "video/mp4" },
-                new[] { "{26EA8756-7D2B-43e3-8813-3A7017EC7F83}", "text/plain" },
-                new[] { "{5656A651-62A2-400f-928D-7A0D00C94C05}", "application/vnd.nokia.mde.mms" },
-                new[] { "{64641BCA-D9A8-4f0f-8567-BB128D91DE66}", "application/vnd.nokia.mde.sms" },
-                new[] { "{72F550A3-E8F3-4209-A84C-FC5E3E3DA178}", "application/vnd.nokia.lifeblog.blogpost" },
-                new[] { "{99DD40BF-5F4C-4598-B503-F475835949CD}", "audio/mpeg" },
-            };
-            foreach (string[] ct in contentTypes)
-            {
-                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Nokia\NokiaPhotos\ContentTypes\" + ct[0]))
-                {
-                    key.SetValue("0", ct[1]);
-                }
-            }
+            NokiaPhotos.Tests.InstallSettings.Import();
 
             Info = new NPConnectionInfoClass
             {

@@ -4,7 +4,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using LBContentTypeLib;
 using MDataStoreEngine;
-using Microsoft.Win32;
 using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
 using Nokia.NokiaPhotos.ClassLibrary;
@@ -30,10 +29,7 @@ namespace NokiaPhotos.Tests.Model
         {
             Directory.CreateDirectory(_dir);
             // the installed content types, as the installer registers them
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Nokia\NokiaPhotos\ContentTypes\{C1B6DBC4-C3C6-446b-A8D4-1A88E5B8645D}"))
-            {
-                key.SetValue("0", "image/jpeg");
-            }
+            InstallSettings.Import();
             _info = new NPConnectionInfoClass { ApplicationName = "NokiaPhotos", MDataStorePath = _dir, RegistryKey = @"Software\Nokia\NokiaPhotos" };
             NPCTHelper.Init(_info);
             _store.Init(_dir);

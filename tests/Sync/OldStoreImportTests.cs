@@ -33,9 +33,8 @@ namespace NokiaPhotos.Tests.Sync
             _info.MDataStorePath = Path.Combine(_dir, "Store");
             _info.MSearchDataStorePath = Path.Combine(_dir, "Keywords");
             MDataStoreUtils.DataStoreInfo = _info;
-            // The UI language the installer records (Mono knows no "en-uk", the default).
-            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Nokia\NokiaPhotos"))
-                key.SetValue("Culture", "en-GB");
+            // The UI language the installer records.
+            InstallSettings.Import();
             // The UI strings live in the WPF program; the import only needs some text for each.
             Nokia.NokiaPhotos.NPResources.NPResourceUtilities.ResourceMgr = new Strings();
         }

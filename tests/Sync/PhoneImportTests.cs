@@ -4,10 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using MDataStoreEngine;
-using Microsoft.Win32;
 using Nokia.MPlatform.MItems;
 using Nokia.MPlatform.MTransfer;
-using Nokia.MPlatform.PhoneDevice;
 using Nokia.NokiaPhotos.ClassLibrary;
 using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.NokiaPhotos.NPSyncLib;
@@ -37,12 +35,9 @@ namespace NokiaPhotos.Tests.Sync
             info.MSearchDataStorePath = Path.Combine(_dir, "Keywords");
             MDataStoreUtils.DataStoreInfo = info;
 
-            // The image and video content types, as the installer registers them.
-            using (RegistryKey ct = Registry.LocalMachine.CreateSubKey(NPUtilities.NP_HKEY_LOCAL_MACHINE + @"\ContentTypes"))
-            {
-                using (RegistryKey k = ct.CreateSubKey("{C1B6DBC4-C3C6-446b-A8D4-1A88E5B8645D}")) k.SetValue("0", "image/jpeg");
-                using (RegistryKey k = ct.CreateSubKey("{7F088518-940D-4314-AFAF-11FAAA992FC2}")) k.SetValue("0", "video/mp4");
-            }
+            // The content types and the phone stand-in's registration, as the installer writes them,
+            // with the phones in this test's folder.
+            InstallSettings.Import(Path.Combine(_dir, "Phones"));
             NPCTHelper.Init(info);
 
             // A phone with a memory card holding two pictures, a video and a text file.
@@ -59,7 +54,6 @@ namespace NokiaPhotos.Tests.Sync
             config.Properties["Name", CfgNs] = "My N95";
             config.Properties["TransferTypes", CfgNs] = transferTypes;
             File.WriteAllText(Path.Combine(phone, "phone.xml"), config.ToString(0));
-            PhoneTransferEnum.Register(Path.Combine(_dir, "Phones"));
         }
 
         protected string PhoneFile(params string[] path)
