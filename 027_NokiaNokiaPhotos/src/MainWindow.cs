@@ -727,6 +727,9 @@ namespace Nokia.NokiaPhotos
 
         void TabControl_OnKeyDownHandler(object sender, KeyEventArgs e)
         {
+            // Attached as PreviewKeyDown, so it runs before a text box in the page: that keeps its keys.
+            if (e.OriginalSource is TextBoxBase)
+                return;
             INPSubView activeSubView = NPUIGlobals.CurrentView.GetActiveSubView();
             // In the detail view Home and End are swallowed so the tab control does not switch
             // tabs.
