@@ -444,8 +444,18 @@ namespace Nokia.MPlatform.MRemoteDataStore
 			if (_pcStore == null)
 				throw new InvalidOperationException("The remote data store was initialized without a PC data store.");
 			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateStarted);
-			// The files come through the transfer; the PC store reads them and keeps them in its folders.
-			_pcStore.Add(Copy(_transfer != null ? _transfer.Fetch(pItems, Type.Missing) : pItems), EMDataStoreAddFlags.EMDataStoreAddFlags_MoveFiles);
+			// The files come through the transfer into the PC folders set on this store (the photo program's
+			// ConfigureDSPaths), else those of the PC store, which reads them.
+			MEnum fetched = _transfer != null ? _transfer.Fetch(pItems, Type.Missing) : pItems;
+			MDataStoreEngine.DataStoreEngine folders = MDataStoreEngine.DataStoreEngine.Open(_ds.Config.DataStorePath);
+			foreach (object o in fetched)
+			{
+				IMItem item = o as IMItem;
+				string file = item == null ? null : item.Properties["URI", MDataStoreEngine.DataStoreEngine.MdeNs] as string;
+				if (file != null && System.IO.File.Exists(file))
+					item.Properties["URI", MDataStoreEngine.DataStoreEngine.MdeNs] = folders.KeepFile(file, null, true);
+			}
+			_pcStore.Add(Copy(fetched), EMDataStoreAddFlags.EMDataStoreAddFlags_MoveFiles);
 			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateFinished);
 		}
 		/// <summary>

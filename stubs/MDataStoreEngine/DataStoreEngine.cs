@@ -230,19 +230,8 @@ namespace MDataStoreEngine
                     string file = stored.Properties["URI", MdeNs] as string;
                     if (file != null && Path.IsPathRooted(file) && File.Exists(file))
                     {
-                        string folder = moveFiles || copyFiles ? GetItemStoragePath(stored.Properties["ItemType", MdeNs] as string ?? FileMetadata.MimeOf(file)) : null;
-                        if (!string.IsNullOrEmpty(folder) && !string.Equals(Path.GetDirectoryName(Path.GetFullPath(file)), Path.GetFullPath(folder)))
-                        {
-                            Directory.CreateDirectory(folder);
-                            string target = Path.Combine(folder, Path.GetFileName(file));
-                            for (int n = 2; File.Exists(target); n++)
-                                target = Path.Combine(folder, Path.GetFileNameWithoutExtension(file) + " (" + n + ")" + Path.GetExtension(file));
-                            if (moveFiles)
-                                File.Move(file, target);
-                            else
-                                File.Copy(file, target);
-                            stored.Properties["URI", MdeNs] = file = target;
-                        }
+                        if (moveFiles || copyFiles)
+                            stored.Properties["URI", MdeNs] = file = KeepFile(file, stored.Properties["ItemType", MdeNs] as string, moveFiles);
                         MItemClass read = FileMetadata.Read(file);
                         if (stored.SchemaType == null)
                             stored.SchemaType = read.SchemaType;
@@ -276,6 +265,26 @@ namespace MDataStoreEngine
             }
             Raise(events);
             return itemOrEnum is IMItem ? added[0] : added;
+        }
+
+        /// <summary>
+        /// Moves or copies a file into the storage folder of its MIME type (by default that of its
+        /// extension) and returns where it is; without such a folder the file stays where it is.
+        /// </summary>
+        public string KeepFile(string file, string mimeType, bool move)
+        {
+            string folder = GetItemStoragePath(mimeType ?? FileMetadata.MimeOf(file));
+            if (string.IsNullOrEmpty(folder) || string.Equals(Path.GetDirectoryName(Path.GetFullPath(file)), Path.GetFullPath(folder)))
+                return file;
+            Directory.CreateDirectory(folder);
+            string target = Path.Combine(folder, Path.GetFileName(file));
+            for (int n = 2; File.Exists(target); n++)
+                target = Path.Combine(folder, Path.GetFileNameWithoutExtension(file) + " (" + n + ")" + Path.GetExtension(file));
+            if (move)
+                File.Move(file, target);
+            else
+                File.Copy(file, target);
+            return target;
         }
 
         /// <summary>Merges the properties of each given item into the stored item with its GUID.</summary>

@@ -190,12 +190,7 @@ namespace NokiaPhotos.Tests.Sync
         public void FileImport_MovesThePhonesFilesIntoTheSyncFolders()
         {
             INPSyncDevice phone = ConnectPhone();
-            NPOptionsController options = new NPOptionsController();
-            options.Init();
-            options.SyncImageFolder = Path.Combine(_dir, "Pictures");
-            options.SyncVideoFolder = Path.Combine(_dir, "Videos");
-            options.SaveData();
-            Assert.True(NPUtilities.ConfigureDSPaths(MDataStoreUtils.DataStore, new[] { "Image", "Video" }));
+            ConfigureSyncFolders(MDataStoreUtils.DataStore);
 
             Assert.Equal(ENPSynchronizationStatus.Completed, Import(phone, null).status);
 
@@ -204,6 +199,17 @@ namespace NokiaPhotos.Tests.Sync
             Assert.Equal(Path.Combine(_dir, "Pictures", "a.jpg"), uris["a"]);
             Assert.Equal(Path.Combine(_dir, "Videos", "clip.mp4"), uris["clip"]);
             Assert.Equal("picture bb", File.ReadAllText(uris["b"]));
+        }
+
+        /// <summary>The options' sync folders, set on a store as the controllers' ConfigureDSPaths does.</summary>
+        private void ConfigureSyncFolders(IMDataStore ds)
+        {
+            NPOptionsController options = new NPOptionsController();
+            options.Init();
+            options.SyncImageFolder = Path.Combine(_dir, "Pictures");
+            options.SyncVideoFolder = Path.Combine(_dir, "Videos");
+            options.SaveData();
+            Assert.True(NPUtilities.ConfigureDSPaths(ds, new[] { "Image", "Video" }));
         }
 
         // Jobs: browse a phone and refresh it (NPBrowseRDSController.GetItems/RefreshAsync ->
@@ -219,9 +225,12 @@ namespace NokiaPhotos.Tests.Sync
 
             MEnum copy = new MEnumClass();
             copy.Add(new MItemClass { GUID = onPhone.Cast<IMItem>().Single(i => (string)i.Properties["Title", MdE] == "a").GUID });
+            // CopyToPC sets the PC folders on the phone's store (NPBrowseRDSController.ConfigureDSPaths)
+            ConfigureSyncFolders((IMDataStore)rds);
             rds.DragDropToPC(rds.CreateItemSubset(copy, (int)EMRDSItemSubsetType.EREADYRECIEVEITEMS));
 
             IMItem onPC = (IMItem)MDataStoreUtils.DataStore.Get("Item", "Item.GUID = \"" + ((IMItem)copy[0]).GUID + "\"", "")[0];
+            Assert.Equal(Path.Combine(_dir, "Pictures", "a.jpg"), onPC.Properties["URI", MdE]);
             Assert.Equal("picture a", File.ReadAllText((string)onPC.Properties["URI", MdE]));
             Assert.Equal("image/jpeg", onPC.Properties["ItemType", MdE]);
             Assert.IsType<DateTime>(onPC.Properties["CreationDate", MdE]);
