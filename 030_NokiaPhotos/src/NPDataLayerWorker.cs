@@ -137,12 +137,16 @@ namespace Nokia.Photos
                 startData.m_spThis.m_WaitHandle.Reset();
                 startData.m_spThis.IsCancelled = false;
 
-                startData.m_spThis.m_Function(startData.m_spThis.m_spDataLayer, startData.m_spThis, startData.m_objData);
-
-                // Skipped when m_Function throws, which leaves IsRunning true and the handle
-                // unset, so a later Cancel(true) blocks.
-                startData.m_spThis.m_bIsRunning = false;
-                startData.m_spThis.m_WaitHandle.Set();
+                try
+                {
+                    startData.m_spThis.m_Function(startData.m_spThis.m_spDataLayer, startData.m_spThis, startData.m_objData);
+                }
+                finally
+                {
+                    // Also when m_Function throws, so a later Cancel(true) does not block.
+                    startData.m_spThis.m_bIsRunning = false;
+                    startData.m_spThis.m_WaitHandle.Set();
+                }
                 startData.m_spThis.m_bHasStarted = true;        
             }
             catch (Exception exp)

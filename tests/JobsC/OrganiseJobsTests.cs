@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using DataLibs.Tests;
 using LBContentTypeLib;
 using Nokia.MPlatform.MDataStore;
@@ -69,6 +72,23 @@ namespace NokiaPhotos.Tests.JobsC
             dataLayer.SameNetworkArea = new List<string> { f.Images[0] };
 
             Assert.Equal(new[] { f.Images[0], f.Images[2] }, dataLayer.GetItemGuidsSync(ENPSortTypes.CreationDate));
+        }
+
+        // A request whose job throws (a query the store rejects) still ends its worker
+        // (NPDataLayerWorker), so the next request, which first waits for it, does not block.
+        [Fact]
+        public void AWorkerWhoseJobThrowsStillEnds()
+        {
+            ManualResetEvent ran = new ManualResetEvent(false);
+            NPDataLayerWorker worker = new NPDataLayerWorker((NPDataLayer)f.NewDataLayer(), (dl, w, data) =>
+            {
+                ran.Set();
+                throw new COMException("Malformed query");
+            }, "failing");
+            worker.Start();
+            Assert.True(ran.WaitOne(5000));
+
+            Assert.True(Task.Run(() => worker.Cancel(true)).Wait(5000), "the worker never ended");
         }
 
         // The timeline (PageTimeline.ItemCount) reads GetItemsCountSync right after each
