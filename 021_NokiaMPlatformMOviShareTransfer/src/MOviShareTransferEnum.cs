@@ -53,6 +53,9 @@ namespace Nokia.MPlatform.MOviShareTransfer
         /// </summary>
         public const string OVI_SHARE_URI = "http://share.qa.ovi.com/api/rest/1.0/";
 
+        // Registry value (under HKCU\Software\Nokia\NokiaPhotos) overriding the address above, as the photo program reads it
+        private const string OVI_SHARE_URI_OVERRIDE = "OviShareUrlOverride";
+
         // Timeout for Ovi Share server responses
         public const int SERVER_RESPONSE_TIMEOUT = 100000000;
 
@@ -71,6 +74,18 @@ namespace Nokia.MPlatform.MOviShareTransfer
         [ComUnregisterFunction]
         public static void UnregisterFunction(Type t)
         {
+        }
+
+        /// <summary>
+        /// The service address: OVI_SHARE_URI unless the registry value OVI_SHARE_URI_OVERRIDE names another one
+        /// </summary>
+        private static string ServiceUrl
+        {
+            get
+            {
+                string szOverride = Registry.GetValue("HKEY_CURRENT_USER\\Software\\Nokia\\NokiaPhotos", OVI_SHARE_URI_OVERRIDE, null) as string;
+                return String.IsNullOrEmpty(szOverride) ? OVI_SHARE_URI : szOverride;
+            }
         }
 
         /// <summary>
@@ -120,7 +135,7 @@ namespace Nokia.MPlatform.MOviShareTransfer
                 oviShare.Initialize(
                     OVI_SHARE_API_KEY,
                     OVI_SHARE_SECRET_KEY,
-                    OVI_SHARE_URI,
+                    ServiceUrl,
                     SERVER_RESPONSE_TIMEOUT);
 
                 string userName = (string) piConf.Properties["username", CONFIG_NAMESPACE];

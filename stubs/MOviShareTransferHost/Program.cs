@@ -1,14 +1,13 @@
 // Stand-in for the MPlatform transfer host's part with 021's sharing-service plug-in, as an example program:
-// it creates the plug-in as 016's transfer factory creates a registered class, initialises it with a client of
-// the service address given as its first argument, sends a picture to a channel, lists the media and fetches
-// the sent picture back.
-// Usage: MOviShareTransferHost <service address> <user> <password> <channel title> <picture.jpg>
+// it creates the plug-in's transfer enumerator as 016's transfer factory creates a registered class, hands it a
+// config with the user name and password, takes the publish transfer of the given channel from the transfers it
+// returns, sends the pictures to it in turn, lists the media and fetches the first picture back. The plug-in
+// reaches the service at the address of the registry value OviShareUrlOverride (HKCU\Software\Nokia\NokiaPhotos).
+// Usage: MOviShareTransferHost <user> <password> <channel title> <picture.jpg>...
 using System;
 using System.IO;
 using Nokia.MPlatform.MItems;
-using Nokia.MPlatform.MOviShareTransfer;
 using Nokia.MPlatform.MTransfer;
-using Nokia.PCFramework.OviShareNet;
 
 namespace MOviShareTransferHost
 {
@@ -16,38 +15,45 @@ namespace MOviShareTransferHost
     {
         private const string NsMdE = "http://sw.nokia.com/MdE";
         private const string NsTransferItem = "http://www.nokia.com/Me2e/ns/transfer#item";
+        private const string NsTransferConfig = "http://www.nokia.com/Me2e/ns/transfer#config";
 
         public static void Main(string[] args)
         {
-            OviShareNet oviShare = new OviShareNet();
-            oviShare.Initialize(MOviShareTransferEnum.OVI_SHARE_API_KEY, MOviShareTransferEnum.OVI_SHARE_SECRET_KEY,
-                args[0], MOviShareTransferEnum.SERVER_RESPONSE_TIMEOUT);
-            if (!oviShare.LogIn(args[1], args[2]))
-            {
-                throw new Exception("OviShare login failed");
-            }
-            Channel channel = oviShare.GetContributableChannels().channels.Find(c => c.channelTitle == args[3]);
-
             // The class and assembly that the plug-in's registration names (InprocServer32 Class and Assembly)
-            Type type = Type.GetType("Nokia.MPlatform.MOviShareTransfer.MOviShareTransfer, Nokia.MPlatform.MOviShareTransfer");
-            IMTransfer transfer = (IMTransfer)Activator.CreateInstance(type, true);
-            ((IMOviShareTransferInit)transfer).Init(new MItemClass(), oviShare, channel);
+            Type type = Type.GetType("Nokia.MPlatform.MOviShareTransfer.MOviShareTransferEnum, Nokia.MPlatform.MOviShareTransfer");
+            IMTransferEnum transferEnum = (IMTransferEnum)Activator.CreateInstance(type, true);
+            MItem config = new MItemClass();
+            config.Properties["username", NsTransferConfig] = args[0];
+            config.Properties["password", NsTransferConfig] = args[1];
 
-            MItem picture = new MItemClass();
-            picture.Properties["URI", NsMdE] = Path.GetFullPath(args[4]);
-            picture.Properties["ItemType", NsMdE] = "image/jpeg";
-            MEnum send = new MEnumClass();
-            send.Add(picture);
-            transfer.Send(send, 0);
-            Console.WriteLine("sent " + args[4]);
+            // One publish transfer per contributable channel, named "Ovi Share (<user>): <channel title>"
+            IMTransfer transfer = null;
+            foreach (IMTransferInfo info in transferEnum.GetTransfers(config))
+            {
+                if (info.Type == "publish" && info.Name.EndsWith(": " + args[2]))
+                {
+                    transfer = (IMTransfer)info;
+                }
+            }
 
-            // Channels and pictures; the picture to fetch is the listed one with the sent picture's title
+            for (int i = 3; i < args.Length; i++)
+            {
+                MItem picture = new MItemClass();
+                picture.Properties["URI", NsMdE] = Path.GetFullPath(args[i]);
+                picture.Properties["ItemType", NsMdE] = "image/jpeg";
+                MEnum send = new MEnumClass();
+                send.Add(picture);
+                transfer.Send(send, 0);
+                Console.WriteLine("sent " + args[i]);
+            }
+
+            // Channels and pictures; the picture to fetch is the listed one with the first picture's title
             MEnum fetch = new MEnumClass();
             foreach (MItem item in transfer.Enum(0, null))
             {
                 Console.WriteLine("listed " + item.Properties["ItemType", NsMdE] + " " + item.Properties["RemoteID", NsTransferItem]
                     + " " + item.Properties["Title", NsMdE]);
-                if ((string)item.Properties["Title", NsMdE] == Path.GetFileNameWithoutExtension(args[4]))
+                if ((string)item.Properties["Title", NsMdE] == Path.GetFileNameWithoutExtension(args[3]))
                 {
                     fetch.Clear();
                     fetch.Add(item);

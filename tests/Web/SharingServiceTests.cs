@@ -10,8 +10,8 @@ namespace NokiaPhotos.Tests.Web
 {
     /// <summary>
     /// The sharing service against the local stand-in, reached through the program's registry setting
-    /// OviShareUrlOverride: a new account of the photo program (NPOviAccount) and 021's transfer plug-in run
-    /// by the host example (stubs/MOviShareTransferHost).
+    /// OviShareUrlOverride: a new account of the photo program (NPOviAccount) and 021's transfer plug-in, whose
+    /// transfers the host example (stubs/MOviShareTransferHost) gets from its GetTransfers.
     /// </summary>
     public class SharingServiceTests : IDisposable
     {
@@ -54,22 +54,14 @@ namespace NokiaPhotos.Tests.Web
         }
 
         /// <summary>
-        /// 021's Fetch saves the picture it receives re-encoded as JPEG; a picture of flat areas comes out of
-        /// that re-encoding unchanged, so the fetched bytes are the sent ones.
+        /// The example host gets its transfers from 021's GetTransfers, which logs in at the set address. 021's
+        /// Fetch saves the picture it receives re-encoded as JPEG; a picture of flat areas comes out of that
+        /// re-encoding unchanged, so the fetched bytes are the sent ones.
         /// </summary>
         [Fact]
         public void TransferHostExampleSendsListsAndFetchesBackAPicture()
         {
-            string picture = Path.Combine(Path.GetTempPath(), "beach-" + Guid.NewGuid().ToString("N") + ".jpg");
-            using (Bitmap bitmap = new Bitmap(64, 48))
-            {
-                using (Graphics g = Graphics.FromImage(bitmap))
-                {
-                    g.Clear(Color.SteelBlue);
-                    g.FillRectangle(Brushes.Khaki, 0, 32, 64, 16);
-                }
-                bitmap.Save(picture, ImageFormat.Jpeg);
-            }
+            string[] pictures = { Picture(Color.SteelBlue), Picture(Color.IndianRed) };
             var owner = NPOviController.CreateOviShare(_server.BaseUrl);
             owner.LogIn("alice", "pw");
             owner.CreateChannel("holiday", false);
@@ -78,7 +70,7 @@ namespace NokiaPhotos.Tests.Web
             Console.SetOut(output);
             try
             {
-                MOviShareTransferHost.Program.Main(new[] { _server.BaseUrl, "alice", "pw", "holiday", picture });
+                MOviShareTransferHost.Program.Main(new[] { "alice", "pw", "holiday", pictures[0], pictures[1] });
             }
             finally
             {
@@ -86,14 +78,39 @@ namespace NokiaPhotos.Tests.Web
             }
 
             string[] lines = output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-            var stored = Assert.Single(_server.Media);
-            Assert.Equal("alice.public_holiday", stored.ChannelName);
-            Assert.Equal(File.ReadAllBytes(picture), stored.Data);
-            Assert.Contains("listed image/jpeg " + stored.MediaName + " " + Path.GetFileNameWithoutExtension(picture), lines);
+            Assert.Equal(2, _server.Media.Count);
+            for (int i = 0; i < 2; i++)
+            {
+                var stored = _server.Media[i];
+                Assert.Equal("alice.public_holiday", stored.ChannelName);
+                Assert.Equal(File.ReadAllBytes(pictures[i]), stored.Data);
+                Assert.Contains("listed image/jpeg " + stored.MediaName + " " + Path.GetFileNameWithoutExtension(pictures[i]), lines);
+                File.Delete(pictures[i]);
+            }
             Assert.StartsWith("fetched ", lines[lines.Length - 1]);
-            byte[] fetched = File.ReadAllBytes(lines[lines.Length - 1].Substring(8));
-            File.Delete(picture);
-            Assert.Equal(stored.Data, fetched);
+            Assert.Equal(_server.Media[0].Data, File.ReadAllBytes(lines[lines.Length - 1].Substring(8)));
+        }
+
+        [Fact]
+        public void TransferHostExampleWithAWrongPasswordEndsInTheLoginError()
+        {
+            var e = Assert.Throws<Exception>(() => MOviShareTransferHost.Program.Main(new[] { "alice", "wrong", "holiday" }));
+            Assert.Equal("Wrong username or password", e.Message);
+        }
+
+        private static string Picture(Color sky)
+        {
+            string picture = Path.Combine(Path.GetTempPath(), "beach-" + Guid.NewGuid().ToString("N") + ".jpg");
+            using (Bitmap bitmap = new Bitmap(64, 48))
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    g.Clear(sky);
+                    g.FillRectangle(Brushes.Khaki, 0, 32, 64, 16);
+                }
+                bitmap.Save(picture, ImageFormat.Jpeg);
+            }
+            return picture;
         }
     }
 }
