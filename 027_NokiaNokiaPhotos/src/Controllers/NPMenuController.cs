@@ -270,10 +270,12 @@ namespace Nokia.NokiaPhotos.Controllers
                 return NPUIGlobals.CurrentView != null && NPUIGlobals.CurrentView.GetActiveSubView() != null;
             if (IsTimelineOnly(command) || command == MainWindow.GotoDateCommand || command == MainWindow.GotoTodayCommand)
                 return view == ENPViewType.TimelineView && (!IsSelectionCommand(command) || hasSelection);
-            if (command == MainWindow.ViewItemsByCaptureTimeCommand || command == MainWindow.ViewItemsByImportTimeCommand
-                || command == MainWindow.ViewItemsByDescriptionCommand || command == MainWindow.ViewItemsSortAscendingCommand
-                || command == MainWindow.ViewItemsSortDescendingCommand)
+            if (command == MainWindow.ViewItemsByCaptureTimeCommand || command == MainWindow.ViewItemsByImportTimeCommand)
                 return view == ENPViewType.OrganizeView || view == ENPViewType.TimelineView;
+            // The timeline loads by capture or import time, always ascending.
+            if (command == MainWindow.ViewItemsByDescriptionCommand || command == MainWindow.ViewItemsSortAscendingCommand
+                || command == MainWindow.ViewItemsSortDescendingCommand)
+                return view == ENPViewType.OrganizeView;
             if (command == MainWindow.SaveLocationCommand)
                 return view == ENPViewType.MapView;
             if (IsSelectionCommand(command))
