@@ -978,9 +978,12 @@ namespace Nokia.NokiaPhotos
 			}
 		}
 
+		/// <summary>
+		/// The inverse of the mirror in Nav_ScaleChanged: the main slider moves the map's scale slider.
+		/// </summary>
 		private void ZoomSliderHandler(object sender, ZoomSliderEventArgs e)
 		{
-
+			Nav.ScaleSlider.Value = Nav.ScaleMax - e.Current;
 		}
 
 		public void RemoveStackData(string GUID, List<string> toRemove)
@@ -4432,17 +4435,34 @@ namespace Nokia.NokiaPhotos
 		#endregion
 
 		#region INPPlay
+		/// <summary>
+		/// The map itself plays nothing; Play, Stop and IsPlaying go to the open detail view.
+		/// </summary>
 		public void Play()
 		{
+			INPSubView subView = GetActiveSubView();
+			if (subView != null)
+			{
+				subView.Play();
+			}
 		}
 
 		public void Stop()
 		{
+			INPSubView subView = GetActiveSubView();
+			if (subView != null)
+			{
+				subView.Stop();
+			}
 		}
 
 		public bool IsPlaying
 		{
-			get { return false; }
+			get
+			{
+				INPSubView subView = GetActiveSubView();
+				return subView != null && subView.IsPlaying;
+			}
 		}
 		#endregion INPPlay
 
