@@ -170,7 +170,8 @@ namespace ngeo
 
     /// <summary>One forward and one reverse search at a time; a poll ends the search. A forward
     /// search finds the places whose name starts with the search string (an advanced search: the
-    /// city); a reverse search names the nearest place.</summary>
+    /// city); one that gives only a country code finds that country's first listed place; a reverse
+    /// search names the nearest place.</summary>
     public struct Finder
     {
         public unsafe FinderListener* m_geocoding;
@@ -192,7 +193,10 @@ namespace ngeo
         {
             listener->reset();
             LocationInfo.Field field = location->has(LocationInfo.Field.SEARCH_STRING) ? LocationInfo.Field.SEARCH_STRING : LocationInfo.Field.ADDR_CITY_NAME;
-            Places.report(listener, Places.starting_with(System.Text.Encoding.Unicode.GetString(location->get(field)), location_hint));
+            if (!location->has(field) && location->has(LocationInfo.Field.ADDR_COUNTRY_CODE))
+                Places.report(listener, Places.first_in(System.Text.Encoding.Unicode.GetString(location->get(LocationInfo.Field.ADDR_COUNTRY_CODE))));
+            else
+                Places.report(listener, Places.starting_with(System.Text.Encoding.Unicode.GetString(location->get(field)), location_hint));
             m_geocoding = listener;
             return 0;
         }

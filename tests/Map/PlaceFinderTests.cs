@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -53,6 +54,29 @@ namespace NokiaPhotos.Tests.Map
             string[] names = found.Select((li, i) => new MapSearchResult(li, coords[i]).Place_Name).ToArray();
             Assert.Equal(new[] { "Helsingborg", "Helsinki" }, names);   // nearest the map centre first
             Assert.Equal(60.1699, new MapSearchResult(found[1], coords[1]).Latitude, 4);
+        }
+
+        [Fact]
+        public void FirstStartGeocodesTheRegionsCountryAndDescribesItsPlaceWithTheCode()
+        {
+            // PageMap with no stored position: the region's three-letter code as eCountryCode.
+            Finder finder = OpenFinder();
+            var listener = new FinderListener();
+            var country = new LocationInfo();
+            country.set(LocationInfo.Field.eCountryCode, new RegionInfo("fi-FI").ThreeLetterISORegionName);
+            Assert.Equal(ErrorCode.none, finder.begin_geocoding(country, new GeoCoordinates(60.1, 24), listener));
+            while (!listener.done())
+                finder.poll_geocoding();
+            GeoCoordinates start = listener.coordinates[0];
+            Assert.Equal(60.1699, start.latitude, 4);
+
+            // SaveLocation / GetLocationDescription above scale 500: city, then ", " and the country code.
+            listener.Clear();
+            finder.begin_reverse_geocoding(start, listener);
+            while (!listener.done())
+                finder.poll_reverse_geocoding();
+            var res = new MapSearchResult(listener.location[0], start);
+            Assert.Equal("Helsinki, FIN", res.Addr_CityName + ", " + res.Addr_CountryCode);
         }
 
         [Fact]
