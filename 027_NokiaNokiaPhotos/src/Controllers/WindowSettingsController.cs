@@ -1029,9 +1029,9 @@ namespace Nokia.NokiaPhotos.Controllers
                 MapDontShowHowToUseMap = ((int)key.GetValue(NP_REGVAL_WND_MAP_DONT_SHOW_HOWTO_USE_MAP, 0) == 1 ? true : false);
 
                 TimelineViewOrder = (ENPGetObjectFlags)key.GetValue(NP_REGVAL_TIMELINE_VIEW_ORDER, ENPGetObjectFlags.CompareLastModifiedDate);
-                // Timeline accepts only two ordering flags, unlike Organise. A stored
-                // OrderByHumanName alone therefore also gets CompareLastModifiedDate added.
-                if (((TimelineViewOrder & ENPGetObjectFlags.OrderByDateTimeTaken) != ENPGetObjectFlags.OrderByDateTimeTaken) &&
+                // Timeline accepts only two ordering flags (capture and import time), unlike Organise.
+                // A stored OrderByHumanName alone therefore also gets CompareLastModifiedDate added.
+                if (((TimelineViewOrder & ENPGetObjectFlags.OrderByImportDate) != ENPGetObjectFlags.OrderByImportDate) &&
                     ((TimelineViewOrder & ENPGetObjectFlags.CompareLastModifiedDate) != ENPGetObjectFlags.CompareLastModifiedDate))
                 {
                     TimelineViewOrder |= ENPGetObjectFlags.CompareLastModifiedDate;
