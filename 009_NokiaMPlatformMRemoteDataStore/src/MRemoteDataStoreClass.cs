@@ -351,7 +351,8 @@ namespace Nokia.MPlatform.MRemoteDataStore
 			_ds.Init(path, 0, "");
 		}
 		/// <summary>
-		/// Refresh raises UpdateStarted when it begins and UpdateFinished when it ends. Handlers
+		/// Refresh lists the phone's files and drops those the phone no longer lists. It raises
+		/// UpdateStarted when it begins and UpdateFinished when it ends. Handlers
 		/// should watch for UpdateError and ConnectionBusy as well, because a refresh may end with
 		/// one of those instead.
 		/// </summary>
@@ -361,6 +362,7 @@ namespace Nokia.MPlatform.MRemoteDataStore
 			if (_transfer != null)
 			{
 				MEnumClass added = new MEnumClass();
+				System.Collections.Generic.List<string> listed = new System.Collections.Generic.List<string>();
 				foreach (object o in _transfer.Enum(Type.Missing, Type.Missing))
 				{
 					IMItem item = o as IMItem;
@@ -368,6 +370,7 @@ namespace Nokia.MPlatform.MRemoteDataStore
 						continue;
 					// A phone's file is known by its StoragePath (transfer#item), a store item by GUID or URI.
 					string storagePath = item.Properties[MTransferConstants.TRANSFER_ITEM_PROPERTY_STORAGEPATH, MTransferConstants.TRANSFER_ITEM_NS] as string;
+					listed.Add(storagePath);
 					IMEnum known = item.GUID != null ? _ds.Get("Item*", "Item.GUID = \"" + MDataStoreEngine.DataStoreEngine.QueryStringEscape(item.GUID) + "\"", null)
 						: storagePath != null ? _ds.Get("Item*", "Item.StoragePath = \"" + MDataStoreEngine.DataStoreEngine.QueryStringEscape(storagePath) + "\"", null)
 						: _ds.Get("Item*", "Item.URI = \"" + MDataStoreEngine.DataStoreEngine.QueryStringEscape(Convert.ToString(item.Properties["URI", MDataStoreEngine.DataStoreEngine.MdeNs])) + "\"", null);
@@ -381,6 +384,16 @@ namespace Nokia.MPlatform.MRemoteDataStore
 				}
 				if (added.Count > 0)
 					_ds.Add(added, 0);
+				// The phone's files that the phone no longer lists were deleted on it.
+				MEnumClass gone = new MEnumClass();
+				foreach (IMItem stored in _ds.Get("Item*", null, null))
+				{
+					string storagePath = stored.Properties[MTransferConstants.TRANSFER_ITEM_PROPERTY_STORAGEPATH, MTransferConstants.TRANSFER_ITEM_NS] as string;
+					if (storagePath != null && !listed.Contains(storagePath))
+						gone.Add(stored);
+				}
+				if (gone.Count > 0)
+					_ds.Delete(gone);
 			}
 			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateFinished);
 		}

@@ -30,7 +30,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
 
         #region synchronization
 
-        protected bool PreAddItems(INPSyncDevice device, IMEnum items)
+        protected override bool PreAddItems(INPSyncDevice device, IMEnum items)
         {
             // Items cannot be added while this device is syncing or while a transcode batch runs,
             // because the batch state in _trParams is shared.
@@ -64,17 +64,17 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             return false;
         }
 
-        protected bool PostAddItems(INPSyncDevice device, IMEnum items)
+        protected override bool PostAddItems(INPSyncDevice device, IMEnum items)
         {
             return true;
         }
 
-        protected bool PreRemoveItems(INPSyncDevice device, IMEnum items)
+        protected override bool PreRemoveItems(INPSyncDevice device, IMEnum items)
         {
             return true;
         }
 
-        protected bool PostRemoveItems(INPSyncDevice device, IMEnum items)
+        protected override bool PostRemoveItems(INPSyncDevice device, IMEnum items)
         {
             return true;
         }
@@ -304,66 +304,6 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         protected override IMEnum PostSynchronize(INPSyncDevice device, IMEnum syncSet)
         {
             return syncSet;
-        }
-
-        public void AddItems(INPSyncDevice device, IMEnum items)
-        {
-            // Works on a copy because PreAddItems may replace the contents with
-            // transcoding-flagged items.
-            IMEnum itemsToAdd = new MEnumClass();
-            itemsToAdd.AddAll((MEnum)items);
-
-            if (!PreAddItems(device, itemsToAdd))
-            {
-                return;
-            }
-
-            IMItem transferItem = GetTransferItem(device);
-            MEnumClass links = new MEnumClass();
-
-            foreach (IMItem item in itemsToAdd)
-            {
-                // Items are queued for the phone by linking them to the device's transfer item
-                // with a related link.
-                links.Add(MDataStoreUtils.CreateLink(transferItem.GUID, item.GUID, "related"), Type.Missing);
-            }
-
-            try
-            {
-                _datastore.Add(links, 0);
-                IMItem eventItem = NPSyncHelper.CreateEventItem("sync_event_parameter_devive", device);
-                FireEvent(ENPSynchronizationEventType.DeviceContentChanged, eventItem);
-            }
-            catch (Exception ex)
-            {
-                NPExceptionHelper.ProcessUnhandledExceptionLogOnly(ex);
-                // Logged and then rethrown wrapped, so the caller still sees the failure.
-                throw new Exception("Failed to add links to ToPhoneItem", ex);
-            }
-
-            PostAddItems(device, itemsToAdd);
-        }
-
-        public virtual void RemoveItems(INPSyncDevice device, IMEnum items)
-        {
-            if (PreRemoveItems(device, items))
-            {
-                // Deletes only the links from this device's transfer item to the given items. The
-                // items themselves stay.
-                string query = MDataStoreUtils.MakeLinksToQuery(GetTransferItem(device).GUID, items);
-                IMEnum links = _datastore.Get("Link", query, "");
-                _datastore.Delete(links);
-                IMItem eventItem = NPSyncHelper.CreateEventItem("sync_event_parameter_devive", device);
-                FireEvent(ENPSynchronizationEventType.DeviceContentChanged, eventItem);
-            }
-            else
-            {
-                IMItem eventItem = NPSyncHelper.CreateEventItem("sync_event_parameter_devive", device);
-                NPSyncHelper.AddProp(eventItem, "sync_event_parameter_items", items);
-                FireEvent(ENPSynchronizationEventType.ItemsRemove_Cancelled, eventItem);
-            }
-
-            PostRemoveItems(device, items);
         }
 
         public bool IsDeviceSynchronizing(INPSyncDevice device)

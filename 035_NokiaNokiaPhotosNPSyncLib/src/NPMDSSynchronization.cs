@@ -32,7 +32,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             return service;
         }
 
-        protected bool PreAddItems(INPSyncDevice device, IMEnum items)
+        protected override bool PreAddItems(INPSyncDevice device, IMEnum items)
         {
             return true;
         }
@@ -41,7 +41,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         /// After an add, a pending automatic sync runs in both directions with the device transfer
         /// item as seed. The flag is cleared afterwards, even if no sync ran.
         /// </summary>
-        protected bool PostAddItems(INPSyncDevice device, IMEnum items)
+        protected override bool PostAddItems(INPSyncDevice device, IMEnum items)
         {
             if (this._autoSyncRequired)
             {
@@ -276,12 +276,12 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             return false;
         }
 
-        protected bool PreRemoveItems(INPSyncDevice device, IMEnum items)
+        protected override bool PreRemoveItems(INPSyncDevice device, IMEnum items)
         {
             return true;
         }
 
-        protected bool PostRemoveItems(INPSyncDevice device, IMEnum items)
+        protected override bool PostRemoveItems(INPSyncDevice device, IMEnum items)
         {
             return true;
         }
@@ -674,14 +674,6 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         #endregion
 
         #region INPSynchronizationManager Members
-
-        public void AddItems(INPSyncDevice device, IMEnum items)
-        {
-        }
-
-        public virtual void RemoveItems(INPSyncDevice device, IMEnum items)
-        {
-        }
 
         /// <summary>
         /// True only for the device of the current run while it is synchronizing. Returns false

@@ -4,13 +4,14 @@ using Nokia.MPlatform.MDataStore;
 using Nokia.MPlatform.MItems;
 using Nokia.MPlatform.MSynchronizationService;
 using Nokia.NokiaPhotos.ClassLibrary;
+using Nokia.NokiaPhotos.DataStoreLib;
 
 namespace Nokia.NokiaPhotos.NPSyncLib
 {
     /// <summary>
     /// Common part of the managers driven by an MPlatform synchronization service (2.x and MDS):
-    /// the service and its events, the sync run template, the run state and its result, and the
-    /// watchdog timer.
+    /// the service and its events, the "copy to phone" queue, the sync run template, the run
+    /// state and its result, and the watchdog timer.
     /// </summary>
     internal abstract class NPSynchronizationBase
     {
@@ -50,6 +51,66 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             Status = ENPSynchronizationStatus.Synchronizing;
             StartSynchronization(device, seeds);
             PostSynchronize(device, seeds);
+        }
+
+        public void AddItems(INPSyncDevice device, IMEnum items)
+        {
+            // Works on a copy because PreAddItems may replace the contents with
+            // transcoding-flagged items.
+            IMEnum itemsToAdd = new MEnumClass();
+            itemsToAdd.AddAll((MEnum)items);
+
+            if (!PreAddItems(device, itemsToAdd))
+            {
+                return;
+            }
+
+            IMItem transferItem = GetTransferItem(device);
+            MEnumClass links = new MEnumClass();
+
+            foreach (IMItem item in itemsToAdd)
+            {
+                // Items are queued for the phone by linking them to the device's transfer item
+                // with a related link.
+                links.Add(MDataStoreUtils.CreateLink(transferItem.GUID, item.GUID, "related"), Type.Missing);
+            }
+
+            try
+            {
+                _datastore.Add(links, 0);
+                IMItem eventItem = NPSyncHelper.CreateEventItem("sync_event_parameter_devive", device);
+                FireEvent(ENPSynchronizationEventType.DeviceContentChanged, eventItem);
+            }
+            catch (Exception ex)
+            {
+                NPExceptionHelper.ProcessUnhandledExceptionLogOnly(ex);
+                // Logged and then rethrown wrapped, so the caller still sees the failure.
+                throw new Exception("Failed to add links to ToPhoneItem", ex);
+            }
+
+            PostAddItems(device, itemsToAdd);
+        }
+
+        public virtual void RemoveItems(INPSyncDevice device, IMEnum items)
+        {
+            if (PreRemoveItems(device, items))
+            {
+                // Deletes only the links from this device's transfer item to the given items. The
+                // items themselves stay.
+                string query = MDataStoreUtils.MakeLinksToQuery(GetTransferItem(device).GUID, items);
+                IMEnum links = _datastore.Get("Link", query, "");
+                _datastore.Delete(links);
+                IMItem eventItem = NPSyncHelper.CreateEventItem("sync_event_parameter_devive", device);
+                FireEvent(ENPSynchronizationEventType.DeviceContentChanged, eventItem);
+            }
+            else
+            {
+                IMItem eventItem = NPSyncHelper.CreateEventItem("sync_event_parameter_devive", device);
+                NPSyncHelper.AddProp(eventItem, "sync_event_parameter_items", items);
+                FireEvent(ENPSynchronizationEventType.ItemsRemove_Cancelled, eventItem);
+            }
+
+            PostRemoveItems(device, items);
         }
 
         public virtual IMItem GetTransferItem(INPSyncDevice device)
@@ -258,6 +319,10 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             FinishSynchronization();
         }
 
+        protected abstract bool PreAddItems(INPSyncDevice device, IMEnum items);
+        protected abstract bool PostAddItems(INPSyncDevice device, IMEnum items);
+        protected abstract bool PreRemoveItems(INPSyncDevice device, IMEnum items);
+        protected abstract bool PostRemoveItems(INPSyncDevice device, IMEnum items);
         protected abstract IMEnum PreSynchronize(INPSyncDevice device, IMEnum syncSet);
         protected abstract IMEnum PostSynchronize(INPSyncDevice device, IMEnum syncSet);
         protected abstract void SetSynchronizationDirection(ENPSynchronizationDirection direction);

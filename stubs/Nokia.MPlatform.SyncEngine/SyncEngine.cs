@@ -198,7 +198,10 @@ namespace Nokia.MPlatform.SyncEngine
             }
         }
 
-        /// <summary>Adds the phone's files that the store does not hold yet (by their path on the phone).</summary>
+        /// <summary>
+        /// Adds the phone's files that the store does not hold yet (by their path on the phone),
+        /// moved into the store's folders for their types (the sync folders).
+        /// </summary>
         private void Receive(bool queryDeletes)
         {
             List<string> known = new List<string>();
@@ -226,7 +229,7 @@ namespace Nokia.MPlatform.SyncEngine
                 MItem item = fetched.Clone();
                 item.Properties.Remove(MTransferConstants.TRANSFER_ITEM_PROPERTY_STORAGEPATH, MTransferConstants.TRANSFER_ITEM_NS);
                 item.Properties["StoragePath", SyncNs] = path;
-                IMItem added = (IMItem)_ds.Add(item, Type.Missing);
+                IMItem added = (IMItem)_ds.Add(item, (int)EMDataStoreAddFlags.EMDataStoreAddFlags_MoveFiles);
                 _received[added.GUID] = fetched;
                 RaiseEvent(ItemAddedPC, added, 0, 0);
             }

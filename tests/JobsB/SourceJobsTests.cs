@@ -98,18 +98,6 @@ namespace NokiaPhotos.Tests.JobsB
         {
         }
 
-        private IMItem AddPicture(string title)
-        {
-            string file = Path.Combine(_dir, title + ".jpg");
-            File.WriteAllText(file, title);
-            IMItem picture = new MItemClass();
-            picture.SchemaType = "Image";
-            picture.Properties["Title", MdE] = title;
-            picture.Properties["ItemType", MdE] = "image/jpeg";
-            picture.Properties["URI", MdE] = file;
-            return (IMItem)MDataStoreUtils.DataStore.Add(picture);
-        }
-
         [Fact]
         public void RemoveFromCopyToPhone_TakesOnlyThoseItemsOutOfThePhonesQueue()
         {

@@ -123,6 +123,29 @@ namespace NokiaPhotos.Tests.Sync
             return result;
         }
 
+        /// <summary>The options' sync folders, set on a store as the controllers' ConfigureDSPaths does.</summary>
+        protected void ConfigureSyncFolders(IMDataStore ds)
+        {
+            NPOptionsController options = new NPOptionsController();
+            options.Init();
+            options.SyncImageFolder = Path.Combine(_dir, "Pictures");
+            options.SyncVideoFolder = Path.Combine(_dir, "Videos");
+            options.SaveData();
+            Assert.True(NPUtilities.ConfigureDSPaths(ds, new[] { "Image", "Video" }));
+        }
+
+        protected IMItem AddPicture(string title)
+        {
+            string file = Path.Combine(_dir, title + ".jpg");
+            File.WriteAllText(file, title);
+            IMItem picture = new MItemClass();
+            picture.SchemaType = "Image";
+            picture.Properties["Title", MdE] = title;
+            picture.Properties["ItemType", MdE] = "image/jpeg";
+            picture.Properties["URI", MdE] = file;
+            return (IMItem)MDataStoreUtils.DataStore.Add(picture);
+        }
+
         protected static List<string> StoredTitles()
         {
             return MDataStoreUtils.DataStore.Get("Item", "", "").Cast<IMItem>()
@@ -201,27 +224,17 @@ namespace NokiaPhotos.Tests.Sync
             Assert.Equal("picture bb", File.ReadAllText(uris["b"]));
         }
 
-        /// <summary>The options' sync folders, set on a store as the controllers' ConfigureDSPaths does.</summary>
-        private void ConfigureSyncFolders(IMDataStore ds)
-        {
-            NPOptionsController options = new NPOptionsController();
-            options.Init();
-            options.SyncImageFolder = Path.Combine(_dir, "Pictures");
-            options.SyncVideoFolder = Path.Combine(_dir, "Videos");
-            options.SaveData();
-            Assert.True(NPUtilities.ConfigureDSPaths(ds, new[] { "Image", "Video" }));
-        }
-
         // Jobs: browse a phone and refresh it (NPBrowseRDSController.GetItems/RefreshAsync ->
         // Refresh), then CopyToPCCommand -> CopyToPC: GUID-only items -> CreateItemSubset -> DragDropToPC.
         [Fact]
-        public void PhoneBrowse_RefreshListsEachFileOnce_AndCopyToPCBringsTheFileWithWhatTheStoreReads()
+        public void PhoneBrowse_RefreshListsEachFileOnce_NotOneDeletedOnThePhone_AndCopyToPCBringsTheFileWithWhatTheStoreReads()
         {
             IMRemoteDataStore rds = ((INPStorage)ConnectPhone()).DataStore;
             rds.Refresh(0);
+            File.Delete(PhoneFile("E", "notes.txt"));
             rds.Refresh(0);
             IMEnum onPhone = ((IMDataStore)rds).Get("Item", "", "");
-            Assert.Equal(4, onPhone.Count);
+            Assert.Equal(new[] { "a", "b", "clip" }, onPhone.Cast<IMItem>().Select(i => (string)i.Properties["Title", MdE]).OrderBy(t => t));
 
             MEnum copy = new MEnumClass();
             copy.Add(new MItemClass { GUID = onPhone.Cast<IMItem>().Single(i => (string)i.Properties["Title", MdE] == "a").GUID });
@@ -283,19 +296,41 @@ namespace NokiaPhotos.Tests.Sync
         {
         }
 
+        // Job: phone sync of an MDS phone (NPSyncController.Synchronize: ConfigureDSPaths, then
+        // the sync service keeps what it receives in the sync folders).
         [Fact]
-        public void MdsSync_ReceivesThePhonesFiles_AndDeletesThePicturesOnThePhone_WhenTheSettingsSaySo()
+        public void MdsSync_ReceivesThePhonesFilesIntoTheSyncFolders_AndDeletesThePicturesOnThePhone_WhenTheSettingsSaySo()
         {
             INPSyncDevice phone = ConnectPhone();
             Assert.Equal(ENPTransferType.MDS, phone.TransferType);
             phone.DeviceSettings.RemoveItemTypesFromMC = UserSettingsMC.ENPItemTypeFlags.Images;
+            ConfigureSyncFolders(MDataStoreUtils.DataStore);
 
             NPSynchronizationResult result = Import(phone, null);
 
             Assert.Equal(ENPSynchronizationStatus.Completed, result.status);
             Assert.Equal(new[] { "a", "b", "clip" }, result.AddedToPC.Cast<IMItem>().Select(i => (string)i.Properties["Title", MdE]).OrderBy(t => t));
+            Assert.Equal("picture a", File.ReadAllText(Path.Combine(_dir, "Pictures", "a.jpg")));
             Assert.False(File.Exists(PhoneFile("E", "Images", "b.jpg")));
             Assert.True(File.Exists(PhoneFile("E", "clip.mp4")));
+        }
+
+        // Job: Copy to phone and Remove from copy to phone on an MDS phone (NPSyncController.
+        // AddItemsToSyncSet / RemoveItemsFromSyncSet -> the manager's AddItems / RemoveItems), then a sync.
+        [Fact]
+        public void MdsCopyToPhone_TheNextSyncSendsTheMarkedPictures_AndNotOneUnmarkedBeforeIt()
+        {
+            INPSyncDevice phone = ConnectPhone();
+            INPSynchronizationManager mgr = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr(phone.TransferType);
+            mgr.Init(MDataStoreUtils.DataStore);
+            List<string> marked = new List<string> { AddPicture("x").GUID, AddPicture("y").GUID, AddPicture("z").GUID };
+            mgr.AddItems(phone, MDataStoreUtils.DataStore.Get("Item", "Item.GUID IN " + MDataStoreUtils.GetGuidsForQuery(marked), ""));
+            mgr.RemoveItems(phone, MDataStoreUtils.DataStore.Get("Item*", "Item.GUID IN " + MDataStoreUtils.GetGuidsForQuery(marked.GetRange(2, 1)), ""));
+
+            Assert.Equal(2, Import(phone, null).AddedToMC.Count);
+            Assert.Equal("x", File.ReadAllText(PhoneFile("E", "x.jpg")));
+            Assert.Equal("y", File.ReadAllText(PhoneFile("E", "y.jpg")));
+            Assert.False(File.Exists(PhoneFile("E", "z.jpg")));
         }
     }
 
