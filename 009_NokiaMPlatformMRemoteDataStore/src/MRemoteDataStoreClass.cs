@@ -445,6 +445,21 @@ namespace Nokia.MPlatform.MRemoteDataStore
 			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateStarted);
 			if (_transfer != null)
 				_transfer.Send(pItems, Type.Missing);
+			// The transfer sets each sent file's place on the phone (StoragePath): the copy here keeps it,
+			// so Refresh knows the file, and the PC item gets it as its sync StoragePath, so a sync from
+			// the phone does not bring it back.
+			foreach (object o in pItems)
+			{
+				IMItem item = o as IMItem;
+				object storagePath = item == null ? null : item.Properties[MTransferConstants.TRANSFER_ITEM_PROPERTY_STORAGEPATH, MTransferConstants.TRANSFER_ITEM_NS];
+				if (storagePath != null && _pcStore != null)
+				{
+					MItemClass sent = new MItemClass();
+					sent.GUID = item.GUID;
+					sent.Properties[MTransferConstants.TRANSFER_ITEM_PROPERTY_STORAGEPATH, Nokia.MPlatform.SyncEngine.SyncEngine.SyncNs] = storagePath;
+					_pcStore.Update(sent, 0);
+				}
+			}
 			_ds.Add(Copy(pItems), 0);
 			Notify(EMRemoteDataStoreEventType.EMRemoteDataStoreEventType_UpdateFinished);
 		}

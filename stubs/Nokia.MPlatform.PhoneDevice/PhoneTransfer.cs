@@ -139,7 +139,10 @@ namespace Nokia.MPlatform.PhoneDevice
             }
         }
 
-        /// <summary>Copies the items' files (MdE URI) to the target memory of the phone.</summary>
+        /// <summary>
+        /// Copies the items' files (MdE URI) to the target memory of the phone, and sets on each
+        /// item its file's place on the phone (StoragePath, as Enum gives it).
+        /// </summary>
         public void Send(MEnum piItems, object nFlags)
         {
             string storage = _config.Properties[MTransferConstants.TRANSFER_CONFIG_PROPERTY_TARGETSTORAGEID, CfgNs] as string;
@@ -149,7 +152,9 @@ namespace Nokia.MPlatform.PhoneDevice
             foreach (IMItem item in (IMEnum)piItems)
             {
                 string uri = item.Properties["URI", MdeNs] as string;
-                File.Copy(uri, Path.Combine(target, Path.GetFileName(uri)), true);
+                string sent = Path.Combine(target, Path.GetFileName(uri));
+                File.Copy(uri, sent, true);
+                item.Properties[MTransferConstants.TRANSFER_ITEM_PROPERTY_STORAGEPATH, ItemNs] = sent;
                 Raise(EMTransferEventType.EMTransferEventType_ItemSent, (MItem)item, 0, 0);
             }
             Raise(EMTransferEventType.EMTransferEventType_Completed, null, 0, 0);

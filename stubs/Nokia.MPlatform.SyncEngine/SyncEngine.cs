@@ -21,7 +21,7 @@ namespace Nokia.MPlatform.SyncEngine
         private const string TransferItemSchema = "SyncTransfer";
         // Event types (EMSyncEventType).
         private const int Completed = 1, Progress = 2, Error = 3, Aborted = 4, QueryRemoteItemDelete = 5,
-            FlushRemoteItemDelete = 6, ItemAddedPC = 7, ItemAddedTransfer = 12;
+            FlushRemoteItemDelete = 6, ItemAddedPC = 7, ItemAddedTransfer = 12, ItemErrorTransfer = 16;
         // Synchronize flags (EMSynchronizeFlags) and delete modes (EMRemoteItemDeleteMode).
         private const int FlagAsynchronous = 1, FlagUseSetRemoteItemDelete = 2, HardDelete = 2, SoftDelete = 3, Flush = 4;
 
@@ -245,7 +245,10 @@ namespace Nokia.MPlatform.SyncEngine
             }
         }
 
-        /// <summary>Sends the items of the sync set (the seeds, or the transfer item's links) not sent before.</summary>
+        /// <summary>
+        /// Sends the items of the sync set (the seeds, or the transfer item's links) not sent before,
+        /// and raises ItemErrorTransfer for each whose file is gone.
+        /// </summary>
         private void Send(IMEnum seeds)
         {
             List<string> guids = new List<string>();
@@ -265,21 +268,34 @@ namespace Nokia.MPlatform.SyncEngine
                 if (guids.Contains(item.GUID) && item.Properties["SentTo", SyncNs] as string != ((IMTransferInfo)_transfer).UID && item.Properties["URI", MdeNs] != null)
                     toSend.Add(item, Type.Missing);
             }
-            if (toSend.Count == 0)
-                return;
             MEnum files = new MEnumClass();
+            List<IMItem> sent = new List<IMItem>();
+            List<IMItem> sentFiles = new List<IMItem>();
             foreach (IMItem item in toSend)
             {
                 string transcoded;
                 MItem file = item.Clone();
                 if (_transcoded.TryGetValue(item.GUID, out transcoded) && System.IO.File.Exists(transcoded))
                     file.Properties["URI", MdeNs] = transcoded;
+                // A marked item whose file is gone fails alone; the others are sent.
+                if (!System.IO.File.Exists(file.Properties["URI", MdeNs] as string))
+                {
+                    RaiseEvent(ItemErrorTransfer, item, 0, 0);
+                    continue;
+                }
                 files.Add(file, Type.Missing);
+                sent.Add(item);
+                sentFiles.Add(file);
             }
+            if (files.Count == 0)
+                return;
             _transfer.Send(files, Type.Missing);
-            foreach (IMItem item in toSend)
+            for (int i = 0; i < sent.Count; i++)
             {
+                IMItem item = sent[i];
                 item.Properties["SentTo", SyncNs] = ((IMTransferInfo)_transfer).UID;
+                // The file on the phone is this item's, so a later sync does not receive it again.
+                item.Properties["StoragePath", SyncNs] = sentFiles[i].Properties[MTransferConstants.TRANSFER_ITEM_PROPERTY_STORAGEPATH, MTransferConstants.TRANSFER_ITEM_NS];
                 _ds.Update(item, Type.Missing);
                 RaiseEvent(ItemAddedTransfer, item, 0, 0);
             }

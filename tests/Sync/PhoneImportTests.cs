@@ -331,6 +331,48 @@ namespace NokiaPhotos.Tests.Sync
             Assert.Equal("x", File.ReadAllText(PhoneFile("E", "x.jpg")));
             Assert.Equal("y", File.ReadAllText(PhoneFile("E", "y.jpg")));
             Assert.False(File.Exists(PhoneFile("E", "z.jpg")));
+            // The sent pictures are the PC items' own files on the phone: the next sync brings nothing back.
+            Assert.Equal(0, Import(phone, null).AddedToPC.Count);
+        }
+
+        [Fact]
+        public void MdsCopyToPhone_AMarkedPictureWhoseFileIsGone_FailsAlone_AndTheOtherIsSent()
+        {
+            INPSyncDevice phone = ConnectPhone();
+            INPSynchronizationManager mgr = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr(phone.TransferType);
+            mgr.Init(MDataStoreUtils.DataStore);
+            IMItem gone = AddPicture("x"), kept = AddPicture("y");
+            mgr.AddItems(phone, MDataStoreUtils.DataStore.Get("Item", "Item.GUID IN " + MDataStoreUtils.GetGuidsForQuery(new List<string> { gone.GUID, kept.GUID }), ""));
+            File.Delete((string)gone.Properties["URI", MdE]);
+
+            NPSynchronizationResult result = Import(phone, null);
+
+            Assert.Equal(ENPSynchronizationStatus.Completed, result.status);
+            Assert.Equal(kept.GUID, result.AddedToMC.Cast<IMItem>().Single().GUID);
+            Assert.Equal(gone.GUID, result.FailedToMC.Cast<IMItem>().Single().GUID);
+            Assert.Equal("y", File.ReadAllText(PhoneFile("E", "y.jpg")));
+        }
+
+        // Jobs: copy to phone in the phone view (NPBrowseRDSController.CopyToMC: CreateItemSubset ->
+        // DragDropToTransfer), refresh the phone view, then a sync.
+        [Fact]
+        public void PhoneViewCopyToPhone_EachSentPictureIsListedOnce_DroppedWhenDeletedOnThePhone_AndNotSyncedBack()
+        {
+            INPSyncDevice phone = ConnectPhone();
+            IMRemoteDataStore rds = ((INPStorage)phone).DataStore;
+            IMItem x = AddPicture("x"), y = AddPicture("y");
+            MEnum sent = MDataStoreUtils.DataStore.Get("Item", "Item.GUID IN " + MDataStoreUtils.GetGuidsForQuery(new List<string> { x.GUID, y.GUID }), "");
+            rds.DragDropToTransfer(rds.CreateItemSubset(sent, (int)EMRDSItemSubsetType.EREADYSENDITEMS));
+            Assert.Equal("x", File.ReadAllText(PhoneFile("E", "x.jpg")));
+
+            File.Delete(PhoneFile("E", "y.jpg"));
+            rds.Refresh(0);
+            Assert.Equal(new[] { "a", "b", "clip", "notes", "x" }, ((IMDataStore)rds).Get("Item", "", "").Cast<IMItem>().Select(i => (string)i.Properties["Title", MdE]).OrderBy(t => t));
+            // The picture deleted on the phone can be copied again.
+            Assert.Equal(y.GUID, rds.CreateItemSubset(sent, (int)EMRDSItemSubsetType.EREADYSENDITEMS).Cast<IMItem>().Single().GUID);
+
+            NPSynchronizationResult result = Import(phone, null);
+            Assert.Equal(new[] { "a", "b", "clip" }, result.AddedToPC.Cast<IMItem>().Select(i => (string)i.Properties["Title", MdE]).OrderBy(t => t));
         }
     }
 
