@@ -14,8 +14,6 @@ namespace MOviShareTransferHost
     public static class Program
     {
         private const string NsMdE = "http://sw.nokia.com/MdE";
-        private const string NsTransferItem = "http://www.nokia.com/Me2e/ns/transfer#item";
-        private const string NsTransferConfig = "http://www.nokia.com/Me2e/ns/transfer#config";
 
         public static void Main(string[] args)
         {
@@ -23,8 +21,8 @@ namespace MOviShareTransferHost
             Type type = Type.GetType("Nokia.MPlatform.MOviShareTransfer.MOviShareTransferEnum, Nokia.MPlatform.MOviShareTransfer");
             IMTransferEnum transferEnum = (IMTransferEnum)Activator.CreateInstance(type, true);
             MItem config = new MItemClass();
-            config.Properties["username", NsTransferConfig] = args[0];
-            config.Properties["password", NsTransferConfig] = args[1];
+            config.Properties["username", MTransferConstants.TRANSFER_CONFIG_NS] = args[0];
+            config.Properties["password", MTransferConstants.TRANSFER_CONFIG_NS] = args[1];
 
             // One publish transfer per contributable channel, named "Ovi Share (<user>): <channel title>"
             IMTransfer transfer = null;
@@ -51,7 +49,7 @@ namespace MOviShareTransferHost
             MEnum fetch = new MEnumClass();
             foreach (MItem item in transfer.Enum(0, null))
             {
-                Console.WriteLine("listed " + item.Properties["ItemType", NsMdE] + " " + item.Properties["RemoteID", NsTransferItem]
+                Console.WriteLine("listed " + item.Properties["ItemType", NsMdE] + " " + item.Properties[MTransferConstants.TRANSFER_ITEM_PROPERTY_REMOTEID, MTransferConstants.TRANSFER_ITEM_NS]
                     + " " + item.Properties["Title", NsMdE]);
                 if ((string)item.Properties["Title", NsMdE] == Path.GetFileNameWithoutExtension(args[3]))
                 {
