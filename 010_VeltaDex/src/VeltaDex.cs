@@ -86,8 +86,23 @@ namespace VeltaDex
 		 
 		public void Dispose()
 		{
-			this.Finalize();
+			this.Cleanup();
 			GC.SuppressFinalize(this);
+		}
+		 
+		private void Cleanup()
+		{
+			if (this.m_ConnectionPoint == null)
+			{
+				return;
+			}
+			foreach (_IMVPluginCompCtrlEvents_SinkHelper helper in this.m_aEventSinkHelpers)
+			{
+				this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+			}
+			Marshal.ReleaseComObject(this.m_ConnectionPoint);
+			this.m_ConnectionPoint = null;
+			this.m_aEventSinkHelpers = null;
 		}
 	}
 	
