@@ -53,7 +53,7 @@ namespace LegacyManagedLib
 			// structure error ends the loop.
 			do
 			{
-				if (TBpfError.EBpfNoError == error)
+				if (TBpfError.EBpfNoError == error && blockType != EndItemType)
 				{
 					error = JumpToNextItem(&offset, offset);
 					if (TBpfError.EBpfNoError == error)
