@@ -393,6 +393,10 @@ namespace LegacyManagedLib
                                     ret = TBpfError.EBpfReadError;
                                 }
                             }
+                            else
+                            {
+                                System.Array.Copy(m_pData, aStartOffset, arpOutput, 0, aLength);
+                            }
                         }
                     }   //  if (NULL ==pOutput)...else
                 }
