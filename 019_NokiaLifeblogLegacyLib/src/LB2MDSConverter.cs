@@ -218,6 +218,11 @@ namespace Nokia.LifeblogLegacyLib
             // Convert LB storage items to MDS storage items and 
             // add them all to MDS.
             ILBObject lbObj = null;
+            Dictionary<string, IMItem> tagMapCopy = new Dictionary<string, IMItem>(m_tagMap);
+            Dictionary<string, IMItem> placeMapCopy = new Dictionary<string, IMItem>(m_placeMap);
+            Dictionary<string, IMItem> locationTagMapCopy = new Dictionary<string, IMItem>(m_locationTagMap);
+            Dictionary<string, IMItem> contactMapCopy = new Dictionary<string, IMItem>(m_contactMap);
+            Dictionary<int, IMItem> lifeblogAlbumMapCopy = new Dictionary<int, IMItem>(m_LifeblogAlbumMap);
             // The range is clamped to the enumeration's count, so a request past the end converts
             // only what exists; a start index at or past the end converts nothing and returns zero
             // or a negative count.
@@ -298,7 +303,21 @@ namespace Nokia.LifeblogLegacyLib
 
                 // Everything converted in the batch goes to the store in one call, with links
                 // added too.
-                returnedItems = AddItemToDS(eLBOb);
+                try
+                {
+                    returnedItems = AddItemToDS(eLBOb);
+                }
+                catch
+                {
+                    // The tags, places, contacts and albums of a failed add are dropped from the
+                    // lookup maps, so the retries below recreate them.
+                    m_tagMap = tagMapCopy;
+                    m_placeMap = placeMapCopy;
+                    m_locationTagMap = locationTagMapCopy;
+                    m_contactMap = contactMapCopy;
+                    m_LifeblogAlbumMap = lifeblogAlbumMapCopy;
+                    throw;
+                }
 
                 // Remove all the temporary files
                 foreach (string sFile in m_TempFiles)
@@ -326,9 +345,8 @@ namespace Nokia.LifeblogLegacyLib
                 else
                 {
                     // A failed batch add is retried one item at a time, so only the items that
-                    // really fail end up in the failed list. Items converted earlier in the batch
-                    // are already in the lookup maps, so the retries link to them rather than
-                    // recreating them.
+                    // really fail end up in the failed list. After a failed add the lookup maps
+                    // hold only stored items, so the retries recreate the rest they need.
                     for (int nlIndex = nFromIndex; nlIndex < nmax; nlIndex++)
                     {
                         ConvertAndAdd(lbObjectIDs, nlIndex, 1, needsPopulate);
@@ -1333,28 +1351,33 @@ namespace Nokia.LifeblogLegacyLib
         {
             string strKey = "";
             // The fields and their order must match the ILBPlace overload, or stored places will
-            // not be matched again. Here fields are included only when present, while the overload
-            // skips invalid or empty values.
-            if (item.Properties.KeyExists("CellID", "http://sw.nokia.com/MdE"))
+            // not be matched again. Here, as in the overload, invalid or empty values are skipped.
+            if (item.Properties.KeyExists("CellID", "http://sw.nokia.com/MdE") &&
+                MDataStoreUtils.IsValidLong(MDataStoreUtils.GetIntProperty(item, "CellID", "http://sw.nokia.com/MdE")))
                 strKey += MDataStoreUtils.GetIntProperty(item, "CellID", "http://sw.nokia.com/MdE") + "_";
              
-            if (item.Properties.KeyExists("CellName", "http://sw.nokia.com/MdE"))
+            if (item.Properties.KeyExists("CellName", "http://sw.nokia.com/MdE") &&
+                !string.IsNullOrEmpty(MDataStoreUtils.GetStringProperty(item, "CellName", "http://sw.nokia.com/MdE")))
             {
                 strKey += MDataStoreUtils.GetStringProperty(item, "CellName", "http://sw.nokia.com/MdE") + "_";
             }
-            if (item.Properties.KeyExists("Country", "http://sw.nokia.com/MdE"))
+            if (item.Properties.KeyExists("Country", "http://sw.nokia.com/MdE") &&
+                !string.IsNullOrEmpty(MDataStoreUtils.GetStringProperty(item, "Country", "http://sw.nokia.com/MdE")))
             {
                 strKey += MDataStoreUtils.GetStringProperty(item, "Country", "http://sw.nokia.com/MdE") + "_";
             }
-            if (item.Properties.KeyExists("LocationAreaCode", "http://sw.nokia.com/MdE"))
+            if (item.Properties.KeyExists("LocationAreaCode", "http://sw.nokia.com/MdE") &&
+                MDataStoreUtils.IsValidLong(MDataStoreUtils.GetIntProperty(item, "LocationAreaCode", "http://sw.nokia.com/MdE")))
             {
                 strKey += MDataStoreUtils.GetIntProperty(item, "LocationAreaCode", "http://sw.nokia.com/MdE") + "_";
             }
-            if (item.Properties.KeyExists("CountryCode", "http://sw.nokia.com/MdE"))
+            if (item.Properties.KeyExists("CountryCode", "http://sw.nokia.com/MdE") &&
+                MDataStoreUtils.IsValidLong(MDataStoreUtils.GetIntProperty(item, "CountryCode", "http://sw.nokia.com/MdE")))
             {
                 strKey += MDataStoreUtils.GetIntProperty(item, "CountryCode", "http://sw.nokia.com/MdE") + "_";
             }
-            if (item.Properties.KeyExists("NetworkCode", "http://sw.nokia.com/MdE"))
+            if (item.Properties.KeyExists("NetworkCode", "http://sw.nokia.com/MdE") &&
+                MDataStoreUtils.IsValidLong(MDataStoreUtils.GetIntProperty(item, "NetworkCode", "http://sw.nokia.com/MdE")))
             {
                 strKey += MDataStoreUtils.GetIntProperty(item, "NetworkCode", "http://sw.nokia.com/MdE") + "_";
             }
