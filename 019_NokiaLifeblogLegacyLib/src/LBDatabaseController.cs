@@ -85,11 +85,10 @@ namespace Nokia.LifeblogLegacyLib
                         "C:\\Program Files\\Nokia\\Nokia Lifeblog\\Languages\\LBStringsEN-GB.dll";
 
                     Microsoft.Win32.RegistryKey HKLM = Microsoft.Win32.Registry.LocalMachine;
-                    // CreateSubKey opens the key for writing and creates it if absent, so this
-                    // needs write access to HKLM and throws without it.
+                    // OpenSubKey opens the key read-only and returns null if it is absent.
                     Microsoft.Win32.RegistryKey key =
-                        HKLM.CreateSubKey("SOFTWARE\\Nokia\\Lifeblog");
-                    if (key.GetValue("INSTALLDIR") != null)
+                        HKLM.OpenSubKey("SOFTWARE\\Nokia\\Lifeblog", false);
+                    if (key != null && key.GetValue("INSTALLDIR") != null)
                     {
                         m_strLBInstDir = (string)key.GetValue("INSTALLDIR");
                     }
