@@ -360,11 +360,15 @@ namespace Nokia.LifeblogLegacyLib
         {
             try
             {
-                // CreateSubKey opens the key under HKLM, or creates it if it is missing, and it
-                // needs write access. Only ArgumentException is caught, so other registry errors
+                // OpenSubKey opens the key under HKLM read-only and returns null if it is
+                // missing. Only ArgumentException is caught, so other registry errors
                 // reach the caller.
                 RegistryKey HKLM = Registry.LocalMachine;
-                RegistryKey MyKey = HKLM.CreateSubKey("SOFTWARE\\Nokia\\Lifeblog");
+                RegistryKey MyKey = HKLM.OpenSubKey("SOFTWARE\\Nokia\\Lifeblog");
+                if (MyKey == null)
+                {
+                    return -1;
+                }
                 // A value that is not an int makes this cast throw InvalidCastException, which the
                 // catch does not handle.
                 int? prodLangID = (int?)MyKey.GetValue(PRODUCTLANG);
@@ -395,8 +399,8 @@ namespace Nokia.LifeblogLegacyLib
 
                 string caption = NPResourceUtilities.GetUIString("IDS_APPLICATION_NAME");
 
-                // The logger is created but WriteLogEntry is not called here, unlike in Work.
                 NPEventLogger log = new NPEventLogger(caption, msg, exp);
+                log.WriteLogEntry();
             }
 
             return null;

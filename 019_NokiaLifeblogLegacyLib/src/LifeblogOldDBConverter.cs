@@ -66,9 +66,8 @@ namespace Nokia.LifeblogLegacyLib
 
                 string caption = NPResourceUtilities.GetUIString("IDS_APPLICATION_NAME");
 
-                // The logger is created but no entry is written, and the method then returns null,
-                // so Work returns only the elapsed time.
                 NPEventLogger log = new NPEventLogger(caption, msg, exp);
+                log.WriteLogEntry();
             }
 
             return null; 
