@@ -94,14 +94,14 @@ namespace MapWrapper {
         }
         
         /// <summary>
-        /// A null col is ignored. Otherwise the previous block is freed and col is borrowed, not
-        /// owned. It is marked attached so Dispose leaves it alone, and it must stay valid as long
+        /// A null col is ignored. Otherwise the previous block is freed if this wrapper owns it, and
+        /// col is borrowed, not owned. It is marked attached so Dispose leaves it alone, and it must stay valid as long
         /// as this wrapper is used.
         /// </summary>
         public unsafe void Attach(ngeo.Color* col) {
             if (col != null) {
                 ngeo.Color* oldColor = m_color;
-                if (oldColor != null) {
+                if (oldColor != null && !isAttached) {
                     global::System.Runtime.InteropServices.Marshal.FreeHGlobal((global::System.IntPtr)oldColor);
                 }
                 m_color = col;
@@ -126,6 +126,7 @@ namespace MapWrapper {
             if (disposing) {
                 if (!isAttached) {
                     Marshal.FreeHGlobal((IntPtr)m_color);
+                    m_color = null;
                 }
             } else {
                 real_finalize();
