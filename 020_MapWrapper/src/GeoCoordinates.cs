@@ -159,6 +159,7 @@ namespace MapWrapper {
             } else {
                 real_finalize();
             }
+            m_geoCoordinates = null;
         }
         public void Dispose() {
             Dispose(true);

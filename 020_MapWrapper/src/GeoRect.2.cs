@@ -8,6 +8,7 @@ namespace MapWrapper
         protected virtual unsafe void Dispose(bool disposing)
         {
             Marshal.FreeHGlobal((IntPtr)m_geoRect);
+            m_geoRect = null;
         }
     }
 }
