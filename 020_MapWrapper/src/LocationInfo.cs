@@ -116,8 +116,8 @@ namespace MapWrapper
         }
 
         /// <summary>
-        /// The current block is freed before li is taken. A null li leaves the pointer and the flag
-        /// unchanged.
+        /// The current block, if owned, is freed before li is taken. A null li leaves the pointer and
+        /// the flag unchanged.
         /// </summary>
         public unsafe void Attach(ngeo.LocationInfo* li)
         {
@@ -125,7 +125,7 @@ namespace MapWrapper
             {
                 {
                     var p = m_locationInfo;
-                    if (p != null)
+                    if (p != null && !isAttached)
                     {
                         p->Dispose();
                         Marshal.FreeHGlobal((IntPtr)p);
