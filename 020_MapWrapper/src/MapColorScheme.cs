@@ -171,6 +171,7 @@ namespace MapWrapper {
                 if (_mapColorScheme_4 != null) {
                     (*_mapColorScheme_4).Dispose();
                     Marshal.FreeHGlobal((IntPtr)_mapColorScheme_4);
+                    m_mapColorScheme = null;
                 }
             } else {
                 real_finalize();
