@@ -96,6 +96,7 @@ namespace MapWrapper {
                 if (_mapModel_4 != null) {
                     (*_mapModel_4).Dispose();
                     Marshal.FreeHGlobal((IntPtr)_mapModel_4);
+                    m_mapModel = null;
                 }
             } else {
                 real_finalize();
