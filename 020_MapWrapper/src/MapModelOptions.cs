@@ -54,6 +54,7 @@ namespace MapWrapper {
                 if (_mapModelOptions != null) {
                     (*_mapModelOptions).Dispose();
                     Marshal.FreeHGlobal((IntPtr)_mapModelOptions);
+                    m_mapModelOptions = null;
                 }
             } else {
                 real_finalize();
