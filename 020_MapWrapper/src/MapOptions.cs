@@ -64,6 +64,7 @@ namespace MapWrapper {
                 if (_mapOptions != null) {
                     (*_mapOptions).Dispose();
                     Marshal.FreeHGlobal((IntPtr)_mapOptions);
+                    m_mapOptions = null;
                 }
             } else {
                 real_finalize();
