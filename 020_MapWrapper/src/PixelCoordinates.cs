@@ -144,6 +144,7 @@ namespace MapWrapper {
             } else {
                 real_finalize();
             }
+            m_pixelCoordinates = null;
         }
         public void Dispose() {
             Dispose(true);
