@@ -136,6 +136,7 @@ namespace MapWrapper {
             } else {
                 real_finalize();
             }
+            m_pixelRect = null;
         }
         public void Dispose() {
             Dispose(true);
