@@ -59,6 +59,7 @@ namespace MapWrapper {
             } else {
                 real_finalize();
             }
+            m_renderBuffer = null;
         }
         public void Dispose() {
             Dispose(true);
