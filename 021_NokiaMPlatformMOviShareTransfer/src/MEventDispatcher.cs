@@ -48,13 +48,13 @@ namespace Nokia.MPlatform.MOviShareTransfer
                 lock (m_events)
                 {
                     m_events.Add(objEvent);
-                }
 
-                // We check here if the dispatching of the event is ongoing, if not we
-                // start the dispatching
-                if ((m_asyncResult == null) || (m_asyncResult.IsCompleted))
-                {
-                    StartDispatching();
+                    // We check here if the dispatching of the event is ongoing, if not we
+                    // start the dispatching
+                    if (m_asyncResult == null)
+                    {
+                        StartDispatching();
+                    }
                 }
             }
         }
@@ -92,15 +92,15 @@ namespace Nokia.MPlatform.MOviShareTransfer
                     objEvent = m_events[0];
                     m_events.RemoveAt(0);
                 }
-            }
 
-            if (objEvent != null)
-            {
-                m_asyncResult = m_onEvent.BeginInvoke(objEvent, OnEventSent, this);
-            }
-            else
-            {
-                m_asyncResult = null;
+                if (objEvent != null)
+                {
+                    m_asyncResult = m_onEvent.BeginInvoke(objEvent, OnEventSent, this);
+                }
+                else
+                {
+                    m_asyncResult = null;
+                }
             }
         }
 
