@@ -527,7 +527,7 @@ namespace Nokia.MPlatform.MOviShareTransfer
                         else
                         {
                             // Check file-extension
-                            String extension = Path.GetExtension(strUri).Substring(1);
+                            String extension = Path.GetExtension(strUri).TrimStart('.');
                             String originalFile = strUri;
 
                             // When the extension differs from the one mapped to the type, the file
