@@ -302,6 +302,8 @@ namespace Nokia.ElneBex
 
                 if (retValue.Exception != null)
                     throw retValue.Exception;
+
+                this.callbacksRegistered = true;
             }
             else
             {
