@@ -677,6 +677,7 @@ namespace Nokia.ElneBex
             // The MIME string came from CONAAllocString, so it is released with the matching
             // CONAFreeString before the outer cleanup runs.
             ConnAPI.Interface_3_1.CommonFunctionsAPI.CommonFunctionsAPI.CONAFreeString(fileInfo.pstrMIMEType);
+            fileInfo.pstrMIMEType = null;
           }
         }
         finally
@@ -743,7 +744,14 @@ namespace Nokia.ElneBex
     /// </summary>
     ~CONAFileSystem()
     {
-      this.Dispose(false);
+      try
+      {
+        this.Dispose(false);
+      }
+      catch (Exception)
+      {
+        // Errors cannot be reported from the finalizer thread.
+      }
     }
 
     /// <summary>
