@@ -327,7 +327,13 @@ namespace Nokia.ElneBex
         /// </summary>
         ~CONAPersonalityAPI()
         {
-            Dispose(false);
+            try
+            {
+                Dispose(false);
+            }
+            catch(Exception)
+            {
+            }
         }
 
         /// <summary>
