@@ -180,7 +180,7 @@ namespace Nokia.ElneBex.ConnAPI.Interface_2_0 {
         internal static extern uint CONARefreshDeviceMemoryValues(IntPtr hFSHandle);
 
         [DllImport("ConnAPI.dll")]
-        internal static extern unsafe uint CONAGetMemoryValues(IntPtr hFSHandle, string pstrMemoryType, long* pdlFree, long* pdlTotal, long* pdlUsed);
+        internal static extern unsafe uint CONAGetMemoryValues(IntPtr hFSHandle, [MarshalAs(UnmanagedType.LPWStr)] string pstrMemoryType, long* pdlFree, long* pdlTotal, long* pdlUsed);
 
         [DllImport("ConnAPI.dll")]
         internal static unsafe extern uint CONAFindBegin(IntPtr hFSHandle, uint dwFindOptions, IntPtr* phFindHandle, [MarshalAs(UnmanagedType.LPWStr)] string pstrTargetPath);
