@@ -38,10 +38,10 @@ namespace Nokia.ElneBex.ConnAPI.Interface_3_1
 			public byte  bMinute;
 			public byte  bSecond;
 			/// <summary>
-			/// C# long is 64 bits wide, and this width together with Pack=1 fixes the struct size.
+			/// C# int is 32 bits wide like the native bias fields, and this width together with Pack=1 fixes the struct size.
 			/// </summary>
-			public long lTimeZoneBias;
-			public long lDaylightBias;
+			public int lTimeZoneBias;
+			public int lDaylightBias;
 		};
 
 
