@@ -43,6 +43,10 @@ namespace Nokia.ElneBex
                     if (i > MaxFileNumber)
                     {
                         i = FirstFileNumber;
+                        if (i == FileNumber)
+                        {
+                            break;
+                        }
                     }
 
                     string currFileName = MakeLogFileName(i);
