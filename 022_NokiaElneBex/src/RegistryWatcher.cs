@@ -115,7 +115,7 @@ namespace Nokia.ElneBex
 
         private void WorkerDoWork(object sender, DoWorkEventArgs e)
         {
-            ManualResetEvent notifyEvent = new ManualResetEvent(false);
+            AutoResetEvent notifyEvent = new AutoResetEvent(false);
             WaitHandle[] waitHandles = new WaitHandle[] { notifyEvent, this._terminateEvent };
             IntPtr keyToWatch = IntPtr.Zero;
             try
@@ -164,6 +164,7 @@ namespace Nokia.ElneBex
         {
             if (!this._worker.IsBusy)
             {
+                this._terminateEvent.Reset();
                 this._worker.RunWorkerAsync();
                 return true;
             }
