@@ -145,6 +145,10 @@ namespace Nokia.ElneBex {
                 domain.DoCallBack(GetSkinInformation);
 
                 SkinInfo defaultSkin = GetSkinInfoFromAppDomain(domain);
+                if (defaultSkin == null) {
+                    AppDomain.Unload(domain);
+                    return skinCollection;
+                }
                 Version defSkinVersion = defaultSkin.Version;
 
                 string currentSkinPath = GetActiveSkin();
