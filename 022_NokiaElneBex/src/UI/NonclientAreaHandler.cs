@@ -244,10 +244,10 @@ namespace Nokia.ElneBex.UI
 					{
 						return;
 					}
-					// Unlike the single-edge cases, the corner adds the delta to Width and Height,
-					// which are NaN when the window sizes to content.
-					wnd.Width += dx;
-					wnd.Height += dy;
+					// Like the single-edge cases, the corner adds the delta to ActualWidth and
+					// ActualHeight, since Width and Height are NaN when the window sizes to content.
+					wnd.Width = wnd.ActualWidth + dx;
+					wnd.Height = wnd.ActualHeight + dy;
 				}
 				// The next delta is measured from this point, so each move resizes by the distance
 				// since the previous move only.
