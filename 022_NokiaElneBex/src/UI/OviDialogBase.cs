@@ -392,7 +392,7 @@ namespace Nokia.ElneBex.UI
                     this.Width += deltaWidth; this.Height += deltaHeight;
                 }
 
-                _lastPoint = new Point(this.Width, this.Height);
+                _lastPoint = point;
             }
             else
             {

@@ -135,7 +135,7 @@ namespace Nokia.NokiaPhotos.Windows
                     this.Height += y;
                 }
 
-                _lastPoint = new Point(this.Width, this.Height);
+                _lastPoint = p;
             }
             else
             {

@@ -66,9 +66,8 @@ namespace Nokia.NokiaPhotos
                     this.Height += newY;
                 }
 
-                // The next delta is measured from this point, so it is set to the window's new
-                // width and height rather than to the mouse position.
-                _lastPoint = new Point(this.Width, this.Height);
+                // The next delta is measured from this mouse position.
+                _lastPoint = p;
             }
             else
             {
