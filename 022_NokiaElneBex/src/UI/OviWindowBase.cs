@@ -507,6 +507,7 @@ namespace Nokia.ElneBex.UI
 
         protected override void OnActivated(EventArgs e)
         {
+            base.OnActivated(e);
             // Begin(this) resolves the storyboard's targets against this window. The storyboard
             // restarts on every activation, and null means no animation.
             if (this.WindowActivateAnimation != null)
@@ -516,6 +517,7 @@ namespace Nokia.ElneBex.UI
 
         protected override void OnDeactivated(EventArgs e)
         {
+            base.OnDeactivated(e);
             if (this.WindowDeactivateAnimation != null)
                 this.WindowDeactivateAnimation.Begin(this);
         }

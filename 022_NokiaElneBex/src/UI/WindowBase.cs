@@ -45,11 +45,12 @@ namespace Nokia.ElneBex.UI
 
 
         /// <summary>
-        /// The base Window.OnActivated is not called, so the Activated event is not raised for
-        /// subclasses or listeners.
+        /// The base Window.OnActivated is called first, so the Activated event is raised for
+        /// subclasses and listeners.
         /// </summary>
         protected override void OnActivated(EventArgs e)
         {
+            base.OnActivated(e);
             // A null storyboard means there is no animation, and the window activates as it would
             // otherwise.
             if (WindowActivateAnimation != null)
@@ -61,11 +62,12 @@ namespace Nokia.ElneBex.UI
         }
 
         /// <summary>
-        /// The base Window.OnDeactivated is not called either, so the Deactivated event does not
-        /// fire.
+        /// The base Window.OnDeactivated is called first as well, so the Deactivated event
+        /// fires.
         /// </summary>
         protected override void OnDeactivated(EventArgs e)
         {
+            base.OnDeactivated(e);
             if (WindowDeactivateAnimation != null)
             {
                 WindowDeactivateAnimation.Begin(this);
