@@ -100,7 +100,8 @@ namespace Nokia.ElneBex
 
             // A format without "{0}" gets the first argument appended after a space.
             if (!strFormat.Contains("{0}"))
-                strText = string.Format(CultureInfo.CurrentCulture, "{0} {1}", strFormat, FormatArgs);
+                strText = string.Format(CultureInfo.CurrentCulture, "{0} {1}", strFormat,
+                    FormatArgs.Length > 0 ? FormatArgs[0] : "");
             else
                 strText = string.Format(CultureInfo.CurrentCulture, strFormat, FormatArgs);
 
