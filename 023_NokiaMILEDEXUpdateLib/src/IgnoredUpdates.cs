@@ -87,6 +87,10 @@ namespace Nokia.MILEDEX.UpdateLib
                 XmlSerializer serializer = new XmlSerializer(typeof(IgnoredUpdates));
                 ignoredUpdates = serializer.Deserialize(docReader) as IgnoredUpdates;
             }
+            if (ignoredUpdates != null)
+            {
+                ignoredUpdates.sourceFilename = filename;
+            }
             return ignoredUpdates;
         }
 
