@@ -193,6 +193,8 @@ namespace Nokia.MILEDEX.UpdateLib
             foreach (XmlElement elemsetupProg in elemsProg)
             {
                 map = GetProgram(elemsetupProg.GetAttribute("id"));
+                if (map == null)
+                    continue;
                 dependencies = elemsetupProg.SelectNodes("nsi:dependencies/nsi:depend-on", nsm);
                 AddDependencies(dependencies, map, false);
                 dependencies = elemsetupProg.SelectNodes("nsi:dependencies/nsi:bundle", nsm);
