@@ -253,9 +253,13 @@ namespace Nokia.MILEDEX.UpdateLib
 
                         if (uiCfg.bDependedOn)
                         {
-                            // A program that others depend on is disabled, but clearing the flag
-                            // never enables it again.
+                            // A program that others depend on is disabled, and clearing the flag
+                            // enables it again.
                             uiCfg.bEnabled = false;
+                        }
+                        else
+                        {
+                            uiCfg.bEnabled = true;
                         }
 
                         uiCfg.OnPropertyChanged("IsDependedOn");
