@@ -215,7 +215,7 @@ namespace Nokia.MILEDEX.UpdateLib
                         for (int j = 0; j < productCodes.Count; j++)
                         {
                             Version temp = MsiHelpers.TryParseVersion(MsiHelpers.GetProductInfo(productCodes[j], "VersionString"));
-                            if (temp.CompareTo(v) > 0)
+                            if (temp != null && temp.CompareTo(v) > 0)
                             {
                                 v = temp;
                             }
@@ -539,7 +539,7 @@ namespace Nokia.MILEDEX.UpdateLib
                 if (!string.IsNullOrEmpty(strArchitecture))
                 {
                     string strPlatform = WindowsVersion.IsWindowsX64 ? "x64" : "x86";
-                    result = strArchitecture.Equals(strPlatform, StringComparison.OrdinalIgnoreCase);
+                    result = result && strArchitecture.Equals(strPlatform, StringComparison.OrdinalIgnoreCase);
                 }
 
                 return result;
