@@ -45,7 +45,8 @@ namespace Nokia.MILEDEX.UpdateLib
             foreach (XmlElement eSetup in elements)
             {
                 NProgramConfig nProgramConfig = new NProgramConfig(_rootConfig, this, eSetup);
-                if (!architectureOverrides.ContainsKey(nProgramConfig.LangID))
+                if (!architectureOverrides.ContainsKey(nProgramConfig.LangID)
+                    && (WindowsVersion.IsWindowsX64 || eSetup.GetAttribute("arch") != "x64"))
                 {
                     architectureOverrides.Add(nProgramConfig.LangID, nProgramConfig);
                 }
@@ -116,6 +117,8 @@ namespace Nokia.MILEDEX.UpdateLib
 		{
 			get
 			{
+                if (_configSel == null)
+                    return false;
                 LanguageProgramConfigs langConfig;
                 _dictLanguages.TryGetValue(this.LangID, out langConfig);
                 if (langConfig == null)

@@ -529,6 +529,8 @@ namespace Nokia.MILEDEX.UpdateLib
                             m_bDownloadIcons = false;
                             foreach (NProgramConfigMap config in MiledexInstConfig.ListPrograms)
                             {
+                                if (config.ConfigSel == null)
+                                    continue;
                                 string path = config.ConfigSel.ImagePathRelative;
                                 if (!String.IsNullOrEmpty(path))
                                 {
