@@ -138,6 +138,7 @@ namespace Nokia.MILEDEX.UpdateLib
                         if (null == currentSetup)
                         {
                             SetupEndedHelper(SetupResult.Failure, false);
+                            setupToStart = (listPrograms.Count > 0) ? listPrograms[0] : null;
                         }
                         else
                         {
@@ -164,8 +165,11 @@ namespace Nokia.MILEDEX.UpdateLib
             {
                 SetupFinishedEvent(listPrograms[index], result, requiresReboot);
             }
-            listPrograms.RemoveAt(index);
-            listLocalPaths.RemoveAt(index);
+            lock (lockPrograms)
+            {
+                listPrograms.RemoveAt(index);
+                listLocalPaths.RemoveAt(index);
+            }
         }
 
         protected void SetupEndedHelper(SetupResult result, bool requiresReboot)
