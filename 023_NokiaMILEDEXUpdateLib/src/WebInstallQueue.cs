@@ -92,6 +92,8 @@ namespace Nokia.MILEDEX.UpdateLib
                 throw ExceptionHelper.NewInvalidOperationException("Another installation is already running.");
             }
             IsRunning = true;
+            allSucceeded = true;
+            rebootRequired = false;
 
             downloads = new Dictionary<int, NProgramConfigMap>();
             ArrayList orderedSelectedPackages = new ArrayList();//currently used as ordered
@@ -179,7 +181,7 @@ namespace Nokia.MILEDEX.UpdateLib
             }
             if (setupRunner != null)
             {
-                res = res && setupRunner.Cancel();
+                res = setupRunner.Cancel() && res;
             }
             if (res)
             {
