@@ -54,6 +54,7 @@ namespace Nokia.MILEDEX.UpdateLib
                 catch (AbandonedMutexException ex)
                 {
                     Nokia.ElneBex.ExceptionHelper.ProcessUnhandledExceptionEventLogNoConf(ex);
+                    miledexIgnoredUpdates = IgnoredUpdates.Load(m_bCommonUpdatesSeenList);
                 }
                 finally
                 {
@@ -218,6 +219,8 @@ namespace Nokia.MILEDEX.UpdateLib
                     catch (AbandonedMutexException ex)
                     {
                         Nokia.ElneBex.ExceptionHelper.ProcessUnhandledExceptionEventLogNoConf(ex);
+                        m_Download.StartDownloading();
+                        m_DownloadMutex.WaitOne();
                     }
                     finally
                     {
@@ -802,6 +805,7 @@ namespace Nokia.MILEDEX.UpdateLib
                     catch (AbandonedMutexException ex)
                     {
                         Nokia.ElneBex.ExceptionHelper.ProcessUnhandledExceptionEventLogNoConf(ex);
+                        miledexIgnoredUpdates.Save();
                     }
                     finally
                     {
@@ -845,6 +849,7 @@ namespace Nokia.MILEDEX.UpdateLib
             catch (AbandonedMutexException ex)
             {
                 Nokia.ElneBex.ExceptionHelper.ProcessUnhandledExceptionEventLogNoConf(ex);
+                miledexIgnoredUpdates.Save();
             }
             finally
             {
