@@ -138,9 +138,7 @@ namespace Nokia.PCFramework.OviShareNet
             // as "5" and AnyOne as "0".
             m_hParamList.Add("addComment", AddComments.GetHashCode().ToString());
             m_hParamList.Add("addTags", AddTags.GetHashCode().ToString());
-            // This key carries a trailing space, and that space is part of both the posted name
-            // and the signed string.
-            m_hParamList.Add("seeParticipants ", SeeParticipants.GetHashCode().ToString());
+            m_hParamList.Add("seeParticipants", SeeParticipants.GetHashCode().ToString());
             m_hParamList.Add("viewOriginalImages", ViewOriginalImages.GetHashCode().ToString());
 
             // The channel name is embedded in the path as "<UserId>.public_<name>" or
