@@ -300,6 +300,7 @@ namespace Nokia.PCFramework.OviShareNet
         public MediaList GetMediaList(int Page, int Count, string Token)
         {
             m_hParamList.Clear();
+            m_hParamList.Add("token", Token);
             m_hParamList.Add("page", Page.ToString());
             m_hParamList.Add("count", Count.ToString());
 

@@ -562,8 +562,6 @@ namespace Nokia.PCFramework.OviShareNet
         /// <returns>MediaList.</returns>
         public MediaList GetMediaList(int Page, int Count)
         {           
-            // The token is passed down, but MediaManager.GetMediaList does not add it to the
-            // request.
             return m_MediaManager.GetMediaList(Page, Count, m_UserManager.Token);            
         }
 
