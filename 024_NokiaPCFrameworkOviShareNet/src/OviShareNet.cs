@@ -709,11 +709,14 @@ namespace Nokia.PCFramework.OviShareNet
                     strURL = (ImageMediaUrl).Replace("original", "thumbnail");
 
                 }
+                else
+                {
+                    strURL = ImageMediaUrl;
+                }
                 
              }
 
-            // With a URL that holds none of the three size words, strURL stays empty and
-            // WebRequest.Create throws.
+            // With a URL that holds none of the three size words, the URL is requested as given.
             System.Net.HttpWebRequest feedRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(strURL);
 
             // This request bypasses RESTManager, so it carries no API signature, token or
