@@ -181,22 +181,23 @@ namespace Nokia.PCFramework.OviShareNet
 
             // Non-2xx statuses throw WebException here, so service error XML carried in such
             // replies is not returned.
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-
-            StreamReader stream_in = new StreamReader(response.GetResponseStream());
-            if (m_bFileAdded)
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (StreamReader stream_in = new StreamReader(response.GetResponseStream()))
             {
-                // Completes the progress to 100 after the response arrives; this throws if no one
-                // subscribed to ProgressEvent.
-                ProgressEventArgs NewProgressEvent = new ProgressEventArgs(95.0f);
-                NewProgressEvent.ProgressPercentage += 5;
-                ProgressEvent(this, NewProgressEvent);
+                if (m_bFileAdded)
+                {
+                    // Completes the progress to 100 after the response arrives; this throws if no one
+                    // subscribed to ProgressEvent.
+                    ProgressEventArgs NewProgressEvent = new ProgressEventArgs(95.0f);
+                    NewProgressEvent.ProgressPercentage += 5;
+                    ProgressEvent(this, NewProgressEvent);
+                    m_bFileAdded = false;
+                }
                 m_bFileAdded = false;
-            }
-            m_bFileAdded = false;
-            
 
-            return stream_in.ReadToEnd();
+
+                return stream_in.ReadToEnd();
+            }
         }
 
         #endregion
