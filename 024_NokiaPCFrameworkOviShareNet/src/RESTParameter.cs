@@ -167,7 +167,7 @@ namespace Nokia.PCFramework.OviShareNet
             dataBuffer.Append("\r\n\r\n");
 
             string strHeader = dataBuffer.ToString();
-            string strTrailerString = "\r\n--" + boundary;
+            string strTrailerString = "\r\n--" + boundary + "--\r\n";
             
             byte[] headerData = Encoding.UTF8.GetBytes(strHeader);
             byte[] trailerData = Encoding.UTF8.GetBytes(strTrailerString);
