@@ -96,17 +96,14 @@ namespace Nokia.PCFramework.OviShareNet
         /// </summary>
         public bool Authenticate(string UserId, string Password)
         {
-            // The ID and password are stored before the request, so a failed login still leaves
-            // them set while the token stays as it was.
-            m_strUserId = UserId;
-            m_strPassword = Password;
-
+            // The ID and password are stored only after a successful login, together with the
+            // token, so a failed login leaves all three as they were.
             m_hParamList.Clear();
 
             // The password is the only parameter; the user ID goes in the path.
-            m_hParamList.Add("password", m_strPassword);
+            m_hParamList.Add("password", Password);
 
-            string ResponseContent = m_RESTManager.SendRequest(string.Format("members/{0}/token", m_strUserId), m_hParamList, "POST");
+            string ResponseContent = m_RESTManager.SendRequest(string.Format("members/{0}/token", UserId), m_hParamList, "POST");
 
             if (ResponseContent.EndsWith("</error>"))
             {
@@ -117,6 +114,8 @@ namespace Nokia.PCFramework.OviShareNet
             Auth auth = (Auth)Utility.Deserialize(typeof(Auth), ResponseContent);
             // Every later call that needs a token reads this value, so only a successful login
             // replaces it.
+            m_strUserId = UserId;
+            m_strPassword = Password;
             m_strToken = auth.token;
             return true;
         }
