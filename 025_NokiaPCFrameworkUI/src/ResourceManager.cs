@@ -59,6 +59,7 @@ namespace Nokia.PCFramework.UI
                     // The dictionary is cleared before the built-in brushes are merged back in, so
                     // the themes do not stack.
                     ResourceManager.Resources.Clear();
+                    ResourceManager.Resources.MergedDictionaries.Clear();
                     ResourceManager.Resources.MergedDictionaries.Add((ResourceDictionary)Application.LoadComponent(new Uri(@"/Nokia.PCFramework.UI;component/themes/Brushes.xaml", UriKind.Relative)));
                 }
             }
@@ -154,6 +155,7 @@ namespace Nokia.PCFramework.UI
                             if (bClearResource)
                             {
                                 Resources.Clear();
+                                Resources.MergedDictionaries.Clear();
                                 bClearResource = false;
                             }
 
