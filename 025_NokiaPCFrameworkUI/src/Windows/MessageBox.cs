@@ -22,6 +22,8 @@ namespace Nokia.PCFramework.UI.Windows
 
         private void CommandHandler(object target, ExecutedRoutedEventArgs e)
         {
+            if (target != this)
+                return;
             // The second argument keeps the copied text on the clipboard after the application
             // exits.
             Clipboard.SetDataObject(Message.Text, true);
