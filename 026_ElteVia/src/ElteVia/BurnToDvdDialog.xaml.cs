@@ -108,7 +108,7 @@ namespace ElteVia
 			// The theme is looked up by combo position, which matches the enumeration index
 			// because LoadThemes adds every item in order starting at 0; a null result leaves the
 			// previous theme setting unchanged.
-			VeltaDex.MVTheme theme = _enumThemes.GetAt(comboThemes.SelectedIndex) as VeltaDex.MVTheme;
+			VeltaDex.MVTheme theme = (_enumThemes != null && comboThemes.SelectedIndex >= 0) ? _enumThemes.GetAt(comboThemes.SelectedIndex) as VeltaDex.MVTheme : null;
 			if (theme != null)
 			{
 				_settings.Theme = theme.Name;
