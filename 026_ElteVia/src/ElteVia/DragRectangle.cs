@@ -289,7 +289,8 @@ namespace ElteVia
 
 				Thickness thickSave = new Thickness(_rc.Margin.Left, _rc.Margin.Top, _rc.Margin.Right, _rc.Margin.Bottom);
 
-				// Corner drags use the mean of both deltas so one axis cannot outrun the other.
+				// Corner drags use the mean of both deltas, each taken in the corner's outward
+				// direction, so one axis cannot outrun the other.
 				double avg = (xDiff + yDiff) / 2;
 				switch (_dragMode)
 				{
@@ -341,15 +342,15 @@ namespace ElteVia
 
 					case DragMode.eBottomLeft:
 						{
-							thickLocal.Left -= avg;
-							thickLocal.Bottom -= avg * heightOverWidth;
+							thickLocal.Left -= (xDiff - yDiff) / 2;
+							thickLocal.Bottom -= (xDiff - yDiff) / 2 * heightOverWidth;
 						}
 						break;
 
 					case DragMode.eTopRight:
 						{
-							thickLocal.Top -= avg * heightOverWidth;
-							thickLocal.Right -= avg;
+							thickLocal.Top -= (yDiff - xDiff) / 2 * heightOverWidth;
+							thickLocal.Right -= (yDiff - xDiff) / 2;
 						}
 						break;
 
