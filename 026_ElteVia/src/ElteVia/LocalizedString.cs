@@ -123,7 +123,7 @@ namespace ElteVia
                 _movee.LoadString(GetID(strIn),out str);
             }
             //If the movee skin file does not contain the resources, use C# natvie resources
-            if (str.Length == 0 && _resManager != null)
+            if (string.IsNullOrEmpty(str) && _resManager != null)
             {
                 try
                 {
