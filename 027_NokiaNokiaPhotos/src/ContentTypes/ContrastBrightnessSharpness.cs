@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using System.Runtime.InteropServices;
 using Nokia.NokiaPhotos.NPResources;
 using Nokia.PCFramework.UI.Windows;
 
@@ -222,6 +223,13 @@ namespace Nokia.NokiaPhotos.ContentTypes
         static byte[] bits;
 
         /// <summary>
+        ///Deletes a GDI object handle.
+        /// </summary>
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+        /// <summary>
         ///Converts BitmapSource to Bitmap.
         /// </summary>
         /// <param name="source">the BitmapSource to convert</param>
@@ -233,6 +241,10 @@ namespace Nokia.NokiaPhotos.ContentTypes
             // Computes bytes per pixel rounded up, with no row padding. For example, a width of
             // 100 at 32 bpp gives a stride of 400. The Format32bppRgb bitmap below assumes 4 bytes
             // per pixel.
+            if (source.Format.BitsPerPixel != 32)
+            {
+                source = new FormatConvertedBitmap(source, PixelFormats.Bgr32, null, 0);
+            }
             int stride = width * ((source.Format.BitsPerPixel + 7) / 8);
 
             // The pixel buffer is kept in a static field so it is still referenced after this
@@ -240,13 +252,16 @@ namespace Nokia.NokiaPhotos.ContentTypes
             bits = new byte[height * stride];
             source.CopyPixels(bits, stride, 0);
 
-            // The Bitmap built from a pointer reads from this buffer instead of copying it. The
-            // buffer is only pinned inside the fixed block.
+            // The Bitmap built from a pointer reads from this buffer, so it is copied into a new
+            // Bitmap while the buffer is pinned inside the fixed block.
             fixed (byte* pB = bits)
             {
                 IntPtr ptr = new IntPtr(pB);
-                return new System.Drawing.Bitmap(width, height, stride,
-                            System.Drawing.Imaging.PixelFormat.Format32bppRgb, ptr);
+                using (System.Drawing.Bitmap view = new System.Drawing.Bitmap(width, height, stride,
+                            System.Drawing.Imaging.PixelFormat.Format32bppRgb, ptr))
+                {
+                    return new System.Drawing.Bitmap(view);
+                }
             }
         }
 
@@ -257,9 +272,17 @@ namespace Nokia.NokiaPhotos.ContentTypes
         /// <returns>the converted BitmapSource</returns>
         public static BitmapSource ConvertBitmapToBitmapSource(System.Drawing.Bitmap bitmap)
         {
-            // GetHbitmap creates a GDI bitmap handle, and it is passed straight into the
-            // conversion here without being deleted.
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty,BitmapSizeOptions.FromEmptyOptions());
+            // GetHbitmap creates a GDI bitmap handle, and it is deleted once the conversion
+            // has copied it.
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty,BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
     }
 }
