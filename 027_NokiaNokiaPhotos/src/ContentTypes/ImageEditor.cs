@@ -29,7 +29,7 @@ namespace Nokia.NokiaPhotos.ContentTypes
             BitmapData bmdataOriginal = bmap.LockBits(rcImage, System.Drawing.Imaging.ImageLockMode.ReadOnly,
             System.Drawing.Imaging.PixelFormat.Format32bppRgb);
             Bitmap bmImageResult = new Bitmap(bmap.Width, bmap.Height, PixelFormat.Format32bppRgb);
-            BitmapData bmdataDest = bmImageResult.LockBits(rcImage, System.Drawing.Imaging.ImageLockMode.ReadOnly,
+            BitmapData bmdataDest = bmImageResult.LockBits(rcImage, System.Drawing.Imaging.ImageLockMode.WriteOnly,
             System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 
             byte* pOriginal = (byte*)(void*)bmdataOriginal.Scan0;
@@ -74,7 +74,7 @@ namespace Nokia.NokiaPhotos.ContentTypes
             BitmapData bmdataOriginal = bmap.LockBits(rcImage, System.Drawing.Imaging.ImageLockMode.ReadOnly,
             System.Drawing.Imaging.PixelFormat.Format32bppRgb);
             Bitmap bmImageResult = new Bitmap(bmap.Width, bmap.Height, PixelFormat.Format32bppRgb);
-            BitmapData bmdataDest = bmImageResult.LockBits(rcImage, System.Drawing.Imaging.ImageLockMode.ReadOnly,
+            BitmapData bmdataDest = bmImageResult.LockBits(rcImage, System.Drawing.Imaging.ImageLockMode.WriteOnly,
             System.Drawing.Imaging.PixelFormat.Format32bppRgb);
             byte* pOriginal = (byte*)(void*)bmdataOriginal.Scan0;
             byte* pDest = (byte*)(void*)bmdataDest.Scan0;
@@ -129,7 +129,7 @@ namespace Nokia.NokiaPhotos.ContentTypes
             BitmapData bmdataOriginal = bmap.LockBits(rcImage, System.Drawing.Imaging.ImageLockMode.ReadOnly,
                 System.Drawing.Imaging.PixelFormat.Format32bppRgb);
             Bitmap bmImageResult = new Bitmap(bmap.Width, bmap.Height, PixelFormat.Format32bppRgb);
-            BitmapData bmdataDest = bmImageResult.LockBits(rcImage, System.Drawing.Imaging.ImageLockMode.ReadOnly,
+            BitmapData bmdataDest = bmImageResult.LockBits(rcImage, System.Drawing.Imaging.ImageLockMode.WriteOnly,
                 System.Drawing.Imaging.PixelFormat.Format32bppRgb);
             byte* pOriginal = (byte*)(void*)bmdataOriginal.Scan0;
             byte* pDest = (byte*)(void*)bmdataDest.Scan0;
