@@ -463,14 +463,18 @@ namespace Nokia.NokiaPhotos.ContentTypes
 
 					//check edges on drag
 					left = Math.Max(left, 0);
-					// A move that would push past the right edge keeps the old left. The bottom
-					// edge is not checked.
+					// A move that would push past the right edge keeps the old left. A move past
+					// the bottom edge keeps the old top.
 					if (left + tracker.Width > parentElement.ActualWidth)
 					{
 						left = Canvas.GetLeft(tracker);
 					}
 
 					top = Math.Max(top, 0);
+					if (top + tracker.Height > parentElement.ActualHeight)
+					{
+						top = Canvas.GetTop(tracker);
+					}
 					SetTrackerPos(left, top);
 
 					mousePrevPoint = mousePoint;
