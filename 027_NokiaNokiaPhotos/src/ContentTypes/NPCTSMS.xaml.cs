@@ -21,12 +21,16 @@ namespace Nokia.NokiaPhotos.ContentTypes
         #region Properties
 
         /// <summary>
-        /// The getter always returns Received, whatever was set, and _msgDirection is never read in
-        /// this class.
+        /// The getter returns the direction stored with the message; without one, the value last
+        /// set, which is Received by default.
         /// </summary>
         public ELBMsgDirection MsgDirection
         {
-            get { return ELBMsgDirection.Received; }
+            get
+            {
+                ELBMsgDirection msgDirection = GetMsgDirection();
+                return msgDirection != ELBMsgDirection.None ? msgDirection : _msgDirection;
+            }
             set { _msgDirection = value; }
         }
 
