@@ -79,7 +79,10 @@ namespace Nokia.NokiaPhotos.ContentTypes
             {
                 try
                 {
-                    this.BrowserBorder.Child = null;
+                    if(browser == null)
+                    {
+                        this.BrowserBorder.Child = null;
+                    }
                     System.Windows.Input.Mouse.OverrideCursor = null;
                 }catch(Exception ex)
                 {
@@ -91,7 +94,8 @@ namespace Nokia.NokiaPhotos.ContentTypes
 
         ~NPCTWebFeedItem()
         {
-            Clear();
+            // The browser belongs to the UI thread and may already be finalized here, so it is
+            // released through ForceUnload rather than from the finalizer.
         }
 
         private void browser_Navigating(object sender, WebBrowserNavigatingEventArgs e)
