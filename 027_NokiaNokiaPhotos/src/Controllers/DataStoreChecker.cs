@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -223,7 +224,7 @@ namespace Nokia.NokiaPhotos.Controllers
                         }
                         
                         // Get all the links that have changed
-                        LinkInfoList linkList = new LinkInfoList(MDataStoreUtils.DataStore.Get(LinkInfo.DatastoreFields, String.Format("Link.LastModifiedDate >= {0}", dLastTime), ""));
+                        LinkInfoList linkList = new LinkInfoList(MDataStoreUtils.DataStore.Get(LinkInfo.DatastoreFields, String.Format(CultureInfo.InvariantCulture, "Link.LastModifiedDate >= {0}", dLastTime), ""));
 
                         // When a link changed, both of its ends count as changed, unless that end
                         // is already new or changed, is missing from itemList, or is not a
