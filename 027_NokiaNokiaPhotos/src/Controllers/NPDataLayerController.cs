@@ -255,10 +255,10 @@ namespace Nokia.NokiaPhotos.Controllers
                 var pcSource = NPUIGlobals.Sources.PCSource;
                 NPUIGlobals.Sources.PCSource.FolderItemSource.InvalidateSourceItems();
                 NPUIGlobals.Sources.PCSource.AlbumsItemSource.Albums.Clear();
-                // bForce is passed on so that a forced tree refresh also forces both lists even
-                // when they were populated before.
-                PopulateAlbums(bForce);
-                PopulateFolders(bForce);
+                // Both lists were just emptied, so both are fetched again, the albums as a full
+                // reload rather than a recount.
+                PopulateAlbums(true);
+                PopulateFolders(true);
 
             }
         }
