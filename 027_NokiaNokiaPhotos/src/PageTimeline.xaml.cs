@@ -857,7 +857,7 @@ namespace Nokia.NokiaPhotos
                     // nothing was deleted.
                     IMEnum deleteThese = NPDeleteController.GetItemsToDelete(selectedItems, ref itemsOnWatch);
 
-                    if (deleteThese.Count > 0)
+                    if (null != deleteThese && deleteThese.Count > 0)
                     {
                         ClearSelection();
                         if (GetActiveSubView() != null)

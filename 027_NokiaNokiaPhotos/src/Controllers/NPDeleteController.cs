@@ -278,7 +278,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 {
                     int nWatchedItems = 0;
                     IMEnum selectedItems = GetItemsToDelete(selected, ref nWatchedItems);
-                    if (selectedItems.Count > 0)
+                    if (null != selectedItems && selectedItems.Count > 0)
                     {
                         NPUIGlobals.ContentController.RemoveItemsWithoutPopulate(selectedItems, NPUIGlobals.CurrentView.GetDS(), false);
 
