@@ -194,6 +194,11 @@ namespace Nokia.NokiaPhotos.Controllers
             SetSyncSetItems(dev);
             if (ValidateDevice(dev))
             {
+                if (_devices.ContainsKey(dev.TransferID))
+                {
+                    _devices[dev.TransferID] = dev;
+                    return;
+                }
                 _devices.Add(dev.TransferID, dev);
                 DevicesChanged(dev, NotifyCollectionChangedAction.Add);
                 if (NPUIGlobals.IsBackupRestoreInProgress == false
