@@ -322,8 +322,8 @@ namespace Nokia.NokiaPhotos.Controllers
             {
                 string description = (string)item.Properties["Title", "http://sw.nokia.com/MdE"];
 
-                // A null title throws here; an empty title simply adds nothing.
-                if (description.Length > 0)
+                // A missing or empty title simply adds nothing.
+                if (!string.IsNullOrEmpty(description))
                 {
                     if (newfilename.Length > 0)
                     {
@@ -338,9 +338,8 @@ namespace Nokia.NokiaPhotos.Controllers
                 newfilename = newfilename.Replace(" ", "");
             }
 
-            // Only invalid path characters are removed; file-name-only characters other than the
-            // slashes removed next can survive.
-            char[] ch = Path.GetInvalidPathChars();
+            // Characters that are invalid in file names are removed.
+            char[] ch = Path.GetInvalidFileNameChars();
             foreach (char c in ch)
             {
                 if (newfilename.Contains(c.ToString()))
