@@ -198,7 +198,10 @@ namespace Nokia.NokiaPhotos.Controllers
             catch 
             {
                 NPDiagnosticsHelper.Instance.StopTiming(NPDiagnosticsHelper.ETiming.Import, "failed");
-                _canImport = true;
+                if (backgroundWorker == null || !backgroundWorker.IsBusy)
+                {
+                    _canImport = true;
+                }
             }
             finally
             {
@@ -1055,10 +1058,9 @@ namespace Nokia.NokiaPhotos.Controllers
         }
         private int BeginTransaction(int transactionId) {
             DataStoreLib.MDataStoreUtils.DataStore.Transaction.BeginTransaction();
-            // Post-increment returns the value before the increment, and the parameter is a local
-            // copy. The returned id is therefore the same as the id passed in, so every call hands
-            // back the caller's current value.
-            return transactionId++;
+            // The returned id is one greater than the id passed in, so every transaction gets its
+            // own id.
+            return transactionId + 1;
         }
        
         private void AddItemKWs(object item){
