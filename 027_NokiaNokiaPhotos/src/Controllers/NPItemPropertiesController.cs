@@ -50,7 +50,10 @@ namespace Nokia.NokiaPhotos.Controllers
                 // Init() will return false while the 'edit' properties
                 // dialog is still active, so bail out if it fails.
                 if (!_dlg.Init())
+                {
+                    _dlg = null;
                     return;
+                }
 
                 _dlg.Show();
 
@@ -447,11 +450,10 @@ namespace Nokia.NokiaPhotos.Controllers
                     }
 
                     string extraFilter = "";
-                    // The "links to LocationContext as mt" clause is only added with the country
-                    // code. If the country code is absent, the later conditions still refer to mt
-                    // without that clause.
+                    // The "links to LocationContext as mt" clause is put in front of the
+                    // conditions whenever at least one of them is present.
                     if (iCountryCode > 0)
-                        extraFilter = "links to LocationContext as mt where mt.CountryCode=\"" + iCountryCode + "\"";
+                        extraFilter = "mt.CountryCode=\"" + iCountryCode + "\"";
                     if (iLAC > 0)
                     {
                         if (extraFilter.Length > 0)
@@ -471,6 +473,9 @@ namespace Nokia.NokiaPhotos.Controllers
                             extraFilter += " AND ";
                         extraFilter += "mt.CellID=\"" + iCellID + "\"";
                     }
+
+                    if (extraFilter.Length > 0)
+                        extraFilter = "links to LocationContext as mt where " + extraFilter;
 
                     // With an empty filter this queries all items of type "Item*" in the current
                     // data store.
