@@ -68,6 +68,7 @@ namespace Nokia.NokiaPhotos.Controllers
 
         bool _isReady;
         bool _isInitializing;
+        readonly System.Threading.ManualResetEvent _initDone = new System.Threading.ManualResetEvent(false);
         NPCOMUtilityObjectsLib.INPConnectionInfo _conInfo;
         Guid _currentGetState;
 
@@ -101,15 +102,26 @@ namespace Nokia.NokiaPhotos.Controllers
                     StartInit();
                 }
             }
+            if (!async && _isInitializing)
+            {
+                _initDone.WaitOne();
+            }
             return _isReady;
         }
 
         void StartInit()
         {
-            Init(_conInfo);
-            // The ready flag is set only after Init returns, so a failure inside Init leaves
-            // _isInitializing true. No later call will try again.
-            _isReady = true;
+            try
+            {
+                Init(_conInfo);
+                // The ready flag is set only after Init returns, so a failure inside Init leaves
+                // _isInitializing true. No later call will try again.
+                _isReady = true;
+            }
+            finally
+            {
+                _initDone.Set();
+            }
         }
 
         private void Init(NPCOMUtilityObjectsLib.INPConnectionInfo conInfo)
@@ -322,6 +334,10 @@ namespace Nokia.NokiaPhotos.Controllers
 
             // update even visuals when some tag is updated..
             item = NPUIGlobals.ContentController.Populate(item.GUID, "Item", (ENPDataStorePopulateFlags)UInt16.MaxValue, _ds);
+            if (null == item)
+            {
+                return;
+            }
             string type = (string)item.Properties["ItemType", MPlatformConstants.MdENamespace];
             if ((type == MPlatformConstants.ContentTypes.TAG || type == MPlatformConstants.ContentTypes.LOCATIONTAG))
             {
