@@ -422,7 +422,7 @@ namespace Nokia.NokiaPhotos.Controllers
             {
                 // With link counts 8, 4 and 2 the maximum is 8, which gives weights 1.0, 0.5 and
                 // 0.25. The most used tag always gets 1.0.
-                tag.Weight = (double)tag.LinkCount / (double)count;
+                tag.Weight = count > 0 ? (double)tag.LinkCount / (double)count : 0.0;
             }
 
             // "attach" to the bindable property.
