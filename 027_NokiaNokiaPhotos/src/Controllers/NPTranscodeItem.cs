@@ -97,7 +97,9 @@ namespace Nokia.NokiaPhotos.Controllers
             string originalUri = DataStoreLib.MDataStoreUtils.GetStringProperty(item, "URI", "http://sw.nokia.com/MdE");
             string tmpFileName = System.IO.Path.GetFileNameWithoutExtension(originalUri);
             tmpFileName += trHelper.GetSuggestedFileExtension(item, transfer, quality);
-            string tmpUri = System.IO.Path.Combine(NPUIGlobals.TempPath, tmpFileName);
+            string tmpDir = System.IO.Path.Combine(NPUIGlobals.TempPath, Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(tmpDir);
+            string tmpUri = System.IO.Path.Combine(tmpDir, tmpFileName);
             return tmpUri;
         }
 
