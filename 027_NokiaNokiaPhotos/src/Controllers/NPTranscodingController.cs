@@ -89,6 +89,8 @@ namespace Nokia.NokiaPhotos.Controllers
                     lock (_idLocker)
                     {
                         _transcoding = true;
+                        _cancellationPending = false;
+                        _transcodeCompleteEvent.Reset();
                         _transcodingIDs.Clear();
                         _transcodedIDs.Clear();
                         _trItems.Clear();
@@ -129,8 +131,8 @@ namespace Nokia.NokiaPhotos.Controllers
                         vtrItem.TranscodeJobID = vidTrID;
                         _trItems.Add(vidTrID, vtrItem);
                     }
-                    // This method does not reset _cancellationPending or the completion event
-                    // before waiting, so a cancel or signal left from an earlier run carries over.
+                    // _cancellationPending and the completion event are reset before the job is
+                    // queued, so a cancel or signal left from an earlier run does not carry over.
                     WaitForTranscodeCompletion();
                 }
                 finally
