@@ -597,8 +597,8 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
             orderNode = Helper.GetOrCreateChildNode(xmlRequest, requestNode, "order");
 
             locNode = xmlRequest.CreateElement("locale_id");
-            // The locale sent with the order is always "9", whatever the country passed in.
-            locNode.InnerText = "9";
+            // The locale sent with the order is the country's LocaleCode, or "9" when it has none.
+            locNode.InnerText = cty.LocaleCode != "" ? cty.LocaleCode : "9";
             orderNode.AppendChild(locNode);
         }
 
