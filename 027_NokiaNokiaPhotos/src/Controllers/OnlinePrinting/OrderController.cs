@@ -39,7 +39,7 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
         public int ImagesToSend()
         {
             int count = 0;
-            for (int i = 0; i < OrderItems.Count; i++)
+            for (int i = 0; OrderItems != null && i < OrderItems.Count; i++)
             {
                 OrderItem item = (OrderItem)OrderItems[i];
                 count += item.ImageOptions.Count;
