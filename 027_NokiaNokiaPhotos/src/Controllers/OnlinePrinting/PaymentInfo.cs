@@ -155,12 +155,12 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
         }
 
         /// <summary>
-        /// The cast throws for a sender that is not a CreditCard. Events from Invoice or Pickup
-        /// methods would raise InvalidCastException here.
+        /// Only a CreditCard sender raises a change. Events from Invoice or Pickup
+        /// methods are ignored here.
         /// </summary>
         private void PaymentMethodPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            CreditCard myCard = (CreditCard)sender;
+            CreditCard myCard = sender as CreditCard;
             if (myCard != null)
             {
                 OnPropertyChanged("CreditCard");
