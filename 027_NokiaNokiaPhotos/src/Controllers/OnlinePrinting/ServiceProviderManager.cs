@@ -34,7 +34,10 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
             }
             if (prop == "ServiceProviders")
             {
-                _selectedprovider = GetServiceProvider(GetSelectedCountry().ServiceProviders[0]);
+                if (_selectedprovider == null)
+                {
+                    _selectedprovider = GetServiceProvider(GetSelectedCountry().ServiceProviders[0]);
+                }
                 OnPropertyChanged("SelectedProvider");
             }
         }
