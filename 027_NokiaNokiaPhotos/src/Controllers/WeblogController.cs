@@ -85,8 +85,8 @@ namespace Nokia.NokiaPhotos.Controllers
 
         /// <summary>
         /// Shallow copy: the clone shares the same WeblogList instance, so adding or removing
-        /// weblogs on the clone also changes the original. PasswordEncrypted is not copied and
-        /// stays false on the clone.
+        /// weblogs on the clone also changes the original. PasswordEncrypted is copied and
+        /// stays the same on the clone.
         /// </summary>
         public NPWeblogAccount Clone()
         {
@@ -100,7 +100,8 @@ namespace Nokia.NokiaPhotos.Controllers
                 SelectedAccount = this.SelectedAccount,
                 ImageSize = this.ImageSize,
                 Weblogs = this.Weblogs,
-                FeedURL = this.FeedURL
+                FeedURL = this.FeedURL,
+                PasswordEncrypted = this.PasswordEncrypted
             };
             return newInstance;
         }
