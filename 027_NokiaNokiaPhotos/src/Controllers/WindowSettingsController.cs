@@ -112,8 +112,19 @@ namespace Nokia.NokiaPhotos.Controllers
             string m_strSubKeyY;
 
             /// <summary>
-            /// The value names are remembered here because RegWrite uses them, so RegRead has to
-            /// run on an instance before RegWrite can target the right names.
+            /// Sets the value names that RegWrite uses, without reading anything.
+            /// </summary>
+            public void SetValueNames(string strSubKeyWidth, string strSubKeyHeight, string strSubKeyX, string strSubKeyY)
+            {
+                m_strSubKeyWidth = strSubKeyWidth;
+                m_strSubKeyHeight = strSubKeyHeight;
+                m_strSubKeyX = strSubKeyX;
+                m_strSubKeyY = strSubKeyY;
+            }
+
+            /// <summary>
+            /// The value names are remembered here because RegWrite uses them, so RegRead or
+            /// SetValueNames has to run on an instance before RegWrite can target the right names.
             /// </summary>
             public void RegRead(RegistryKey key, string strSubKeyWidth, string strSubKeyHeight, string strSubKeyX, string strSubKeyY)
             {
@@ -278,6 +289,8 @@ namespace Nokia.NokiaPhotos.Controllers
         /// </summary>
         public WindowSettingsController()
         {
+            m_MainWindowPos.SetValueNames(NP_REGVAL_MAIN_WND_WIDTH, NP_REGVAL_MAIN_WND_HEIGHT, NP_REGVAL_MAIN_WND_X, NP_REGVAL_MAIN_WND_Y);
+            m_TagWindowPos.SetValueNames(NP_REGVAL_TAG_WND_WIDTH, NP_REGVAL_TAG_WND_HEIGHT, NP_REGVAL_TAG_WND_X, NP_REGVAL_TAG_WND_Y);
             Init();
         }
 
