@@ -208,7 +208,7 @@ namespace Nokia.NokiaPhotos.Controls
 
             if (e.Key == Key.Return)
             {
-                if (locInfoAdvanced != null && listener != null)
+                if (locInfoAdvanced != null && listener != null && SearchNotInProgress)
                 {
                     // Enter in advanced mode requires both Country and City.
                     if (CountryBox.Text.Length > 0 && CityBox.Text.Length > 0)
@@ -497,7 +497,7 @@ namespace Nokia.NokiaPhotos.Controls
         //when press enter, redirect to searching
         private void SearchBox_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Return && locInfoSimple != null && listener != null)
+            if (e.Key == Key.Return && locInfoSimple != null && listener != null && SearchNotInProgress)
             {
                 StartSimpleSearch((sender as TextBox).Text);
             }
@@ -531,9 +531,8 @@ namespace Nokia.NokiaPhotos.Controls
             // The centre is read again on every search, so results are biased towards the current
             // map view and not towards the view at Init.
             workerParams.Center = m_map.center;
-            // RunWorkerAsync throws InvalidOperationException if the worker is still busy. Only
-            // the Search button is disabled while searching; the Enter key handlers do not check
-            // SearchNotInProgress.
+            // RunWorkerAsync throws InvalidOperationException if the worker is still busy, so the
+            // Search button and both Enter key handlers are blocked while searching.
             worker.RunWorkerAsync(workerParams);
         }
 
