@@ -327,6 +327,7 @@ namespace Nokia.NokiaPhotos.Controls
         }
 
         bool joystickDragging = false;
+        bool joystickIdleQueued = false;
 
         /// <summary>
         /// Joystick dragging event.
@@ -376,10 +377,13 @@ namespace Nokia.NokiaPhotos.Controls
                 movemapToDirection = navigationValue;
                 // -- Move map according to joystick deviation.
                 joystickDragging = true;
-                // Raises MoveTo right away, and as long as joystickDragging is true it queues
-                // further calls. This keeps the map moving while the mouse is held still off
-                // centre.
-                OnIdle(); // First call, which requests further idle calls while dragging.
+                // Unless a call is already queued, raises MoveTo right away, and as long as
+                // joystickDragging is true it queues further calls. This keeps the map moving
+                // while the mouse is held still off centre.
+                if (!joystickIdleQueued)
+                {
+                    OnIdle(); // First call, which requests further idle calls while dragging.
+                }
 
                 // Save dependency.
                 m_currentJoystickRotateYDP = RotateUpDownProperty;
@@ -389,6 +393,7 @@ namespace Nokia.NokiaPhotos.Controls
 
         private void OnIdle()
         {
+            joystickIdleQueued = false;
             try
             {
                 // A zero offset, meaning the mouse is back at the press point, ends the loop
@@ -410,6 +415,7 @@ namespace Nokia.NokiaPhotos.Controls
                         // ApplicationIdle priority lets input and rendering run between steps, so
                         // PreviewMouseLeftButtonUp can still clear joystickDragging and end the
                         // chain.
+                        joystickIdleQueued = true;
                         this.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new DragDelegate(OnIdle));
                     }
                 }
