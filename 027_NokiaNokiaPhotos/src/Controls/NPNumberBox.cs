@@ -35,9 +35,9 @@ namespace Nokia.NokiaPhotos.Controls
             }
             _alreadycalled = true;
             string cleanedstring = Regex.Replace(Text, "[^0-9]", "", RegexOptions.Compiled);
-            // Shifts the caret left by the number of removed characters. For example, "12a3" with
+            // Shifts the caret left by the number of removed characters, stopping at 0. For example, "12a3" with
             // the caret at 3 becomes "123" with the caret at 3 + 3 - 4 = 2.
-            int start = SelectionStart + cleanedstring.Length - Text.Length;
+            int start = Math.Max(0, SelectionStart + cleanedstring.Length - Text.Length);
             Text = cleanedstring;
             SelectionStart = start;
 
