@@ -128,7 +128,7 @@ namespace Nokia.NokiaPhotos.Controls
             set
             {
                 // remove callback if any
-                if (this.currentItemObj != null)
+                if (this.currentItemObj != null && (value == null || value.GUID != this.currentItemObj.GUID))
                 {
                     Nokia.NokiaPhotos.Controllers.NPThumbnailController.RemoveThumbToBePopulated(this.currentItemObj.GUID);
                 }
