@@ -647,9 +647,9 @@ namespace Nokia.NokiaPhotos.Data
             // Trough the exception if error occured
             if (e.Error != null)
             {
-                // This throw leaves the handler early, so on error the delete note stays open and
-                // no busy change is raised.
-                throw e.Error;
+                // The error goes to the shared handler; the delete note is still closed and the
+                // busy change raised below.
+                NPExceptionHelper.ProcessUnhandledCommandHandlerException(e.Error);
             }
 
             // Mouse and stylus capture are released before closing so input does not stay captured

@@ -564,14 +564,14 @@ namespace Nokia.NokiaPhotos.Data
         }
 
         /// <summary>
-        /// An error is rethrown here before the note is closed, so on failure the note stays open
-        /// and IsBusy is not re-raised.
+        /// An error goes to the command exception handler; the note is closed and IsBusy
+        /// re-raised either way.
         /// </summary>
         protected virtual void _browseCtrl_DeleteItemsCompleted(object sender, AsyncCompletedEventArgs e)
         {
             if (e.Error != null)
             {
-                throw e.Error;
+                NPExceptionHelper.ProcessUnhandledCommandHandlerException(e.Error);
             }
 
             if (_deleteNote != null)
