@@ -91,6 +91,7 @@ namespace Nokia.NokiaPhotos.Data
 
         public override void ItemsDeleted(IMEnum deletedItems)
         {
+            _objects.Clear();
             PopulateObjects();
         }
 
