@@ -144,6 +144,7 @@ namespace Nokia.NokiaPhotos.Data
                 _sourceitems.Remove(item);
             }
 
+            _oviItem = null;
             LoadOviSources();
         }
 
