@@ -254,7 +254,10 @@ namespace Nokia.NokiaPhotos.Controllers
             {
                 var pcSource = NPUIGlobals.Sources.PCSource;
                 NPUIGlobals.Sources.PCSource.FolderItemSource.InvalidateSourceItems();
-                NPUIGlobals.Sources.PCSource.AlbumsItemSource.Albums.Clear();
+                lock (NPUIGlobals.Sources.PCSource.AlbumsItemSource.Albums)
+                {
+                    NPUIGlobals.Sources.PCSource.AlbumsItemSource.Albums.Clear();
+                }
                 // Both lists were just emptied, so both are fetched again, the albums as a full
                 // reload rather than a recount.
                 PopulateAlbums(true);

@@ -58,10 +58,13 @@ namespace Nokia.NokiaPhotos.Data
                 // Each read builds a fresh collection sorted by name, so callers holding an
                 // earlier result never see later adds or removes.
                 ObservableCollection<NPSourceItem> os = new ObservableCollection<NPSourceItem>();
-                m_ListSubItems.Sort(SortCompare);
-                foreach (NPSourceItem item in m_ListSubItems)
+                lock (m_ListSubItems)
                 {
-                    os.Add(item);
+                    m_ListSubItems.Sort(SortCompare);
+                    foreach (NPSourceItem item in m_ListSubItems)
+                    {
+                        os.Add(item);
+                    }
                 }
                 
                 return os;
@@ -224,10 +227,13 @@ namespace Nokia.NokiaPhotos.Data
                         if (bAdd == true)
                         {
                             si.ItemGroup = ig;
-                            m_ListSubItems.Add(si);
-                            // Sorted on each insert so the list order stays by name between
-                            // SubItems reads.
-                            m_ListSubItems.Sort(SortCompare); 
+                            lock (m_ListSubItems)
+                            {
+                                m_ListSubItems.Add(si);
+                                // Sorted on each insert so the list order stays by name between
+                                // SubItems reads.
+                                m_ListSubItems.Sort(SortCompare); 
+                            }
                         }
 
                         // Restores the saved source selection when its album arrives.
@@ -298,7 +304,10 @@ namespace Nokia.NokiaPhotos.Data
 
                     if (albumToRemove != null)
                     {
-                        m_ListSubItems.Remove(albumToRemove);
+                        lock (m_ListSubItems)
+                        {
+                            m_ListSubItems.Remove(albumToRemove);
+                        }
                         OnPropertyChanged("SubItems");
                     }
                 }
