@@ -165,10 +165,13 @@ namespace Nokia.NokiaPhotos.Data
         private int TotalItemsInAlbums()
         {
             int n = 0;
-            foreach (string strGuid in m_ItemGroups.Keys)
+            lock (m_ItemGroupCounts)
             {
-                Nokia.Photos.NPItemGroup items = m_ItemGroups[strGuid];
-                n += items.ItemCount;
+                foreach (string strGuid in m_ItemGroups.Keys)
+                {
+                    Nokia.Photos.NPItemGroup items = m_ItemGroups[strGuid];
+                    n += items.ItemCount;
+                }
             }
             return n;
         }
@@ -185,9 +188,12 @@ namespace Nokia.NokiaPhotos.Data
 
                 if (1 == m_ItemGroups.Count)
                 {
-                    foreach (Nokia.Photos.NPItemGroup item in m_ItemGroups.Values)
+                    lock (m_ItemGroupCounts)
                     {
-                        this.m_nMultiAlbumItemCount = item.ItemCount;
+                        foreach (Nokia.Photos.NPItemGroup item in m_ItemGroups.Values)
+                        {
+                            this.m_nMultiAlbumItemCount = item.ItemCount;
+                        }
                     }
                 }
                 else
