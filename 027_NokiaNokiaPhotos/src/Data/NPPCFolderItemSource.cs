@@ -374,6 +374,7 @@ namespace Nokia.NokiaPhotos.Data
             List<string> fspaths = new List<string>();
             // The keys are copied first because the loop removes and re-adds dictionary entries.
             fspaths.AddRange(FlatFolderSources.Keys);
+            List<NPSourceItem> rewritten = new List<NPSourceItem>();
             foreach (string s in fspaths)
             {
                 if (s.Contains(oldloc.ToLower()))
@@ -385,16 +386,17 @@ namespace Nokia.NokiaPhotos.Data
                     string aff = (s).Substring(oldloc.Length);
                     newsi.Location = newloc + aff;
                     newsi.Objects = null;
+                    rewritten.Add(newsi);
                     FlatFolderSources.Remove(s);
                     FlatFolderSources.Add(newsi);
                 }
             }
 
-            // The second pass compares case-sensitively against locations that have already been
-            // rewritten.
+            // The second pass compares case-sensitively and skips the entries the first pass
+            // rewrote.
             foreach (NPSourceItem si in FlatFolderSources.Values)
             {
-                if (si is NPPCFolderSourceItem && si.Location.Contains(oldloc))
+                if (si is NPPCFolderSourceItem && !rewritten.Contains(si) && si.Location.Contains(oldloc))
                 {
                     if (si.Name == oldName) si.Name = newName;
                     var aff = (si.Location).Substring(oldloc.Length);
@@ -482,7 +484,7 @@ namespace Nokia.NokiaPhotos.Data
                         reference = FindFolderWithLocation(loc, si);
                         if (reference != null)
                         {
-                            break;
+                            return reference;
                         }
                     }
                 }
