@@ -75,6 +75,12 @@ namespace Nokia.NokiaPhotos.Data
 
         public override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                NPUIGlobals.DataLayer.OnNewAlbums -= new NPItemGroupsHandler(DataLayer_OnNewAlbums);
+                NPUIGlobals.DataLayer.OnUpdatedAlbums -= new NPItemGroupsHandler(DataLayer_OnUpdatedAlbums);
+                NPUIGlobals.DataLayer.OnDeletedAlbums -= new NPItemGroupsHandler(DataLayer_OnDeletedAlbums);
+            }
             base.Dispose(disposing);
         }
 

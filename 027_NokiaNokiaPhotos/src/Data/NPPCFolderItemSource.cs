@@ -527,6 +527,8 @@ namespace Nokia.NokiaPhotos.Data
         {
             if (disposing)
             {
+                NPUIGlobals.DataLayer.OnNewFolders -= DataLayer_OnNewFolders;
+                NPUIGlobals.DataLayer.OnUpdatedFolders -= DataLayer_OnUpdatedFolders;
                 if (m_flatFolderSources != null)
                 {
                     foreach (NPSourceItem sourceitem in m_flatFolderSources.Values)

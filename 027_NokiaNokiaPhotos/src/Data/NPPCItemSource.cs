@@ -117,8 +117,8 @@ namespace Nokia.NokiaPhotos.Data
             // Lets listen data layer events for new albums
             //
             NPUIGlobals.DataLayer.OnNewAlbums += DataLayer_OnNewAlbums;
-            // Handlers run OnAlbumsImpl for new and changed albums; they are removed only in the
-            // finalizer.
+            // Handlers run OnAlbumsImpl for new and changed albums; they are removed in Dispose
+            // and in the finalizer.
             NPUIGlobals.DataLayer.OnUpdatedAlbums += DataLayer_OnUpdatedAlbums;
 
             //Call the Gets to force the creation of the subnodes
@@ -132,7 +132,7 @@ namespace Nokia.NokiaPhotos.Data
 
         ~NPPCItemSource()
         {
-            // Runs only at finalization; until then the data layer's handler list keeps this
+            // Runs at finalization; until Dispose, the data layer's handler list keeps this
             // instance reachable.
             NPUIGlobals.DataLayer.OnNewAlbums -= DataLayer_OnNewAlbums;
             NPUIGlobals.DataLayer.OnUpdatedAlbums -= DataLayer_OnUpdatedAlbums;
@@ -462,6 +462,8 @@ namespace Nokia.NokiaPhotos.Data
         {
             if (disposing)
             {
+                NPUIGlobals.DataLayer.OnNewAlbums -= DataLayer_OnNewAlbums;
+                NPUIGlobals.DataLayer.OnUpdatedAlbums -= DataLayer_OnUpdatedAlbums;
                 // Each child is disposed and then set to null, so a later property read would
                 // build a new one.
                 if (m_albumsItemSource != null)
