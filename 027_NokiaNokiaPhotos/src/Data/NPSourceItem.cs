@@ -570,7 +570,7 @@ namespace Nokia.NokiaPhotos.Data
         public bool CanRename
         {
             get { return _canRename; }
-            set { _canRename = false; }
+            set { _canRename = value; }
         }
 
 
