@@ -102,10 +102,10 @@ namespace Nokia.NokiaPhotos.Data
 
                     // Get cursor position relative to the sources tree container
                     System.Windows.Point cursorPosInTreeCtrl = (System.Windows.Input.Mouse.GetPosition(NPUIGlobals.MainWindow.SourcesTree));
-                    // The cursor's distance from the tree's top is taken from its position
-                    // relative to the tree, then compared with its screen position to decide
-                    // whether it is within 50 pixels of the top or bottom edge.
-                    double yTopCursorPosScreen = Math.Abs(cursorPosInTreeCtrl.Y);
+                    // The tree's top screen position is derived from the cursor's screen position
+                    // and its position relative to the tree, then compared with the cursor's screen
+                    // position to decide whether it is within 50 pixels of the top or bottom edge.
+                    double yTopCursorPosScreen = cursorPosScreen.Y - cursorPosInTreeCtrl.Y;
                     
                     if (yTopCursorPosScreen > cursorPosScreen.Y - 50)
                     {
