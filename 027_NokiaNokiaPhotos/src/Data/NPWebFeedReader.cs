@@ -189,18 +189,17 @@ namespace Nokia.NokiaPhotos.Data
 
                                 // get image thumbnail
                                 XmlNode imgElement = node.SelectSingleNode("media:thumbnail", xmlnsm);
-                                // Only the presence of the element is checked; a thumbnail or
-                                // content element without a url attribute throws
-                                // NullReferenceException here.
-                                feedItem.ThumbnailURL = imgElement != null ? imgElement.Attributes["url"].InnerText : "";
+                                // A thumbnail or content element without a url attribute gives
+                                // an empty URL.
+                                feedItem.ThumbnailURL = imgElement != null && imgElement.Attributes["url"] != null ? imgElement.Attributes["url"].InnerText : "";
                                 
                                 // get image content url
                                 imgElement = node.SelectSingleNode("media:content", xmlnsm);
-                                feedItem.ContentURL = imgElement != null ? imgElement.Attributes["url"].InnerText : "";
+                                feedItem.ContentURL = imgElement != null && imgElement.Attributes["url"] != null ? imgElement.Attributes["url"].InnerText : "";
                                 
-                                // A media:content element without a type attribute also throws
-                                // here; a missing element gives an empty type.
-                                string imgType = imgElement != null ? imgElement.Attributes["type"].InnerText : "";
+                                // A media:content element without a type attribute, or a missing
+                                // element, gives an empty type.
+                                string imgType = imgElement != null && imgElement.Attributes["type"] != null ? imgElement.Attributes["type"].InnerText : "";
 
                                 // Non-JPEG media falls back to the thumbnail URL; a missing type
                                 // counts as acceptable, so the content URL is kept.
@@ -271,10 +270,8 @@ namespace Nokia.NokiaPhotos.Data
                                             // the same title, content and link.
                                             if (images.Count == 1)
                                             {
-                                                // An img with no src attribute throws
-                                                // NullReferenceException, which the XmlException
-                                                // catch does not handle, so the whole fetch fails.
-                                                feedItem.ContentURL = images[0].Attributes["src"].InnerText;
+                                                // An img with no src attribute gives an empty URL.
+                                                feedItem.ContentURL = ((XmlElement)images[0]).GetAttribute("src");
                                                 bAddItem = true;
                                             }
                                             if (images.Count > 1)
@@ -284,12 +281,12 @@ namespace Nokia.NokiaPhotos.Data
                                                 // being added twice.
                                                 bAddItem = false;
                                                 //let's add the first and put the rest as new entries
-                                                feedItem.ContentURL = images[0].Attributes["src"].InnerText;
+                                                feedItem.ContentURL = ((XmlElement)images[0]).GetAttribute("src");
                                                 feed.Items.Add(feedItem);
                                                 for (int i = 1; i < images.Count; i++)
                                                 {
                                                     NPWebFeedItem tempFeedItem = new NPWebFeedItem();
-                                                    tempFeedItem.ContentURL = images[i].Attributes["src"].InnerText;
+                                                    tempFeedItem.ContentURL = ((XmlElement)images[i]).GetAttribute("src");
                                                     tempFeedItem.Title = feedItem.Title;
                                                     tempFeedItem.Content = contentText;
                                                     tempFeedItem.Link = itemLink;
@@ -409,19 +406,19 @@ namespace Nokia.NokiaPhotos.Data
 
                                         if (images.Count == 1)
                                         {
-                                            feedItem.ContentURL = images[0].Attributes["src"].InnerText;
+                                            feedItem.ContentURL = ((XmlElement)images[0]).GetAttribute("src");
                                             bAddItem = true;
                                         }
                                         if (images.Count > 1)
                                         {
                                             bAddItem = false;
                                             //let's add the first and put the rest as new entries
-                                            feedItem.ContentURL = images[0].Attributes["src"].InnerText;
+                                            feedItem.ContentURL = ((XmlElement)images[0]).GetAttribute("src");
                                             feed.Items.Add(feedItem);
                                             for (int i = 1; i < images.Count; i++)
                                             {
                                                 NPWebFeedItem tempFeedItem = new NPWebFeedItem();
-                                                tempFeedItem.ContentURL = images[i].Attributes["src"].InnerText;
+                                                tempFeedItem.ContentURL = ((XmlElement)images[i]).GetAttribute("src");
                                                 tempFeedItem.Title = feedItem.Title;
                                                 tempFeedItem.Content = contentText;
                                                 tempFeedItem.Link = itemLink;
@@ -486,7 +483,11 @@ namespace Nokia.NokiaPhotos.Data
                             feedItem.DateTaken = dateElement != null ? dateElement.InnerText : "";
 
                             // get pub date
-                            dateElement = node.SelectSingleNode("published", xmlnsm);
+                            dateElement = node.SelectSingleNode("atom:published", xmlnsm);
+                            if (dateElement == null)
+                            {
+                                dateElement = node.SelectSingleNode("published", xmlnsm);
+                            }
                             feedItem.PubDate = dateElement != null ? dateElement.InnerText : "";
 
                             XmlNode linkElement = FindLinkNode(node, "alternate");
@@ -542,19 +543,19 @@ namespace Nokia.NokiaPhotos.Data
 
                                     if (images.Count == 1)
                                     {
-                                        feedItem.ContentURL = images[0].Attributes["src"].InnerText;
+                                        feedItem.ContentURL = ((XmlElement)images[0]).GetAttribute("src");
                                         bAddItem = true;
                                     }
                                     if (images.Count > 1)
                                     {
                                         bAddItem = false;
                                         //let's add the first and put the rest as new entries
-                                        feedItem.ContentURL = images[0].Attributes["src"].InnerText;
+                                        feedItem.ContentURL = ((XmlElement)images[0]).GetAttribute("src");
                                         feed.Items.Add(feedItem);
                                         for (int i = 1; i < images.Count; i++)
                                         {
                                             NPWebFeedItem tempFeedItem = new NPWebFeedItem();
-                                            tempFeedItem.ContentURL = images[i].Attributes["src"].InnerText;
+                                            tempFeedItem.ContentURL = ((XmlElement)images[i]).GetAttribute("src");
                                             tempFeedItem.Title = feedItem.Title;
                                             tempFeedItem.Content = contentText;
                                             tempFeedItem.Link = itemLink;
