@@ -197,12 +197,12 @@ namespace Nokia.NokiaPhotos.Data
                     System.IO.MemoryStream stream = new System.IO.MemoryStream(bytes);
 
                     Bitmap image = new Bitmap(stream);
-                    stream.Close();
                     // The copy into a BitmapSource must finish before the handle is deleted.
                     IntPtr hbitmap = image.GetHbitmap();
                     BitmapSource bmp = (BitmapSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hbitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
                     DeleteObject(hbitmap);
                     image.Dispose();
+                    stream.Close();
                     int height = bmp.PixelHeight;
                     int width = bmp.PixelWidth;
                     // Scales by height to 256 once either side exceeds 300; 600x400 (wide x high)
@@ -282,7 +282,8 @@ namespace Nokia.NokiaPhotos.Data
             Nokia.NokiaPhotos.NPUIGlobals.ContentController.UpdateItem(_dbItem, this.DataStore);
             Name = strNewName;
             (_parent as NPWebFeedItemSource).ResetCachedObjects();
-            // Returns false even after a successful rename.
+            // Returns true after a successful rename.
+            ret = true;
             return ret;
         }
 
@@ -323,7 +324,7 @@ namespace Nokia.NokiaPhotos.Data
                 {
                     _dbItem.Properties["URI", "http://sw.nokia.com/MdE"] = value;
                     Nokia.NokiaPhotos.NPUIGlobals.ContentController.UpdateItem(_dbItem, this.DataStore);
-                    _feed = null;
+                    ResetWebFeed();
                 }
             }
         }
