@@ -165,7 +165,7 @@ namespace Nokia.NokiaPhotos.Dialogs
         {
             // Retrieve the help button 
             Button helpButton = FindNextChildElement(typeof(Button), this, "helpButton") as Button;
-            // Visible only when some binding's RoutedUICommand has the text "Help". Hidden, unlike
+            // Visible only when some binding's command is ApplicationCommands.Help. Hidden, unlike
             // Collapsed, keeps the button's space in the caption.
             if (helpButton != null)
             {
@@ -178,7 +178,7 @@ namespace Nokia.NokiaPhotos.Dialogs
                         if(cmdBind.Command != null && cmdBind.Command is RoutedUICommand)
                         {
                              commandName  = (cmdBind.Command as RoutedUICommand).Text;
-                             if ( commandName == "Help")
+                             if (cmdBind.Command == ApplicationCommands.Help)
                              {
                                  helpButton.Visibility = Visibility.Visible;
                                  return;
@@ -414,7 +414,7 @@ namespace Nokia.NokiaPhotos.Dialogs
             {
                 if (elmnt.Name == "closeButton")
                 {
-                    Application.Current.Shutdown();
+                    this.Close();
                 }
                 else if (elmnt.Name == "minimizeButton")
                 {

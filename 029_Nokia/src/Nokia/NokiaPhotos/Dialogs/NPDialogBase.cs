@@ -158,8 +158,8 @@ namespace Nokia.NokiaPhotos.Dialogs
         }
 
         /// <summary>
-        /// Shows the help button only when a binding exists for a RoutedUICommand whose Text is
-        /// exactly "Help". Otherwise it hides it, keeping its layout space.
+        /// Shows the help button only when a binding exists for ApplicationCommands.Help.
+        /// Otherwise it hides it, keeping its layout space.
         /// </summary>
         private void SetHelpButtonVisibility()
         {
@@ -173,10 +173,7 @@ namespace Nokia.NokiaPhotos.Dialogs
                         if (cb.Command != null && cb.Command is RoutedUICommand)
                         {
                             string strHelp = (cb.Command as RoutedUICommand).Text;
-                            // This is an exact, case-sensitive text compare, not a check of
-                            // command identity, so a RoutedUICommand with a different Text never
-                            // shows the button.
-                            if (strHelp == "Help")
+                            if (cb.Command == ApplicationCommands.Help)
                             {
                                 btn.Visibility = Visibility.Visible;
                                 return;
@@ -412,8 +409,7 @@ namespace Nokia.NokiaPhotos.Dialogs
         }
 
         /// <summary>
-        /// Clicks are routed by the Name of the element hit. Note that "closeButton" shuts down the
-        /// whole application, not only this dialog.
+        /// Clicks are routed by the Name of the element hit; "closeButton" closes this dialog.
         /// </summary>
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
@@ -423,7 +419,7 @@ namespace Nokia.NokiaPhotos.Dialogs
             {
                 if (fe.Name == "closeButton")
                 {
-                    Application.Current.Shutdown();
+                    this.Close();
                 }
                 else if (fe.Name == "minimizeButton")
                 {
