@@ -37,7 +37,7 @@ namespace Nokia.NokiaPhotos.Dialogs
             // The dialog is its own binding source; the CheckBox binds to DontShowAgain through
             // this.
             DataContext = this;
-            // The override cursor is disposed only on the Close command, not on the button paths.
+            // The override cursor is disposed on the Close command and on the button paths.
             _cursor = new NPOverrideCursor(System.Windows.Input.Cursors.Arrow);
         }
         
@@ -115,6 +115,7 @@ namespace Nokia.NokiaPhotos.Dialogs
                 this.DialogResult = false;
             }
 
+            _cursor.Dispose();
             Close();
         }
 
