@@ -111,9 +111,10 @@ namespace Nokia.NokiaPhotos.Dialogs
             Hyperlink hyperlink = new Hyperlink();
             hyperlink.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(hyperLink_PreviewMouseLeftButtonDown);
             hyperlink.Cursor = Cursors.Hand;
-            // The Uri constructor throws UriFormatException if the text is not a valid absolute
-            // URI.
-            hyperlink.NavigateUri = new Uri(strLink);
+            // NavigateUri is left unset if the text is not a valid absolute URI.
+            Uri uri;
+            if (Uri.TryCreate(strLink, UriKind.Absolute, out uri))
+                hyperlink.NavigateUri = uri;
             hyperlink.Inlines.Add(new Run(strLink));
             hyperlink.Foreground = brush;
             return hyperlink;
@@ -126,6 +127,7 @@ namespace Nokia.NokiaPhotos.Dialogs
         private static void hyperLink_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             Hyperlink link = sender as Hyperlink;
+            if (link.NavigateUri == null) { e.Handled = true; return; }
             string strLink = link.NavigateUri.ToString();
             // On .NET Framework, Process.Start with a URL goes through the shell, which opens the
             // default browser.
