@@ -631,8 +631,8 @@ namespace Nokia.NokiaPhotos
                             if (MessageBoxResult.Yes == result)
                             {
 
-                                // With the box ticked, every known folder whose path contains this
-                                // folder's path, ignoring case, is removed, the folder itself
+                                // With the box ticked, every known folder whose path is this
+                                // folder's path or lies beneath it, ignoring case, is removed, the folder itself
                                 // included, and watches of those folders are dropped when bit 1 of
                                 // their watch type is set.
                                 if (checkboxState)
@@ -641,10 +641,11 @@ namespace Nokia.NokiaPhotos
                                     List<NPSourceItem> subFolders = new List<NPSourceItem>();
                                     foreach (NPSourceItem subItem in NPUIGlobals.Sources.PCSource.FolderItemSource.FlatFolderSources.Values)
                                     {
-                                        // This is a substring test, so a folder whose path
-                                        // contains this one anywhere is also matched, e.g.
-                                        // "c:\pics" matches "c:\pics2".
-                                        if (subItem.Location.ToLower().Contains(strlocation))
+                                        // Only the folder itself or folders beneath it match,
+                                        // e.g. "c:\pics" matches "c:\pics\a" but not
+                                        // "c:\pics2".
+                                        String subLocation = subItem.Location.ToLower();
+                                        if (subLocation == strlocation || subLocation.StartsWith(strlocation.TrimEnd('\\') + "\\", StringComparison.Ordinal))
                                         {
                                             if (((int)NPUIGlobals.FolderWatchController.GetWatchType(subItem.Location) & 1) > 0)
                                             {
