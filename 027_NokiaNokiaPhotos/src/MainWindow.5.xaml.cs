@@ -205,7 +205,7 @@ namespace Nokia.NokiaPhotos
                         NPSourceItem item = items[i];
 
                         // remove Mobile Content device item
-                        if (item.GetType().Equals(typeof(NPMCItemSource)))
+                        if (item is NPMCItemSource)
                         {
                             // Decrementing i keeps the next item from being skipped after the
                             // removal shifts the list down.
@@ -228,7 +228,7 @@ namespace Nokia.NokiaPhotos
                                 // The existing source keeps its place and only gets the updated
                                 // device object. If no source matches the transfer ID, nothing
                                 // happens.
-                                if (item.GetType().Equals(typeof(NPMCItemSource)) && ((NPMCItemSource)item).Device.TransferID == device.TransferID)
+                                if (item is NPMCItemSource && ((NPMCItemSource)item).Device.TransferID == device.TransferID)
                                 {
                                     ((NPMCItemSource)item).Device = device;
                                 }
