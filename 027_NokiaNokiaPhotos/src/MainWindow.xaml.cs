@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Drawing.Text;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -399,11 +400,11 @@ namespace Nokia.NokiaPhotos
             }
 
             // Set focus to item view
-            if( NPUIGlobals.CurrentView.GetActiveSubView() != null)
+            if( NPUIGlobals.CurrentView.GetActiveSubView() is PageDetailview)
             {
                 // Focus is moved to the detail view unless a menu item has focus or the view
-                // already holds focus. The active sub-view is cast as PageDetailview, so any other
-                // sub-view type would give null here.
+                // already holds focus. The outer check admits only a PageDetailview, so the cast
+                // here does not give null.
                 if ((Keyboard.FocusedElement as MenuItem) == null && !(NPUIGlobals.CurrentView.GetActiveSubView() as PageDetailview).IsKeyboardFocusWithin)
                 {
                    (NPUIGlobals.CurrentView.GetActiveSubView() as PageDetailview).Focus();
@@ -464,11 +465,13 @@ namespace Nokia.NokiaPhotos
 
                     unsafe
                     {
-                        // The array is pinned only for the duration of this block, so both
-                        // registrations receive the pointer while it cannot move.
+                        // The array is pinned only for the duration of this block; the collection
+                        // receives a copy in unmanaged memory that stays valid after the block.
                         fixed (byte* pFontData = rawData)
                         {
-                            fontCollection.AddMemoryFont((IntPtr)pFontData, rawData.Length);
+                            IntPtr pFontMemory = Marshal.AllocCoTaskMem(rawData.Length);
+                            Marshal.Copy(rawData, 0, pFontMemory, rawData.Length);
+                            fontCollection.AddMemoryFont(pFontMemory, rawData.Length);
 
                             uint cFonts = 0;
                             // cFonts receives the number of fonts installed from this block of
