@@ -263,6 +263,7 @@ namespace Nokia.NokiaPhotos
                                                                  // report index supportedDrives with the combo's
                                                                  // selected index.
                                                                  dialog.DriveCombo.Items.Clear();
+                                                                 this.supportedDrives.Clear();
                                                                  ILBObjectEnum driveList = (ILBObjectEnum)backupEvt.DataPtr;
                                                                  for (int i = 0; i < driveList.GetCount(); i++)
                                                                  {
