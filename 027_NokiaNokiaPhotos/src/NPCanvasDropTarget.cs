@@ -157,7 +157,7 @@ namespace Nokia.NokiaPhotos
                 foreach (string itemId in itemIds)
                 {
                     GeoObject item = NPUIGlobals.PageMap.itemsManager.GetGeoObj(itemId);
-                    if (!warning && target != null)
+                    if (!warning && target != null && item != null)
                     {
                         // Positions are compared rounded to 8 decimals, so for example
                         // 60.123456781 and 60.123456784 both become 60.12345678 and count as the
