@@ -805,9 +805,8 @@ namespace Nokia.NokiaPhotos
 
            if (key != null)
            {
-               // A key with no default value makes this null, and the Trim call below would then
-               // throw out of the static constructor.
-               APEPath = (string)key.GetValue("");
+               // A key with no default value gives an empty string here, so APEPath stays empty.
+               APEPath = (string)key.GetValue("", "");
 
                // Remove the quotes in the begining and end
                APEPath = APEPath.Trim(new char[] { '"' });
