@@ -396,15 +396,12 @@ namespace Nokia.NokiaPhotos
             {
                 case ENPViewType.None:
                     sosg = _tlc.GetSelectedItems();
-                    // The list returned here has the same contents as sosg, even when the menu
-                    // item lies outside the selection.
+                    // The list returned here holds only the menu item when it lies outside the
+                    // selection.
                     if (justOne && _tlc.MenuOnObjectGuid != "" && !sosg.Contains(_tlc.MenuOnObjectGuid))
                     {
                         List<string> GUIDList = new List<String>();
-                        foreach (string guid in sosg)
-                        {
-                            GUIDList.Add(guid);
-                        }
+                        GUIDList.Add(_tlc.MenuOnObjectGuid);
                         return GUIDList;
                     }
                     return sosg;
