@@ -301,6 +301,11 @@ namespace Nokia.NokiaPhotos.ThumbnailConverter
                     // second and third stores passed in.
                     var thumbs = ThumbHelperMethods.GetNextNPThumbs(npMainDS, npThumbDS, BATCHCOUNT, idx);
 
+                    if (thumbs.Count == 0)
+                    {
+                        break;
+                    }
+
                     if (TaskCancelled == true)
                     {
                         return false;
