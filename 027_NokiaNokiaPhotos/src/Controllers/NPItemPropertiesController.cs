@@ -248,14 +248,14 @@ namespace Nokia.NokiaPhotos.Controllers
             string result = "";
             string direction = "";
 
-            // Truncation keeps the sign, so the degree part of -33.5 is -33, and only its sign
-            // picks the hemisphere letter.
+            // Truncation keeps the sign, so the degree part of -33.5 is -33; the sign of the whole
+            // value picks the hemisphere letter, so 0.5 north shows as N.
             int nDegree = (int)Math.Truncate(dValue);
 
             if (typeLatitude)
             {
                 // North or South
-                if (nDegree > 0)
+                if (dValue > 0)
                     direction = "N";
                 else
                     direction = "S";
@@ -263,7 +263,7 @@ namespace Nokia.NokiaPhotos.Controllers
             else
             {
                 // East or West
-                if (nDegree > 0)
+                if (dValue > 0)
                     direction = "E";
                 else
                     direction = "W";

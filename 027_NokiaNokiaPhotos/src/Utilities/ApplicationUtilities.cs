@@ -628,9 +628,9 @@ namespace Nokia.NokiaPhotos.Utilities
 
             if (typeLatitude)
             {
-                // Degree 0 counts as south for latitude and east for longitude, so 0.5 north shows
-                // as S; the sign of the fraction is not checked.
-                if (intDegree > 0)
+                // The sign of the whole value picks the hemisphere, so 0.5 north shows as N;
+                // exactly 0 counts as south for latitude and east for longitude.
+                if (dValue > 0)
                 {
                     hemisphereType = NPResourceUtilities.GetUIString("IDS_LOCATION_NORTH_SHORT");
                 }
@@ -641,7 +641,7 @@ namespace Nokia.NokiaPhotos.Utilities
             }
             else
             {
-                if (intDegree < 0)
+                if (dValue < 0)
                 {
                     hemisphereType = NPResourceUtilities.GetUIString("IDS_LOCATION_WEST_SHORT");
                 }
@@ -682,7 +682,7 @@ namespace Nokia.NokiaPhotos.Utilities
             int intDegree = (int)Math.Truncate(dValue);
             if (typeLatitude)
             {
-                if (intDegree > 0)
+                if (dValue > 0)
                 {
                     hemisphereType = NPResourceUtilities.GetUIString("IDS_LOCATION_NORTH_SHORT");
                 }
@@ -693,7 +693,7 @@ namespace Nokia.NokiaPhotos.Utilities
             }
             else
             {
-                if (intDegree < 0)
+                if (dValue < 0)
                 {
                     hemisphereType = NPResourceUtilities.GetUIString("IDS_LOCATION_WEST_SHORT");
                 }
