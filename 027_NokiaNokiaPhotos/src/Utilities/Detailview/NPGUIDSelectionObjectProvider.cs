@@ -33,6 +33,10 @@ namespace Nokia.NokiaPhotos.Utilities.Detailview
         {
             get
             {
+                if (_currentIndex < 0 || _currentIndex >= _itemGuids.Count)
+                {
+                    return null;
+                }
                 if (!IsPopulated(_currentIndex))
                 {
                     // May return null when the store query does not yield exactly one item.
@@ -118,10 +122,10 @@ namespace Nokia.NokiaPhotos.Utilities.Detailview
                         // Dropping the cache entry before shifting keeps the re-keying from
                         // colliding at index i.
                         _populated.Remove(i);
-                        AddToEachIndex(_currentIndex + 1, -1);
+                        AddToEachIndex(i + 1, -1);
                         // Keeps the position within range after removing the last item; an emptied
-                        // list leaves it at -1.
-                        if (_currentIndex >= _itemGuids.Count)
+                        // list leaves it at 0.
+                        if (_currentIndex >= _itemGuids.Count && _currentIndex > 0)
                         {
                             _currentIndex--;
                         }
@@ -190,7 +194,7 @@ namespace Nokia.NokiaPhotos.Utilities.Detailview
             if (add < 0) //if removing
             {
                 // Walks keys upward so each entry moves down into a slot that was already vacated.
-                for (int i = _currentIndex; i < _itemGuids.Count; i++)
+                for (int i = from; i <= _itemGuids.Count; i++)
                 {
                     if (_populated.ContainsKey(i))
                     {
