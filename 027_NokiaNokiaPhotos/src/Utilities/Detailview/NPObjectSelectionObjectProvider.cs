@@ -31,7 +31,7 @@ namespace Nokia.NokiaPhotos.Utilities.Detailview
             get
             {
                 // Returns null when there is no list or the cursor has run past the end.
-                if (_items != null && _selIndex < _items.Count)
+                if (_items != null && _selIndex >= 0 && _selIndex < _items.Count)
                 {
                     return _items[_selIndex];
                 }                
@@ -91,9 +91,8 @@ namespace Nokia.NokiaPhotos.Utilities.Detailview
                     {
                         _items.RemoveAt(index);
                         // Keeps the cursor inside the list after removing the last entry; with an
-                        // empty list it drops to -1 and CurrentItem then fails on a negative
-                        // index.
-                        if (_selIndex >= _items.Count)
+                        // empty list it stays at 0 and CurrentItem then returns null.
+                        if (_selIndex >= _items.Count && _selIndex > 0)
                         {
                             _selIndex--;
                         }
