@@ -95,7 +95,7 @@ namespace Nokia.NokiaPhotos.Utilities.Detailview
                         _items.RemoveAt(index);
                         // Only an overflow past the end is corrected; removing an item before the
                         // cursor leaves the index pointing at the next item.
-                        if (_selIndex >= _items.Count)
+                        if (_selIndex >= _items.Count && _selIndex > 0)
                         {
                             _selIndex--;
                         }
