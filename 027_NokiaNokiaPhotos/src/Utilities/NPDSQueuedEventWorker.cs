@@ -118,7 +118,15 @@ namespace Nokia.NokiaPhotos.Utilities
                 {
                     // The one-second timeout makes the loop recheck the dispatcher and the stop
                     // signal even when no task arrives.
-                    m_WaitHandle.WaitOne(1000);
+                    try
+                    {
+                        m_WaitHandle.WaitOne(1000);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        // The handle is closed by Dispose, so the worker stops.
+                        break;
+                    }
                 }
             }
         }
