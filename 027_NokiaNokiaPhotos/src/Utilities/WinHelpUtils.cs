@@ -20,8 +20,8 @@ namespace Nokia.NokiaPhotos.Utilities {
 		/// </example>
 		/// <returns>The file name of the help file of null if for some reason the filename couldn't be built</returns>
 		public static string BuildHelpFileName( string prefix ) {
-			// Uses the UI culture here, but the id itself comes from ConvertUICultureIdToHelpId,
-			// which reads the thread's current culture.
+			// Uses the UI culture here; the id itself comes from ConvertUICultureIdToHelpId,
+			// which reads the culture it is given.
 			return BuildHelpFileName( prefix, DEFAULT_HELPFILE_POSTFIX, CultureInfo.CurrentUICulture );
 		}
 		
@@ -49,8 +49,7 @@ namespace Nokia.NokiaPhotos.Utilities {
 		/// </example>
 		/// <returns>The file name of the help file of null if for some reason the filename couldn't be built</returns>
 		public static string BuildHelpFileName( string prefix, string postfix, CultureInfo culture ) {
-			// The culture argument is passed on, yet the returned id depends only on the current
-			// thread's culture.
+			// The culture argument is passed on, and the returned id depends on that culture.
 			string helpId = ConvertUICultureIdToHelpId( culture );
 
 			// An empty or null id yields null instead of a name with no language part, so callers
@@ -63,14 +62,14 @@ namespace Nokia.NokiaPhotos.Utilities {
 		}
 
 		/// <summary>
-		/// Returns the language id used in the naming of the help files, taken from the culture of the current thread.
+		/// Returns the language id used in the naming of the help files, taken from the culture given.
 		/// </summary>
 		/// <param name="ci">The culture.</param>
 		/// <returns>the language id used in the naming of the help files.</returns>
 		public static string ConvertUICultureIdToHelpId( CultureInfo ci ) {
 			// Lowercased culture name, for example "en-US" becomes "en-us"; the invariant culture
 			// has an empty name, which leads the builder to return null.
-			return Thread.CurrentThread.CurrentCulture.Name.ToLower();
+			return ci.Name.ToLower();
 		}
 	}
 }
