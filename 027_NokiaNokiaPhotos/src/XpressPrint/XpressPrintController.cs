@@ -90,13 +90,13 @@ namespace Nokia.NokiaPhotos.XpressPrint
             }
             else
             {
-                if (NetworkInterface.GetIsNetworkAvailable() == false || Order.ProviderTab.ServiceProviderManager.Problem == Problem.NoConnection)
+                if (NetworkInterface.GetIsNetworkAvailable() == false || (Order != null && Order.ProviderTab.ServiceProviderManager.Problem == Problem.NoConnection))
                 {
                     NPMessageBox.Show(NPUIGlobals.MainWindow, NPResourceUtilities.GetUIString("IDS_NO_NETWORK"), NPResourceUtilities.GetUIString("IDS_APPLICATION_NAME"), MessageBoxButton.OK);
                     NPUIGlobals.XpressPrintController = null;
                     IsClosed = true;
                 }
-                else if (Order.ProviderTab.ServiceProviderManager.Problem == Problem.ServerNotResponding)
+                else if (Order != null && Order.ProviderTab.ServiceProviderManager.Problem == Problem.ServerNotResponding)
                 {
                     NPMessageBox.Show(NPUIGlobals.MainWindow, NPResourceUtilities.GetUIString("IDS_OP_CONNECTION_FAILED"), NPResourceUtilities.GetUIString("IDS_APPLICATION_NAME"), MessageBoxButton.OK);
                     NPUIGlobals.XpressPrintController = null;
@@ -270,7 +270,7 @@ namespace Nokia.NokiaPhotos.XpressPrint
             foreach (XPressPrintObject p in _images2Print)
             {
                 _ctrl.AddItemToOrder(p.ImageSource, p.OriginalUrl, p.PrintSize, p.PaperType, p.NrOfCopies);
-                nSubTotal += p.Price * p.NrOfCopies;
+                nSubTotal += p.Price;
             }
             ServerResponse sr = _ctrl.StartProcessingOrder();
             Mouse.OverrideCursor = null;
