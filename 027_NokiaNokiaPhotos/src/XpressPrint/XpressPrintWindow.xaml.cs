@@ -408,11 +408,17 @@ namespace Nokia.NokiaPhotos.XpressPrint
                     }
                     else
                     {
-                        // After the last basic field, focus moves to the first optional field. If
-                        // the optional list is empty, GetListBoxItem returns null and SetFocus
-                        // would receive null.
+                        // After the last basic field, focus moves to the first optional field, or
+                        // to Back when the optional list is empty.
                         item = GetListBoxItem(optional, 0);
-                        SetFocus(item);
+                        if (item != null)
+                        {
+                            SetFocus(item);
+                        }
+                        else
+                        {
+                            this.btn_back.Focus();
+                        }
                     }
                 }
                 else if ((currentItem = GetFocusedListBoxItem(optional)) != null)
@@ -481,7 +487,7 @@ namespace Nokia.NokiaPhotos.XpressPrint
                 }
                 else if (this.btn_back.IsFocused)
                 {
-                    ListBoxItem item = GetLastListBoxItem(optional);
+                    ListBoxItem item = GetListBoxItem(optional, 0) != null ? GetLastListBoxItem(optional) : GetLastListBoxItem(basic);
                     SetFocus(item);
                 }
                 else if (this.btn_next.IsFocused)
@@ -779,6 +785,13 @@ namespace Nokia.NokiaPhotos.XpressPrint
                 Mouse.OverrideCursor = null;
                 this.btn_cancelorder.IsEnabled = false;
 
+                if (e.Error != null)
+                {
+                    NPMessageBox.Show(this, e.Error.Message,
+                        NPResourceUtilities.GetUIString("IDS_OP_NOKIA_EXPRESSPRINT"),
+                        ENPMessageBoxIcon.IconExclamation);
+                }
+
                 if (_xpController.LastServerResponse != null)
                 {
                     // A response with an empty message shows no dialog. The icon depends on
@@ -807,13 +820,13 @@ namespace Nokia.NokiaPhotos.XpressPrint
         {
             try
             {
-                // Runs on a worker thread, and every exception is swallowed here. Failure
-                // therefore shows up only through LastServerResponse in the completion handler,
-                // not through e.Error.
+                // Runs on a worker thread. An exception is passed on, so the completion handler
+                // sees it through e.Error.
                 _xpController.ProcessOrder();
             }
             catch (Exception)
             {
+                throw;
             }
         }
         #endregion
