@@ -48,7 +48,7 @@ namespace Nokia.NokiaPhotos.ClassLibrary
       // place and delete the backup. If copying or deleting the temporary file fails, the original file is restored
       // from the backup.
       //
-      string tmpFilename = tmpPath + Path.GetFileName(Path.GetTempFileName()) + ".jpg";
+      string tmpFilename = tmpPath + Path.GetFileName(Path.GetRandomFileName()) + ".jpg";
       string str = " -rotate {0} -copy all -trim \"{1}\" \"{2}\"";
 
       string jpgFullFilePath = Path.Combine(JPGTRANPath, "jpegtran.exe");

@@ -804,9 +804,8 @@ private void CreateObjects()
 
 				ConfigureTalmedor(m_spTalmedorServer);
 
-                // GetTempFileName creates an empty .tmp file. Only its name is reused with an .mp4
-                // extension, and the .tmp file itself is left behind.
-                string strPath = System.IO.Path.GetTempFileName();
+                // A random name in the temp folder, reused with an .mp4 extension.
+                string strPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
 				strPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(strPath),
                     System.IO.Path.GetFileNameWithoutExtension(strPath) + ".mp4");
 

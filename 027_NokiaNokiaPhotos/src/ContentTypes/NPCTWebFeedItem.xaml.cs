@@ -264,11 +264,9 @@ namespace Nokia.NokiaPhotos.ContentTypes
             {
                 // Wraps the fragment in a body tag with automatic scrolling before it is written.
                 value = "<body scroll=\"auto\">" + value + "</body>";
-                // GetTempFileName creates an empty file in the system temp folder, and only its
-                // name is reused here. For example, tmpA1B2.tmp becomes TempPath +
-                // "tmpA1B2.tmp.html". TempPath must end with a separator because no separator is
-                // added.
-                tempOutputFile = NPUIGlobals.TempPath + System.IO.Path.GetFileName(System.IO.Path.GetTempFileName()) + ".html";
+                // A random file name under TempPath, with ".html" added. TempPath must end with a
+                // separator because no separator is added.
+                tempOutputFile = NPUIGlobals.TempPath + System.IO.Path.GetFileName(System.IO.Path.GetRandomFileName()) + ".html";
                 // CreateText writes UTF-8 and overwrites any file of the same name.
                 StreamWriter stream = File.CreateText(tempOutputFile);
                 stream.Write(value);

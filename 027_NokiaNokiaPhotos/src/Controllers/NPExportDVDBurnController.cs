@@ -22,9 +22,8 @@ namespace Nokia.NokiaPhotos.Controllers
                 // An empty tool path skips the launch, but the method still returns true.
                 if (NPUIGlobals.APEPath.Length > 0)
                 {
-                    // Path.GetTempFileName creates an empty file in the system temp folder; only
-                    // its unique name is reused here, under NPUIGlobals.TempPath.
-                    startFilePath = NPUIGlobals.TempPath + Path.GetFileName(Path.GetTempFileName());
+                    // A random file name under NPUIGlobals.TempPath.
+                    startFilePath = NPUIGlobals.TempPath + Path.GetFileName(Path.GetRandomFileName());
                     WriteAPEXML(selectedItems);
                     // The path is quoted so a temp directory containing spaces still reaches the
                     // tool as one argument.
