@@ -533,7 +533,7 @@ namespace Nokia.NokiaPhotos.Dialogs
                     this.Height += deltaY;
                 }
 
-                _lastPoint = new Point(this.Width, this.Height);
+                _lastPoint = mPoint;
             }
             else
             {

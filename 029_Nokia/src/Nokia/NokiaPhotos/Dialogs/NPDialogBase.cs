@@ -534,7 +534,7 @@ namespace Nokia.NokiaPhotos.Dialogs
                     this.Width += deltaX;
                     this.Height += deltaY;
                 }
-                _lastPoint = new Point(this.Width, this.Height);
+                _lastPoint = mousePos;
             }
             else
             {
