@@ -59,13 +59,12 @@ namespace Nokia.NokiaPhotos.Utilities
         /// For example, the culture "en-US" maps to HelpFileId "en-us".
         /// </summary>
         /// <param name="ci">The CultureInfo object that is converted.</param>
-        /// <returns>The lower-case name of the current thread's culture.</returns>        
+        /// <returns>The lower-case name of the given culture.</returns>        
         public static String ConvertUICultureIdToHelpId(CultureInfo ci)
         {
-            // The ci argument is not read. The result always comes from the current thread's
-            // CurrentCulture, lower-cased with the current culture's casing rules, so the culture
-            // passed to BuildHelpFileName has no effect on the name.
-            return System.Threading.Thread.CurrentThread.CurrentCulture.Name.ToLower();
+            // The result comes from the given culture's name, lower-cased with the current
+            // culture's casing rules, so the culture passed to BuildHelpFileName determines the name.
+            return ci.Name.ToLower();
         }      
     }
 }
