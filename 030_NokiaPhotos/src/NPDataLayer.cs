@@ -2430,7 +2430,7 @@ namespace Nokia.Photos
             if ((batchSkippedItems.Count == 0) && (nDataLayerNewItemsRemoved > 0))
             {
                 // We have removed items from the batch so add more until we have a filled batch
-                if (objHint == null || objNoChangeHint.Equals(objHint))
+                if (objHint == null || object.Equals(objNoChangeHint, objHint))
                 {
                     // We are not at the end of the data (in one of these manners):
                     // ...Either: Our hint is still the same as we passed in 
@@ -3119,7 +3119,7 @@ namespace Nokia.Photos
                             case ENPSortTypes.Description:
                                 // Title hints are lowered and compared with the same no-case
                                 // collation used in ORDER BY.
-                                strValue = string.Format("\"{0}\" COLLATE LocaleAware_NoCase", System.Convert.ToString(objHint).ToLower());
+                                strValue = string.Format("\"{0}\" COLLATE LocaleAware_NoCase", System.Convert.ToString(objHint).ToLower().Replace(@"\", @"\\").Replace("\"", "\\\""));
                                 break;
                         }
                         if (strValue != null && strValue.Length > 0)
