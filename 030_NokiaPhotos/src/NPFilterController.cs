@@ -368,7 +368,7 @@ namespace Nokia.Photos
         /// <summary>
         /// Reads the location context of the first linked item and matches items that link to a
         /// location with the same cell, area, country and network codes. If no codes are found it
-        /// returns "", and AppendFilter then adds "()".
+        /// returns "", and GetFilter then returns false.
         /// </summary>
         private string GetQueryForNetworkArea(string strFilter)
         {
@@ -402,8 +402,8 @@ namespace Nokia.Photos
         }
 
         /// <summary>
-        /// Returns false when the result must be empty: no item type is selected, or the keyword
-        /// search found nothing. Passing a non-null bItemTypeFilterRequired skips the type clause
+        /// Returns false when the result must be empty: no item type is selected, the keyword
+        /// search found nothing, or the network-area items have no codes. Passing a non-null bItemTypeFilterRequired skips the type clause
         /// when every type is on. A bGeoOnly of false limits results to items with no coordinates;
         /// null or true adds no geo clause.
         /// </summary>
@@ -462,7 +462,12 @@ namespace Nokia.Photos
 
             if (m_FilterSameNetworkArea.IsFilter)
             {
-                AppendFilter(ref strFilter, GetQueryForNetworkArea(m_FilterSameNetworkArea.Filter));
+                string strNetworkArea = GetQueryForNetworkArea(m_FilterSameNetworkArea.Filter);
+                if (strNetworkArea.Length == 0)
+                {
+                    return false;
+                }
+                AppendFilter(ref strFilter, strNetworkArea);
             }
             return true;
         }
