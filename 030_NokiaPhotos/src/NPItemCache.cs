@@ -94,9 +94,9 @@ namespace Nokia.Photos
 					lock (ItemCacheNonGeo.m_Lock)
 					{
 						NPItemCacheData ItemCacheAll = this.GetItemCache(null);
-						// This locks the data object itself, not its m_Lock, so it does not
-						// exclude Clear or AddItemToCache on the "all" set.
-						lock (ItemCacheAll)
+						// This locks the data object's m_Lock, so it also excludes Clear and
+						// AddItemToCache on the "all" set.
+						lock (ItemCacheAll.m_Lock)
 						{
 							NPItemCacheData selectedDictCacheData = GetItemCache((bGeoOnly));
 							bComplete = selectedDictCacheData.m_bComplete;
@@ -275,6 +275,7 @@ namespace Nokia.Photos
         {
             // > SLAVE-743
             bool bNewItemHasNoGeoData = false;
+            bool bUpdateHasGeoProp = false;
             bool bCachedItemHasGeoData = false;                 
             // < SLAVE-743
 
@@ -317,6 +318,7 @@ namespace Nokia.Photos
                     // Only the first geo property in the update decides this value, whether it is
                     // null or not.
                     bCachedItemHasGeoData = prop.Value != null;
+                    bUpdateHasGeoProp = true;
                 } 
                 // < SLAVE-743
             }
@@ -326,7 +328,7 @@ namespace Nokia.Photos
             {
                 eGeoLocationUpdate = NPDataLayer.EUpdateGeoLocation.Updated;
             }
-            else if (bNewItemHasNoGeoData)
+            else if (bNewItemHasNoGeoData && (bUpdateHasGeoProp || bUpdateItemComplete))
             {
                 eGeoLocationUpdate = NPDataLayer.EUpdateGeoLocation.Deleted;
             }
@@ -431,6 +433,7 @@ namespace Nokia.Photos
             cacheData = m_ItemCache[GetIndex(false)];
             if (cacheData != null)
             {
+				lock (GetItemCache(true).m_Lock)
 				lock (cacheData.m_Lock)
 				{
 					if (cacheData.m_Dict.ContainsKey(strItemGuid))
@@ -468,6 +471,8 @@ namespace Nokia.Photos
 				cacheData = m_ItemCache[GetIndex(null)];
 				if (cacheData != null)
 				{
+					lock (GetItemCache(true).m_Lock)
+					lock (GetItemCache(false).m_Lock)
 					lock (cacheData.m_Lock)
 					{
 						if (cacheData.m_Dict.ContainsKey(strItemGuid))
