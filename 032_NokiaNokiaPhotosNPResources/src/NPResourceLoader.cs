@@ -20,7 +20,7 @@ namespace Nokia.NokiaPhotos.NPResources
         {
             // Must match the Guid attribute on the class, or the keys written here will not belong
             // to this class.
-            string GuidString = "BB9460EC-1B15-4584-BF13-93186A6BEE3A";
+            string GuidString = @"CLSID\{BB9460EC-1B15-4584-BF13-93186A6BEE3A}";
             //
             // Check for existing ClassRoot, if that yields null, create a new one
             //
@@ -62,7 +62,7 @@ namespace Nokia.NokiaPhotos.NPResources
         [ComUnregisterFunction]
         public static void UnregisterCOM(Type t)
         {
-            string sGuid = "BB9460EC-1B15-4584-BF13-93186A6BEE3A";
+            string sGuid = @"CLSID\{BB9460EC-1B15-4584-BF13-93186A6BEE3A}";
             // Any failure, including the key being absent, is ignored, so unregistering twice does
             // not throw.
             try
