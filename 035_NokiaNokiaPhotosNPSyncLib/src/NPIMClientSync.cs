@@ -208,9 +208,13 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                     NPSyncDevice device = (NPSyncDevice)NPDeviceManager.CreateDevice (_transfer2X);
                     _syncMgr2X.Synchronize(device, ENPSynchronizationDirection.Both, null);
                 }
+                else
+                {
+                    return;
+                }
                 // StartSync blocks with no timeout until one of the Completed branches in either
-                // synchronization handler sets this event; if no Completed event ever arrives, or
-                // neither transfer exists so no sync is started, the calling thread waits forever.
+                // synchronization handler sets this event; if no Completed event ever arrives, the
+                // calling thread waits forever. When neither transfer exists it returns at once.
                 m_syncCompletedEvent.WaitOne(-1, false);
             }
             catch (Exception exc)
