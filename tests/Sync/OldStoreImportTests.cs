@@ -120,6 +120,41 @@ namespace NokiaPhotos.Tests.Sync
         }
 
         [Fact]
+        public void OldStoreImport_RunAgain_LinksANewItemToThePlaceStoredBefore()
+        {
+            string lb = Path.Combine(_dir, "Lifeblog"), database = Path.Combine(lb, "DataBase", "NokiaLifeblogDataBase.db");
+            WriteOldStore(database);
+            string[] sql =
+            {
+                "ALTER TABLE LBObject ADD COLUMN PlaceID INTEGER",
+                "UPDATE LBObject SET PlaceID = 1 WHERE LBObjectID = 1",
+                "CREATE TABLE LBPlace (PlaceID INTEGER, CellID INTEGER, LAC INTEGER, MCC INTEGER, MNC INTEGER, CellName TEXT, Country TEXT)",
+                "INSERT INTO LBPlace VALUES (1, 42, 7, 244, 5, 'Centre', '')",
+            };
+            using (SqliteConnection db = new SqliteConnection("Data Source=" + database + ";Version=3"))
+            {
+                db.Open();
+                foreach (string s in sql)
+                    new SqliteCommand(s, db).ExecuteNonQuery();
+            }
+            RunImport(new LifeblogOldDBConverter(lb));
+
+            // A picture taken later at the same cell.
+            File.WriteAllText(Path.Combine(lb, "DataStore", "pier.jpg"), "jpeg");
+            using (SqliteConnection db = new SqliteConnection("Data Source=" + database + ";Version=3"))
+            {
+                db.Open();
+                SqliteCommand cmd = new SqliteCommand("INSERT INTO LBObject (LBObjectID, LBObjectGUID, ObjectMimeType, FullPath, Name, ObjectTime, LastModifiedTime, PlaceID) VALUES (3, '0A6B2C3D-0000-4000-8000-000000000003', 'image/jpeg', @path, 'pier.jpg', '2006-05-03T10:00:00', '2006-05-03T10:00:00', 1)", db);
+                cmd.Parameters.AddWithValue("@path", Path.Combine(lb, "DataStore", "pier.jpg"));
+                cmd.ExecuteNonQuery();
+            }
+            RunImport(new LifeblogOldDBConverter(lb));
+
+            IMItem place = MDataStoreUtils.DataStore.Get("LocationContext", "", "").Cast<IMItem>().Single();
+            Assert.True(MDataStoreUtils.LinkExists(place.GUID, "{0A6B2C3D-0000-4000-8000-000000000003}", MDataStoreUtils.DataStore) || MDataStoreUtils.LinkExists("{0A6B2C3D-0000-4000-8000-000000000003}", place.GUID, MDataStoreUtils.DataStore));
+        }
+
+        [Fact]
         public void OldStoreImport_Of1x_ReadsTheDatabaseInTheDataBaseFolder()
         {
             WriteOldStore(Path.Combine(_dir, "Lifeblog", "DataBase", "NokiaLifeblogDataBase.db"));
