@@ -93,6 +93,15 @@ namespace NokiaPhotos.Tests.LegacyManagedLib
         }
 
         [Fact]
+        public void OpenAcceptsPostWithNoItems()
+        {
+            WriteBpf();
+            var reader = new CPcBpfReader();
+            Assert.Equal(TBpfError.EBpfNoError, reader.Open(path));
+            reader.Close();
+        }
+
+        [Fact]
         public void OpenRejectsBadFileAndReadsNothing()
         {
             // An upper-case item type outside the known ones makes the file invalid.
