@@ -92,6 +92,22 @@ namespace NokiaPhotos.Tests.Web
         }
 
         [Fact]
+        public void TransferHostExampleSendsAPictureWhoseNameHasNoExtension()
+        {
+            string picture = Picture(Color.SteelBlue);
+            string bare = Path.ChangeExtension(picture, null);
+            File.Move(picture, bare);
+            var owner = NPOviController.CreateOviShare(_server.BaseUrl);
+            owner.LogIn("alice", "pw");
+            owner.CreateChannel("holiday", false);
+
+            MOviShareTransferHost.Program.Main(new[] { "alice", "pw", "holiday", bare });
+
+            Assert.Equal(File.ReadAllBytes(bare), Assert.Single(_server.Media).Data);
+            File.Delete(bare);
+        }
+
+        [Fact]
         public void TransferHostExampleWithAWrongPasswordEndsInTheLoginError()
         {
             var e = Assert.Throws<Exception>(() => MOviShareTransferHost.Program.Main(new[] { "alice", "wrong", "holiday" }));
