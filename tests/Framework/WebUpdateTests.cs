@@ -71,6 +71,62 @@ namespace NokiaPhotos.Tests.Framework
             }
         }
 
+        [Fact]
+        public void ProgramWithoutSetupButWithDependenciesDoesNotStopTheCheck()
+        {
+            using (LocalUpdateServer server = new LocalUpdateServer(_root))
+            {
+                WriteSignedList(Sha1Hex(_package), "<nsi:program id=\"n-bundle\" category=\"apps\">" +
+                    "<nsi:dependencies><nsi:depend-on id=\"" + ProgramId + "\"/></nsi:dependencies></nsi:program>");
+                WebUpdate update = new WebUpdate();
+
+                Assert.Equal(UpdateCheckResult.Finished, CheckForUpdate(update, server.BaseUrl + ListName));
+                update.InstCfg.SetPreferredLanguages(new string[] { "en-GB" });
+                Assert.Equal(ProgramUpdateStatus.MandatoryUpdateAvailable, update.GetUpdateStatus(ProgramId).UpdateStatus);
+            }
+        }
+
+        [Fact]
+        public void QueueRunAfterAFailedOneReportsItsOwnResult()
+        {
+            using (LocalUpdateServer server = new LocalUpdateServer(_root))
+            {
+                WriteSignedList(Sha1Hex(new byte[] { 1 }));
+                WebUpdate update = new WebUpdate();
+                Assert.True(WebUpdate.Succeeded(CheckForUpdate(update, server.BaseUrl + ListName)));
+                update.InstCfg.SetPreferredLanguages(new string[] { "en-GB" });
+                ArrayList programs = new ArrayList { update.InstCfg.GetProgram(ProgramId) };
+
+                ArrayList results = new ArrayList();
+                ManualResetEvent finished = new ManualResetEvent(false);
+                WebInstallQueue installer = new WebInstallQueue();
+                installer.AllFinished += (succeeded, reboot) => { results.Add(succeeded); finished.Set(); };
+                installer.Start(programs, false);
+                Assert.True(finished.WaitOne(30000), "no queue result");
+                // The latest version is now installed, so the second run has nothing to do.
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(VersionKey))
+                    key.SetValue("Version", "2.0.1");
+                installer.Start(programs, false);
+
+                Assert.Equal(new ArrayList { false, true }, results);
+            }
+        }
+
+        [Fact]
+        public void SeenListLoadedFromItsOwnFileIsSavedBackToIt()
+        {
+            string file = Path.Combine(_root, "UpdateIgnore_own.xml");
+            IgnoredUpdates list = new IgnoredUpdates(file);
+            list.AddIgnoredProgram("first", new Version(1, 0));
+            list.Save();
+
+            IgnoredUpdates loaded = IgnoredUpdates.Load(file);
+            loaded.AddIgnoredProgram("second");
+            loaded.Save();
+
+            Assert.True(IgnoredUpdates.Load(file).IsProgramCompletelyIgnored("second"));
+        }
+
         /// <summary>
         /// Runs the check as NPUpdateController does and, on a mandatory update, queues the
         /// program; returns the download result and the local package path.
@@ -110,7 +166,7 @@ namespace NokiaPhotos.Tests.Framework
             return result;
         }
 
-        private void WriteSignedList(string packageSha1)
+        private void WriteSignedList(string packageSha1, string otherPrograms = "")
         {
             string unsigned = Path.Combine(_root, "unsigned.xml");
             File.WriteAllText(unsigned,
@@ -122,7 +178,7 @@ namespace NokiaPhotos.Tests.Framework
                 "<nsi:resources><nsi:resourceText id=\"name\" lang=\"en-uk\" text=\"Photos\"/><nsi:resourceText id=\"desc\" lang=\"en-uk\" text=\"Photos\"/></nsi:resources>" +
                 "<nsi:setup-prog lang=\"en-uk\" type=\"msi\" path=\"photos/setup.msi\" sha1checksum=\"" + packageSha1 + "\" filesize=\"" + _package.Length +
                 "\" arg=\"/qb\" arg-silent=\"/qn\"/>" +
-                "</nsi:program></nsi:programs></nsi:nsi-setup>");
+                "</nsi:program>" + otherPrograms + "</nsi:programs></nsi:nsi-setup>");
             // The list is signed with the key whose certificate the update library embeds.
             NXMLRSig.SignXMLFile(unsigned, Path.Combine(_root, ListName), Path.Combine(Here(), "UpdateListSigner.pfx"), "update-test");
         }
