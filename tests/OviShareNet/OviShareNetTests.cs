@@ -49,6 +49,19 @@ namespace NokiaPhotos.Tests.OviShareNet
             Assert.True(progress >= 100);
         }
 
+        [Fact]
+        public void FailedLoginKeepsTheSignedInUser()
+        {
+            var share = Connect("secret");
+            Assert.True(share.LogIn("alice", "pw"));
+            share.CreateChannel("holiday", false);
+
+            Assert.Throws<OviShareNetAPIException>(() => share.LogIn("bob", "wrong"));
+
+            Assert.Equal("alice", share.GetSignedInUserId());
+            Assert.Equal("holiday", share.GetContributableChannels().channels[0].channelTitle);
+        }
+
         [Theory]
         [InlineData("secret", "wrong", "Wrong username or password")]
         [InlineData("other", "pw", "The api key or the request signature is not valid")]
