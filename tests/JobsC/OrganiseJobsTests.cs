@@ -106,6 +106,49 @@ namespace NokiaPhotos.Tests.JobsC
             Assert.Equal(5, dataLayer.GetItemsCountSync());
         }
 
+        // The map shows an item by its coordinates and its location context (NPDataLayer). A
+        // rename stores the title alone, and the store's update event carries only the title.
+        [Fact]
+        public void RenamingAGeotaggedItemKeepsItsLocation()
+        {
+            const string Geo = "http://www.w3.org/2003/01/geo/wgs84_pos#";
+            IMItem coords = new MItemClass();
+            coords.GUID = f.Images[2];
+            coords.Properties["lat", Geo] = 60.17;
+            coords.Properties["long", Geo] = 24.94;
+            f.Store.Update(coords, 0);
+            string place = AddCell(1201, 77);
+            f.Store.Add(MDataStoreUtils.CreateLink(f.Images[2], place), 0);
+            INPDataLayer dataLayer = f.NewDataLayer();
+            DataLibsFixture.GetItemBatches(dataLayer, dl => dl.GetAllItems(Guid.Empty, DateTime.MinValue, ENPSortTypes.CreationDate, false, true));
+
+            IMItem renamed = new MItemClass();
+            renamed.GUID = f.Images[2];
+            renamed.Properties["Title", DataLibsFixture.MdE] = "Old harbour";
+            f.Store.Update(renamed, 0);
+            renamed.SchemaType = "Image";
+            dataLayer.OnDatastoreEvent(renamed, EMEventType.EMEventType_ItemUpdated);
+
+            Assert.True(MDataStoreUtils.LinkExists(f.Images[2], place, f.Store));
+        }
+
+        // ViewItemsByDescriptionCommand: PageOrganise_R starts the title order at the title of
+        // the item to select.
+        [Fact]
+        public void TheTitleOrderStartsAtTheSelectedItemWhoseTitleHasQuotes()
+        {
+            IMItem retitled = new MItemClass();
+            retitled.GUID = f.Images[2];
+            retitled.Properties["Title", DataLibsFixture.MdE] = "Old \"town\"";
+            f.Store.Update(retitled, 0);
+            INPDataLayer dataLayer = f.NewDataLayer();
+
+            List<List<string>> batches = DataLibsFixture.GetItemBatches(dataLayer, dl =>
+                dl.GetAllItems(Guid.Empty, "Old \"town\"", ENPSortTypes.Description, false, true));
+
+            Assert.Equal(new[] { f.Images[2], f.Images[4] }, batches[0]);
+        }
+
         // ViewItemsFromNetworkAreaCommand is enabled (NPMenuController.IsCommandEnabled) only for
         // a selection whose location context has network codes for the filter to match.
         [Fact]
