@@ -85,6 +85,30 @@ namespace NokiaPhotos.Tests.Web
             Assert.Empty(_provider.Sessions);
         }
 
+        [Fact]
+        public void ProviderChosenLastTimeIsChosenAgainOnTheNextStart()
+        {
+            _server.AddProvider("8", "photoprint-second", "Second Print", "Finland");
+            ServiceProviderManager first = new ServiceProviderManager();
+            Assert.True(first.Init());
+            first.SelectedProvider = "Second Print";
+            first.SaveSelection();
+
+            ServiceProviderManager next = new ServiceProviderManager();
+
+            Assert.True(next.Init());
+            Assert.Equal("Second Print", next.SelectedProvider);
+        }
+
+        [Fact]
+        public void NewOrderHasNoImagesToSend()
+        {
+            OrderController order = new OrderController();
+            order.NewOrder();
+
+            Assert.Equal(0, order.ImagesToSend());
+        }
+
         /// <summary>
         /// Picks the provider as the wizard's provider tab does and loads its description.
         /// </summary>
