@@ -59,6 +59,41 @@ namespace NokiaPhotos.Tests.Web
         }
 
         [Fact]
+        public void PictureWithoutAnAddressLeavesTheRestOfTheFeedRead()
+        {
+            string url = _server.BaseUrl;
+            File.WriteAllText(Path.Combine(_root, "noaddress.xml"),
+                "<rss version=\"2.0\" xmlns:media=\"http://search.yahoo.com/mrss/\"><channel><title>Holiday</title>" +
+                "<item><title>Beach</title><media:thumbnail/><media:content url=\"" + url + "beach.jpg\" type=\"image/jpeg\"/></item>" +
+                "<item><title>Hills</title><description>&lt;p&gt;&lt;img src=\"" + url + "hills.jpg\"/&gt;&lt;img alt=\"map\"/&gt;&lt;/p&gt;</description></item>" +
+                "</channel></rss>");
+            File.WriteAllText(Path.Combine(_root, "noaddress-atom.xml"),
+                "<feed xmlns=\"http://www.w3.org/2005/Atom\"><title>Holiday</title>" +
+                "<entry><title>Hills</title><content type=\"html\">&lt;img src=\"" + url + "hills.jpg\"/&gt;&lt;img alt=\"map\"/&gt;</content></entry>" +
+                "</feed>");
+
+            NPWebFeed rss = new NPWebFeedReader(url + "noaddress.xml").GetFeedDirect();
+            NPWebFeed atom = new NPWebFeedReader(url + "noaddress-atom.xml").GetFeedDirect();
+
+            Assert.Equal(url + "beach.jpg", rss.Items.Find(i => i.Title == "Beach").ContentURL);
+            Assert.Contains(rss.Items, i => i.ContentURL == url + "hills.jpg");
+            Assert.Contains(atom.Items, i => i.ContentURL == url + "hills.jpg");
+        }
+
+        [Fact]
+        public void PublishedDateOfAtomEntryIsRead()
+        {
+            File.WriteAllText(Path.Combine(_root, "published.xml"),
+                "<feed xmlns=\"http://www.w3.org/2005/Atom\"><title>Holiday</title>" +
+                "<entry><title>Beach</title><published>2009-06-01T12:00:00Z</published><content type=\"html\">&lt;img src=\"" + _server.BaseUrl + "beach.jpg\"/&gt;</content></entry>" +
+                "</feed>");
+
+            NPWebFeed atom = new NPWebFeedReader(_server.BaseUrl + "published.xml").GetFeedDirect();
+
+            Assert.Equal("2009-06-01T12:00:00Z", atom.Items[0].PubDate);
+        }
+
+        [Fact]
         public void AddressThatIsNoFeedGivesNoFeedOrAnUnknownOne()
         {
             Assert.Null(new NPWebFeedReader(_server.BaseUrl + "missing.xml").GetFeedDirect());
