@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Nokia.NokiaPhotos.NPResources;
 using Nokia.NokiaPhotos.Utilities;
 using Xunit;
 
@@ -37,6 +38,15 @@ namespace NokiaPhotos.Tests.Photos
         public void AFlagFollowedByAFlagIsRejected()
         {
             Assert.Throws<ArgumentException>(() => ApplicationUtilities.ParseCmdArgs(new[] { "-view", "/import:x" }));
+        }
+
+        // The coordinate text of the item properties (027 ApplicationUtilities): the hemisphere
+        // letter follows the sign of the whole value, also below one degree.
+        [Fact]
+        public void ACoordinateBelowOneDegreeGetsTheHemisphereOfItsSign()
+        {
+            Assert.Equal("0\u00b030'0\"" + NPResourceUtilities.GetUIString("IDS_LOCATION_NORTH_SHORT"), ApplicationUtilities.ConvertCoordinateToDegMinSecForm(0.5, true));
+            Assert.Equal("0\u00b030'" + NPResourceUtilities.GetUIString("IDS_LOCATION_WEST_SHORT"), ApplicationUtilities.ConvertCoordinateToDegMinForm(-0.5, false));
         }
     }
 }
