@@ -16,7 +16,7 @@ using Nokia.NokiaPhotos.DataStoreLib;
 using Nokia.Photos;
 using Xunit;
 
-namespace NokiaPhotos.Tests.JobsC
+namespace NokiaPhotos.Tests.Organise
 {
     /// <summary>
     /// 027 views and organise jobs, through the libraries beneath their WPF handlers: the
