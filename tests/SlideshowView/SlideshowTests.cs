@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Nokia.NokiaPhotos.Slideshow;
 using Xunit;
 
-namespace NokiaPhotos.Tests.JobsD
+namespace NokiaPhotos.Tests.SlideshowView
 {
     /// <summary>
     /// Slide show (027 MainWindow.SlideShow and its OnIdle pump) through the slideshow view of 034:
