@@ -7,7 +7,7 @@ using Nokia.NokiaPhotos.DataStoreLib;
 using NPCOMUtilityObjectsLib;
 using Xunit;
 
-namespace NokiaPhotos.Tests.JobsE
+namespace NokiaPhotos.Tests.MovieProgram
 {
     /// <summary>
     /// The hand-offs between the photo program and the movie program beneath their WPF windows:

@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Xunit;
 
-namespace NokiaPhotos.Tests.JobsE
+namespace NokiaPhotos.Tests.MovieProgram
 {
     /// <summary>
     /// The movie program's texts at start: its main window's markup and its code read them through
