@@ -9,7 +9,7 @@ using Nokia.NokiaPhotos.Utilities;
 using NPCOMUtilityObjectsLib;
 using Xunit;
 
-namespace NokiaPhotos.Tests.JobsStart
+namespace NokiaPhotos.Tests.Photos
 {
     /// <summary>
     /// The photo program's start chain beneath NPUIGlobals.Init. NPUIGlobals (027) holds WPF fields
