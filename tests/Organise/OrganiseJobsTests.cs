@@ -56,7 +56,7 @@ namespace NokiaPhotos.Tests.Organise
             return cell.GUID;
         }
 
-        // Job 54: ViewItemsFromNetworkAreaCommand -> NPDataLayerController.SetFilter(NetworkArea,
+        // ViewItemsFromNetworkAreaCommand -> NPDataLayerController.SetFilter(NetworkArea,
         // selection) -> DataLayer.SameNetworkArea.
         [Fact]
         public void ItemsFromTheSameNetworkAreaAreThoseLinkedToTheSelectedItemsCell()
@@ -196,7 +196,7 @@ namespace NokiaPhotos.Tests.Organise
             return path;
         }
 
-        // Job 23: the show/hide combo -> NPItemTypeFilter.UpdateItemTypeFilter -> DataLayer.ItemTypes.
+        // The show/hide combo -> NPItemTypeFilter.UpdateItemTypeFilter -> DataLayer.ItemTypes.
         [Fact]
         public void ShowingOnlyVideosHidesTheImages()
         {
@@ -211,7 +211,7 @@ namespace NokiaPhotos.Tests.Organise
             Assert.Equal(1, dataLayer.GetItemsCountSync());
         }
 
-        // Job 46: RemoveFromAlbumCommand -> MDataStoreUtils.GetItemsLinkedToAlbums (only selected
+        // RemoveFromAlbumCommand -> MDataStoreUtils.GetItemsLinkedToAlbums (only selected
         // items in the album count) -> NPPCAlbumSourceItem.RemoveAlbumItem (GetLinks, Delete).
         [Fact]
         public void RemovingFromAnAlbumTakesOutOnlyTheSelectedItemsItHolds()
@@ -233,7 +233,7 @@ namespace NokiaPhotos.Tests.Organise
             Assert.Equal(new[] { f.Images[3] }, dataLayer.GetItemGuidsSync(ENPSortTypes.CreationDate));
         }
 
-        // Jobs 44, 42 and 43: a new album (NPPCItemSource.AddNewAlbum), a renamed tag
+        // A new album (NPPCItemSource.AddNewAlbum), a renamed tag
         // (NPTagController.OnRenameTag stores the tag item with its new title) and a removed tag
         // reach the source tree and the tag panel through the data layer events that
         // NPContentController relays from the store.
@@ -269,7 +269,7 @@ namespace NokiaPhotos.Tests.Organise
             Assert.Equal(new[] { f.TagGuid.ToLower() }, deletedTags);
         }
 
-        // Jobs 38 and 43: NPTagData.AddItemsFromGUIDs links only untagged items; RemoveTagCommand ->
+        // NPTagData.AddItemsFromGUIDs links only untagged items; RemoveTagCommand ->
         // NPTagController.RemoveTag first deletes every link to the tag.
         [Fact]
         public void TaggingLinksEachItemOnceAndARemovedTagLeavesNoLinks()
