@@ -105,7 +105,7 @@ namespace Nokia.MPlatform.PhoneDevice
             MEnum result = new MEnumClass();
             string target = Path.Combine(Path.Combine(Path.GetTempPath(), "PhoneDevice"), UID);
             int done = 0;
-            foreach (IMItem item in (IMEnum)piItems)
+            foreach (IMItem item in piItems)
             {
                 if (_aborted)
                 {
@@ -128,7 +128,7 @@ namespace Nokia.MPlatform.PhoneDevice
         /// <summary>Deletes the items' files (by StoragePath) from the phone.</summary>
         public void Delete(MEnum piItems, object nFlags)
         {
-            foreach (IMItem item in (IMEnum)piItems)
+            foreach (IMItem item in piItems)
             {
                 string path = PathInPhone(item);
                 if (File.Exists(path))
@@ -149,7 +149,7 @@ namespace Nokia.MPlatform.PhoneDevice
             string[] dirs = Directory.GetDirectories(_folder);
             string target = storage != null ? Path.Combine(_folder, storage) : dirs.Length > 0 ? dirs[0] : _folder;
             Directory.CreateDirectory(target);
-            foreach (IMItem item in (IMEnum)piItems)
+            foreach (IMItem item in piItems)
             {
                 string uri = item.Properties["URI", MdeNs] as string;
                 string sent = Path.Combine(target, Path.GetFileName(uri));

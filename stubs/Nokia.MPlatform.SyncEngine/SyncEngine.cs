@@ -54,7 +54,7 @@ namespace Nokia.MPlatform.SyncEngine
 
         public MItem GetTransferItemFromUID(string uid, string name = null)
         {
-            foreach (IMItem item in (IMEnum)_ds.Get(TransferItemSchema, "", ""))
+            foreach (IMItem item in _ds.Get(TransferItemSchema, "", ""))
             {
                 if (uid == item.Properties["UID", SyncNs] as string)
                     return (MItem)item;
@@ -205,7 +205,7 @@ namespace Nokia.MPlatform.SyncEngine
         private void Receive(bool queryDeletes)
         {
             List<string> known = new List<string>();
-            foreach (IMItem item in (IMEnum)_ds.Get("Item", "", ""))
+            foreach (IMItem item in _ds.Get("Item", "", ""))
             {
                 string path = item.Properties["StoragePath", SyncNs] as string;
                 if (path != null)
@@ -216,12 +216,12 @@ namespace Nokia.MPlatform.SyncEngine
             foreach (string type in ((IMTransferInfo)_transfer).AcceptedTypes as string[] ?? new string[0])
                 accepted.Add(type, Type.Missing);
             MEnum fresh = new MEnumClass();
-            foreach (IMItem item in (IMEnum)_transfer.Enum(0, accepted))
+            foreach (IMItem item in _transfer.Enum(0, accepted))
             {
                 if (!known.Contains(item.Properties[MTransferConstants.TRANSFER_ITEM_PROPERTY_STORAGEPATH, MTransferConstants.TRANSFER_ITEM_NS] as string))
                     fresh.Add(item, Type.Missing);
             }
-            foreach (IMItem fetched in (IMEnum)_transfer.Fetch(fresh, Type.Missing))
+            foreach (IMItem fetched in _transfer.Fetch(fresh, Type.Missing))
             {
                 if (_aborted)
                     return;
@@ -263,7 +263,7 @@ namespace Nokia.MPlatform.SyncEngine
             if (seeds == null)
                 guids.AddRange(LinkedGuids(GetTransferItem(_transfer)));
             MEnum toSend = new MEnumClass();
-            foreach (IMItem item in (IMEnum)_ds.Get("Item", "", ""))
+            foreach (IMItem item in _ds.Get("Item", "", ""))
             {
                 if (guids.Contains(item.GUID) && item.Properties["SentTo", SyncNs] as string != ((IMTransferInfo)_transfer).UID && item.Properties["URI", MdeNs] != null)
                     toSend.Add(item, Type.Missing);
@@ -304,7 +304,7 @@ namespace Nokia.MPlatform.SyncEngine
         private List<string> LinkedGuids(IMItem transferItem)
         {
             List<string> guids = new List<string>();
-            foreach (IMItem link in (IMEnum)_ds.Get("Link", "", ""))
+            foreach (IMItem link in _ds.Get("Link", "", ""))
             {
                 if (transferItem.GUID == link.Properties["FromGUID", MdeNs] as string)
                     guids.Add(link.Properties["ToGUID", MdeNs] as string);
