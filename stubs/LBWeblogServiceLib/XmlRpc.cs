@@ -41,7 +41,7 @@ namespace LBWeblogServiceLib
         public static string WriteCall(string method, object[] args)
         {
             StringBuilder sb = new StringBuilder("<?xml version=\"1.0\"?><methodCall><methodName>");
-            sb.Append(SecurityElement(method)).Append("</methodName><params>");
+            sb.Append(Escape(method)).Append("</methodName><params>");
             foreach (object arg in args)
             {
                 sb.Append("<param>");
@@ -97,7 +97,7 @@ namespace LBWeblogServiceLib
         {
             sb.Append("<value>");
             if (value is string)
-                sb.Append("<string>").Append(SecurityElement((string)value)).Append("</string>");
+                sb.Append("<string>").Append(Escape((string)value)).Append("</string>");
             else if (value is int)
                 sb.Append("<int>").Append(((int)value).ToString(CultureInfo.InvariantCulture)).Append("</int>");
             else if (value is bool)
@@ -113,7 +113,7 @@ namespace LBWeblogServiceLib
                 sb.Append("<struct>");
                 foreach (KeyValuePair<string, object> m in (IDictionary<string, object>)value)
                 {
-                    sb.Append("<member><name>").Append(SecurityElement(m.Key)).Append("</name>");
+                    sb.Append("<member><name>").Append(Escape(m.Key)).Append("</name>");
                     WriteValue(sb, m.Value);
                     sb.Append("</member>");
                 }
@@ -168,7 +168,7 @@ namespace LBWeblogServiceLib
             }
         }
 
-        private static string SecurityElement(string text)
+        private static string Escape(string text)
         {
             return System.Security.SecurityElement.Escape(text);
         }
