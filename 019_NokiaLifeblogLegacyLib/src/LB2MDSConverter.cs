@@ -873,12 +873,12 @@ namespace Nokia.LifeblogLegacyLib
                 item.Properties["Width", "http://sw.nokia.com/MdE"]  = lbObj.Width;
                 item.Properties["Height", "http://sw.nokia.com/MdE"] = lbObj.Height;    
                 
-                //NPCOM Bug Fix 108551 : Should not store invalid Date/Time values in MDS Datastore.
+                // Should not store invalid Date/Time values in MDS Datastore.
                 if (MDataStoreUtils.IsValidDateTime(lbObj.Duration))
                 {
                     item.Properties["Duration", "http://sw.nokia.com/MdE"] = lbObj.Duration;
                 }
-                //NPCom Bug Fix 108552 : Should not Set invalid values in MDS DataStore : Especially Numbers as this will rollover the MDS property and would set it to big number.
+                // Should not Set invalid values in MDS DataStore : Especially Numbers as this will rollover the MDS property and would set it to big number.
                 if (MDataStoreUtils.IsValidLong(lbObj.NumberOfAccesses))
                 {
                      item.Properties["AccessCount", "http://sw.nokia.com/MdE"]  = lbObj.NumberOfAccesses;
