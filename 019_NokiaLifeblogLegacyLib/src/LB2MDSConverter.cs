@@ -407,25 +407,25 @@ namespace Nokia.LifeblogLegacyLib
             }
 
             // Do tagging
-            IMEnum eRes = SetItemTags((IMItem)item, obj);
+            IMEnum eRes = SetItemTags(item, obj);
             eItems.AddAll((MEnum)eRes);
 
             // Do album setting, which is wrapped in a convenience function.            
-            IMEnum eAlb = SetItemAlbums((IMItem)item, obj);
+            IMEnum eAlb = SetItemAlbums(item, obj);
             eItems.AddAll((MEnum)eAlb);
 
             // Do calendar, locations and contacts, which are wrapped in a convenience functions.
-            IMEnum eCal = SetCalendarEntries((IMItem)item, obj);
+            IMEnum eCal = SetCalendarEntries(item, obj);
             eItems.AddAll((MEnum)eCal);
 
-            IMEnum eMap = SetLocations((IMItem)item, obj);
+            IMEnum eMap = SetLocations(item, obj);
             eItems.AddAll((MEnum)eMap);
 
-            IMEnum eCon = SetContacts((IMItem)item, obj);
+            IMEnum eCon = SetContacts(item, obj);
             eItems.AddAll((MEnum)eCon);
             // Album linking reads CreationDate, which an existing item from Initialize may not
             // have loaded, in which case CreateLinkToLifeblogAlbum returns null.
-            eItems.AddAll((MEnum)CreateLinkToLifeblogAlbum((IMItem)item));
+            eItems.AddAll((MEnum)CreateLinkToLifeblogAlbum(item));
 
             return eItems;
         }

@@ -306,11 +306,11 @@ namespace Nokia.LifeblogLegacyLib
                         break;
                     }
 
-                    progressUpdateText = string.Format(NPResourceUtilities.GetUIString("IDS_OLDDB_CONVERSION_PROGRESS"), (int)converted, (int)total);
+                    progressUpdateText = string.Format(NPResourceUtilities.GetUIString("IDS_OLDDB_CONVERSION_PROGRESS"), converted, total);
                     // Integer percentage, for example 37 converted of 150 gives 3700 / 150 = 24.
                     // Total cannot be zero inside the loop because the loop condition requires
                     // converted < total.
-                    worker.ReportProgress(((int)converted * 100) / ((int)total), progressUpdateText);
+                    worker.ReportProgress((converted * 100) / total, progressUpdateText);
                     // Create and commit the  mds items for this round
                     converted += ConvertNextObjects(Converter, objectEnum, converted, (Int32)nItemsInTransaction);
                 }
@@ -321,7 +321,7 @@ namespace Nokia.LifeblogLegacyLib
                 // Progress is set to 100 before the flush, so the finalizing message shows while
                 // FlushEvents waits up to 2000 for asynchronous work.
                 worker.ReportProgress(100, progressUpdateText);
-                ((IMDataStoreTools)DataStore.Tools).FlushEvents(2000);
+                DataStore.Tools.FlushEvents(2000);
 
                 // Failed items come first, then items whose files were missing, and the list is
                 // returned as the second array element.

@@ -48,13 +48,13 @@ namespace Nokia.LifeblogLegacyLib
             try
             {
                 LBDatabaseMapperLegacy mapper = new LBDatabaseMapperLegacyClass();
-                ((ILBDatabaseMapper)mapper).Init(ConnectionInfo, 0);
+                mapper.Init(ConnectionInfo, 0);
                 // Content flag value passed to the legacy mapper to select gallery items.
                 const Int32 LB_GALLERYITEM_CONTENT_FLAGS = 4;
 
                 // The INVALID constants passed as ID, date and range arguments leave those filters
                 // unset, so all items matching the content flags are returned.
-                return (LBEnumLib.ILBObjectEnum)((ILBDatabaseMapper)mapper).GetLBObjects(Constants.LB_INVALID_LONG2, Constants.LB_INVALID_DATETIME, Constants.LB_INVALID_DATETIME, 
+                return (LBEnumLib.ILBObjectEnum)mapper.GetLBObjects(Constants.LB_INVALID_LONG2, Constants.LB_INVALID_DATETIME, Constants.LB_INVALID_DATETIME, 
                                                 Constants.LB_INVALID_LONG2, Constants.LB_INVALID_LONG2, 
                                                 LB_GALLERYITEM_CONTENT_FLAGS, 0, null, null, false, null, false);
 

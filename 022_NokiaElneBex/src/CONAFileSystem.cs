@@ -670,7 +670,7 @@ namespace Nokia.ElneBex
             // dwFileSize counts bytes, and this constructor decodes them with the system's default
             // ANSI code page. For example, a 1200-byte buffer gives a string of up to 1200
             // characters.
-            capabilityXML = new string((sbyte*)pData, 0, (int)fileInfo.dwFileSize);
+            capabilityXML = new string((sbyte*)pData, 0, fileInfo.dwFileSize);
           }
           finally
           {
@@ -719,7 +719,7 @@ namespace Nokia.ElneBex
     private static void ThrowCONAError(uint hRes)
     {
       // Every nonzero value counts as a failure, including HRESULT success codes other than zero.
-      if (hRes != (uint)0)
+      if (hRes != 0)
       {
         //The reason the server returned.        
         string strError = PCCSErrors.CONAError2String(hRes);

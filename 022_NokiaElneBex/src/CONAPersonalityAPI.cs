@@ -212,8 +212,8 @@ namespace Nokia.ElneBex
                     for(int k = 0; k < tmpStruct->bNumOfPersonalities; k++)
                     {
                         CONAPersonality tmpPersonality = new CONAPersonality();
-                        tmpPersonality.Personality = (CONAPersonalityCode)((UPAPIDefinitions.UP_PERSONALITY_DESCRIPTORS*)tmpStruct)->pPersonalities[k].bPersonalityCode;
-                        tmpPersonality.Name = this.GetStringDescriptor(deviceId, ((UPAPIDefinitions.UP_PERSONALITY_DESCRIPTORS*)tmpStruct)->pPersonalities[k].bPersonalityIndex).Description;
+                        tmpPersonality.Personality = (CONAPersonalityCode)tmpStruct->pPersonalities[k].bPersonalityCode;
+                        tmpPersonality.Name = this.GetStringDescriptor(deviceId, tmpStruct->pPersonalities[k].bPersonalityIndex).Description;
                         tmpPersonalityList.Add(tmpPersonality);
                     }
                     tmpDescriptors = CONAPersonalityDescriptors.TryCreate(tmpStruct, tmpPersonalityList);                    

@@ -63,7 +63,7 @@ namespace Nokia.ElneBex
                 {
                     ConnAPIUtils.FixConnApiDllLoadLibraryIssue();
                     uint version = Nokia.ElneBex.ConnAPI.Interface_2_0.ConnAPI.CONAGetConnAPIVersion();
-                    res = (int)System.Convert.ToInt32(version);
+                    res = System.Convert.ToInt32(version);
                 }
                 catch (DllNotFoundException)
                 {

@@ -258,7 +258,7 @@ namespace Nokia.ElneBex
         public static Collection<String> GetRelatedProducts(string strUpgradeCode)
         {
             // 39 characters hold a 38-character braced GUID plus the terminating null.
-            StringBuilder sbProduct = new StringBuilder((int)39);
+            StringBuilder sbProduct = new StringBuilder(39);
             Collection<string> retcoll = new Collection<string>();
 
             int i = 0;

@@ -30,7 +30,7 @@ namespace Nokia.MILEDEX.UpdateLib
         /// <param name="strPFXPasskey">the passkey to access the PFX certificate file</param>
         public static void SignXMLFile(string strXMLInFilename, string strXMLOutFilename, string strFilePFX, string strPFXPasskey)
         {
-            IXMLSign xmlsign = new XMLSignClass() as IXMLSign;
+            IXMLSign xmlsign = new XMLSignClass();
             xmlsign.SignXMLFile(strXMLInFilename, strXMLOutFilename, strFilePFX, strPFXPasskey);
         }
         /// <summary>
@@ -40,8 +40,8 @@ namespace Nokia.MILEDEX.UpdateLib
         /// <param name="certificate">the public key, which is used in the verification process</param>
         public static bool VerifyXMLFile(string strXMLFile, byte[] certificate)
         {
-            IXMLSign xmlsign = new XMLSignClass() as IXMLSign;
-            return xmlsign.VerifyXMLFile(strXMLFile, (object)certificate);
+            IXMLSign xmlsign = new XMLSignClass();
+            return xmlsign.VerifyXMLFile(strXMLFile, certificate);
         }
         /// <summary>
         /// Verifies a XML file using the RSA algorithm and a given public key file
@@ -50,7 +50,7 @@ namespace Nokia.MILEDEX.UpdateLib
         /// <param name="strCerFile">the filename of the public key file</param>
         public static bool VerifyXMLFile(string strXMLFile, string strCerFile)
         {
-            IXMLSign xmlsign = new XMLSignClass() as IXMLSign;
+            IXMLSign xmlsign = new XMLSignClass();
             return xmlsign.VerifyXMLFileCer(strXMLFile, strCerFile);
         }
 

@@ -400,7 +400,7 @@ namespace Nokia.PCFramework.OviShareNet
         public string UploadMedia(string FileName)
         {
             // Passing null for both lists means no tags parameter and no sharing.
-            return UploadMedia(FileName, string.Empty, string.Empty, (ArrayList)null, string.Empty, string.Empty, (ArrayList)null);
+            return UploadMedia(FileName, string.Empty, string.Empty, null, string.Empty, string.Empty, null);
         }
         /// <summary>
         /// Uploads a media file to OVIShare for current signed-in user.
@@ -414,7 +414,7 @@ namespace Nokia.PCFramework.OviShareNet
         /// <returns>The unique OVIShare ID for a media after uploaded.</returns>
 		public string UploadMedia(string FileName, string FileTitle, string FileDesc, ArrayList Tags, string Location, string FileCT)
 		{
-			return UploadMedia(FileName, FileTitle, FileDesc, Tags, Location, FileCT, (ArrayList)null);
+			return UploadMedia(FileName, FileTitle, FileDesc, Tags, Location, FileCT, null);
 		}
         /// <summary>
         /// Uploads a media file to OVIShare for current signed-in user.
@@ -440,7 +440,7 @@ namespace Nokia.PCFramework.OviShareNet
         public string UploadMedia(string FileName, string ChannelName)
         {
             // The channel short form sends no tags and no sharing.
-            return UploadMedia(FileName, ChannelName, string.Empty, string.Empty, (ArrayList)null, string.Empty, string.Empty, (ArrayList)null, string.Empty, string.Empty);
+            return UploadMedia(FileName, ChannelName, string.Empty, string.Empty, null, string.Empty, string.Empty, null, string.Empty, string.Empty);
         }
         /// <summary>
         /// Uploads media file to the channel.
@@ -455,7 +455,7 @@ namespace Nokia.PCFramework.OviShareNet
         /// <returns>The unique OVIShare ID for a media after uploaded.</returns>
 		public string UploadMedia(string FileName, string ChannelName, string FileTitle, string FileDesc, ArrayList Tags, string Location, string FileCT)
 		{
-			return UploadMedia(FileName, ChannelName, FileTitle, FileDesc, Tags, Location, FileCT, (ArrayList)null, string.Empty, string.Empty);
+			return UploadMedia(FileName, ChannelName, FileTitle, FileDesc, Tags, Location, FileCT, null, string.Empty, string.Empty);
 		}
         /// <summary>
         /// Uploads media file to the channel.
@@ -606,7 +606,7 @@ namespace Nokia.PCFramework.OviShareNet
         public bool ShareMedia(ArrayList MediaList, ArrayList ShareWith)
         {
             // Null tags and empty strings mean that only the token, toList and mediaList are sent.
-            return ShareMedia(MediaList, ShareWith, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, (ArrayList)null, string.Empty, string.Empty);
+            return ShareMedia(MediaList, ShareWith, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, null, string.Empty, string.Empty);
         }
         /// <summary>
         /// Provides the interface for the user to sharing a collection of media(s) to a specific group of person.

@@ -74,7 +74,7 @@ namespace Nokia.PCFramework.OviShareNet
             }
 
             // UTC is used so the seconds since 1970 do not shift with the local time zone.
-            Add("timestamp", ((long)Utility.ToTimestamp(DateTime.UtcNow)).ToString());
+            Add("timestamp", Utility.ToTimestamp(DateTime.UtcNow).ToString());
             Add("signature", CreateSignature());
         }     
 
@@ -187,7 +187,7 @@ namespace Nokia.PCFramework.OviShareNet
                 RequestStream.Write(headerData, 0, headerData.Length);
                 // Weights the header's share of the total bytes, e.g. 200 header bytes of 10000
                 // total adds 1.9.
-                ProgressEvent2.ProgressPercentage += (float)95 * (float)headerData.Length / (float)iSize;
+                ProgressEvent2.ProgressPercentage += (float)95 * headerData.Length / iSize;
                 // Raising the event with no subscriber throws NullReferenceException; RESTManager
                 // subscribes before calling this.
                 ProgressEvent(this, ProgressEvent2);
@@ -205,7 +205,7 @@ namespace Nokia.PCFramework.OviShareNet
 
                 }
                 RequestStream.Write(trailerData, 0, trailerData.Length);
-                ProgressEvent2.ProgressPercentage += (float)(95 * trailerData.Length) / (float)iSize;
+                ProgressEvent2.ProgressPercentage += (float)(95 * trailerData.Length) / iSize;
                 ProgressEvent(this, ProgressEvent2);
             }
         }

@@ -307,24 +307,24 @@ namespace Nokia.ElneBex.ConnAPI.Interface_3_1.DeviceManagementAPI
 			// Each helper returns 0 or 1 for one state bit: bit 0 unpaired, bit 1 paired, bit 2
 			// trusted, bit 3 wrong mode. These match the CONAPI_DEVICE_* state flags. Example:
 			// state 0x6 gives unpaired 0, paired 1, trusted 1, wrong mode 0.
-			return (UInt32)(((dwState) & 0x00000001)); 
+			return dwState & 0x00000001; 
 		}
 
 		internal static uint CONAPI_IS_DEVICE_PAIRED(uint dwState)
 		{
-			return (UInt32)(((dwState) >> 1) & 0x00000001); 
+			return (dwState >> 1) & 0x00000001; 
 
 		}
 
 		internal static uint CONAPI_IS_PCSUITE_TRUSTED(uint dwState)
 		{
-			return (UInt32)(((dwState) >> 2) & 0x00000001); 
+			return (dwState >> 2) & 0x00000001; 
 
 		}
 
 		internal static UInt32 CONAPI_IS_DEVICE_WRONG_MODE(UInt32 dwState)
 		{
-			return (UInt32)(((dwState) >> 3) & 0x00000001); 
+			return (dwState >> 3) & 0x00000001; 
 
 		}
 
