@@ -188,7 +188,7 @@ namespace LegacyManagedLib
 				switch (rawType)
 				{
 					case 1162694210:
-					case 1178947398:
+					case EndItemType:
 					case 1230132546:
 					case 1230132560:
 					case 1701669236:

@@ -26,7 +26,7 @@ namespace Nokia.ElneBex
 			string prodCode = "";
 			// Initialization and termination wrap each call, so every lookup pays the full open
 			// and close cost.
-			uint r = CONADeviceManagement.DMAPI_Initialize(31, null);
+			uint r = CONADeviceManagement.DMAPI_Initialize(CONADeviceManagement.DMAPI_VERSION_31, null);
 			if(r == 0) 
 			{
 				IntPtr dmhandle; r = CONADeviceManagement.CONAOpenDM(&dmhandle);
@@ -34,13 +34,13 @@ namespace Nokia.ElneBex
 				{
 					// The same 0x00100000 selector must be passed to the free call below, because
 					// the native side uses it to pick the structure layout to release.
-					IntPtr di; r = CONADeviceManagement.CONAGetDeviceInfo(dmhandle, serial, 0x00100000, &di);
+					IntPtr di; r = CONADeviceManagement.CONAGetDeviceInfo(dmhandle, serial, DMAPIDefinitions.CONAPI_DEVICE_PRODUCT_INFO, &di);
 					if(r == 0) 
 					{
 						// The string is copied into managed memory here, before the native block
 						// is freed on the next line.
 						prodCode = ((DMAPIDefinitions.CONAPI_DEVICE_INFO_PRODUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(di,typeof(DMAPIDefinitions.CONAPI_DEVICE_INFO_PRODUCT))).strProductCode;
-						r = CONADeviceManagement.CONAFreeDeviceInfoStructure(0x00100000, di);
+						r = CONADeviceManagement.CONAFreeDeviceInfoStructure(DMAPIDefinitions.CONAPI_DEVICE_PRODUCT_INFO, di);
 					}
 					// The handle is closed even when the info query failed, because CONAOpenDM
 					// succeeded.

@@ -275,7 +275,7 @@ namespace Nokia.ElneBex
 			}
 
 			// Needs the handle opened above. Its status is not checked.
-			status = CONADeviceManagement.CONASetDeviceListOption(deviceManagerHandle, 1, "Nokia");
+			status = CONADeviceManagement.CONASetDeviceListOption(deviceManagerHandle, DMAPIDefinitions.DMAPI_OPTION_SET_MANUFACTURER, "Nokia");
 			RegisterCallback();
 			// Set last. If callback registration throws, IsInitialized stays false and the next
 			// public call tries Initialize again.
@@ -323,7 +323,7 @@ namespace Nokia.ElneBex
 
             // The API allocates the structure and returns it through ptrCb. It must be released
             // with the same info flag. A non-zero status returns null without throwing.
-            status = CONADeviceManagement.CONAGetDeviceInfo(deviceManagerHandle, serial, 0x00100000u, &ptrCb);
+            status = CONADeviceManagement.CONAGetDeviceInfo(deviceManagerHandle, serial, DMAPIDefinitions.CONAPI_DEVICE_PRODUCT_INFO, &ptrCb);
             if (status == 0)
             {
                 try
@@ -336,7 +336,7 @@ namespace Nokia.ElneBex
                 }
                 finally
                 {
-                    status = CONADeviceManagement.CONAFreeDeviceInfoStructure(0x00100000u, ptrCb);
+                    status = CONADeviceManagement.CONAFreeDeviceInfoStructure(DMAPIDefinitions.CONAPI_DEVICE_PRODUCT_INFO, ptrCb);
                 }
             }
 
@@ -370,7 +370,7 @@ namespace Nokia.ElneBex
 
             status = CONADeviceManagement.CONAGetDeviceInfo(deviceManagerHandle,
                                                             serial,
-                                                            0x00010000u,
+                                                            DMAPIDefinitions.CONAPI_DEVICE_GENERAL_INFO,
                                                             &ptrCb);
             if (status == 0)
             {
@@ -385,7 +385,7 @@ namespace Nokia.ElneBex
                 finally
                 {
                     status = CONADeviceManagement.CONAFreeDeviceInfoStructure(
-                        0x00010000u,
+                        DMAPIDefinitions.CONAPI_DEVICE_GENERAL_INFO,
                         ptrCb);
                 }
             }
@@ -433,7 +433,7 @@ namespace Nokia.ElneBex
                 // fDeleteOld is false because the buffer was just allocated and holds nothing to
                 // release.
                 Marshal.StructureToPtr(infoIcon, ptr, false);
-                status = CONADeviceManagement.CONAGetDeviceInfo(deviceManagerHandle, serial, 0x10000000u,  &ptr);
+                status = CONADeviceManagement.CONAGetDeviceInfo(deviceManagerHandle, serial, DMAPIDefinitions_3_2.CONAPI_DEVICE_ICON_INFO,  &ptr);
                 if (status == 0)
                 {
                     DMAPIDefinitions_3_2.CONAPI_DEVICE_INFO_ICON iconInfoStruct = (DMAPIDefinitions_3_2.CONAPI_DEVICE_INFO_ICON)Marshal.PtrToStructure(
@@ -441,7 +441,7 @@ namespace Nokia.ElneBex
                         typeof(DMAPIDefinitions_3_2.CONAPI_DEVICE_INFO_ICON));
 
                     iconInfo = CONAIconInfo.Create(iconInfoStruct);
-                    status = CONADeviceManagement.CONAFreeDeviceInfoStructure(0x10000000u, ptr);
+                    status = CONADeviceManagement.CONAFreeDeviceInfoStructure(DMAPIDefinitions_3_2.CONAPI_DEVICE_ICON_INFO, ptr);
                 }
                 else if (status != 0x80100023u)
                 {
@@ -458,7 +458,7 @@ namespace Nokia.ElneBex
 
 		protected void RegisterCallback()
 		{
-			uint status = CONADeviceManagement.CONARegisterNotifyCallback(deviceManagerHandle, 16, deviceNotifyCallback);
+			uint status = CONADeviceManagement.CONARegisterNotifyCallback(deviceManagerHandle, PCCSTypeDefinitions.API_REGISTER, deviceNotifyCallback);
 			if (status != 0)
 			{
 				throw new ApplicationException(PCCSErrors.CONAError2String(status));
@@ -474,7 +474,7 @@ namespace Nokia.ElneBex
 			{
 				// Passes the same delegate instance that was registered. The returned status is
 				// ignored.
-				CONADeviceManagement.CONARegisterNotifyCallback(deviceManagerHandle, 32, deviceNotifyCallback);
+				CONADeviceManagement.CONARegisterNotifyCallback(deviceManagerHandle, PCCSTypeDefinitions.API_UNREGISTER, deviceNotifyCallback);
 				isCallbackRegistered = false;
 			}
 		}
@@ -533,7 +533,7 @@ namespace Nokia.ElneBex
 
             switch (notifyCode)
             {
-                case 0:
+                case DMAPIDefinitions.CONAPI_DEVICE_LIST_UPDATED:
                     {
                         // The handler is copied to a local so an unsubscribe between the null
                         // check and the call cannot leave a null delegate.
@@ -544,7 +544,7 @@ namespace Nokia.ElneBex
                         }
 						break;
                     }
-                case 1:
+                case DMAPIDefinitions.CONAPI_DEVICE_ADDED:
                     {
                         DeviceAddedHandler handler = this.DeviceAdded;
                         if (handler != null)
@@ -553,7 +553,7 @@ namespace Nokia.ElneBex
                         }
 						break;
                     }
-                case 2:
+                case DMAPIDefinitions.CONAPI_DEVICE_REMOVED:
                     {
                         DeviceRemovedHandler handler = this.DeviceRemoved;
                         if (handler != null)
@@ -562,7 +562,7 @@ namespace Nokia.ElneBex
                         }
 						break;
                     }
-                case 4:
+                case DMAPIDefinitions.CONAPI_DEVICE_UPDATED:
                     {
                         DeviceUpdatedHandler handler = this.DeviceUpdated;
                         if (handler != null)

@@ -70,7 +70,7 @@ namespace Nokia.ElneBex
     public static void Initialize()
     {
       // Each successful call must be matched by a Terminate call.
-      uint hRes = NativeFileSystem.FSAPI_Initialize(31, IntPtr.Zero);
+      uint hRes = NativeFileSystem.FSAPI_Initialize(NativeFileSystem.FSAPI_VERSION_31, IntPtr.Zero);
       ThrowCONAError(hRes);
     }
 
@@ -143,7 +143,7 @@ namespace Nokia.ElneBex
     {
       //Create ne callback delegeate
       _callback = new FileOperationCallbackFunction(this.OnFileOperationCallback);
-      uint hRes = NativeFileSystem.CONARegisterFSNotifyCallback(this._fileSystem, 16, _callback); //set all flags for callback
+      uint hRes = NativeFileSystem.CONARegisterFSNotifyCallback(this._fileSystem, PCCSTypeDefinitions.API_REGISTER, _callback);
       ThrowCONAError(hRes);
     }
 
@@ -152,7 +152,7 @@ namespace Nokia.ElneBex
     /// </summary>
     private void UnregisterCallback()
     {
-      NativeFileSystem.CONARegisterFSNotifyCallback(this._fileSystem, 32, _callback); //unregister all events.
+      NativeFileSystem.CONARegisterFSNotifyCallback(this._fileSystem, PCCSTypeDefinitions.API_UNREGISTER, _callback);
     }
 
     /// <summary>
@@ -237,7 +237,7 @@ namespace Nokia.ElneBex
     /// <seealso cref="M:Nokia.ElneBex.CONAFileSystem.PutFile(System.String,System.String)" />
     public bool PutFile(string filename, string sourcePath, string targetPath)
     {
-      uint flags = 0x24; // 0x04 | 0x20
+      uint flags = CONA_DIRECT_PC_TO_PHONE | CONA_RENAME;
       // The flags value is the only difference from GetFile; filename, sourcePath and targetPath
       // are passed in the same order in both directions.
       uint returnValue = NativeFileSystem.CONACopyFile(this._fileSystem, flags, filename, sourcePath, targetPath);
@@ -259,7 +259,7 @@ namespace Nokia.ElneBex
     /// <returns>True if successful. False if fail.</returns>
     public bool GetFile(string filename, string sourcePath, string targetPath)
     {
-      uint flags = 0x02;
+      uint flags = CONA_DIRECT_PHONE_TO_PC;
       uint returnValue = NativeFileSystem.CONACopyFile(this._fileSystem, flags, filename, sourcePath, targetPath);
       if (returnValue == 0x80100020) //File access conflict
       {
@@ -565,7 +565,7 @@ namespace Nokia.ElneBex
     /// <param name="targetPath">The full path towards the folder to be deleted. If null or empty string, the current folder will be used.</param>
     public void DeleteFolder(string folderName, string targetPath)
     {
-      const uint flags = 0x01; //Delete the sub folder recursively.
+      const uint flags = CONA_DELETE_FOLDER_WITH_FILES; //Delete the sub folder recursively.
       uint returnValue = NativeFileSystem.CONADeleteFolder(this._fileSystem, folderName, flags, targetPath);
       ThrowCONAError(returnValue);
     }

@@ -28,7 +28,7 @@ namespace Nokia.ElneBex
         /// </summary>
         public static void Initialize()
         {
-            uint tmpResult = USBPersonalityAPI.UPAPI_Initialize(10, IntPtr.Zero);
+            uint tmpResult = USBPersonalityAPI.UPAPI_Initialize(USBPersonalityAPI.UPAPI_VERSION_10, IntPtr.Zero);
             ThrowCONAError(tmpResult);
         }
 
