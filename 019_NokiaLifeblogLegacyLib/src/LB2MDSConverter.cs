@@ -729,8 +729,7 @@ namespace Nokia.LifeblogLegacyLib
             if (lbKw != null && lbKw.Keyword != null)
             {
                 // Creates and tag, 
-                IMItem tag = MDataStoreUtils.CreateTag(lbKw.Keyword.Trim());
-                return tag;
+                return MDataStoreUtils.CreateTag(lbKw.Keyword.Trim());
 
             }
             return null;

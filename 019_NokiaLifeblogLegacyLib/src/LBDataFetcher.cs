@@ -53,9 +53,7 @@ namespace Nokia.LifeblogLegacyLib
             CheckInit();
             // The count interface is reached by casting the same mapper object, so it shares the
             // connection set up in the constructor.
-            LBDatabaseMapperLib.ILBDatabaseMapperLBObjectCounts tempDB2 
-                = (LBDatabaseMapperLib.ILBDatabaseMapperLBObjectCounts)DB;
-            return tempDB2.GetCount(
+            return ((LBDatabaseMapperLib.ILBDatabaseMapperLBObjectCounts)DB).GetCount(
                 null, // OIDs
                 false, // types are inclusive
                 null, // types

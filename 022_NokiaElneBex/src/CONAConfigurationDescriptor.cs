@@ -31,9 +31,7 @@ namespace Nokia.ElneBex
         /// </summary>
         internal static unsafe CONAConfigurationDescriptor Create(UPAPI.UP_CONFIGURATION_DESCRIPTOR* pDescriptor)
         {
-            CONAConfigurationDescriptor descriptor = new CONAConfigurationDescriptor();
-
-            return descriptor;
+            return new CONAConfigurationDescriptor();
         }
     }
 }

@@ -417,8 +417,7 @@ namespace Nokia.MILEDEX.UpdateLib
         {
             get
             {
-                string strPatternExpanded = GetArgPatternsExpanded(xmlElement.GetAttribute("arg-silent"));
-                return strPatternExpanded;
+                return GetArgPatternsExpanded(xmlElement.GetAttribute("arg-silent"));
             }
         }
 
@@ -431,8 +430,7 @@ namespace Nokia.MILEDEX.UpdateLib
                 {
                     strValue = xmlElement.GetAttribute("arg-silent");
                 }
-                string strPatternExpanded = GetArgPatternsExpanded(strValue);
-                return strPatternExpanded;
+                return GetArgPatternsExpanded(strValue);
             }
         }
 
@@ -440,8 +438,7 @@ namespace Nokia.MILEDEX.UpdateLib
         {
             get
             {
-                string strPatternExpanded = GetArgPatternsExpanded(xmlElement.GetAttribute("arg"));
-                return strPatternExpanded;
+                return GetArgPatternsExpanded(xmlElement.GetAttribute("arg"));
             }
         }
         public int Ticks

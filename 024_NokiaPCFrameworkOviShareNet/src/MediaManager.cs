@@ -456,9 +456,7 @@ namespace Nokia.PCFramework.OviShareNet
 
             // The media list string is put straight into the path after "binary/".
             string strURL = string.Format("binary/{0}?", strMediaList);
-            string ResponseContent = m_RESTManager.SendRequest(strURL, m_hParamList,"GET");
-			
-            return ResponseContent;
+            return m_RESTManager.SendRequest(strURL, m_hParamList,"GET");
         }
         #endregion
     }

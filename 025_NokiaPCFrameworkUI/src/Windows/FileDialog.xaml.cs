@@ -80,9 +80,7 @@ namespace Nokia.PCFramework.UI.Windows
             {
                 // ToArray(typeof(string)) makes a fresh typed array, so callers cannot change the
                 // stored list through it.
-                object[] arrfiles = (string[])m_strFileNames.ToArray(typeof(string));
-                string[] arrfiles2 = (string[])arrfiles;
-                return arrfiles2;
+                return (string[])m_strFileNames.ToArray(typeof(string));
             }
         }
 
