@@ -196,7 +196,7 @@ namespace Nokia.MILEDEX.UpdateLib
         }
 
         /// <summary>
-        /// Runs on a pool thread and blocks until the completion handler signals m_DownloadMutex,
+        /// Runs on a pool thread and blocks until the completion handler signals m_EvDownloadDone,
         /// covering both the list stage and the optional icon stage.
         /// </summary>
         private void DownloadWorkItem(object state)
@@ -205,7 +205,7 @@ namespace Nokia.MILEDEX.UpdateLib
             {
                 // The wait handle has to exist before StartDownloading, because the completion
                 // handler calls Set on it and would fail on null if downloads finished first.
-                using (m_DownloadMutex = new EventWaitHandle(false, EventResetMode.AutoReset))
+                using (m_EvDownloadDone = new EventWaitHandle(false, EventResetMode.AutoReset))
                 {
                     try
                     {
@@ -214,13 +214,13 @@ namespace Nokia.MILEDEX.UpdateLib
                         // check runs.
                         downloadLock.WaitOne();
                         m_Download.StartDownloading();
-                        m_DownloadMutex.WaitOne();
+                        m_EvDownloadDone.WaitOne();
                     }
                     catch (AbandonedMutexException ex)
                     {
                         Nokia.ElneBex.ExceptionHelper.ProcessUnhandledExceptionEventLogNoConf(ex);
                         m_Download.StartDownloading();
-                        m_DownloadMutex.WaitOne();
+                        m_EvDownloadDone.WaitOne();
                     }
                     finally
                     {
@@ -576,7 +576,7 @@ namespace Nokia.MILEDEX.UpdateLib
                 if (!bAsyncDownload)
                 {
                     m_UpdCheckResult = result;
-                    m_DownloadMutex.Set();
+                    m_EvDownloadDone.Set();
                 }
             }
         }
@@ -902,7 +902,7 @@ namespace Nokia.MILEDEX.UpdateLib
         private static Mutex downloadLock = new Mutex(false, @"Local\MiledexWebUpdate");
         private HttpFileDownload m_Download;
         private EventWaitHandle m_EvSyncCheck;
-        private EventWaitHandle m_DownloadMutex;
+        private EventWaitHandle m_EvDownloadDone;
         private UpdateCheckResult m_UpdCheckResult;
         private bool m_bDownloadIcons;
         private bool m_bCommonUpdatesSeenList;
