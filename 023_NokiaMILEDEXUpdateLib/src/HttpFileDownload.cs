@@ -90,8 +90,8 @@ namespace Nokia.MILEDEX.UpdateLib
                 if (checkHash)
                 {
                     SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider();
-                    byte[] encrypted = sha1.ComputeHash(fs);
-                    downloadedHash = StringUtils.ToHexString(encrypted);
+                    byte[] hash = sha1.ComputeHash(fs);
+                    downloadedHash = StringUtils.ToHexString(hash);
                 }
             }
             bool hashMatches = !checkHash || expectedSHA1Hash.Equals(downloadedHash, StringComparison.OrdinalIgnoreCase);
