@@ -100,16 +100,16 @@ namespace Nokia.ElneBex
                 // With no suite version in the registry, the install counts as acceptable only if
                 // a device manager can be constructed. Any failure is logged and treated as "not
                 // installed".
-                CONADeviceManager _cmm = null;
+                CONADeviceManager deviceManager = null;
                 try
                 {
-                    _cmm = new CONADeviceManager(false);
+                    deviceManager = new CONADeviceManager(false);
                 }
                 catch (System.Exception ex)
                 {
                     ExceptionHelper.ProcessUnhandledExceptionLogOnly(ex);
                 }
-                res = !object.ReferenceEquals(_cmm, null);
+                res = !object.ReferenceEquals(deviceManager, null);
             }
             
             res = ((res) && (ApiVersion >= requiredVersion)); // If previous statement returned true, verify ConnAPI components version.

@@ -25,9 +25,9 @@ namespace Nokia.ElneBex
                 }
             }
 
-            ResourceDictionary domaDictionary = new ResourceDictionary();
-            domaDictionary.Source = uri;
-            mergedDictionaries.Add(domaDictionary);
+            ResourceDictionary newDictionary = new ResourceDictionary();
+            newDictionary.Source = uri;
+            mergedDictionaries.Add(newDictionary);
         }
     }
 }

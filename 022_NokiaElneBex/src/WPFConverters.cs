@@ -44,9 +44,9 @@ namespace Nokia.ElneBex
             {
                 // In this range the result is the minutes past the first hour. For example, 4500
                 // gives 15.
-                int nHour = nSecs % (60*60)/60;
+                int nMinsPastHour = nSecs % (60*60)/60;
                 return string.Format(CultureInfo.CurrentCulture, (string) Application.Current.FindResource("ids-hour"),
-                    nHour);
+                    nMinsPastHour);
             }
             int nHours = nSecs / (60*60);
             int nMins1 = nSecs % (60*60)/60;
