@@ -434,7 +434,7 @@ namespace Nokia.PCFramework.UI.Windows
                     // drive.Name looks like "C:\"; removing the last character leaves "C:" for the
                     // label.
                     string strDriveRoot = drive.Name.Remove(drive.Name.Length - 1);
-                    ComboBoxItem item2 = new ComboBoxItem();
+                    ComboBoxItem driveItem = new ComboBoxItem();
 
                     StackPanel smallSP = new StackPanel();
                     smallSP.Orientation = Orientation.Horizontal;
@@ -449,13 +449,13 @@ namespace Nokia.PCFramework.UI.Windows
                     TextBlock txtBlock = new TextBlock();
                     txtBlock.Text = drive.VolumeLabel + "(" + strDriveRoot + ")";
                     smallSP.Children.Add(txtBlock);
-                    item2.Content = smallSP;
-                    item2.Margin = new Thickness(36, 0, 0, 0);
+                    driveItem.Content = smallSP;
+                    driveItem.Margin = new Thickness(36, 0, 0, 0);
                     // The tag keeps the trailing backslash so that choosing the drive opens its
                     // root.
-                    item2.Tag = drive.Name;
+                    driveItem.Tag = drive.Name;
 
-                    this.ExplorerTreeCombo.Items.Add(item2);
+                    this.ExplorerTreeCombo.Items.Add(driveItem);
                 }
 
             }
@@ -463,8 +463,8 @@ namespace Nokia.PCFramework.UI.Windows
             CreateExplorerTreeItem(Nokia.PCFramework.UI.Resources.FileDialog.IDS_LOOKIN_COMBO_NETWORK_PLACES, 1, "Network", -1);
 
             //Get Folders in Desktop
-            DirectoryInfo dirdi = new DirectoryInfo(m_strDesktopPath);
-            foreach (DirectoryInfo dis in dirdi.GetDirectories())
+            DirectoryInfo desktopDir = new DirectoryInfo(m_strDesktopPath);
+            foreach (DirectoryInfo dis in desktopDir.GetDirectories())
             {
                 CreateExplorerTreeItem(dis.Name, 1, m_strDesktopPath + "\\" + dis.Name, -1);
             }
