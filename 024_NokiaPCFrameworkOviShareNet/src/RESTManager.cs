@@ -188,9 +188,9 @@ namespace Nokia.PCFramework.OviShareNet
                 {
                     // Completes the progress to 100 after the response arrives; this throws if no one
                     // subscribed to ProgressEvent.
-                    ProgressEventArgs NewProgressEvent = new ProgressEventArgs(95.0f);
-                    NewProgressEvent.ProgressPercentage += 5;
-                    ProgressEvent(this, NewProgressEvent);
+                    ProgressEventArgs progressArgs = new ProgressEventArgs(95.0f);
+                    progressArgs.ProgressPercentage += 5;
+                    ProgressEvent(this, progressArgs);
                     m_bFileAdded = false;
                 }
                 m_bFileAdded = false;

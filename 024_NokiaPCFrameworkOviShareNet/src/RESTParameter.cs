@@ -129,7 +129,7 @@ namespace Nokia.PCFramework.OviShareNet
             int iSize = 0;
             // Upload progress is scaled to reach about 95 here; RESTManager adds the last 5 after
             // the response arrives.
-            ProgressEventArgs ProgressEvent2 = new ProgressEventArgs(0.0f);
+            ProgressEventArgs progressArgs = new ProgressEventArgs(0.0f);
 
             // create the boundary
             string boundary = new Guid().ToString("D");
@@ -187,10 +187,10 @@ namespace Nokia.PCFramework.OviShareNet
                 RequestStream.Write(headerData, 0, headerData.Length);
                 // Weights the header's share of the total bytes, e.g. 200 header bytes of 10000
                 // total adds 1.9.
-                ProgressEvent2.ProgressPercentage += (float)95 * headerData.Length / iSize;
+                progressArgs.ProgressPercentage += (float)95 * headerData.Length / iSize;
                 // Raising the event with no subscriber throws NullReferenceException; RESTManager
                 // subscribes before calling this.
-                ProgressEvent(this, ProgressEvent2);
+                ProgressEvent(this, progressArgs);
 
                 // loop to read and write to the request stream
                 byte[] buffer = new Byte[BUFFER_SIZE];
@@ -199,14 +199,14 @@ namespace Nokia.PCFramework.OviShareNet
                 {
                     // Adds a full buffer's share for every read, so a short final read overcounts
                     // and the total can exceed 95.
-                    ProgressEvent2.ProgressPercentage += (float)((BUFFER_SIZE * 95) / (float)iSize);
-                    ProgressEvent(this, ProgressEvent2);
+                    progressArgs.ProgressPercentage += (float)((BUFFER_SIZE * 95) / (float)iSize);
+                    ProgressEvent(this, progressArgs);
                     RequestStream.Write(buffer, 0, bytesRead);
 
                 }
                 RequestStream.Write(trailerData, 0, trailerData.Length);
-                ProgressEvent2.ProgressPercentage += (float)(95 * trailerData.Length) / iSize;
-                ProgressEvent(this, ProgressEvent2);
+                progressArgs.ProgressPercentage += (float)(95 * trailerData.Length) / iSize;
+                ProgressEvent(this, progressArgs);
             }
         }
 
