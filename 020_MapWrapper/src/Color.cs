@@ -17,12 +17,9 @@ namespace MapWrapper {
         public unsafe Color(byte r, byte g, byte b, byte a) {
             ngeo.Color* _color = (ngeo.Color*)0;
             try {
-                void* _color_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(4);
-                ngeo.Color* _color_3 = (ngeo.Color*)_color_2;
-                _color = _color_3;
-                if (_color_3 != null) {
-                    ngeo.Color new_color = new ngeo.Color(r, g, b, a);
-                    *_color = new_color;
+                _color = (ngeo.Color*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(4);
+                if (_color != null) {
+                    *_color = new ngeo.Color(r, g, b, a);
                     m_color = _color;
                 }
                 else {
@@ -42,12 +39,9 @@ namespace MapWrapper {
         public unsafe Color(uint rgba) {
             ngeo.Color* _color = (ngeo.Color*)0;
             try {
-                void* _color_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(4);
-                ngeo.Color* _color_3 = (ngeo.Color*)_color_2;
-                _color = _color_3;
-                if (_color_3 != null) {
-                    ngeo.Color new_color = new ngeo.Color(rgba);
-                    *_color = new_color;
+                _color = (ngeo.Color*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(4);
+                if (_color != null) {
+                    *_color = new ngeo.Color(rgba);
                     m_color = _color;
                 }
                 else {

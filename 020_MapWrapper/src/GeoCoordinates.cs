@@ -12,12 +12,9 @@ namespace MapWrapper {
         public unsafe GeoCoordinates(double latitudeDegrees, double longitudeDegrees, double altitudeMeters) {
             ngeo.GeoCoordinates* _geoCoordinates = (ngeo.GeoCoordinates*)0;
             try {
-                void* _geoCoordinates_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(24);
-                ngeo.GeoCoordinates* _geoCoordinates_3 = (ngeo.GeoCoordinates*)_geoCoordinates_2;
-                _geoCoordinates = _geoCoordinates_3;
-                if (_geoCoordinates_3 != null) {
-                    ngeo.GeoCoordinates new_geoCoordinates = ngeo.GeoCoordinates.GeoCoordinatesDegrees(latitudeDegrees, longitudeDegrees, altitudeMeters);
-                    *_geoCoordinates = new_geoCoordinates;
+                _geoCoordinates = (ngeo.GeoCoordinates*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(24);
+                if (_geoCoordinates != null) {
+                    *_geoCoordinates = ngeo.GeoCoordinates.GeoCoordinatesDegrees(latitudeDegrees, longitudeDegrees, altitudeMeters);
                     m_geoCoordinates = _geoCoordinates;
                 }
                 else {
@@ -36,12 +33,9 @@ namespace MapWrapper {
         public unsafe GeoCoordinates(double latitudeDegrees, double longitudeDegrees) {
             ngeo.GeoCoordinates* _geoCoordinates = (ngeo.GeoCoordinates*)0;
             try {
-                void* _geoCoordinates_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(24);
-                ngeo.GeoCoordinates* _geoCoordinates_3 = (ngeo.GeoCoordinates*)_geoCoordinates_2;
-                _geoCoordinates = _geoCoordinates_3;
-                if (_geoCoordinates_3 != null) {
-                    ngeo.GeoCoordinates new_geoCoordinates = ngeo.GeoCoordinates.GeoCoordinatesDegrees(latitudeDegrees, longitudeDegrees, 1073741824.0);
-                    *_geoCoordinates = new_geoCoordinates;
+                _geoCoordinates = (ngeo.GeoCoordinates*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(24);
+                if (_geoCoordinates != null) {
+                    *_geoCoordinates = ngeo.GeoCoordinates.GeoCoordinatesDegrees(latitudeDegrees, longitudeDegrees, 1073741824.0);
                     m_geoCoordinates = _geoCoordinates;
                 }
                 else {
@@ -61,12 +55,9 @@ namespace MapWrapper {
         public unsafe GeoCoordinates(ngeo.GeoCoordinates* geo) {
             ngeo.GeoCoordinates* _geoCoordinates = (ngeo.GeoCoordinates*)0;
             try {
-                void* _geoCoordinates_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(24);
-                ngeo.GeoCoordinates* _geoCoordinates_3 = (ngeo.GeoCoordinates*)_geoCoordinates_2;
-                _geoCoordinates = _geoCoordinates_3;
-                if (_geoCoordinates_3 != null) {
-                    ngeo.GeoCoordinates new_geoCoordinates = ngeo.GeoCoordinates.GeoCoordinatesDegrees(geo->latitude(), geo->longitude(), geo->altitude());
-                    *_geoCoordinates = new_geoCoordinates;
+                _geoCoordinates = (ngeo.GeoCoordinates*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(24);
+                if (_geoCoordinates != null) {
+                    *_geoCoordinates = ngeo.GeoCoordinates.GeoCoordinatesDegrees(geo->latitude(), geo->longitude(), geo->altitude());
                     m_geoCoordinates = _geoCoordinates;
                 }
                 else {

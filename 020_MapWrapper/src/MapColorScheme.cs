@@ -60,13 +60,9 @@ namespace MapWrapper {
         public unsafe MapColorScheme(MapColorScheme other) {
             ngeo.MapColorScheme* _mapColorScheme = (ngeo.MapColorScheme*)0;
             try {
-                void* _mapColorScheme_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
-                ngeo.MapColorScheme* _mapColorScheme_3 = (ngeo.MapColorScheme*)_mapColorScheme_2;
-                _mapColorScheme = _mapColorScheme_3;
-                if (_mapColorScheme_3 != null) {
-                    ngeo.MapColorScheme* pC = other.m_mapColorScheme;
-                    ngeo.MapColorScheme new_mapColorScheme = new ngeo.MapColorScheme(*pC);
-                    *_mapColorScheme = new_mapColorScheme;
+                _mapColorScheme = (ngeo.MapColorScheme*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
+                if (_mapColorScheme != null) {
+                    *_mapColorScheme = new ngeo.MapColorScheme(*other.m_mapColorScheme);
                     m_mapColorScheme = _mapColorScheme;
                 }
                 else {
@@ -82,12 +78,9 @@ namespace MapWrapper {
         public unsafe MapColorScheme(MapColorScheme.Name name) {
             ngeo.MapColorScheme* _mapColorScheme = (ngeo.MapColorScheme*)0;
             try {
-                void* _mapColorScheme_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
-                ngeo.MapColorScheme* _mapColorScheme_3 = (ngeo.MapColorScheme*)_mapColorScheme_2;
-                _mapColorScheme = _mapColorScheme_3;
-                if (_mapColorScheme_3 != null) {
-                    ngeo.MapColorScheme new_mapColorScheme = new ngeo.MapColorScheme((ngeo.MapColorScheme.Name)name);
-                    *_mapColorScheme = new_mapColorScheme;
+                _mapColorScheme = (ngeo.MapColorScheme*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
+                if (_mapColorScheme != null) {
+                    *_mapColorScheme = new ngeo.MapColorScheme((ngeo.MapColorScheme.Name)name);
                     m_mapColorScheme = _mapColorScheme;
                 }
                 else {

@@ -23,12 +23,9 @@ namespace MapWrapper {
         public unsafe MapModel() {
             ngeo.MapModel* _mapModel = (ngeo.MapModel*)0;
             try {
-                void* _mapModel_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(4);
-                ngeo.MapModel* _mapModel_3 = (ngeo.MapModel*)_mapModel_2;
-                _mapModel = _mapModel_3;
-                if (_mapModel_3 != null) {
-                    ngeo.MapModel new_mapModel = new ngeo.MapModel();
-                    *_mapModel = new_mapModel;
+                _mapModel = (ngeo.MapModel*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(4);
+                if (_mapModel != null) {
+                    *_mapModel = new ngeo.MapModel();
                     m_mapModel = _mapModel;
                 }
                 else {

@@ -16,14 +16,10 @@ namespace MapWrapper {
         public unsafe PixelCoordinates(PixelCoordinates pix) {
             ngeo.PixelCoordinates* _pixelCoordinates = (ngeo.PixelCoordinates*)0;
             try {
-                void* _pixelCoordinates_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
-                ngeo.PixelCoordinates* _pixelCoordinates_3 = (ngeo.PixelCoordinates*)_pixelCoordinates_2;
-                _pixelCoordinates = _pixelCoordinates_3;
-                if (_pixelCoordinates_3 != null) {
-                    int _pixelCoordinates_5 = pix.m_pixelCoordinates->m_x;
-                    int _pixelCoordinates_6 = pix.m_pixelCoordinates->m_y;
-                    _pixelCoordinates->m_x = _pixelCoordinates_5;
-                    _pixelCoordinates->m_y = _pixelCoordinates_6;
+                _pixelCoordinates = (ngeo.PixelCoordinates*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
+                if (_pixelCoordinates != null) {
+                    _pixelCoordinates->m_x = pix.m_pixelCoordinates->m_x;
+                    _pixelCoordinates->m_y = pix.m_pixelCoordinates->m_y;
                     m_pixelCoordinates = _pixelCoordinates;
                 }
                 else {
@@ -41,10 +37,8 @@ namespace MapWrapper {
         public unsafe PixelCoordinates(int x, int y) {
             ngeo.PixelCoordinates* _pixelCoordinates = (ngeo.PixelCoordinates*)0;
             try {
-                void* _pixelCoordinates_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
-                ngeo.PixelCoordinates* _pixelCoordinates_3 = (ngeo.PixelCoordinates*)_pixelCoordinates_2;
-                _pixelCoordinates = _pixelCoordinates_3;
-                if (_pixelCoordinates_3 != null) {
+                _pixelCoordinates = (ngeo.PixelCoordinates*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
+                if (_pixelCoordinates != null) {
                     _pixelCoordinates->m_x = x;
                     _pixelCoordinates->m_y = y;
                     m_pixelCoordinates = _pixelCoordinates;
@@ -65,14 +59,10 @@ namespace MapWrapper {
         public unsafe PixelCoordinates(ngeo.PixelCoordinates* p) {
             ngeo.PixelCoordinates* _pixelCoordinates = (ngeo.PixelCoordinates*)0;
             try {
-                void* _pixelCoordinates_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
-                ngeo.PixelCoordinates* _pixelCoordinates_3 = (ngeo.PixelCoordinates*)_pixelCoordinates_2;
-                _pixelCoordinates = _pixelCoordinates_3;
-                if (_pixelCoordinates_3 != null) {
-                    int _pixelCoordinates_5 = p->m_x;
-                    int _pixelCoordinates_6 = p->m_y;
-                    _pixelCoordinates->m_x = _pixelCoordinates_5;
-                    _pixelCoordinates->m_y = _pixelCoordinates_6;
+                _pixelCoordinates = (ngeo.PixelCoordinates*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
+                if (_pixelCoordinates != null) {
+                    _pixelCoordinates->m_x = p->m_x;
+                    _pixelCoordinates->m_y = p->m_y;
                     m_pixelCoordinates = _pixelCoordinates;
                 }
                 else {
@@ -130,10 +120,7 @@ namespace MapWrapper {
         /// its own block and the caller must dispose it.
         /// </summary>
         public unsafe PixelCoordinates op_Addition(SizeInPixels size) {
-            int _size = m_pixelCoordinates->m_x;
-            int _this = m_pixelCoordinates->m_y;
-            int _size_1 = size.m_width + _size;
-            return new PixelCoordinates(_size_1, size.m_height + _this);
+            return new PixelCoordinates(size.m_width + m_pixelCoordinates->m_x, size.m_height + m_pixelCoordinates->m_y);
         }
         /// <summary>
         /// Both paths release the same block. The finalizer path goes through real_finalize.

@@ -12,12 +12,9 @@ namespace MapWrapper {
         public unsafe PixelRect(int x, int y, uint width, uint height) {
             ngeo.PixelRect* _pixelRect = (ngeo.PixelRect*)0;
             try {
-                void* _pixelRect_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(16);
-                ngeo.PixelRect* _pixelRect_3 = (ngeo.PixelRect*)_pixelRect_2;
-                _pixelRect = _pixelRect_3;
-                if (_pixelRect_3 != null) {
-                    ngeo.PixelRect new_pixelRect = new ngeo.PixelRect(x, y, width, height);
-                    *_pixelRect = new_pixelRect;
+                _pixelRect = (ngeo.PixelRect*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(16);
+                if (_pixelRect != null) {
+                    *_pixelRect = new ngeo.PixelRect(x, y, width, height);
                     m_pixelRect = _pixelRect;
                 }
                 else {
@@ -37,16 +34,9 @@ namespace MapWrapper {
         public unsafe PixelRect(ngeo.PixelRect* r) {
             ngeo.PixelRect* _pixelRect = (ngeo.PixelRect*)0;
             try {
-                void* _pixelRect_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(16);
-                ngeo.PixelRect* _pixelRect_3 = (ngeo.PixelRect*)_pixelRect_2;
-                _pixelRect = _pixelRect_3;
-                if (_pixelRect_3 != null) {
-                    int x_1 = r->top_left()->m_x;
-                    int y_1 = r->top_left()->m_y;
-                    uint width_1 = r->size()->m_width;
-                    uint height_1 = r->size()->m_height;
-                    ngeo.PixelRect new_pixelRect = new ngeo.PixelRect(x_1, y_1, width_1, height_1);
-                    *_pixelRect = new_pixelRect;
+                _pixelRect = (ngeo.PixelRect*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(16);
+                if (_pixelRect != null) {
+                    *_pixelRect = new ngeo.PixelRect(r->top_left()->m_x, r->top_left()->m_y, r->size()->m_width, r->size()->m_height);
                     m_pixelRect = _pixelRect;
                 }
                 else {
@@ -65,12 +55,9 @@ namespace MapWrapper {
         public unsafe PixelRect() {
             ngeo.PixelRect* _pixelRect = (ngeo.PixelRect*)0;
             try {
-                void* _pixelRect_2 = (void*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(16);
-                ngeo.PixelRect* _pixelRect_3 = (ngeo.PixelRect*)_pixelRect_2;
-                _pixelRect = _pixelRect_3;
-                if (_pixelRect_3 != null) {
-                    ngeo.PixelRect new_pixelRect = new ngeo.PixelRect();
-                    *_pixelRect = new_pixelRect;
+                _pixelRect = (ngeo.PixelRect*)global::System.Runtime.InteropServices.Marshal.AllocHGlobal(16);
+                if (_pixelRect != null) {
+                    *_pixelRect = new ngeo.PixelRect();
                     m_pixelRect = _pixelRect;
                 }
                 else {
