@@ -239,7 +239,7 @@ namespace Nokia.MPlatform.MOviShareTransfer
                     nDone++;
                     string strRemoteId = (string)item.Properties["RemoteID", NsTransferItem];
 
-                    DispatchEventProgress(EMTransferMethod.METHOD_DELETE, nDone, (int)piItems.Count);
+                    DispatchEventProgress(EMTransferMethod.METHOD_DELETE, nDone, piItems.Count);
                 }
                 DispatchEvent(EMTransferMethod.METHOD_DELETE, EMTransferEventType.ET_COMPLETE);
             }
@@ -456,7 +456,7 @@ namespace Nokia.MPlatform.MOviShareTransfer
                     finally
                     {
                         // Dispatch fetch event in any case (no matter how many exceptions there are)
-                        DispatchEventProgress(EMTransferMethod.METHOD_FETCH, done, (int)piItems.Count);
+                        DispatchEventProgress(EMTransferMethod.METHOD_FETCH, done, piItems.Count);
                     }
                 }
 
@@ -511,7 +511,7 @@ namespace Nokia.MPlatform.MOviShareTransfer
                 try
                 {
                     int nDone = 0;
-                    foreach (IMItem item in (IMEnum)piItems)
+                    foreach (IMItem item in piItems)
                     {
                         nDone++;
                         DispatchEventProgress(EMTransferMethod.METHOD_SEND, 0, 100);
@@ -588,7 +588,7 @@ namespace Nokia.MPlatform.MOviShareTransfer
                 try
                 {
                     int nDone = 0;
-                    foreach (IMItem item in (IMEnum)piItems)
+                    foreach (IMItem item in piItems)
                     {
                         DispatchEventProgress(EMTransferMethod.METHOD_SEND, 0, 100);
                         ++nDone;

@@ -162,7 +162,7 @@ namespace Nokia.MPlatform.MOviShareTransfer
 
                     MTransferProxy proxyStorage = new MTransferProxyClass();
                     proxyStorage.InternalObject = oviShareTransferStorage;
-                    ((IMEnum) enumTransfers).Add(proxyStorage, Type.Missing);
+                    enumTransfers.Add(proxyStorage, Type.Missing);
                 }
 
                 if (transferType == null || transferType == "publish")
@@ -182,7 +182,7 @@ namespace Nokia.MPlatform.MOviShareTransfer
 
                         MTransferProxy proxyPublish = new MTransferProxyClass();
                         proxyPublish.InternalObject = oviShareTransferPublish;
-                        ((IMEnum) enumTransfers).Add(proxyPublish, Type.Missing);
+                        enumTransfers.Add(proxyPublish, Type.Missing);
                     }
                 }
 
