@@ -100,9 +100,9 @@ namespace ElteVia
             string str = "";
             if (_movee != null)
             {
-                // The int cast leaves the value unchanged. Whatever id arrives is passed to the
-                // plugin unchanged, including ids that GetID never produces.
-                _movee.LoadString((int)id,out str);
+                // Whatever id arrives is passed to the plugin unchanged, including ids that GetID
+                // never produces.
+                _movee.LoadString(id,out str);
             }
             return str;
         }

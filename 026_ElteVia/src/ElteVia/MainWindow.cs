@@ -1021,14 +1021,14 @@ private void CreateObjects()
 
 					pEnumClip.Add(spClipFrom);
 					pEnumClip.Add(spClipTo);
-					data.NormClips = pEnumClip as LBEnumLib.LBNormalObjectEnum;
+					data.NormClips = pEnumClip;
 
 					data.ModifiedClips = 1;
 					data.ModifiedTargetSelect = 1;
 					data.TargetType = VeltaDex.EImageTargetType.eIT_In_And_Out;
 				}
 			}
-			talmedorGenerator.PhotoData = pEnum as LBEnumLib.LBNormalObjectEnum;
+			talmedorGenerator.PhotoData = pEnum;
 
 		}
 
@@ -1677,7 +1677,7 @@ private void CreateObjects()
 			}
 			else
 			{
-				((PreviewGenerator)_popPreview.Child).Volume = (int)(0);
+				((PreviewGenerator)_popPreview.Child).Volume = 0;
 			}
 
 			UpdateUI();

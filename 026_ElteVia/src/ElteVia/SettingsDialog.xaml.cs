@@ -149,7 +149,7 @@ namespace ElteVia
             }
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                _titleText.FontFamily = new System.Windows.Media.FontFamily(dlg.Font.Name as String);
+                _titleText.FontFamily = new System.Windows.Media.FontFamily(dlg.Font.Name);
                 _titleFont = dlg.Font.Name;
                 // Choosing a font or a picture turns the scene on, so the choice is not lost on
                 // OK.
@@ -177,7 +177,7 @@ namespace ElteVia
             }
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                _creditsText.FontFamily = new System.Windows.Media.FontFamily(dlg.Font.Name as String);
+                _creditsText.FontFamily = new System.Windows.Media.FontFamily(dlg.Font.Name);
                 _creditsFont = dlg.Font.Name;
                 this._creditsCheck.IsChecked = true;
             }
@@ -233,7 +233,7 @@ namespace ElteVia
                 decimal mins = ((decimal)_saveSettings.UserTalmedorDuration - secs) / 60;
                 _secsText.Value = secs;
                 _minsText.Value = mins;
-                _levelSlider.Value = (double)_saveSettings.AudioSyncLevel;
+                _levelSlider.Value = _saveSettings.AudioSyncLevel;
             }
             get {return _saveSettings; }
         }

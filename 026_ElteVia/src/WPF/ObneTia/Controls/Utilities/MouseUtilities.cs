@@ -48,7 +48,7 @@ namespace WPF.ObneTia.Controls.Utilities
 			GetCursorPos( ref mouse );
 			// PointFromScreen maps the raw screen pixels into the element's own coordinates. The
 			// element must be connected to a presentation source, or WPF throws.
-			return relativeTo.PointFromScreen( new Point( (Double)mouse.X, (Double)mouse.Y ) );
+			return relativeTo.PointFromScreen( new Point( mouse.X, mouse.Y ) );
 		}
 	}
 }
