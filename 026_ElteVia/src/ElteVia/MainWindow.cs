@@ -175,10 +175,10 @@ private void CreateObjects()
 	string dir = System.IO.Path.GetDirectoryName(exe);
 
 
-	System.Reflection.Assembly executingAssemblies =
+	System.Reflection.Assembly executingAssembly =
 		System.Reflection.Assembly.GetExecutingAssembly();
 
-	_strExeFilename = executingAssemblies.Location;
+	_strExeFilename = executingAssembly.Location;
 	_strExeFolder = System.IO.Path.GetDirectoryName(_strExeFilename);
 	_strResFilename = System.IO.Path.Combine(_strExeFolder, "resdll.dll");
 
@@ -471,10 +471,10 @@ private void CreateObjects()
 
 		private void OnSelectedPictureChanged(object sender, SelectionChangedEventArgs e)
 		{
-			ImageListItem path = (ImageListItem)listBoxPictures.SelectedItem;
-			if (path != null)
+			ImageListItem selection = (ImageListItem)listBoxPictures.SelectedItem;
+			if (selection != null)
 			{
-				PreviewImageVideoOrMusic(path.Path);
+				PreviewImageVideoOrMusic(selection.Path);
 			}
 		}
 		private void OnPictureGotFocus(Object sender, EventArgs e)
