@@ -16,8 +16,7 @@ namespace ElteVia
             // A relative URI, so the icon is looked up among the application's resources, not on
             // disk.
             Uri iconUri =  new Uri("/Themes/camera.ico", UriKind.Relative);
-           BitmapImage  _myBitmapImage = new BitmapImage(iconUri);
-           ResourceManager.ApplicationIcon = _myBitmapImage;
+           ResourceManager.ApplicationIcon = new BitmapImage(iconUri);
         }
     }
 }
