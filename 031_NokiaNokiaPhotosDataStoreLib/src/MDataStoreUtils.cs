@@ -303,9 +303,7 @@ namespace Nokia.NokiaPhotos.DataStoreLib
                 link.Properties.Add(strFromGUID, "FromGUID", "http://sw.nokia.com/MdE");
                 link.Properties.Add(toGUID, "ToGUID", "http://sw.nokia.com/MdE");
                 link.Properties.Add("related", "Relation", "http://sw.nokia.com/MdE");
-                // Literal 0 is used for LinkType. Other overloads write
-                // (int)ENPDatastoreLinkTypes.Normal instead.
-                link.Properties.Add(0, "LinkType", "http://sw.nokia.com/MdE");
+                link.Properties.Add((int)MDSConstants.ENPDatastoreLinkTypes.Normal, "LinkType", "http://sw.nokia.com/MdE");
 
                 links.Add(link, link.GUID);
             }
@@ -1829,7 +1827,7 @@ namespace Nokia.NokiaPhotos.DataStoreLib
         /// </summary>
         public static bool IsValidLong(long value)
         {
-            return (value != -2147483647L && value != -2147483648L);
+            return (value != MDSConstants.LB_INVALID_LONG && value != MDSConstants.LB_INVALID_LONG2);
         }
 
         public static bool IsValidDateTime(DateTime value)
