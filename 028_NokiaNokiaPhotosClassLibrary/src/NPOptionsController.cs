@@ -581,16 +581,16 @@ namespace Nokia.NokiaPhotos.ClassLibrary
                 }
 
                 //read the private view options
-                RegistryKey openpluginsKey =
+                RegistryKey viewsKey =
                     Registry.CurrentUser.OpenSubKey(
                         "Software\\Nokia\\NokiaPhotos\\" +
                         NP_REGVAL_WND_SETTINGS_ROOT, true);
-                if (openpluginsKey != null)
+                if (viewsKey != null)
                 {
                     // Only an exact 1 turns the feature on; any other number, or a missing value
                     // (default 0), leaves it off. A stored value that is not a DWORD makes the int
                     // cast throw, and the method then returns false.
-                    this.MapEnhancedFeatures = (int)openpluginsKey.GetValue(NP_REGVAL_WND_MAP_ENHANCEDFEATURES, 0) == 1;
+                    this.MapEnhancedFeatures = (int)viewsKey.GetValue(NP_REGVAL_WND_MAP_ENHANCEDFEATURES, 0) == 1;
                 }
 
                 // A missing value defaults to 1, so both location searches are on for a user who

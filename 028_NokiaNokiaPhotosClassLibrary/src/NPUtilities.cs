@@ -59,8 +59,8 @@ namespace Nokia.NokiaPhotos.ClassLibrary
     public static Uri GetInstallDirectory()
     {
       string strDir = "";
-      RegistryKey localMcc = Registry.LocalMachine;
-      RegistryKey rkNP = localMcc.OpenSubKey(NPUtilities.NP_HKEY_LOCAL_MACHINE, false);
+      RegistryKey localMachine = Registry.LocalMachine;
+      RegistryKey rkNP = localMachine.OpenSubKey(NPUtilities.NP_HKEY_LOCAL_MACHINE, false);
       if (rkNP != null && rkNP.GetValue(NP_INSTALLDIR) != null)
       {
         strDir = (string)rkNP.GetValue(NP_INSTALLDIR);
@@ -91,15 +91,15 @@ namespace Nokia.NokiaPhotos.ClassLibrary
     /// </summary>
     public static bool GetCurrentUserRegistryValue(string subKey, string name, ref Object value)
     {
-      RegistryKey rapu = Registry.CurrentUser;
-      RegistryKey rkNP = rapu.OpenSubKey(subKey, false);
+      RegistryKey currentUser = Registry.CurrentUser;
+      RegistryKey rkNP = currentUser.OpenSubKey(subKey, false);
 
       if (rkNP != null)
       {
-        Object ok = rkNP.GetValue(name);
-        if (ok != null) // check whether it is really there (not null)
+        Object regValue = rkNP.GetValue(name);
+        if (regValue != null) // check whether it is really there (not null)
         {
-          value = ok;
+          value = regValue;
           return true;
         }
       }
@@ -169,8 +169,8 @@ namespace Nokia.NokiaPhotos.ClassLibrary
     /// </summary>
     public static string GetMyVideosPath()
     {
-      RegistryKey rapu = Registry.CurrentUser;
-      RegistryKey rkSF = rapu.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
+      RegistryKey currentUser = Registry.CurrentUser;
+      RegistryKey rkSF = currentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
 
       if (rkSF == null)
       {
