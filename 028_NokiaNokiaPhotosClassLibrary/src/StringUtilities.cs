@@ -25,7 +25,7 @@ namespace Nokia.NokiaPhotos.ClassLibrary
       // in an int.
       const int scale = 1024;
       const int megaScale = scale * scale;
-      const int gigaScale = megaScale * 1024;
+      const int gigaScale = megaScale * scale;
 
       // Tests run from the largest unit down, so 1536 bytes gives "1.50" plus the kb string and
       // 1048576 gives "1.00" plus the Mb string.
