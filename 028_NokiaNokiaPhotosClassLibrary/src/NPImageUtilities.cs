@@ -59,7 +59,7 @@ namespace Nokia.NokiaPhotos.ClassLibrary
       string strShortJpgFilePath = FileUtilities.GetShortFilePath(jpgFullFilePath);
       string args = String.Format(str, degrees, strShortOrigFilename, tmpFilename);
       Process process = new Process();
-      process.StartInfo.FileName = strShortJpgFilePath.ToString();
+      process.StartInfo.FileName = strShortJpgFilePath;
       process.StartInfo.Arguments = args;
       
       process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;

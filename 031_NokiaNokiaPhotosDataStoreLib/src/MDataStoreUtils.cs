@@ -1705,7 +1705,7 @@ namespace Nokia.NokiaPhotos.DataStoreLib
 
             foreach (MItem item in items)
             {
-                guids.Add(Convert.ToString(((IMItem)item).Properties[strFieldname, "http://sw.nokia.com/MdE"]));
+                guids.Add(Convert.ToString(item.Properties[strFieldname, "http://sw.nokia.com/MdE"]));
             }
 
             return guids;
