@@ -33,7 +33,7 @@ namespace Nokia.Photos
         private object m_ItemCacheLock = new object();
         private NPItemCache m_ItemCache = new NPItemCache();
 
-        private Guid[] m_GetGuids = new Guid[3] {Guid.Empty, Guid.Empty, Guid.Empty};
+        private Guid[] m_GetGuids = new Guid[(int)ENPQueryType._COUNT] {Guid.Empty, Guid.Empty, Guid.Empty};
 
         private object m_GetItemsRunningLock = new object();
         private Dictionary<Guid, NPGetItemsData> m_GetItemsRunning = new Dictionary<Guid, NPGetItemsData>();
@@ -804,7 +804,7 @@ namespace Nokia.Photos
             if (m_bRunningSingleQuery)
             {
                 // While a single query runs, all events go to the general guid in slot 0.
-                return m_GetGuids[0]; //Take the general get items guid
+                return m_GetGuids[(int)ENPQueryType.AllItems]; //Take the general get items guid
             }
             else
             {
@@ -1338,7 +1338,7 @@ namespace Nokia.Photos
                     // Albums with SubType 2 do not keep their own count. The adjustment goes to
                     // the fixed parent album guid instead, which must be present in itemGroups, or
                     // the indexer throws.
-                    if (itemGroups[strUniqueID].SubType == 2)
+                    if (itemGroups[strUniqueID].SubType == NPItemGroup.ItemsSubType.ignAlbum)
                     { //Is a subfolder                        
                         itemGroups["{11414624-bea4-48a8-b77a-a804b18736f3}"].ItemCount += nAdjustment;
                         bSubFolder = true;
@@ -2272,8 +2272,8 @@ namespace Nokia.Photos
                                     // Both geo and non-geo queries are live, so an item that gains
                                     // or loses coordinates is moved between the two lists with a
                                     // delete plus a new event.
-                                    if (!(m_GetGuids[1].Equals(Guid.Empty)) &&
-                                        !(m_GetGuids[2].Equals(Guid.Empty)))
+                                    if (!(m_GetGuids[(int)ENPQueryType.GeoItems].Equals(Guid.Empty)) &&
+                                        !(m_GetGuids[(int)ENPQueryType.NonGeoItems].Equals(Guid.Empty)))
                                     {
                                         object objLat = spMItem.Properties["lat", MetadataStandards.w3geoSchema];
                                         object objLong = spMItem.Properties["long", MetadataStandards.w3geoSchema];

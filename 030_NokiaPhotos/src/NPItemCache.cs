@@ -20,7 +20,7 @@ namespace Nokia.Photos
 		/// Slots are created lazily by GetItemCache; CacheContains reads the array directly and
 		/// must allow for null slots.
 		/// </summary>
-		NPItemCacheData[] m_ItemCache = new NPItemCacheData[3];
+		NPItemCacheData[] m_ItemCache = new NPItemCacheData[(int)ENPQueryType._COUNT];
 
 		public NPItemCache()
 		{
@@ -34,13 +34,13 @@ namespace Nokia.Photos
 		{
 			if (bGeoOnly == null)
 			{
-				return 0;
+				return (int)ENPQueryType.AllItems;
 			}
 			if (bGeoOnly == true)
 			{
-				return 1;
+				return (int)ENPQueryType.GeoItems;
 			}
-			return 2;
+			return (int)ENPQueryType.NonGeoItems;
 		}
 
 		NPItemCacheData GetItemCache(bool? bGeoOnly)
