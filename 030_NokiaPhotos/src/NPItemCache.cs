@@ -273,11 +273,9 @@ namespace Nokia.Photos
         /// </summary>
         void UpdateItem(IMItem spExistingItem, IMItem spUpdate, bool bUpdateItemComplete, ref NPDataLayer.EUpdateGeoLocation eGeoLocationUpdate, bool bRunningSingleQuery)
         {
-            // > SLAVE-743
             bool bNewItemHasNoGeoData = false;
             bool bUpdateHasGeoProp = false;
             bool bCachedItemHasGeoData = false;                 
-            // < SLAVE-743
 
             List<string> arrExistingPropNames = new List<string>();
             foreach (MProperty prop in (IMEnumProperty)spExistingItem.Properties)
@@ -286,14 +284,12 @@ namespace Nokia.Photos
                 // different namespaces stay distinct.
                 arrExistingPropNames.Add(prop.Namespace + "\t" + prop.Name);
 
-                // > SLAVE-743
                 if (!bNewItemHasNoGeoData && "http://www.w3.org/2003/01/geo/wgs84_pos#" == prop.Namespace &&
                     (prop.Name == "lat" || prop.Name == "long" || prop.Name == "alt")
                 )
                 {
                     bNewItemHasNoGeoData = true;
                 }
-                // < SLAVE-743
             }
 
             foreach (MProperty prop in (IMEnumProperty)spUpdate.Properties)
@@ -310,7 +306,6 @@ namespace Nokia.Photos
 				{
                     (spExistingItem.Properties).Add(prop.Value, prop.Name, prop.Namespace);
                 }
-                // > SLAVE-743
                 if (!bCachedItemHasGeoData && "http://www.w3.org/2003/01/geo/wgs84_pos#" == prop.Namespace &&
                     (prop.Name == "lat" || prop.Name == "long" || prop.Name == "alt")
                 )
@@ -320,10 +315,8 @@ namespace Nokia.Photos
                     bCachedItemHasGeoData = prop.Value != null;
                     bUpdateHasGeoProp = true;
                 } 
-                // < SLAVE-743
             }
 
-            // > SLAVE-743
             if (bNewItemHasNoGeoData && bCachedItemHasGeoData)
             {
                 eGeoLocationUpdate = NPDataLayer.EUpdateGeoLocation.Updated;
@@ -340,7 +333,6 @@ namespace Nokia.Photos
             {
                 eGeoLocationUpdate = NPDataLayer.EUpdateGeoLocation.None;
             }
-            // < SLAVE-743
 
             if (bUpdateItemComplete)
             {
