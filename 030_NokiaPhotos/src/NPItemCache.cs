@@ -268,14 +268,12 @@ namespace Nokia.Photos
 
         /// <summary>
         /// Merges spUpdate's properties into the cached item and reports how its location changed.
-        /// bNewItemHasNoGeoData actually records that the existing item had a geo property, and
-        /// bCachedItemHasGeoData records that the update carries a non-null one.
         /// </summary>
         void UpdateItem(IMItem spExistingItem, IMItem spUpdate, bool bUpdateItemComplete, ref NPDataLayer.EUpdateGeoLocation eGeoLocationUpdate, bool bRunningSingleQuery)
         {
-            bool bNewItemHasNoGeoData = false;
+            bool bExistingItemHasGeoProp = false;
             bool bUpdateHasGeoProp = false;
-            bool bCachedItemHasGeoData = false;                 
+            bool bUpdateHasGeoValue = false;                 
 
             List<string> arrExistingPropNames = new List<string>();
             foreach (MProperty prop in (IMEnumProperty)spExistingItem.Properties)
@@ -284,11 +282,11 @@ namespace Nokia.Photos
                 // different namespaces stay distinct.
                 arrExistingPropNames.Add(prop.Namespace + "\t" + prop.Name);
 
-                if (!bNewItemHasNoGeoData && "http://www.w3.org/2003/01/geo/wgs84_pos#" == prop.Namespace &&
+                if (!bExistingItemHasGeoProp && "http://www.w3.org/2003/01/geo/wgs84_pos#" == prop.Namespace &&
                     (prop.Name == "lat" || prop.Name == "long" || prop.Name == "alt")
                 )
                 {
-                    bNewItemHasNoGeoData = true;
+                    bExistingItemHasGeoProp = true;
                 }
             }
 
@@ -306,26 +304,26 @@ namespace Nokia.Photos
 				{
                     (spExistingItem.Properties).Add(prop.Value, prop.Name, prop.Namespace);
                 }
-                if (!bCachedItemHasGeoData && "http://www.w3.org/2003/01/geo/wgs84_pos#" == prop.Namespace &&
+                if (!bUpdateHasGeoValue && "http://www.w3.org/2003/01/geo/wgs84_pos#" == prop.Namespace &&
                     (prop.Name == "lat" || prop.Name == "long" || prop.Name == "alt")
                 )
                 {
                     // Only the first geo property in the update decides this value, whether it is
                     // null or not.
-                    bCachedItemHasGeoData = prop.Value != null;
+                    bUpdateHasGeoValue = prop.Value != null;
                     bUpdateHasGeoProp = true;
                 } 
             }
 
-            if (bNewItemHasNoGeoData && bCachedItemHasGeoData)
+            if (bExistingItemHasGeoProp && bUpdateHasGeoValue)
             {
                 eGeoLocationUpdate = NPDataLayer.EUpdateGeoLocation.Updated;
             }
-            else if (bNewItemHasNoGeoData && (bUpdateHasGeoProp || bUpdateItemComplete))
+            else if (bExistingItemHasGeoProp && (bUpdateHasGeoProp || bUpdateItemComplete))
             {
                 eGeoLocationUpdate = NPDataLayer.EUpdateGeoLocation.Deleted;
             }
-            else if (bCachedItemHasGeoData)
+            else if (bUpdateHasGeoValue)
             {
                 eGeoLocationUpdate = NPDataLayer.EUpdateGeoLocation.Added;
             }
