@@ -381,12 +381,12 @@ namespace Nokia.Photos
             string strQueryLNC = "LINKS FROM Item AS selectedItem WHERE selectedItem.GUID IN "
                 + strFilter;
 
-            IMEnum ietms = m_DSUtils.Datastore.Get(strFilterLNC, strQueryLNC, "");
+            IMEnum items = m_DSUtils.Datastore.Get(strFilterLNC, strQueryLNC, "");
 
             string strLinkFilter = "";
-            if (ietms.Count > 0)
+            if (items.Count > 0)
             {
-                MItem item = ietms[0] as MItem;
+                MItem item = items[0] as MItem;
                 AppendQueryIfPropExists(ref strLinkFilter, item.Properties, "CellID", "http://sw.nokia.com/MdE", "myLoc");
                 AppendQueryIfPropExists(ref strLinkFilter, item.Properties, "LocationAreaCode", "http://sw.nokia.com/MdE", "myLoc");
                 AppendQueryIfPropExists(ref strLinkFilter, item.Properties, "CountryCode", "http://sw.nokia.com/MdE", "myLoc");
