@@ -2882,7 +2882,7 @@ namespace Nokia.Photos
 
                 string strFilter = string.Format("{0} = \"{1}\"",
                     NPDataStoreUtils.MakeFieldname("Item", "ItemType"),
-                    MetadataStandards.mtsLocationTag.ToString());
+                    MetadataStandards.mtsLocationTag);
 
                 MEnum items = DSUtils.DatastoreGet(strFields, strFilter);
 

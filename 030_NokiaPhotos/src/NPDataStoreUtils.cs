@@ -49,7 +49,7 @@ namespace Nokia.Photos
             try
             {
                 // Missing query and order arguments are passed as empty strings, not null.
-                MEnum retVal = (MEnum)Datastore.Get(strFields, (object)strQuery, (object)strOrderBy);
+                MEnum retVal = Datastore.Get(strFields, strQuery, strOrderBy);
                 return retVal;
             }
             catch (Exception e)

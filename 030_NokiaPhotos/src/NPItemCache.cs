@@ -205,11 +205,11 @@ namespace Nokia.Photos
 			{
 				if (cacheData.m_Dict.ContainsKey(item.GUID))
 				{
-					cacheData.m_Dict[item.GUID] = (IMItem)item;
+					cacheData.m_Dict[item.GUID] = item;
 				}
 				else
 				{
-					cacheData.m_Dict.Add(item.GUID, (IMItem)item);
+					cacheData.m_Dict.Add(item.GUID, item);
 				}
 			}
 		}
@@ -276,7 +276,7 @@ namespace Nokia.Photos
             bool bUpdateHasGeoValue = false;                 
 
             List<string> arrExistingPropNames = new List<string>();
-            foreach (MProperty prop in (IMEnumProperty)spExistingItem.Properties)
+            foreach (MProperty prop in spExistingItem.Properties)
             {
                 // Properties are keyed as namespace + tab + name so that identical names in
                 // different namespaces stay distinct.
@@ -290,7 +290,7 @@ namespace Nokia.Photos
                 }
             }
 
-            foreach (MProperty prop in (IMEnumProperty)spUpdate.Properties)
+            foreach (MProperty prop in spUpdate.Properties)
             {
                 string strPropName = prop.Namespace + "\t" + prop.Name;
                 if (arrExistingPropNames.Contains(strPropName))

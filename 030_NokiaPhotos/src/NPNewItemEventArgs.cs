@@ -35,7 +35,7 @@ namespace Nokia.Photos
 		{
 			m_Guid = guid;
 			m_Items = new MEnumClass();
-			m_Items.Add((MItem)item, (object)((IMItem)item).GUID);
+			m_Items.Add(item, item.GUID);
 		}
 	}
 }
