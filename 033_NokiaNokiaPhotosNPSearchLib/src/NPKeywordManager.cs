@@ -317,8 +317,8 @@ namespace Nokia.NokiaPhotos.NPSearchLib
                 for (int nIndex = 0; nIndex < _ctInfos.Count; nIndex++)
                 {
                     ILBContentTypeInfo ctInfo = (ILBContentTypeInfo)_ctInfos[nIndex];
-                    string grandTotal = ctInfo.DisplayName;
-                    string[] givenKeywords = grandTotal.Split(_kwSeparators);
+                    string displayName = ctInfo.DisplayName;
+                    string[] givenKeywords = displayName.Split(_kwSeparators);
                     foreach (string givenKeyword in givenKeywords)
                     {
                         if (key.Equals(givenKeyword, StringComparison.CurrentCultureIgnoreCase))
@@ -1030,8 +1030,8 @@ namespace Nokia.NokiaPhotos.NPSearchLib
             {
                 ILBContentTypeInfo ctInfo = (ILBContentTypeInfo)_ctInfos[i];
 
-                string grandTotal = ctInfo.DisplayName;
-                string[] givenKeywords = grandTotal.Split(_kwSeparators);
+                string displayName = ctInfo.DisplayName;
+                string[] givenKeywords = displayName.Split(_kwSeparators);
                 foreach (string givenKeyword in givenKeywords)
                 {
                     if (givenKeyword.Length >= search.Length)
@@ -1383,13 +1383,13 @@ namespace Nokia.NokiaPhotos.NPSearchLib
             {
                 // Key is the keyword text followed by the type number. Example: "sea" with type 3
                 // gives "sea3".
-                string ditem = (string)existingKW.Properties["Keyword", SEARCH_NAMESPACE] + MDataStoreUtils.GetIntPropertyWithCheck(existingKW, "Type", SEARCH_NAMESPACE);
+                string kwKey = (string)existingKW.Properties["Keyword", SEARCH_NAMESPACE] + MDataStoreUtils.GetIntPropertyWithCheck(existingKW, "Type", SEARCH_NAMESPACE);
 
-                if (ditem != null && ditem.Length > 0)
+                if (kwKey != null && kwKey.Length > 0)
                 {
-                    if (!existingKwsInfo.ContainsKey(ditem))
+                    if (!existingKwsInfo.ContainsKey(kwKey))
                     {
-                        existingKwsInfo.Add(ditem, existingKW);
+                        existingKwsInfo.Add(kwKey, existingKW);
                     }
 
                 }
@@ -1550,8 +1550,8 @@ namespace Nokia.NokiaPhotos.NPSearchLib
                     foreach (IMItem kw in kws)
                     {
                         // A keyword absent from the counts has no remaining links.
-                        bool Id = (!kwCountsDict.ContainsKey(kw.GUID) || (kwCountsDict[kw.GUID] <= 0));
-                        if (Id)
+                        bool bNoLinksLeft = (!kwCountsDict.ContainsKey(kw.GUID) || (kwCountsDict[kw.GUID] <= 0));
+                        if (bNoLinksLeft)
                         {
                             if (null == zeroKws)
                             {
@@ -1975,8 +1975,8 @@ namespace Nokia.NokiaPhotos.NPSearchLib
             {
                 ILBContentTypeInfo ctInfo = (ILBContentTypeInfo)_ctInfos[i];
 
-                string grandTotal = ctInfo.DisplayName;
-                string[] givenKeywords = grandTotal.Split(_kwSeparators);
+                string displayName = ctInfo.DisplayName;
+                string[] givenKeywords = displayName.Split(_kwSeparators);
                 foreach (string givenKeyword in givenKeywords)
                 {
                     if (givenKeyword.Length >= search.Length)
