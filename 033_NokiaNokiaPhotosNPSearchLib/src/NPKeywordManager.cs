@@ -691,7 +691,7 @@ namespace Nokia.NokiaPhotos.NPSearchLib
         }
         private bool IsSearchYear(DateTime dtDate, List<int> vnYears)
         {
-            int Index = (int)dtDate.Year;
+            int Index = dtDate.Year;
             for (int nI = 0; nI < vnYears.Count; nI++)
             {
                 if (vnYears[nI] == Index)
@@ -703,7 +703,7 @@ namespace Nokia.NokiaPhotos.NPSearchLib
         }
         private bool IsSearchMonthDay(DateTime dtDate, List<int> vnDays)
         {
-            int Index = (int)dtDate.Day;
+            int Index = dtDate.Day;
             for (int nI = 0; nI < vnDays.Count; nI++)
             {
                 if (vnDays[nI] == Index)
@@ -739,7 +739,7 @@ namespace Nokia.NokiaPhotos.NPSearchLib
 
         private bool IsSearchMonth(DateTime dtDate, int nSearchFlags)
         {
-            int nMonth = (int)dtDate.Month;
+            int nMonth = dtDate.Month;
             switch (nMonth)
             {
                 case 1: 
@@ -1524,7 +1524,7 @@ namespace Nokia.NokiaPhotos.NPSearchLib
 
                 string clause = "GROUP BY Link.FromGUID";
 
-                IMEnum kwCountsEnum = SearchDS.Get(properties, keyQueryClause.ToString(), clause);
+                IMEnum kwCountsEnum = SearchDS.Get(properties, keyQueryClause, clause);
                 Dictionary<string, int> kwCountsDict = new Dictionary<string, int>();
 
                 // Transfer the results to our dictionary!
