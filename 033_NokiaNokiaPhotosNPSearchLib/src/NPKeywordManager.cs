@@ -303,7 +303,7 @@ namespace Nokia.NokiaPhotos.NPSearchLib
                     if (key.Equals(_months[0][nIndex], StringComparison.CurrentCultureIgnoreCase)
                         || key.Equals(_months[1][nIndex], StringComparison.CurrentCultureIgnoreCase))
                     {
-                        nFlags |= (0x100 << nIndex);
+                        nFlags |= ((int)NPSearchDate.MonthJan << nIndex);
                         bFound = true;
                         break;
                     }
