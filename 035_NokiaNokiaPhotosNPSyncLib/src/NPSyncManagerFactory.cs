@@ -64,7 +64,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         {
             // Only Lifeblog, MDS and File are registered. Any other type throws ArgumentException.
             if (mgrCache.ContainsKey(type))
-                return (INPSynchronizationManager)mgrCache[type];
+                return mgrCache[type];
             else
                 throw new ArgumentException("NPSyncManagerFactory doesn't support transfer type: " + type);
              
