@@ -184,7 +184,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             RegExch.ExchString(ref this._preferredMem, key, strKeyPreferredMem, bWrite);
 
             // Do not copy by default when Photos desktop is installed for the first time
-            if (DeviceType == 2 && !ConnectedOnce)
+            if (DeviceType == (int)ENPTransferType.MDS && !ConnectedOnce)
                 StartCopyAutomatic = false;
 
             if (bWrite)
