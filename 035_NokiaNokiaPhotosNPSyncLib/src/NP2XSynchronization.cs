@@ -444,7 +444,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
 
                 // A null rotationSteps compares as false, so it falls through to the orientation
                 // branch.
-                if (rotationSteps > 0 && (!orientation.HasValue || orientation == 1))
+                if (rotationSteps > 0 && (!orientation.HasValue || orientation == (int)ENPExifTiffOrientation.Normal))
                 {
                     item.Properties["Orientation", "http://sw.nokia.com/MdE"] =
                         NPImageUtilities.ConvertCCWStepsToExifTiffOrientation(rotationSteps.Value);
