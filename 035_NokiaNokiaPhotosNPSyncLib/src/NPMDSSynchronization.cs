@@ -93,12 +93,12 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             try
             {
                 NPLoggingHelper.WriteLogEntry(NPLoggingHelper.ENPLoggingLevel.Debug, "MDS Synchronization started");
-                // The flags start at 3 and gain 8 when only captured items are to be copied,
-                // giving 11. Their meaning is defined by the synchronization service.
-                int synchronizationFlags = 3;
+                // Asynchronous with per-item remote deletes, plus NewCaptured when only captured
+                // items are to be copied.
+                int synchronizationFlags = (int)(EMSynchronizeFlags.EMSynchronizeFlags_Asyncronous | EMSynchronizeFlags.EMSynchronizeFlags_UseSetRemoteItemDelete);
                 if (device.DeviceSettings.CopyOnlycaptured)
                 {
-                    synchronizationFlags |= 8;
+                    synchronizationFlags |= (int)EMSynchronizeFlags.EMSynchronizeFlags_NewCaptured;
                 }
                 this._syncService.Synchronize(device.SyncTransfer, null, synchronizationFlags);
             }
