@@ -487,9 +487,9 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         {
             foreach (IMItem item in items)
             {
-                bool flag = NPCTHelper.Instance.IsItemOfSchemaType(item, "Image");
-                flag |= NPCTHelper.Instance.IsItemOfSchemaType(item, "Video");
-                if (flag)
+                bool isImageOrVideo = NPCTHelper.Instance.IsItemOfSchemaType(item, "Image");
+                isImageOrVideo |= NPCTHelper.Instance.IsItemOfSchemaType(item, "Video");
+                if (isImageOrVideo)
                 {
                     results.Add(item, Type.Missing);
                 }
@@ -613,8 +613,8 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                     }
                     foreach (IMProperty property in eventItem.Properties)
                     {
-                        bool flag;
-                        flag = true;
+                        bool dumpProperty;
+                        dumpProperty = true;
                         string propertyNamespace = property.Namespace;
                         if ((propertyNamespace != null) && (propertyNamespace == ConstantsMC.NP_NS_MPLATFORM_SYNC_EVENT))
                         {
@@ -623,10 +623,10 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                             // item is dumped separately with its own properties.
                             if (((propertyName = property.Name) != null) && ((propertyName == ConstantsMC.NP_PROPERTY_TYPE) || (propertyName == ConstantsMC.NP_PROPERTY_ITEM)))
                             {
-                                flag = false;
+                                dumpProperty = false;
                             }
                         }
-                        if (flag)
+                        if (dumpProperty)
                         {
                             builder.AppendFormat("\t\t{0}\t{1}\t{2}\n", property.Namespace, property.Name, property.Value);
                         }
@@ -681,12 +681,12 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         /// </summary>
         public bool IsDeviceSynchronizing(INPSyncDevice device)
         {
-            bool flag = false;
+            bool deviceSynchronizing = false;
             if (SyncParams != null)
             {
-                flag = this.IsSynchronizing && (SyncParams.syncDev == device);
+                deviceSynchronizing = this.IsSynchronizing && (SyncParams.syncDev == device);
             }
-            return flag;
+            return deviceSynchronizing;
         }
 
         /// <summary>
