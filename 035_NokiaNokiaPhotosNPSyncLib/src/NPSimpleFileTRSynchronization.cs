@@ -184,17 +184,17 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             }
             catch (Exception e)
             {
-                string innerEx;
+                string message;
 
                 if (_storage != null)
                 {
-                    innerEx = string.Format("Device ({0}) cancellation failed.", _storage.Name);
+                    message = string.Format("Device ({0}) cancellation failed.", _storage.Name);
                 }
                 else
                 {
-                    innerEx = "Device cancellation failed.";
+                    message = "Device cancellation failed.";
                 }
-                Exception ex = new Exception(innerEx, e);
+                Exception ex = new Exception(message, e);
                 NPExceptionHelper.ProcessUnhandledExceptionLogOnly(ex);
             }
         }
@@ -222,19 +222,19 @@ namespace Nokia.NokiaPhotos.NPSyncLib
 
             if ((device.DeviceSettings.CopyItemTypesFromMC & UserSettingsMC.ENPItemTypeFlags.Images) == UserSettingsMC.ENPItemTypeFlags.Images)
             {
-                List<string> items = NPCTHelper.Instance.GetMimeTypesBySchemaType("Image");
-                foreach (string item in items)
+                List<string> mimeTypes = NPCTHelper.Instance.GetMimeTypesBySchemaType("Image");
+                foreach (string mimeType in mimeTypes)
                 {
-                    tempCombinedFilterEnum.Add(item, Type.Missing);
+                    tempCombinedFilterEnum.Add(mimeType, Type.Missing);
                 }
             }
 
             if ((device.DeviceSettings.CopyItemTypesFromMC & UserSettingsMC.ENPItemTypeFlags.Videos) == UserSettingsMC.ENPItemTypeFlags.Videos)
             {
-                List<string> items = NPCTHelper.Instance.GetMimeTypesBySchemaType("Video");
-                foreach (string item in items)
+                List<string> mimeTypes = NPCTHelper.Instance.GetMimeTypesBySchemaType("Video");
+                foreach (string mimeType in mimeTypes)
                 {
-                    tempCombinedFilterEnum.Add(item, Type.Missing);
+                    tempCombinedFilterEnum.Add(mimeType, Type.Missing);
                 }
             }
             
