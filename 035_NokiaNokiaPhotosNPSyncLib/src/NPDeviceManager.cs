@@ -40,7 +40,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                     _factory.OnEvent += new IMEventListener_OnEventEventHandler(factory_OnEvent);
                 }
                 List<IMTransfer> current = new List<IMTransfer>();
-                foreach (object tr in (IMEnum)_factory.GetTransfers(new MItemClass(), Type.Missing))
+                foreach (object tr in _factory.GetTransfers(new MItemClass(), Type.Missing))
                 {
                     if (tr is IMTransfer)
                         current.Add((IMTransfer)tr);

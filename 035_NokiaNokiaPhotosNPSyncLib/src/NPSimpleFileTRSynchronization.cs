@@ -402,7 +402,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             bool filterVideo = (device.DeviceSettings.CopyItemTypesFromMC & UserSettingsMC.ENPItemTypeFlags.Videos) == UserSettingsMC.ENPItemTypeFlags.Videos;
             bool filterImage = (device.DeviceSettings.CopyItemTypesFromMC & UserSettingsMC.ENPItemTypeFlags.Images) == UserSettingsMC.ENPItemTypeFlags.Images;
 
-            foreach (IMItem item in (IMEnum)enumItems)
+            foreach (IMItem item in enumItems)
             {
                 // pass only images and videos
                 if (filterImage && NPCTHelper.Instance.IsItemOfSchemaType(item, "Image"))
