@@ -39,7 +39,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             public const string SYNC_NAME = "Nokia Photos Sync";
         }
 
-        OnEventDelegate c;
+        OnEventDelegate _onEvent;
         public event OnEventDelegate OnEvent
         {
             // Add and remove are synchronized on the instance so concurrent subscriptions do not
@@ -47,12 +47,12 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             add
             {
-                c = (OnEventDelegate)Delegate.Combine(c, value);
+                _onEvent = (OnEventDelegate)Delegate.Combine(_onEvent, value);
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             remove
             {
-                c = (OnEventDelegate)Delegate.Remove(c, value);
+                _onEvent = (OnEventDelegate)Delegate.Remove(_onEvent, value);
             }
         }
 
@@ -448,24 +448,24 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         {
             // Events are built only when someone is listening; with no subscriber nothing is
             // allocated.
-            if (c != null)
+            if (_onEvent != null)
             {
                 MItem eventMItem = new MItemClass();
                 IMEnumProperty ienumProp = (IMEnumProperty)eventMItem.Properties;
                 ienumProp["Type", Constants.CLIENTSYNC_EVENT_NAMESPACE] = (int)nType;
-                c(eventMItem);
+                _onEvent(eventMItem);
             }
         }
         private void DispatchEventProgress(long nTotal, long nDone)
         {
-            if (c != null)
+            if (_onEvent != null)
             {
                 MItem eventMItem = new MItemClass();
                 IMEnumProperty ienumProp = (IMEnumProperty)eventMItem.Properties;
                 ienumProp["Type", Constants.CLIENTSYNC_EVENT_NAMESPACE] = (int)EMClientSyncEventType.EMClientSyncEventType_Progress;
                 ienumProp["Done", Constants.CLIENTSYNC_EVENT_NAMESPACE] = nDone;
                 ienumProp["Total", Constants.CLIENTSYNC_EVENT_NAMESPACE] = nTotal;
-                c(eventMItem);
+                _onEvent(eventMItem);
             }
         }
         /// <summary>
@@ -498,9 +498,9 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                 // the mapping is stored as -1.
                 ienumProp["Status", Constants.CLIENTSYNC_EVENT_NAMESPACE] = NPSyncItemTypeToEMClientSyncStatus(MDataStoreUtils.GetIntProperty(npEventItem, "sync_event_parameter_itemseventtype", Constants.NP_NOSTORE_NAMESPACE));
             }
-            if (c != null)
+            if (_onEvent != null)
             {
-                c(emClientSyncEventItem);
+                _onEvent(emClientSyncEventItem);
             }
         }
 
