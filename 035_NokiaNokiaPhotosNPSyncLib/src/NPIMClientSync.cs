@@ -239,7 +239,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                         // The result object is read from the no-store namespace under the key the
                         // sync manager uses for its outcome; a missing key or a different type
                         // makes this cast fail inside the event callback.
-                        NPSynchronizationResult npSyncRes = (NPSynchronizationResult)((IMEnumProperty)npEventItem.Properties)["sync_event_parameter_syncresult", Constants.NP_NOSTORE_NAMESPACE];
+                        NPSynchronizationResult npSyncRes = (NPSynchronizationResult)npEventItem.Properties["sync_event_parameter_syncresult", Constants.NP_NOSTORE_NAMESPACE];
                         switch (npSyncRes.status)
                         {
                             case ENPSynchronizationStatus.Completed:
@@ -283,11 +283,11 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                     {
                         // Progress is only reported when both counters are present; an event
                         // carrying just one of them is dropped.
-                        if (((IMEnumProperty)npEventItem.Properties).KeyExists("sync_event_parameter_total", Constants.NP_NOSTORE_NAMESPACE) &&
-                            ((IMEnumProperty)npEventItem.Properties).KeyExists("sync_event_parameter_done", Constants.NP_NOSTORE_NAMESPACE))
+                        if (npEventItem.Properties.KeyExists("sync_event_parameter_total", Constants.NP_NOSTORE_NAMESPACE) &&
+                            npEventItem.Properties.KeyExists("sync_event_parameter_done", Constants.NP_NOSTORE_NAMESPACE))
                         {
-                            double total = (double)((IMEnumProperty)npEventItem.Properties)["sync_event_parameter_total", Constants.NP_NOSTORE_NAMESPACE];
-                            double done = (double)((IMEnumProperty)npEventItem.Properties)["sync_event_parameter_done", Constants.NP_NOSTORE_NAMESPACE];
+                            double total = (double)npEventItem.Properties["sync_event_parameter_total", Constants.NP_NOSTORE_NAMESPACE];
+                            double done = (double)npEventItem.Properties["sync_event_parameter_done", Constants.NP_NOSTORE_NAMESPACE];
                             // The counters arrive as doubles and are truncated toward zero, so
                             // 12.9 done of 40.0 total is sent as 12 of 40.
                             DispatchEventProgress ((long)total, (long)done);
@@ -312,7 +312,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             {
                 case NPSynchronizationEventType.Completed:
                     {
-                        NPSynchronizationResult npSyncRes = (NPSynchronizationResult)((IMEnumProperty)npEventItem.Properties)["sync_event_parameter_syncresult", Constants.NP_NOSTORE_NAMESPACE];
+                        NPSynchronizationResult npSyncRes = (NPSynchronizationResult)npEventItem.Properties["sync_event_parameter_syncresult", Constants.NP_NOSTORE_NAMESPACE];
                         switch (npSyncRes.status)
                         {
                             case ENPSynchronizationStatus.Completed:
@@ -347,11 +347,11 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                     break;
                 case NPSynchronizationEventType.ProgressChanged:
                     {
-                        if (((IMEnumProperty)npEventItem.Properties).KeyExists("sync_event_parameter_total", Constants.NP_NOSTORE_NAMESPACE) &&
-                            ((IMEnumProperty)npEventItem.Properties).KeyExists("sync_event_parameter_done", Constants.NP_NOSTORE_NAMESPACE))
+                        if (npEventItem.Properties.KeyExists("sync_event_parameter_total", Constants.NP_NOSTORE_NAMESPACE) &&
+                            npEventItem.Properties.KeyExists("sync_event_parameter_done", Constants.NP_NOSTORE_NAMESPACE))
                         {
-                            double total = (double)((IMEnumProperty)npEventItem.Properties)["sync_event_parameter_total", Constants.NP_NOSTORE_NAMESPACE];
-                            double done = (double)((IMEnumProperty)npEventItem.Properties)["sync_event_parameter_done", Constants.NP_NOSTORE_NAMESPACE];
+                            double total = (double)npEventItem.Properties["sync_event_parameter_total", Constants.NP_NOSTORE_NAMESPACE];
+                            double done = (double)npEventItem.Properties["sync_event_parameter_done", Constants.NP_NOSTORE_NAMESPACE];
                             DispatchEventProgress ((long)total, (long)done);
                         }
                     }
@@ -398,7 +398,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             if (m_config == null)
             {
 				m_config = new Nokia.MPlatform.MItems.MItemClass();
-                IMEnumProperty ienumProp = (IMEnumProperty)m_config.Properties;
+                IMEnumProperty ienumProp = m_config.Properties;
                 // This CLSID string must match the Guid attribute on the class and the registry
                 // subkey written at registration.
                 ienumProp["CLSID", Constants.CLIENTSYNC_CONFIG_NAMESPACE] = "{944422BE-074F-46f9-AB9A-B8B8512FBFA1}";
@@ -451,7 +451,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             if (_onEvent != null)
             {
                 MItem eventMItem = new MItemClass();
-                IMEnumProperty ienumProp = (IMEnumProperty)eventMItem.Properties;
+                IMEnumProperty ienumProp = eventMItem.Properties;
                 ienumProp["Type", Constants.CLIENTSYNC_EVENT_NAMESPACE] = (int)nType;
                 _onEvent(eventMItem);
             }
@@ -461,7 +461,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
             if (_onEvent != null)
             {
                 MItem eventMItem = new MItemClass();
-                IMEnumProperty ienumProp = (IMEnumProperty)eventMItem.Properties;
+                IMEnumProperty ienumProp = eventMItem.Properties;
                 ienumProp["Type", Constants.CLIENTSYNC_EVENT_NAMESPACE] = (int)EMClientSyncEventType.EMClientSyncEventType_Progress;
                 ienumProp["Done", Constants.CLIENTSYNC_EVENT_NAMESPACE] = nDone;
                 ienumProp["Total", Constants.CLIENTSYNC_EVENT_NAMESPACE] = nTotal;
@@ -475,11 +475,11 @@ namespace Nokia.NokiaPhotos.NPSyncLib
         private void CreateAndDispatchLogEvent(IMItem npEventItem)
         {
             MItem emClientSyncEventItem = new MItemClass();
-            IMEnumProperty ienumProp = (IMEnumProperty)emClientSyncEventItem.Properties;
+            IMEnumProperty ienumProp = emClientSyncEventItem.Properties;
             ienumProp["Type", Constants.CLIENTSYNC_EVENT_NAMESPACE] = (int)EMClientSyncEventType.EMClientSyncEventType_Log;
-            if (((IMEnumProperty)npEventItem.Properties).KeyExists("sync_event_parameter_item", Constants.NP_NOSTORE_NAMESPACE))
+            if (npEventItem.Properties.KeyExists("sync_event_parameter_item", Constants.NP_NOSTORE_NAMESPACE))
             {
-                IMItem item = (IMItem)((IMEnumProperty)npEventItem.Properties)["sync_event_parameter_item", Constants.NP_NOSTORE_NAMESPACE];
+                IMItem item = (IMItem)npEventItem.Properties["sync_event_parameter_item", Constants.NP_NOSTORE_NAMESPACE];
                 string mimeType = MDataStoreUtils.GetStringProperty(item, "ItemType", Constants.MDE_NAMESPACE);
                 string title = MDataStoreUtils.GetStringProperty(item, "Title", Constants.MDE_NAMESPACE);
                 ienumProp["MimeType", Constants.CLIENTSYNC_EVENT_NAMESPACE] = mimeType;
@@ -487,12 +487,12 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                 ienumProp["DataStoreGUID", Constants.CLIENTSYNC_EVENT_NAMESPACE] = item.GUID;
             }
 
-            if (((IMEnumProperty)npEventItem.Properties).KeyExists("sync_event_emclientsyncdirection", Constants.NP_NOSTORE_NAMESPACE))
+            if (npEventItem.Properties.KeyExists("sync_event_emclientsyncdirection", Constants.NP_NOSTORE_NAMESPACE))
             {
                 int dir = MDataStoreUtils.GetIntProperty(npEventItem, "sync_event_emclientsyncdirection", Constants.NP_NOSTORE_NAMESPACE);
                 ienumProp["Direction", Constants.CLIENTSYNC_EVENT_NAMESPACE] = dir;
             }
-            if (((IMEnumProperty)npEventItem.Properties).KeyExists("sync_event_parameter_itemseventtype", Constants.NP_NOSTORE_NAMESPACE))
+            if (npEventItem.Properties.KeyExists("sync_event_parameter_itemseventtype", Constants.NP_NOSTORE_NAMESPACE))
             {
                 // The item event type is mapped to the host's log status; a value not covered by
                 // the mapping is stored as -1.
