@@ -215,7 +215,7 @@ namespace Nokia.NokiaPhotos.NPSyncLib
                 // StartSync blocks with no timeout until one of the Completed branches in either
                 // synchronization handler sets this event; if no Completed event ever arrives, the
                 // calling thread waits forever. When neither transfer exists it returns at once.
-                m_syncCompletedEvent.WaitOne(-1, false);
+                m_syncCompletedEvent.WaitOne(Timeout.Infinite, false);
             }
             catch (Exception exc)
             {
