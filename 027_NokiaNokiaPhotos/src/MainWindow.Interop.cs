@@ -158,10 +158,10 @@ namespace Nokia.NokiaPhotos
         /// These are static, so a second drop on the same button replaces the stored delegate
         /// before the first may have run.
         /// </summary>
-        private static NoParamDelegate da = null;
-        private static NoParamDelegate db = null;
-        private static NoParamDelegate dd = null;
-        private static NoParamDelegate de = null;
+        private static NoParamDelegate _deferredDelete = null;
+        private static NoParamDelegate _deferredPostToWeb = null;
+        private static NoParamDelegate _deferredOrderPrints = null;
+        private static NoParamDelegate _deferredMakeTalmedor = null;
         /// <summary>
         /// Only the trash button accepts items dragged from a device; every other button needs the
         /// library clipboard format.
@@ -210,7 +210,7 @@ namespace Nokia.NokiaPhotos
                             // Deferred through the dispatcher so the drag operation finishes
                             // before deletion starts; exceptions are logged only, since nothing up
                             // the stack can catch them.
-                            da = new NoParamDelegate(delegate
+                            _deferredDelete = new NoParamDelegate(delegate
                             {
                                 try
                                 {
@@ -224,7 +224,7 @@ namespace Nokia.NokiaPhotos
                                 }
                             });
 
-                            NPUIGlobals.MainWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, da);
+                            NPUIGlobals.MainWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, _deferredDelete);
                         }
                         break;
 
@@ -262,7 +262,7 @@ namespace Nokia.NokiaPhotos
                     case "btnPostToWeb":
                         {
                             // Deferred like delete so the posting UI opens after the drop returns.
-                            db = new NoParamDelegate(delegate
+                            _deferredPostToWeb = new NoParamDelegate(delegate
                             {
                                 try
                                 {
@@ -273,12 +273,12 @@ namespace Nokia.NokiaPhotos
                                     NPExceptionHelper.ProcessUnhandledExceptionLogOnly(ex);
                                 }
                             });
-                            NPUIGlobals.MainWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, db);
+                            NPUIGlobals.MainWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, _deferredPostToWeb);
                         }
                         break;
                     case "btnOrderPrints":
                         {
-                            dd = new NoParamDelegate(delegate
+                            _deferredOrderPrints = new NoParamDelegate(delegate
                             {
                                 try
                                 {
@@ -289,12 +289,12 @@ namespace Nokia.NokiaPhotos
                                     NPExceptionHelper.ProcessUnhandledExceptionLogOnly(ex);
                                 }
                             });
-                            NPUIGlobals.MainWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, dd);
+                            NPUIGlobals.MainWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, _deferredOrderPrints);
                         }
                         break;
                     case "btnMakeTalmedor":
                         {
-                            de = new NoParamDelegate(delegate
+                            _deferredMakeTalmedor = new NoParamDelegate(delegate
                             {
                                 try
                                 {
@@ -305,7 +305,7 @@ namespace Nokia.NokiaPhotos
                                     NPExceptionHelper.ProcessUnhandledExceptionLogOnly(ex);
                                 }
                             });
-                            NPUIGlobals.MainWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, de);
+                            NPUIGlobals.MainWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, _deferredMakeTalmedor);
                         }
                         break;
                 }
