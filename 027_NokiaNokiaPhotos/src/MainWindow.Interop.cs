@@ -315,8 +315,7 @@ namespace Nokia.NokiaPhotos
         public UIElement GetVisualFeedback(System.Windows.IDataObject data)
         {
             // No drag visual is supplied for these buttons.
-            UIElement returnElem = null;
-            return returnElem;
+            return null;
         }
 
         public System.Windows.Point GetOffsetPoint(System.Windows.IDataObject data)
