@@ -57,9 +57,9 @@ namespace Nokia.NokiaPhotos
             if (data.GetDataPresent(DataFormats.FileDrop) && NPUIGlobals.FileImportController.CanImport)
                 return true;
 
-            bool resultWorling = data.GetDataPresent(NPClipBoardData.Format.Name);
+            bool hasClipboardData = data.GetDataPresent(NPClipBoardData.Format.Name);
 
-            if (!resultWorling)
+            if (!hasClipboardData)
                 return false;
 
             // Items dragged from the photos list itself, from a stack or from a locked map item

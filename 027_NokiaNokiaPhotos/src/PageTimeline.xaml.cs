@@ -391,20 +391,20 @@ namespace Nokia.NokiaPhotos
         /// <returns></returns>
         public List<string> GetSelectedItems(bool justOne)
         {
-            List<string> sosg = null;
+            List<string> selectedGuids = null;
             switch (currentSubView)
             {
                 case ENPViewType.None:
-                    sosg = _tlc.GetSelectedItems();
+                    selectedGuids = _tlc.GetSelectedItems();
                     // The list returned here holds only the menu item when it lies outside the
                     // selection.
-                    if (justOne && _tlc.MenuOnObjectGuid != "" && !sosg.Contains(_tlc.MenuOnObjectGuid))
+                    if (justOne && _tlc.MenuOnObjectGuid != "" && !selectedGuids.Contains(_tlc.MenuOnObjectGuid))
                     {
                         List<string> GUIDList = new List<String>();
                         GUIDList.Add(_tlc.MenuOnObjectGuid);
                         return GUIDList;
                     }
-                    return sosg;
+                    return selectedGuids;
                 case ENPViewType.DetailedView:
                     {
                         if (DetailView != null)
