@@ -52,7 +52,7 @@ namespace Nokia.NokiaPhotos
                     {
                         // If parsing throws, CommandLineArgs keeps its earlier value and startup
                         // continues.
-                        NPUIGlobals.CommandLineArgs = ApplicationUtilities.ParseCmdArgs((IEnumerable<string>)e.CommandLine);
+                        NPUIGlobals.CommandLineArgs = ApplicationUtilities.ParseCmdArgs(e.CommandLine);
                     }
                     catch (Exception)
                     {

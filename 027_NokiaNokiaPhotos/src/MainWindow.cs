@@ -321,7 +321,7 @@ namespace Nokia.NokiaPhotos
                 clickTimer.Stop();
                 //simulate close button click to save some setting. 
                 SendMessage(
-                    new WindowInteropHelper((Window)this).Handle,
+                    new WindowInteropHelper(this).Handle,
                     WM_SYSCOMMAND,
                     (IntPtr)SC_CLOSE,
                     IntPtr.Zero);
@@ -347,7 +347,7 @@ namespace Nokia.NokiaPhotos
 
         private void ShowSystemMenu()
         {
-            IntPtr handle = new WindowInteropHelper((Window)this).Handle;
+            IntPtr handle = new WindowInteropHelper(this).Handle;
             IntPtr systemMenuHandle = GetSystemMenu(handle, false);
 
             //Enable or disable relevent Menu items for the current state of the window.
@@ -910,7 +910,7 @@ namespace Nokia.NokiaPhotos
                     // is not captured.
                     if (this.Cursor == _defCursor) return;
 
-                    _lastPoint = e.GetPosition((IInputElement)this);
+                    _lastPoint = e.GetPosition(this);
                     // capture the mouse so the cursor stays set while 
                     // the user drags the window around
                     CaptureMouse();

@@ -150,7 +150,7 @@ namespace Nokia.NokiaPhotos
                         string mimeType = MDataStoreUtils.GetStringProperty(selectedTypes[i], NPConstants.PropName_ItemType, NPConstants.NS_MdE);
                         if (NPCTHelper.Instance.MimeTypeToSchemaType.Contains(mimeType))
                         {
-                            string typename = NPCTHelper.Instance.MimeTypeToSchemaType[mimeType] as string;
+                            string typename = NPCTHelper.Instance.MimeTypeToSchemaType[mimeType];
                             // Each schema type is checked once.
                             if (!mimeList.Contains(typename))
                             {

@@ -128,7 +128,7 @@ namespace Nokia.NokiaPhotos
 
                // The config may hold no namespaces, in which case the cast to an array gives null.
                // Both null and empty start a fresh list, so our namespace is always added.
-               string[] initialList = ((Nokia.MPlatform.MDataStore.IMDataStoreConfig)DataStoreLib.MDataStoreUtils.DataStore.Config).NoStoreNamespaces as string[];
+               string[] initialList = DataStoreLib.MDataStoreUtils.DataStore.Config.NoStoreNamespaces as string[];
 
                if (initialList != null && initialList.Length > 0)
                {
@@ -141,7 +141,7 @@ namespace Nokia.NokiaPhotos
 
                // Add ours to the list
                noStoreList.Add("http://www.nokia.com/nokiaphotos/ns/nokiaphotos#nostore");
-               ((Nokia.MPlatform.MDataStore.IMDataStoreConfig)DataStoreLib.MDataStoreUtils.DataStore.Config).NoStoreNamespaces = noStoreList.ToArray();
+               DataStoreLib.MDataStoreUtils.DataStore.Config.NoStoreNamespaces = noStoreList.ToArray();
 
                // Init must run on the UI thread. The dispatcher is captured here, and DataLayer
                // later reads this thread's UI culture, so calling Init from a worker thread would
@@ -668,7 +668,7 @@ namespace Nokia.NokiaPhotos
                {
                    resourceLoader = new LBResourceLib.LBResourceLoaderClass();
                    // Creating the loader also forces ConnectionInfo to be built.
-                   resourceLoader.Init((object)ConnectionInfo);
+                   resourceLoader.Init(ConnectionInfo);
                }
                return resourceLoader;
            }

@@ -409,14 +409,14 @@ namespace Nokia.NokiaPhotos
 				if((NPUIGlobals.MainWindow.ItemToSelect != null) &&
 					(ENPGetObjectFlags.OrderByImportDate == (eGetFlags & ENPGetObjectFlags.OrderByImportDate)))
 				{
-					if(((IMEnumProperty)NPUIGlobals.MainWindow.ItemToSelect.Properties).KeyExists("ImportDate", "http://www.nokia.com/Me2e/ns/datastore"))
+					if(NPUIGlobals.MainWindow.ItemToSelect.Properties.KeyExists("ImportDate", "http://www.nokia.com/Me2e/ns/datastore"))
 						pStartValue = ((IMEnumProperty)NPUIGlobals.MainWindow.ItemToSelect.Properties)["ImportDate", "http://www.nokia.com/Me2e/ns/datastore"];
 				}
 
 				else if((NPUIGlobals.MainWindow.ItemToSelect != null) &&
 					!(ENPGetObjectFlags.OrderByImportDate == (eGetFlags & ENPGetObjectFlags.OrderByImportDate)))
 				{
-					if(((IMEnumProperty)NPUIGlobals.MainWindow.ItemToSelect.Properties).KeyExists("CreationDate", "http://sw.nokia.com/MdE"))
+					if(NPUIGlobals.MainWindow.ItemToSelect.Properties.KeyExists("CreationDate", "http://sw.nokia.com/MdE"))
 						pStartValue = ((IMEnumProperty)NPUIGlobals.MainWindow.ItemToSelect.Properties)["CreationDate", "http://sw.nokia.com/MdE"];
 				}
             
@@ -440,7 +440,7 @@ namespace Nokia.NokiaPhotos
 				// For the title sort, the start value is the title of the item to select, if it
 				// has one.
 				if((NPUIGlobals.MainWindow.ItemToSelect != null) &&
-					((IMEnumProperty)NPUIGlobals.MainWindow.ItemToSelect.Properties).KeyExists("Title", "http://sw.nokia.com/MdE"))
+					NPUIGlobals.MainWindow.ItemToSelect.Properties.KeyExists("Title", "http://sw.nokia.com/MdE"))
 				{
 					pStartValue = ((IMEnumProperty)NPUIGlobals.MainWindow.ItemToSelect.Properties)["Title", "http://sw.nokia.com/MdE"];
 				}
@@ -664,7 +664,7 @@ namespace Nokia.NokiaPhotos
 			// An empty result for a keyword search shows the no-results note. The source is then
 			// reselected through BeginInvoke, so the reselect runs later on the UI thread rather
 			// than inside this data layer callback.
-			if((( IMEnum )spEnum).Count == 0 && NPUIGlobals.DataLayer.Keywords != null)
+			if(spEnum.Count == 0 && NPUIGlobals.DataLayer.Keywords != null)
 			{
 				NPUIGlobals.MainWindow.ShowInformationNote(
 					String.Format(NPResourceUtilities.GetUIString("IDS_NO_SEARCH_RESULTS"),
@@ -1474,7 +1474,7 @@ namespace Nokia.NokiaPhotos
 			foreach(string uuid in guids)
 			{
 				// GUIDs are compared case-insensitively; each GUID selects at most one container.
-				foreach(NPObjectContainer container in (IEnumerable)_itemsControl.Items)
+				foreach(NPObjectContainer container in _itemsControl.Items)
 				{
 					if(container.Object.GUID.ToLower() == uuid.ToLower())
 					{
@@ -3244,7 +3244,7 @@ namespace Nokia.NokiaPhotos
 				else if(pSourceItem is NPPCAlbumSourceItem)
 				{
 					propDialog.SetItemCounts((pSourceItem as NPPCAlbumSourceItem).GetItemCountString());
-					if(((IMEnumProperty)(pSourceItem as NPPCAlbumSourceItem).DatabaseItem.Properties).KeyExists("CreationDate", "http://sw.nokia.com/MdE"))
+					if((pSourceItem as NPPCAlbumSourceItem).DatabaseItem.Properties.KeyExists("CreationDate", "http://sw.nokia.com/MdE"))
 					{
 						DateTime creationTime = (DateTime)((IMEnumProperty)(pSourceItem as NPPCAlbumSourceItem).DatabaseItem.Properties)["CreationDate", "http://sw.nokia.com/MdE"];
 						propDialog.SetCreationDate(creationTime.ToLongDateString());
@@ -3254,7 +3254,7 @@ namespace Nokia.NokiaPhotos
 				{
 					propDialog.SetLocation(pSourceItem.Location);
 					propDialog.SetItemCounts((pSourceItem as NPWebFeedSourceItem).Objects.Count.ToString());
-					if( ((IMEnumProperty)(pSourceItem as NPWebFeedSourceItem).DatabaseItem.Properties).KeyExists("CreationDate", "http://sw.nokia.com/MdE"))
+					if( (pSourceItem as NPWebFeedSourceItem).DatabaseItem.Properties.KeyExists("CreationDate", "http://sw.nokia.com/MdE"))
 					{
 						DateTime creationTime = (DateTime)((IMEnumProperty)(pSourceItem as NPWebFeedSourceItem).DatabaseItem.Properties)["CreationDate", "http://sw.nokia.com/MdE"];
 						propDialog.SetCreationDate(creationTime.ToLongDateString());
@@ -3427,13 +3427,13 @@ namespace Nokia.NokiaPhotos
 		{
 			for (int i=0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
 			{
-				DependencyObject child = VisualTreeHelper.GetChild(parent, i) as DependencyObject;
+				DependencyObject child = VisualTreeHelper.GetChild(parent, i);
 				// The name is matched against the child's ToString text.
 				if (child.GetType() == typeToFind && child.ToString() == NameToFind)
 				{
 					return child;
 				}
-				child = FindNextChildElement(typeToFind, child, NameToFind) as DependencyObject;
+				child = FindNextChildElement(typeToFind, child, NameToFind);
 				if (child != null)
 				{
 					return child; 
@@ -4041,7 +4041,7 @@ namespace Nokia.NokiaPhotos
 				objIDs = new List<string>();
 				for(int i = 0; i < sel.Count; i ++)
 				{
-					NPObjectContainer obj = (NPObjectContainer)sel[i] ;
+					NPObjectContainer obj = sel[i] ;
 					objIDs.Add(obj.Object.GUID);
 				}
 			}

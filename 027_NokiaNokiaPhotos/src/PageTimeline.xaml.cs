@@ -768,7 +768,7 @@ namespace Nokia.NokiaPhotos
 
             // A successor is looked for only when some items remain after the delete and the
             // latest deleted item has the date property.
-            if (items.Count != _tlc.ItemCount && items.Count > 0 && ((IMEnumProperty)((IMItem)items[items.Count - 1]).Properties).KeyExists(csd, NSConstants.NS_MDE))
+            if (items.Count != _tlc.ItemCount && items.Count > 0 && ((IMItem)items[items.Count - 1]).Properties.KeyExists(csd, NSConstants.NS_MDE))
             {
                 IMItem newlyselecteditem = (IMItem)items[items.Count - 1];
                 DateTime itemDate = (DateTime)((IMEnumProperty)newlyselecteditem.Properties)[csd, NSConstants.NS_MDE];
@@ -934,7 +934,7 @@ namespace Nokia.NokiaPhotos
                 INPSubView subView = GetActiveSubView();
                 // An open detail view is closed and the main view restored, so the page reloads in
                 // its plain timeline state.
-                if (subView != null && (subView as Object) is PageDetailview)
+                if (subView != null && subView is PageDetailview)
                 {
                     ((subView as Object) as PageDetailview).OnCloseCmd(null, null);
                     ShowMainView();

@@ -227,7 +227,7 @@ namespace Nokia.NokiaPhotos.Controls
         {
             // e is null only when Return calls this method directly. A real button click marks the
             // event handled and closes the list.
-            if ((object)e != null)
+            if (e != null)
             {
                 e.Handled = true;
                 _autoCombobox.IsDropDownOpen = false;

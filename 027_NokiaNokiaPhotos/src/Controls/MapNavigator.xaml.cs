@@ -284,7 +284,7 @@ namespace Nokia.NokiaPhotos.Controls
         /// Rotate left or right in percentages.
         /// </summary>
         public static readonly DependencyProperty RotateLeftRightProperty =
-            DependencyProperty.Register("RotateLeftRight", typeof(double), typeof(PageMap), new FrameworkPropertyMetadata((double)(0.0), FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(OnRotateLeftRightChanged)));
+            DependencyProperty.Register("RotateLeftRight", typeof(double), typeof(PageMap), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(OnRotateLeftRightChanged)));
         /// <summary>
         /// Rotate left or right in percentages.
         /// </summary>
@@ -310,7 +310,7 @@ namespace Nokia.NokiaPhotos.Controls
         /// Rotate up or down in percentages.
         /// </summary>
         public static readonly DependencyProperty RotateUpDownProperty =
-            DependencyProperty.Register("RotateUpDown", typeof(double), typeof(PageMap), new FrameworkPropertyMetadata((double)(0.0), FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(OnRotateUpDownChanged)));
+            DependencyProperty.Register("RotateUpDown", typeof(double), typeof(PageMap), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(OnRotateUpDownChanged)));
 
         /// <summary>
         /// Rotate up or down in percentages.
@@ -352,7 +352,7 @@ namespace Nokia.NokiaPhotos.Controls
                 // Clamps the drag vector to a circle of radius NAVIGATION_JOYSTICK_MAX_DEFLECTION
                 // while keeping its direction. For example, a drag of (30, 40) has deflection 50
                 // and becomes (6, 8).
-                if (deflection > (double)NAVIGATION_JOYSTICK_MAX_DEFLECTION)
+                if (deflection > NAVIGATION_JOYSTICK_MAX_DEFLECTION)
                 {
                     resized_point_to_navi_direction = new System.Drawing.PointF((float)(point_to_navi_direction.X * NAVIGATION_JOYSTICK_MAX_DEFLECTION / deflection),
                         (float)(point_to_navi_direction.Y * NAVIGATION_JOYSTICK_MAX_DEFLECTION / deflection));

@@ -32,7 +32,7 @@ namespace Nokia.NokiaPhotos.Converters
             }
 
             // Every 25 slider steps add 1 to the scale. For example, 25 gives 2.
-            double newValue = (double)(1 + ((double)(doubleValue) / 25));
+            double newValue = 1 + doubleValue / 25;
 
             return newValue;
         }
@@ -53,7 +53,7 @@ namespace Nokia.NokiaPhotos.Converters
             }
 
             // This is the inverse of Convert. For example, a scale of 3 gives (3 - 1) * 25 = 50.
-            double newValue = (double)((double)(doubleValue) - 1) * 25;
+            double newValue = (doubleValue - 1) * 25;
 
             return newValue;
         }

@@ -60,7 +60,7 @@ namespace Nokia.NokiaPhotos.Dialogs
         private void Browse_Click(object sender, RoutedEventArgs e)
         {
             string property = (string)((FrameworkElement)sender).Tag;
-            TextBox box = property == "SyncImageFolder" ? (TextBox)SyncImageFolderBox : SyncVideoFolderBox;
+            TextBox box = property == "SyncImageFolder" ? SyncImageFolderBox : SyncVideoFolderBox;
             NFolderBrowserDialog dlg = new NFolderBrowserDialog();
             dlg.SelectedPath = box.Text;
             if (dlg.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)

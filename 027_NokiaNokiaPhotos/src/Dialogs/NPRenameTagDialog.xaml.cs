@@ -44,7 +44,7 @@ namespace Nokia.NokiaPhotos.Dialogs
             {
                 NPExceptionHelper.ProcessUnhandledExceptionLogOnly(x);
 
-                NPMessageBox.Show(this, (string)NPResourceUtilities.GetUIString("IDS_AN_ERROR_OCCURRED"), this.Title, MessageBoxButton.OK, ENPMessageBoxIcon.IconAlert);
+                NPMessageBox.Show(this, NPResourceUtilities.GetUIString("IDS_AN_ERROR_OCCURRED"), this.Title, MessageBoxButton.OK, ENPMessageBoxIcon.IconAlert);
                 DialogResult = false;
                 Close();
             }

@@ -274,7 +274,7 @@ namespace Nokia.NokiaPhotos.Dialogs
             foreach (var current in _oviController.Accounts)
             {           
                 // The Ovi image size is cast to int to fit the row's integer ImageSize.
-                _accounts.Add(new NPWebAccountUIObject(_accounts.Count, "Share on Ovi - " + current.UserName, current.UserName, current.Password, (int)current.ImageSize, current));
+                _accounts.Add(new NPWebAccountUIObject(_accounts.Count, "Share on Ovi - " + current.UserName, current.UserName, current.Password, current.ImageSize, current));
             }
 
             OnPropertyChanged("Accounts");

@@ -122,7 +122,7 @@ namespace Nokia.NokiaPhotos.ThumbnailConverter
          {
             string query = string.Format("COUNT({0}.{1})", MainItemProp_ThumbnailHeaderType, MainItemProp_ItemGUID);
 
-            MEnum eMThumbs = (MEnum)thumbDS.Get(query, "", "");
+            MEnum eMThumbs = thumbDS.Get(query, "", "");
 
             if (null != eMThumbs && eMThumbs.Count > 0)
             {

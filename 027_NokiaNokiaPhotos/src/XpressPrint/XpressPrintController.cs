@@ -224,7 +224,7 @@ namespace Nokia.NokiaPhotos.XpressPrint
             {
                 return null;
             }
-            Nokia.MPlatform.MItems.IMItem item = (Nokia.MPlatform.MItems.IMItem)(object)items[0];
+            Nokia.MPlatform.MItems.IMItem item = (Nokia.MPlatform.MItems.IMItem)items[0];
             if (item.Properties.KeyExists("ItemType", "http://sw.nokia.com/MdE"))
             {
                 string type = item.Properties["ItemType", "http://sw.nokia.com/MdE"].ToString();
