@@ -64,7 +64,7 @@ namespace Nokia.NokiaPhotos.Dialogs
 			{
 				// On failed validation the method returns before Close, so the dialog stays open
 				// and the user can correct the folder.
-				if(this.ValidateFolderName(_folder.Text.ToString()))
+				if(this.ValidateFolderName(_folder.Text))
 				{
 				    // Setting DialogResult on a modal WPF window also closes it; the explicit
 				    // Close below covers the cancel path and any non-modal use.
