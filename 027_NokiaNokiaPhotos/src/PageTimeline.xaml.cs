@@ -947,7 +947,7 @@ namespace Nokia.NokiaPhotos
                 }
             }
 
-            // fix of #986494 - "No content" view restoration when switching views with 
+            // "No content" view restoration when switching views with 
             // filtered view active, because currently filtering guarantees that we are in Nokia source.
             if (PrevSelectedItem != null && NPDataLayerController.CurrentFilterType == NPDataLayerController.EFilterType.None)
             {
