@@ -191,7 +191,7 @@ namespace Nokia.NokiaPhotos.ThumbnailConverter
                // The old creation date becomes the new LastModifiedDate, which is the field
                // GetExistingMThumbs orders by.
                newThumb.Properties[MThumbProp_LastModifiedDate, MThumbPropertyNameSpace] = oldThumb.Properties[MThumbProp_CreationDate, MainItemPropNameSpace];
-               // need to set the draft to false, migration in MdE had a bug which set some draft thumbs to be saved into the store, NOK85005299
+               // need to set the draft to false, migration in MdE had a bug which set some draft thumbs to be saved into the store
                newThumb.Properties[MThumbProp_Draft, MThumbPropertyNameSpace] = false;
             }
          }
