@@ -867,14 +867,14 @@ namespace Nokia.NokiaPhotos
             // The popup template must contain buttons named album, folder and feed; a missing one
             // gives a null button here. A new popup is created on each call, so handlers are
             // attached to fresh buttons each time.
-            Button btn = ApplicationUtilities.FindNextChildElement(typeof(Button), content, "album") as Button;
-            btn.Click += NPUIGlobals.PageOrganise.OnAddNewPCAlbum;
+            Button albumButton = ApplicationUtilities.FindNextChildElement(typeof(Button), content, "album") as Button;
+            albumButton.Click += NPUIGlobals.PageOrganise.OnAddNewPCAlbum;
 
-            Button btn1 = ApplicationUtilities.FindNextChildElement(typeof(Button), content, "folder") as Button;
-            btn1.Click += addFolder_Click;
+            Button folderButton = ApplicationUtilities.FindNextChildElement(typeof(Button), content, "folder") as Button;
+            folderButton.Click += addFolder_Click;
 
-            Button btn2 = ApplicationUtilities.FindNextChildElement(typeof(Button), content, "feed") as Button;
-            btn2.Click += addWebfeed_Click;
+            Button feedButton = ApplicationUtilities.FindNextChildElement(typeof(Button), content, "feed") as Button;
+            feedButton.Click += addWebfeed_Click;
         }
 
         private void addFolder_Click(object sender, RoutedEventArgs e)

@@ -1205,20 +1205,20 @@ namespace Nokia.NokiaPhotos
                 }
 
                 //Then create new item and insert it to datastore, (this is needed for rest of views, not only for aboutview)
-                MItemClass item2 = new MItemClass();
-                item2.GUID = MDataStoreUtils.NewGUID();
-                item2.SchemaType = "TextNote";
-                item2.Properties["CreationDate", NSConstants.NS_MDE] = itemcreationdate;
-                item2.Properties["Title", NSConstants.NS_MDE] = NPResourceUtilities.GetUIString("IDS_TEXT_NOTE");
-                item2.Properties["ItemType", NSConstants.NS_MDE] = "text/plain";
-                NPUIGlobals.ContentController.SetNPItemProperties(item2, MDataStoreUtils.DataStore);
-                item2.Changed = false;
+                MItemClass newNote = new MItemClass();
+                newNote.GUID = MDataStoreUtils.NewGUID();
+                newNote.SchemaType = "TextNote";
+                newNote.Properties["CreationDate", NSConstants.NS_MDE] = itemcreationdate;
+                newNote.Properties["Title", NSConstants.NS_MDE] = NPResourceUtilities.GetUIString("IDS_TEXT_NOTE");
+                newNote.Properties["ItemType", NSConstants.NS_MDE] = "text/plain";
+                NPUIGlobals.ContentController.SetNPItemProperties(newNote, MDataStoreUtils.DataStore);
+                newNote.Changed = false;
 
                 //create new detail view instance
                 OpenSubView(ENPViewType.DetailedView);
                 if (DetailView != null)
                 {
-                    DetailView.AddNewItem(itemcreationdate, 0, item2);
+                    DetailView.AddNewItem(itemcreationdate, 0, newNote);
                 }
             }
             catch (Exception ex)
