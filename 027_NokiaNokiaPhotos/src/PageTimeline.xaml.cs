@@ -741,7 +741,7 @@ namespace Nokia.NokiaPhotos
         {
             bool local = true;
             string orderby = "";
-            string csd = "";
+            string dateProperty = "";
             bool select_last_item_after_removal = false;
             string properties = "Item.Title";
             properties += ", Item.URI";
@@ -751,15 +751,15 @@ namespace Nokia.NokiaPhotos
             // after the delete.
             if (NPUIGlobals.ViewOrder == ENPGetObjectFlags.CompareImportDate)
             {
-                csd = "ImportDate";
+                dateProperty = "ImportDate";
                 orderby = "Order By Item.ImportDate asc";
             }
             else
             {
-                csd = "CreationDate";
+                dateProperty = "CreationDate";
                 orderby = "Order By Item.CreationDate asc";
             }
-            properties += ", Item." + csd;
+            properties += ", Item." + dateProperty;
 
             IMEnum items = MDataStoreUtils.PopulateItems(selectedItems, properties, orderby, MDataStoreUtils.DataStore);
             // Cleared on every delete, so a stale choice from an earlier delete cannot be
@@ -768,10 +768,10 @@ namespace Nokia.NokiaPhotos
 
             // A successor is looked for only when some items remain after the delete and the
             // latest deleted item has the date property.
-            if (items.Count != _tlc.ItemCount && items.Count > 0 && ((IMItem)items[items.Count - 1]).Properties.KeyExists(csd, NSConstants.NS_MDE))
+            if (items.Count != _tlc.ItemCount && items.Count > 0 && ((IMItem)items[items.Count - 1]).Properties.KeyExists(dateProperty, NSConstants.NS_MDE))
             {
                 IMItem newlyselecteditem = (IMItem)items[items.Count - 1];
-                DateTime itemDate = (DateTime)((IMEnumProperty)newlyselecteditem.Properties)[csd, NSConstants.NS_MDE];
+                DateTime itemDate = (DateTime)((IMEnumProperty)newlyselecteditem.Properties)[dateProperty, NSConstants.NS_MDE];
 
                 //Remove the stack need to handle this 
                 itemDate = itemDate.AddMilliseconds(-itemDate.Millisecond);
@@ -780,7 +780,7 @@ namespace Nokia.NokiaPhotos
                 // The OLE date is written with the "r" round-trip format and an invariant-style
                 // culture, so the decimal separator in the query text does not depend on the
                 // user's locale.
-                IMEnum newItems = NPUIGlobals.ContentController.GetItems("Item.GUID", "Item." + csd + " >= " + itemDate.ToOADate().ToString("r", CultureInfo.CreateSpecificCulture("")), orderby + " LIMIT 1", ENPViewTypeFilter.Timeline, MDataStoreUtils.DataStore);
+                IMEnum newItems = NPUIGlobals.ContentController.GetItems("Item.GUID", "Item." + dateProperty + " >= " + itemDate.ToOADate().ToString("r", CultureInfo.CreateSpecificCulture("")), orderby + " LIMIT 1", ENPViewTypeFilter.Timeline, MDataStoreUtils.DataStore);
 
                 if (newItems.Count > 0)
                 {
@@ -889,15 +889,15 @@ namespace Nokia.NokiaPhotos
         /// </summary>
         public void SelectlastItem()
         {
-            string csd = "";
+            string dateProperty = "";
             if (NPUIGlobals.ViewOrder == ENPGetObjectFlags.CompareImportDate)
-                csd = "ImportDate";
+                dateProperty = "ImportDate";
             else
-                csd = "CreationDate";
+                dateProperty = "CreationDate";
 
             // Picks the single newest item by the active date field, using a descending order with
             // LIMIT 1.
-            IMEnum items = NPUIGlobals.ContentController.GetItems("Item.GUID, Item." + csd, "", "Order by Item." + csd
+            IMEnum items = NPUIGlobals.ContentController.GetItems("Item.GUID, Item." + dateProperty, "", "Order by Item." + dateProperty
                  + " desc limit 1", ENPViewTypeFilter.Timeline, MDataStoreUtils.DataStore);
             if (items.Count > 0)
             {
