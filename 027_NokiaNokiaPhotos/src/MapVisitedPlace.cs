@@ -16,7 +16,7 @@ namespace Nokia.NokiaPhotos
         /// <summary>
         /// The scale MapFinder moves to for a search result, used for places saved from one.
         /// </summary>
-        private const uint SEARCH_RESULT_SCALE = 300;
+        internal const uint SEARCH_RESULT_SCALE = 300;
 
         private string _description = "";
 

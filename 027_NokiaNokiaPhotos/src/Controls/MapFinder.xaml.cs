@@ -489,7 +489,7 @@ namespace Nokia.NokiaPhotos.Controls
                 newArgs.GeoLocation = new Point(latitude, longitude);
                 // Results picked from the list use the fixed scale 300, while saved places keep
                 // their own stored scale.
-                newArgs.Scale = 300;
+                newArgs.Scale = MapVisitedPlace.SEARCH_RESULT_SCALE;
                 this.RaiseEvent(newArgs);
             }
         }
@@ -646,7 +646,7 @@ namespace Nokia.NokiaPhotos.Controls
                     results = string.Format(NPResourceUtilities.GetUIString("IDS_SINGULAR_MAP_SEARCH_RESULT"), SearchBox.Text);
                     MoveToEventArgs newArgs = new MoveToEventArgs(MapFinder.MoveToEvent, this);
                     newArgs.GeoLocation = new Point(geoCoords[0].latitude, geoCoords[0].longitude);
-                    newArgs.Scale = 300;
+                    newArgs.Scale = MapVisitedPlace.SEARCH_RESULT_SCALE;
                     this.RaiseEvent(newArgs);
                 }
                 else {
