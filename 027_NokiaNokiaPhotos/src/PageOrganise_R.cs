@@ -1996,7 +1996,6 @@ namespace Nokia.NokiaPhotos
 
 		private INPDetailviewObjectProvider CreateWebFeedProvider(ObservableCollection<NPObjectContainer> sel)
 		{
-			List<string> webObjs = new List<string>();
 			INPDetailviewObjectProvider provider = null;
 
 			if(1 == selectedItems.Count)
@@ -3672,7 +3671,6 @@ namespace Nokia.NokiaPhotos
 
 		void OnGotFocus(object sender, RoutedEventArgs e)
 		{
-			ListViewItem item = sender as ListViewItem;
 		}
 
 		void OnLVIMouseUp(object sender, RoutedEventArgs e)
@@ -3890,7 +3888,6 @@ namespace Nokia.NokiaPhotos
 		/// <param name="e"></param>
 		private void OnItemUnLoaded(object sender, RoutedEventArgs e)
 		{
-			ListViewItem item = sender as ListViewItem;
 		}
 
 		/// <summary>
