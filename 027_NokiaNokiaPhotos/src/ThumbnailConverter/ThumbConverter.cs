@@ -56,7 +56,7 @@ namespace Nokia.NokiaPhotos.ThumbnailConverter
         /// <summary>
         /// For progress calculation
         /// </summary>
-        private Double @_prevProgressValue;
+        private Double _prevProgressValue;
         #endregion
 
         #region Events
@@ -231,11 +231,11 @@ namespace Nokia.NokiaPhotos.ThumbnailConverter
             TaskCancelled = true;
         }
 
-        private Boolean @TaskCancelled
+        private Boolean TaskCancelled
         {
             get
             {
-                return @_cancelled;
+                return _cancelled;
             }
             set
             {
@@ -248,11 +248,11 @@ namespace Nokia.NokiaPhotos.ThumbnailConverter
             }
         }
 
-        private String @AppName
+        private String AppName
         {
             get
             {
-                return @_AppName;
+                return _AppName;
             }
         }
 
@@ -565,26 +565,26 @@ namespace Nokia.NokiaPhotos.ThumbnailConverter
             }
         }
 
-        private Boolean @FetchExistingThumbsProgress(double done, double total)
+        private Boolean FetchExistingThumbsProgress(double done, double total)
         {
             double newDone = this.NormalizeProgressBetween(done, total, 0, 1);
             this.Progress(newDone, PROGRESSTOTAL);
             // Returning false asks the fetch helper to stop when a cancel was requested.
             return !TaskCancelled;
         }
-        private Boolean @FetchOldThumbCountProgress(double done, double total)
+        private Boolean FetchOldThumbCountProgress(double done, double total)
         {
             double newDone = this.NormalizeProgressBetween(done, total, 1, 2);
             this.Progress(newDone, PROGRESSTOTAL);
             return true; // no need for cancel
         }
-        private Boolean @ConvertingThumsProgress(double done, double total)
+        private Boolean ConvertingThumsProgress(double done, double total)
         {
             double newDone = this.NormalizeProgressBetween(done, total, 2, this.m_bMaxThumbProgress);
             this.Progress(newDone, PROGRESSTOTAL);
             return true; // no need for cancel
         }
-        private Boolean @ConvertingGeoTagsProgress(double done, double total)
+        private Boolean ConvertingGeoTagsProgress(double done, double total)
         {
             double newDone = this.NormalizeProgressBetween(done, total, this.m_bMinGeoTagProgress, 100);
             this.Progress(newDone, PROGRESSTOTAL);
@@ -598,7 +598,7 @@ namespace Nokia.NokiaPhotos.ThumbnailConverter
         // 3.) thumbnail conversion is done (2-90%, or 2-100% without geotag conversion)
         // 4.) geotag conversion is done (90-100%, or 0-100% without thumbnail conversion)
         // =========================================
-        private double @NormalizeProgressBetween(double done, double total, double startPercent, double endPercent)
+        private double NormalizeProgressBetween(double done, double total, double startPercent, double endPercent)
         {
             // Show 100% no matter what, if one doesn't get done == total at some point it will be bad
             if (done == total)
