@@ -46,12 +46,12 @@ namespace Nokia.NokiaPhotos.ThumbnailConverter
         /// <summary>
         /// For thumbnail progress
         /// </summary>
-        private double m_bMaxThumbProgress = 90.0;
+        private double _maxThumbProgress = 90.0;
 
         /// <summary>
         /// For geotag progress
         /// </summary>
-        private double m_bMinGeoTagProgress = 90.0;
+        private double _minGeoTagProgress = 90.0;
 
         /// <summary>
         /// For progress calculation
@@ -452,13 +452,13 @@ namespace Nokia.NokiaPhotos.ThumbnailConverter
                     // geotags 90 to 100%. With only one phase, it gets the whole range.
                     if (bThumbConversion == true && bGeoTagConversion == true)
                     {
-                    m_bMaxThumbProgress = 90.0;
-                    m_bMinGeoTagProgress = 90.0;
+                    _maxThumbProgress = 90.0;
+                    _minGeoTagProgress = 90.0;
                     }
                     else
                     {
-                        m_bMaxThumbProgress = 100.0;
-                        m_bMinGeoTagProgress = 0.0;
+                        _maxThumbProgress = 100.0;
+                        _minGeoTagProgress = 0.0;
                     }
 
 
@@ -580,13 +580,13 @@ namespace Nokia.NokiaPhotos.ThumbnailConverter
         }
         private Boolean ConvertingThumsProgress(double done, double total)
         {
-            double newDone = this.NormalizeProgressBetween(done, total, 2, this.m_bMaxThumbProgress);
+            double newDone = this.NormalizeProgressBetween(done, total, 2, this._maxThumbProgress);
             this.Progress(newDone, PROGRESSTOTAL);
             return true; // no need for cancel
         }
         private Boolean ConvertingGeoTagsProgress(double done, double total)
         {
-            double newDone = this.NormalizeProgressBetween(done, total, this.m_bMinGeoTagProgress, 100);
+            double newDone = this.NormalizeProgressBetween(done, total, this._minGeoTagProgress, 100);
             this.Progress(newDone, PROGRESSTOTAL);
             return true; // no need for cancel
         }
