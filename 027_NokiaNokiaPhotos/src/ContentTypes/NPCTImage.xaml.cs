@@ -414,7 +414,7 @@ namespace Nokia.NokiaPhotos.ContentTypes
 
             TransformedBitmap resizeBitmap = new TransformedBitmap();
             resizeBitmap.BeginInit();
-            resizeBitmap.Source = (image.Source as BitmapSource) as BitmapSource;
+            resizeBitmap.Source = image.Source as BitmapSource;
 
             // resize thumbnail image
             long maxSize = Math.Min(256, height);
@@ -855,8 +855,8 @@ namespace Nokia.NokiaPhotos.ContentTypes
                 {
                     //  there may not happen out of memory in casting ops, just in undo
                     Nokia.NokiaPhotos.ClassLibrary.NPMemoryManagementUtils.CheckEnoughMemAvailable((BitmapSource)image.Source, 2);
-                    ContrastBrightnessBase = ((BitmapSource)image.Source as BitmapSource).Clone();
-                    SharpnessBase = ((BitmapSource)image.Source as BitmapSource).Clone();
+                    ContrastBrightnessBase = ((BitmapSource)image.Source).Clone();
+                    SharpnessBase = ((BitmapSource)image.Source).Clone();
                 }
                 catch (InsufficientMemoryException)
                 {
@@ -1066,14 +1066,14 @@ namespace Nokia.NokiaPhotos.ContentTypes
                     if ((link.Properties as IMEnumProperty).KeyExists("FromGUID", MdeConstants.SchemaUri)
                      && Convert.ToString((link.Properties as IMEnumProperty)["FromGUID", MdeConstants.SchemaUri]) == oldGUID)
                     {
-                        (link.Properties as IMEnumProperty)["FromGUID", MdeConstants.SchemaUri] = (temp as IMItem).GUID;
+                        (link.Properties as IMEnumProperty)["FromGUID", MdeConstants.SchemaUri] = temp.GUID;
                         links.Add(link, link.GUID);
                     }
                     else
                         if ((link.Properties as IMEnumProperty).KeyExists("ToGUID", MdeConstants.SchemaUri)
                             && Convert.ToString((link.Properties as IMEnumProperty)["ToGUID", MdeConstants.SchemaUri]) == oldGUID)
                         {
-                            (link.Properties as IMEnumProperty)["ToGUID", MdeConstants.SchemaUri] = (temp as IMItem).GUID;
+                            (link.Properties as IMEnumProperty)["ToGUID", MdeConstants.SchemaUri] = temp.GUID;
                             links.Add(link, link.GUID);
                         }
                 }

@@ -300,18 +300,18 @@ namespace Nokia.NokiaPhotos.ContentTypes
             // read.
             if (this._thumbnail != null)
             {
-                int type = MDataStoreUtils.GetIntProperty((IMItem)this._thumbnail, "Type", "http://www.nokia.com/nokiaphotos/ns/nokiaphotosthumbnail");
+                int type = MDataStoreUtils.GetIntProperty(this._thumbnail, "Type", "http://www.nokia.com/nokiaphotos/ns/nokiaphotosthumbnail");
 
                 // LBOTLib.LBOT_THEPTYPEBaseTextThumbnail = 2
                 if (type == 2)
                 {
-                    return MDataStoreUtils.GetStringProperty((IMItem)this._thumbnail, "Text", "http://www.nokia.com/nokiaphotos/ns/nokiaphotosthumbnail");
+                    return MDataStoreUtils.GetStringProperty(this._thumbnail, "Text", "http://www.nokia.com/nokiaphotos/ns/nokiaphotosthumbnail");
                 }
             }
 
             // Otherwise the whole file at the item's URI is read. File.OpenText throws if that
             // file is missing.
-            string uri = MDataStoreUtils.GetStringProperty((IMItem)this._item, "URI", "http://sw.nokia.com/MdE");
+            string uri = MDataStoreUtils.GetStringProperty(this._item, "URI", "http://sw.nokia.com/MdE");
             if (uri.Length > 0)
             {
                 using (TextReader reader = File.OpenText(uri))

@@ -36,9 +36,9 @@ namespace Nokia.NokiaPhotos.Controllers
 		protected static DateTime GetDateTime(MItem item, string strName, string strNamespace)
 		{
             // Return the specified date time from metadata object.
-            if ((item as IMItem).Properties.KeyExists(strName, strNamespace))
+            if (item.Properties.KeyExists(strName, strNamespace))
             {
-                return Convert.ToDateTime((item as IMItem).Properties[strName, strNamespace]);
+                return Convert.ToDateTime(item.Properties[strName, strNamespace]);
             }
 
             return DateTime.MinValue;
@@ -52,9 +52,9 @@ namespace Nokia.NokiaPhotos.Controllers
 		protected static string GetString(MItem item, string strName, string strNamespace)
 		{
             // Return the specified string from metadata object.
-			if ((item as IMItem).Properties.KeyExists(strName, strNamespace))
+			if (item.Properties.KeyExists(strName, strNamespace))
 			{
-                return Convert.ToString((item as IMItem).Properties[strName, strNamespace]);
+                return Convert.ToString(item.Properties[strName, strNamespace]);
             }
 
             return null;

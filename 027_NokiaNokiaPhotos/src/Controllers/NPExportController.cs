@@ -134,7 +134,7 @@ namespace Nokia.NokiaPhotos.Controllers
 
             try
             {
-                INPContentType contentType = (INPContentType)_contentTypeFactory.CreateForCapability(item, false);
+                INPContentType contentType = _contentTypeFactory.CreateForCapability(item, false);
                 contentType.ConnectionInfo = NPUIGlobals.ConnectionInfo;
                 contentType.MItem = item;
 

@@ -917,7 +917,7 @@ namespace Nokia.NokiaPhotos.Controllers
 
                     m_totalItemsForProgressText = info.m_FileNames.Count;
                     currentItemForProgressText = 0;
-                    worker.ReportProgress((int)(0), null);
+                    worker.ReportProgress(0, null);
 
                     transactionId = BeginTransaction(transactionId);
 
@@ -1082,7 +1082,7 @@ namespace Nokia.NokiaPhotos.Controllers
             ThumbGenDelegate d = (ThumbGenDelegate)ar.AsyncDelegate;
 
             // Call EndInvoke to get the return value from our delegate
-            NPObject obj = (NPObject)d.EndInvoke(result);
+            NPObject obj = d.EndInvoke(result);
 
             // create our progress object and pass it to the report handler
             ProgressChangedEventArgs e = new ProgressChangedEventArgs(

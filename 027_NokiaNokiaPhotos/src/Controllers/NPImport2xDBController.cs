@@ -114,7 +114,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 eventLogger.Message = eventLogger.Message + "\nConversion time: " + conversionTime;
                 eventLogger.WriteLogEntry(ENPEventLoggerFormat.Default);
             }
-            ((NPWorkerClient)lbc).Dispose();
+            lbc.Dispose();
            
             return converted;
         }

@@ -149,7 +149,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 eventLogger.Message = "\nConversion time: " + conversionTime + eventLogger.Message;
                 eventLogger.WriteLogEntry(ENPEventLoggerFormat.Default);
             }
-            ((NPWorkerClient)lbc).Dispose();
+            lbc.Dispose();
             return converted;
         }
     }

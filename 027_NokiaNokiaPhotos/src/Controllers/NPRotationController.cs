@@ -67,7 +67,7 @@ namespace Nokia.NokiaPhotos.Controllers
         public MPlatform.IMEnum Rotate(List<string> itemsToRotate, bool clockWise)
         {
             // Array to store the items that can't be rotated.
-            MPlatform.IMEnum errorItems = new MPlatform.MEnumClass() as MPlatform.IMEnum;
+            MPlatform.IMEnum errorItems = new MPlatform.MEnumClass();
 
             // Fetching the items from data store
             MPlatform.IMEnum readItems = MDataStoreUtils.PopulateItems(itemsToRotate, "Item", this.dataStore);
@@ -76,7 +76,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 return errorItems;
             }
 
-            MPlatform.IMEnum rotateWorker = new MPlatform.MEnumClass() as MPlatform.IMEnum;
+            MPlatform.IMEnum rotateWorker = new MPlatform.MEnumClass();
             // The active sub view is read once, before the loops; when it is a detail page, its
             // single content type is used for every item instead of one per item.
             PageDetailview pageDV = NPUIGlobals.CurrentView.GetActiveSubView() as PageDetailview;
@@ -248,7 +248,7 @@ namespace Nokia.NokiaPhotos.Controllers
         private MPlatformEnum RotateToTempFolderInternal(MPlatformEnum items, int rotateDirection)
         {
             //Array to store the items that can't be rotated.
-            MPlatform.IMEnum errorItems = new MPlatform.MEnumClass() as MPlatform.IMEnum;
+            MPlatform.IMEnum errorItems = new MPlatform.MEnumClass();
 
             // Negated for the same reason as in the URL overload: MustRotate expects a
             // counter-clockwise target.
@@ -378,7 +378,7 @@ namespace Nokia.NokiaPhotos.Controllers
             int? rotationSteps = MDataStoreUtils.GetIntPropertyWithCheck(item, "Orientation", "http://sw.nokia.com/MdE");
             if (rotationSteps != null)
             {
-                rotationSteps = (int)NPImageUtilities.ConvertExifTiffOrientationToCCWSteps((ENPExifTiffOrientation)rotationSteps.Value);
+                rotationSteps = NPImageUtilities.ConvertExifTiffOrientationToCCWSteps((ENPExifTiffOrientation)rotationSteps.Value);
 
                 // Need to account for old/botched items that may have this property shipped
                 // with a nul value in the datastore. Such rotation steps values tend to result in a "-1" which 
@@ -447,7 +447,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 }
                 else
                 {
-                    rotationSteps = (int)NPImageUtilities.ConvertExifTiffOrientationToCCWSteps((ENPExifTiffOrientation)rotationSteps);
+                    rotationSteps = NPImageUtilities.ConvertExifTiffOrientationToCCWSteps((ENPExifTiffOrientation)rotationSteps);
                 }
 
                 // Need to account for old/botched items that may have this property shipped

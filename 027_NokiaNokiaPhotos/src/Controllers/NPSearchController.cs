@@ -183,7 +183,7 @@ namespace Nokia.NokiaPhotos.Controllers
             }
 
 
-            ((INPTypeFilterable)KeywordSearch).ExcludeTypes = list;
+            KeywordSearch.ExcludeTypes = list;
         }
         /// <summary>
         /// Performs search on all Items

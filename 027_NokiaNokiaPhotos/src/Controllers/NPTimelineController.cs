@@ -253,7 +253,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 this.timeline.UpdateTimelineObjects(objsUpdated, objsAdded, objsDeleted, (int)m_nTimelineFlags);
 
                 SetThumbWidth(NPUIGlobals.WindowSettings.TimelineZoomLevel / MAX_ZOOM_SLIDER_VALUE);
-                SetStackLevel((int)NPUIGlobals.WindowSettings.TimelineStackLevel);
+                SetStackLevel(NPUIGlobals.WindowSettings.TimelineStackLevel);
 
                 timeline.ContentPosition = iPos;
                 this.timeline.ScrollSpeed = OldScrollSpeed;
@@ -332,7 +332,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     long lng = (long)keyCurrentPos.GetValue("Timeline last date", -1L);
                     try
                     {
-                        if ((long)-1 != lng)
+                        if (-1 != lng)
                         {
                             lastDate = DateTime.FromBinary(lng);
                         }

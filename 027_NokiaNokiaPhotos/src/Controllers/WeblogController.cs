@@ -344,7 +344,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 Nokia.MPlatform.MItems.IMItem _event = ((Nokia.MPlatform.MItems.IMItem)piEvent);
                 System.Diagnostics.Trace.WriteLine("IMItem event received from transfer:\n" + _event.ToString(2));
 
-                int type = (int)DataStoreLib.MDataStoreUtils.GetIntProperty(_event, "EventType", MPlatformConstants.TransferEventNamespaces.OLDWRAPPEREVENTS);
+                int type = DataStoreLib.MDataStoreUtils.GetIntProperty(_event, "EventType", MPlatformConstants.TransferEventNamespaces.OLDWRAPPEREVENTS);
                 switch (type)
                 {
                     case TransferWrapperEventItemDone:
@@ -352,7 +352,7 @@ namespace Nokia.NokiaPhotos.Controllers
                         // keeps a cancelled run, which sets currentItem to totalCount, from being
                         // moved back.
                         if (currentItem < totalCount)
-                            Interlocked.Exchange(ref this.currentItem, (int)DataStoreLib.MDataStoreUtils.GetIntProperty(_event, "Done", MPlatformConstants.TransferEventNamespaces.OLDWRAPPEREVENTS));
+                            Interlocked.Exchange(ref this.currentItem, DataStoreLib.MDataStoreUtils.GetIntProperty(_event, "Done", MPlatformConstants.TransferEventNamespaces.OLDWRAPPEREVENTS));
                         break;
                     case TransferWrapperEventTransferError:
                         // The error XML becomes both ErrorString and the message of the exception

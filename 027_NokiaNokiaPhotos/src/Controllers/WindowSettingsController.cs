@@ -915,7 +915,7 @@ namespace Nokia.NokiaPhotos.Controllers
         /// </summary>
         private bool RegGetBool(RegistryKey key, string strKey, bool bDefault)
         {
-            if ((int)key.GetValue(strKey, bDefault ? (int)1 : (int)0) == 1)
+            if ((int)key.GetValue(strKey, bDefault ? 1 : 0) == 1)
             {
                 return true;
             }

@@ -50,7 +50,7 @@ namespace Nokia.NokiaPhotos.Data
             // Captured in the constructor so it refers to the dispatcher of the thread that built
             // this source.
             _uiDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
-            _location = ((INPTransfer)device).Name;
+            _location = device.Name;
 
             // Subscribe before creating the controller so a completion raised during creation is
             // not missed. The event is static and shared by every source, so the handler also runs
@@ -58,7 +58,7 @@ namespace Nokia.NokiaPhotos.Data
             NPBrowseMCControllerFactory.InitializationCompleted += new AsyncCompletedEventHandler(_browseCtrl_InitializationCompleted);
             // The same transfer ID is used later to remove the controller from the factory in
             // Dispose.
-            _browseCtrl = NPBrowseMCControllerFactory.CreateController(((INPTransfer)device).TransferID, true);
+            _browseCtrl = NPBrowseMCControllerFactory.CreateController(device.TransferID, true);
             _browseCtrl.ItemAdded += new NPBrowseRDSController.ItemAddedDelegate(_browseCtrl_ItemAdded);
             _browseCtrl.ItemDeleted += new NPBrowseRDSController.ItemDeletedDelegete(_browseCtrl_ItemDeleted);
             _browseCtrl.ItemUpdated += new NPBrowseRDSController.ItemUpdatedDelegate(_browseCtrl_ItemUpdated);
@@ -832,7 +832,7 @@ namespace Nokia.NokiaPhotos.Data
         {
             // Only reacts to a sync of this device. It cancels a running update and allows the
             // sync only when the controller is idle.
-            if (Initialized && ((INPTransfer)this.Device).TransferID == ((INPTransfer)dev).TransferID)
+            if (Initialized && this.Device.TransferID == dev.TransferID)
             {
                 if (this.IsUpdateInProgress)
                 {
@@ -867,7 +867,7 @@ namespace Nokia.NokiaPhotos.Data
                     _browseCtrl.CopyOperationCompleted -= _browseCtrl_CopyOperationCompleted;
                     _browseCtrl.DeleteItemsCompleted -= _browseCtrl_DeleteItemsCompleted;
                     NPBrowseMCControllerFactory.InitializationCompleted -= new AsyncCompletedEventHandler(_browseCtrl_InitializationCompleted);
-                    NPBrowseMCControllerFactory.RemoveController(((INPTransfer)_device).TransferID);
+                    NPBrowseMCControllerFactory.RemoveController(_device.TransferID);
                     _browseCtrl = null;
                 }
 

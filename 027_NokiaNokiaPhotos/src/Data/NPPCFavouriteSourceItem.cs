@@ -54,7 +54,7 @@ namespace Nokia.NokiaPhotos.Data
             // the count change.
             if (LinkEnum.Count > 0)
             {
-                DataStore.Delete((object)LinkEnum);
+                DataStore.Delete(LinkEnum);
                 OnPropertyChanged("NameWithCount");
             }
 

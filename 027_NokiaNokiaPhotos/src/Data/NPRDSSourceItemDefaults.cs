@@ -590,7 +590,7 @@ namespace Nokia.NokiaPhotos.Data
         protected virtual void _browseCtrl_InitializationCompleted(object sender, AsyncCompletedEventArgs e)
         {
             // Other instances' controllers raise the same static event; only our own is handled.
-            if (sender != (object)_browseCtrl)
+            if (sender != _browseCtrl)
             {
                 return;
             }

@@ -199,7 +199,7 @@ namespace Nokia.NokiaPhotos.Data
                     Bitmap image = new Bitmap(stream);
                     // The copy into a BitmapSource must finish before the handle is deleted.
                     IntPtr hbitmap = image.GetHbitmap();
-                    BitmapSource bmp = (BitmapSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hbitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    BitmapSource bmp = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hbitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
                     DeleteObject(hbitmap);
                     image.Dispose();
                     stream.Close();

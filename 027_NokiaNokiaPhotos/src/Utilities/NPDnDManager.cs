@@ -408,7 +408,7 @@ namespace Nokia.NokiaPhotos.Utilities
                     draggedUIElem.GiveFeedback += new GiveFeedbackEventHandler(draggedUIElem_GiveFeedback);
                     draggedUIElem.QueryContinueDrag += new QueryContinueDragEventHandler(draggedUIElem_QueryContinueDrag);
                     // Inititate the drag-and-drop operation.
-                    DragDropEffects effects = DragDrop.DoDragDrop(draggedUIElem as DependencyObject, data, allowedEffects);
+                    DragDropEffects effects = DragDrop.DoDragDrop(draggedUIElem, data, allowedEffects);
                     // The source sees the final effect first. The floating window is then animated
                     // by that same effect, and the drop preview is removed last.
                     source.EndDrag(draggedUIElem, effects);

@@ -1492,7 +1492,7 @@ namespace Nokia.NokiaPhotos.Controllers.BrowseRDS
             // The two checks are independent, so both blocks may run for the same event.
             if (eventObj.Properties.KeyExists(MDataStoreConstants.C_PROPERTY_DATASTORE_EVENT_TYPE, MDataStoreConstants.C_EVENT_NAMESPACE_URI))
             {
-                EMEventType type = (EMEventType)Convert.ToInt32(((IMItem)eventObj).Properties[MDataStoreConstants.C_PROPERTY_DATASTORE_EVENT_TYPE, MDataStoreConstants.C_EVENT_NAMESPACE_URI]);
+                EMEventType type = (EMEventType)Convert.ToInt32(eventObj.Properties[MDataStoreConstants.C_PROPERTY_DATASTORE_EVENT_TYPE, MDataStoreConstants.C_EVENT_NAMESPACE_URI]);
 
                 // Notifier events are left out of the log; every other data store event type is
                 // logged.

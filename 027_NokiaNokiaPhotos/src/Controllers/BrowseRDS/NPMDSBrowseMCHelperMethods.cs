@@ -137,7 +137,7 @@ namespace Nokia.NokiaPhotos.Controllers.BrowseRDS
 			// Quotes are stripped from the GUID so it cannot close the quoted string in the
 			// filter; a null GUID becomes an empty string.
 			string filter = "links from Album as favAlbum WHERE favAlbum.GUID = \"" + (favoriteGUID ?? "").Replace("\"", string.Empty) + "\" AND Item.GUID IN " + MDataStoreUtils.GetGuidsForQuery(items);
-			IMEnum albumItems = (_device.DataStore as IMDataStore).Get("Item", filter, "") as IMEnum;
+			IMEnum albumItems = (_device.DataStore as IMDataStore).Get("Item", filter, "");
 			// Only items already linked to the given album are handled; when none match, nothing
 			// is updated.
 			if (albumItems != null && albumItems.Count > 0)

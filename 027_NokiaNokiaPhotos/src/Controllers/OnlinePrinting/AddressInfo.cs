@@ -166,14 +166,14 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
                 {
                     // Basic and additional items share one key, so an additional item with the
                     // same id as a basic one overwrites its value.
-                    customer.SetValue(item.Id, (Object)item.UserValue, RegistryValueKind.String);
+                    customer.SetValue(item.Id, item.UserValue, RegistryValueKind.String);
                 }
             }
             foreach (AddressItem item in _additionalitems)
             {
                 if (item.Id != "" && item.UserValue != "")
                 {
-                    customer.SetValue(item.Id, (Object)item.UserValue, RegistryValueKind.String);
+                    customer.SetValue(item.Id, item.UserValue, RegistryValueKind.String);
                 }
             }
         }
@@ -469,14 +469,14 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
             {
                 if (item.Id != "" && item.UserValue != "")
                 {
-                    ShippingInfo.SetValue(item.Id, (Object)item.UserValue, RegistryValueKind.String);
+                    ShippingInfo.SetValue(item.Id, item.UserValue, RegistryValueKind.String);
                 }
             }
             foreach (AddressItem item in _additionalitems)
             {
                 if (item.Id != "" && item.UserValue != "")
                 {
-                    ShippingInfo.SetValue(item.Id, (Object)item.UserValue, RegistryValueKind.String);
+                    ShippingInfo.SetValue(item.Id, item.UserValue, RegistryValueKind.String);
                 }
             }
         }

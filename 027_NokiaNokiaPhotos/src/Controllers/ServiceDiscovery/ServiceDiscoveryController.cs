@@ -518,7 +518,7 @@ namespace Nokia.NokiaPhotos.Controllers.ServiceDiscovery
         /// <param name="strPath"></param>
         public void ParseSingleOnlineShareConfiguration(string strPath)
         {
-            NPPerformanceTimer perfTimer = new NPPerformanceTimer(string.Format(System.Globalization.CultureInfo.InvariantCulture, "ParseSingleOnlineShareConfiguration: {0}", (object)strPath));
+            NPPerformanceTimer perfTimer = new NPPerformanceTimer(string.Format(System.Globalization.CultureInfo.InvariantCulture, "ParseSingleOnlineShareConfiguration: {0}", strPath));
             try
             {
                 OnlineServiceProvider prov = new OnlineServiceProvider();
@@ -1028,7 +1028,7 @@ namespace Nokia.NokiaPhotos.Controllers.ServiceDiscovery
             StreamReader readStreamConfig;
             try
             {
-                using (new NPPerformanceTimer(string.Format(System.Globalization.CultureInfo.InvariantCulture, "GetConfigFile: {0}", (object)strUrl)))
+                using (new NPPerformanceTimer(string.Format(System.Globalization.CultureInfo.InvariantCulture, "GetConfigFile: {0}", strUrl)))
                 {
                     httpConfigRequest = (HttpWebRequest)WebRequest.Create(strUrl);
                     httpConfigRequest.Method = "GET";
