@@ -276,7 +276,7 @@ namespace Nokia.NokiaPhotos.Controllers
             if (NPCTHelper.Instance.IsSupportedVisualType(item))
             {
                 // reload
-                IMItem itemNew = NPUIGlobals.ContentController.Populate(item.GUID, "Item*", (ENPDataStorePopulateFlags)UInt16.MaxValue, _ds);
+                IMItem itemNew = NPUIGlobals.ContentController.Populate(item.GUID, "Item*", ENPDataStorePopulateFlags.All, _ds);
                 if (null == itemNew)
                 {
                     return;
@@ -290,7 +290,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 if (itemVisual != null)
                 {
                     // reload 
-                    IMItem visItem = NPUIGlobals.ContentController.Populate(itemVisual.GUID, "Item", (ENPDataStorePopulateFlags)UInt16.MaxValue, _ds);
+                    IMItem visItem = NPUIGlobals.ContentController.Populate(itemVisual.GUID, "Item", ENPDataStorePopulateFlags.All, _ds);
                     KeywordManager.ItemUpdated(visItem);
                 }
             }
@@ -303,7 +303,7 @@ namespace Nokia.NokiaPhotos.Controllers
             if (NPCTHelper.Instance.IsSupportedVisualType(item))
             {
                 // reload
-                IMItem itemNew = NPUIGlobals.ContentController.Populate(item.GUID, "Item", (ENPDataStorePopulateFlags)UInt16.MaxValue, _ds);
+                IMItem itemNew = NPUIGlobals.ContentController.Populate(item.GUID, "Item", ENPDataStorePopulateFlags.All, _ds);
 
                 if (null == itemNew)
                 {
@@ -324,7 +324,7 @@ namespace Nokia.NokiaPhotos.Controllers
                         if (NPCTHelper.Instance.IsSupportedVisualType(linkItem))
                         {
                             // reload 
-                            IMItem visItem = NPUIGlobals.ContentController.Populate(linkItem.GUID, "Item", (ENPDataStorePopulateFlags)UInt16.MaxValue, _ds);
+                            IMItem visItem = NPUIGlobals.ContentController.Populate(linkItem.GUID, "Item", ENPDataStorePopulateFlags.All, _ds);
                             KeywordManager.ItemUpdated(visItem);
                         }
                     }
@@ -333,7 +333,7 @@ namespace Nokia.NokiaPhotos.Controllers
 
 
             // update even visuals when some tag is updated..
-            item = NPUIGlobals.ContentController.Populate(item.GUID, "Item", (ENPDataStorePopulateFlags)UInt16.MaxValue, _ds);
+            item = NPUIGlobals.ContentController.Populate(item.GUID, "Item", ENPDataStorePopulateFlags.All, _ds);
             if (null == item)
             {
                 return;
@@ -349,7 +349,7 @@ namespace Nokia.NokiaPhotos.Controllers
                     if (NPCTHelper.Instance.IsSupportedVisualType(vitem))
                     {
                         // reload 
-                        IMItem visItem = NPUIGlobals.ContentController.Populate(vitem.GUID, "Item", (ENPDataStorePopulateFlags)UInt16.MaxValue, _ds);
+                        IMItem visItem = NPUIGlobals.ContentController.Populate(vitem.GUID, "Item", ENPDataStorePopulateFlags.All, _ds);
                         KeywordManager.ItemUpdated(visItem);
                     }
                 }
@@ -374,7 +374,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 if (itemVisual != null)
                 {
                     // reload 
-                    IMItem visItem = NPUIGlobals.ContentController.Populate(itemVisual.GUID, "Item", (ENPDataStorePopulateFlags)UInt16.MaxValue, _ds);
+                    IMItem visItem = NPUIGlobals.ContentController.Populate(itemVisual.GUID, "Item", ENPDataStorePopulateFlags.All, _ds);
 
                     KeywordManager.ItemUpdated(visItem);
                 }
