@@ -303,7 +303,7 @@ namespace Nokia.NokiaPhotos.ContentTypes
                 int type = MDataStoreUtils.GetIntProperty(this._thumbnail, "Type", "http://www.nokia.com/nokiaphotos/ns/nokiaphotosthumbnail");
 
                 // LBOTLib.LBOT_THEPTYPEBaseTextThumbnail = 2
-                if (type == 2)
+                if (type == (int)ELBThumbnailType.Text)
                 {
                     return MDataStoreUtils.GetStringProperty(this._thumbnail, "Text", "http://www.nokia.com/nokiaphotos/ns/nokiaphotosthumbnail");
                 }

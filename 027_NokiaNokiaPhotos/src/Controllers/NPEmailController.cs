@@ -18,7 +18,7 @@ namespace Nokia.NokiaPhotos.Controllers
         /// <summary>
         /// Capability number passed to QueryCapability for the shareable check.
         /// </summary>
-        private const int ShareableCapability = 4;
+        private const int ShareableCapability = (int)Nokia.NokiaPhotos.ContentTypes.ELBCTCapability.CanEmail;
 
         private ILBEMailService emailService;
         private ContentTypeFactoryHelper contentTypeFactory;

@@ -515,14 +515,14 @@ namespace Nokia.NokiaPhotos.Controllers
             switch (syncRes.latestSyncErrorCode)
             {
                 /* Connection API error handling. Connection API depracated. */
-                case 47001:
-                case 47002:
-                case 47003:
-                case 47004:
-                case 47005:
-                case 47006:
-                case 47007:
-                case 47008:
+                case (int)ENPMPlatformSynchronizationErrors.CONAPI_ERROR:
+                case (int)ENPMPlatformSynchronizationErrors.CONAPI_FUNC_NOT_FOUND:
+                case (int)ENPMPlatformSynchronizationErrors.CONAPI_NOT_INITIALIZED:
+                case (int)ENPMPlatformSynchronizationErrors.CONAPI_ALLOCATE_FAILED:
+                case (int)ENPMPlatformSynchronizationErrors.DEVICE_OUT_OF_MEMORY:
+                case (int)ENPMPlatformSynchronizationErrors.CONNECTION_LOST:
+                case (int)ENPMPlatformSynchronizationErrors.TIMEOUT:
+                case (int)ENPMPlatformSynchronizationErrors.FOLDER_ALREADY_EXISTS:
                     ReportCONAPIError(syncRes);
                     break;
                 default:

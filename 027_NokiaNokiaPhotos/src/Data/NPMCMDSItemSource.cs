@@ -1021,10 +1021,10 @@ namespace Nokia.NokiaPhotos.Data
                     // albums use their title, or an empty name when there is none.
                     switch (albumType)
                     {
-                        case 3:  // Captured album
+                        case (int)MDEAlbumType.CapturedMc:  // Captured album
                             sName = NPResourceUtilities.GetUIString("IDS_CAPTURED_ALBUM");
                             break;
-                        case 2:  // Favourites album
+                        case (int)MDEAlbumType.Favourites:  // Favourites album
                             sName = NPResourceUtilities.GetUIString("IDS_MAIN_TAB_FAVOURITES");
                             break;
                         default:
