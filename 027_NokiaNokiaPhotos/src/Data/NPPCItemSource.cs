@@ -341,7 +341,7 @@ namespace Nokia.NokiaPhotos.Data
         }
 
         /// <summary>
-        /// Task 1322. Refreshes System(folder) sources
+        /// Refreshes System(folder) sources
         /// </summary>
         public void RefreshFolderSource()
         {
@@ -350,7 +350,7 @@ namespace Nokia.NokiaPhotos.Data
         }
 
         /// <summary>
-        /// Task 1206. Notifies WPF that subsources of PC source items have changed.
+        /// Notifies WPF that subsources of PC source items have changed.
         /// </summary>
         public void RefreshSubSources()
         {
