@@ -546,19 +546,19 @@ namespace  Nokia.NokiaPhotos.ContentTypes
             if (en < st) en = st;
             if (en - st < m_Limit_Y)
             {
-                int DtY = m_Limit_Y - (en - st);
+                int extra = m_Limit_Y - (en - st);
                 // Grows the range in proportion to the space on each side, as in MakeMapping_RGB.
-                int DX2 = (DtY * (255 - en)) / (255 - (en - st));
-                int DBU = (DtY * st) / (255 - (en - st));
-                st -= DBU;
-                en += DX2;
+                int growEnd = (extra * (255 - en)) / (255 - (en - st));
+                int growStart = (extra * st) / (255 - (en - st));
+                st -= growStart;
+                en += growEnd;
                 if (st < 0) st = 0;
                 if (en > 255) en = 255;
             }
-            for (int DtY = 0; DtY <= st; DtY++) m_Map_Y[DtY] = 0;
-            for (int DtY = en; DtY <= 255; DtY++) m_Map_Y[DtY] = 255;
-            for (int DtY = st + 1; DtY < en; DtY++)
-                m_Map_Y[DtY] = (255 * (DtY - st)) / (en - st);
+            for (int v = 0; v <= st; v++) m_Map_Y[v] = 0;
+            for (int v = en; v <= 255; v++) m_Map_Y[v] = 255;
+            for (int v = st + 1; v < en; v++)
+                m_Map_Y[v] = (255 * (v - st)) / (en - st);
             return m_Map_Y;
         }
         #endregion

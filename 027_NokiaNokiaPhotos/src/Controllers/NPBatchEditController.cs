@@ -347,10 +347,10 @@ namespace Nokia.NokiaPhotos.Controllers
 
                 // Parse the string into seperate tag titles and attach them to the objects, while
                 // removing remembered tags from the other list.
-                List<string> Clines = StringUtilities.StringToList(strTagData);
+                List<string> tagTitles = StringUtilities.StringToList(strTagData);
                 // Each title in the edited list is attached to all selected items. Matching common
                 // tags are struck from existingTags, so only the tags the user deleted remain.
-                foreach (string tagTitle in Clines)
+                foreach (string tagTitle in tagTitles)
                 {
                     NPUIGlobals.TagController.AttachLocationTagToItems(tagTitle, itemsToTag);
 
@@ -452,10 +452,10 @@ namespace Nokia.NokiaPhotos.Controllers
 
                 // Parse the string into seperate tag titles and attach them to the objects, while
                 // removing remembered tags from the other list.
-                List<string> Clines = StringUtilities.StringToList(strTagData);
+                List<string> tagTitles = StringUtilities.StringToList(strTagData);
                 // Attaches each listed title to all selected items and strikes it from the common
                 // set. What remains in existingTags is unlinked below.
-                foreach (string tagTitle in Clines)
+                foreach (string tagTitle in tagTitles)
                 {
                     NPUIGlobals.TagController.AttachContentTagToItems(tagTitle, itemsToTag);
                    

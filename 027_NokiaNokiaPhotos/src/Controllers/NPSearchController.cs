@@ -315,11 +315,11 @@ namespace Nokia.NokiaPhotos.Controllers
             {
                 // find any link targeted at this tag.
                 // Update any found visual items aswell
-                IMEnum lfinks = this.GetLinksWhereToGuidIs(item.GUID);
-                lfinks = GetRelatedVisualItems(lfinks);
-                if (lfinks != null)
+                IMEnum links = this.GetLinksWhereToGuidIs(item.GUID);
+                links = GetRelatedVisualItems(links);
+                if (links != null)
                 {
-                    foreach (IMItem linkItem in lfinks)
+                    foreach (IMItem linkItem in links)
                     {
                         if (NPCTHelper.Instance.IsSupportedVisualType(linkItem))
                         {

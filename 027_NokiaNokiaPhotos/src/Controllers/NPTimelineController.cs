@@ -704,15 +704,15 @@ namespace Nokia.NokiaPhotos.Controllers
                         IMItem RelatedItem = (IMItem)relatedItems[j];
                         if (RelatedItem.GUID == toGuid)
                         {
-                            IMItem tempbgdItem = new MItemClass();
+                            IMItem itemTag = new MItemClass();
                             string currentItemGUID = (string)currentItem.Properties["FromGUID", NPConstants.UPnP_item_namespace];
-                            tempbgdItem.GUID = currentItemGUID;
+                            itemTag.GUID = currentItemGUID;
                             String title = (string)RelatedItem.Properties["Title", NPConstants.UPnP_item_namespace];
                             String itemType = (string)RelatedItem.Properties["ItemType", NPConstants.UPnP_item_namespace];
-                            tempbgdItem.Properties["Title", NPConstants.UPnP_item_namespace] = title;
-                            tempbgdItem.Properties["ItemType", NPConstants.UPnP_item_namespace] = itemType;
-                            tempbgdItem.SchemaType = itemType;
-                            returnEnum.Add(tempbgdItem, Type.Missing);
+                            itemTag.Properties["Title", NPConstants.UPnP_item_namespace] = title;
+                            itemTag.Properties["ItemType", NPConstants.UPnP_item_namespace] = itemType;
+                            itemTag.SchemaType = itemType;
+                            returnEnum.Add(itemTag, Type.Missing);
                         }
                     }
                 }

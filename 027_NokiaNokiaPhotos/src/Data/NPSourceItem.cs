@@ -397,17 +397,17 @@ namespace Nokia.NokiaPhotos.Data
                 while (iLow <= iHigh)
                 {
                     Int32 iMiddle = (iLow + iHigh) / 2;
-                    IMItem LowER = objects[iLow].Object.Item;
-                    if (((DateTime)LowER.Properties[cmpDate, "http://sw.nokia.com/MdE"]).CompareTo(dtSearch) > 0)
+                    IMItem Low = objects[iLow].Object.Item;
+                    if (((DateTime)Low.Properties[cmpDate, "http://sw.nokia.com/MdE"]).CompareTo(dtSearch) > 0)
                         return iLow;         // if greater than the smallest, insert before this one
                     IMItem High = objects[iHigh].Object.Item;
                     if (((DateTime)High.Properties[cmpDate, "http://sw.nokia.com/MdE"]).CompareTo(dtSearch) < 0)
                         return (iHigh == objects.Count - 1) ? -1 : iHigh + 1;     // if smaller or equal than the largest, insert after this one
                     // now we have to check in the middle and set the low
-                    IMItem middEr = objects[iMiddle].Object.Item;
-                    if (((DateTime)middEr.Properties[cmpDate, "http://sw.nokia.com/MdE"]).CompareTo(dtSearch) > 0)				//bigger, move high
+                    IMItem Middle = objects[iMiddle].Object.Item;
+                    if (((DateTime)Middle.Properties[cmpDate, "http://sw.nokia.com/MdE"]).CompareTo(dtSearch) > 0)				//bigger, move high
                         iHigh = iMiddle - 1;
-                    else if (((DateTime)middEr.Properties[cmpDate, "http://sw.nokia.com/MdE"]).CompareTo(dtSearch) < 0)			// smaller, move low
+                    else if (((DateTime)Middle.Properties[cmpDate, "http://sw.nokia.com/MdE"]).CompareTo(dtSearch) < 0)			// smaller, move low
                         iLow = iMiddle + 1;
                     else
                         return iMiddle;										// found it, same value, so return it

@@ -124,8 +124,8 @@ namespace Nokia.NokiaPhotos.Controllers.BrowseRDS
 
 				// This asks the transcoder, not the accepted-type list, so "unsupported" here
 				// means "needs transcoding for this product code".
-				bool rsz = this.Transcoder.MustTranscode(_device.ProductCode, item);
-				if (rsz)
+				bool mustTranscode = this.Transcoder.MustTranscode(_device.ProductCode, item);
+				if (mustTranscode)
 					return true;
 			}
 

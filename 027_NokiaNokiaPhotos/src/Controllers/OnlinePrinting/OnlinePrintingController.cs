@@ -468,8 +468,8 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
                 for (int i = 0 ; i < item.ChildNodes.Count ; i++)
                 {
                     XmlNode card = item.ChildNodes.Item(i);
-                    string gfx = card.InnerText;
-                    okCC.AddNewCard(gfx);
+                    string cardName = card.InnerText;
+                    okCC.AddNewCard(cardName);
                 }
                 string status = Helper.GetAttributeAsString(item, "supported", "");
                 if (status == "1") m_Order.Payment.AddPayment(okCC);

@@ -175,7 +175,7 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
         {
             XmlNode nodeRequest = null;
             XmlNode nodeParent = null;
-            XmlNode nodeBacon = null;
+            XmlNode nodePayment = null;
 
             nodeRequest = Helper.GetChildNode(xmlRequest, "request", false);
             if (nodeRequest == null)
@@ -190,16 +190,16 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
                     nodeRequest.AppendChild(nodeParent);
                 }
 
-            nodeBacon = Helper.GetChildNode(nodeParent, "payment", false);
-            if (nodeBacon == null)
+            nodePayment = Helper.GetChildNode(nodeParent, "payment", false);
+            if (nodePayment == null)
             {
-                nodeBacon = xmlRequest.CreateElement("payment");
-                nodeParent.AppendChild(nodeBacon);
+                nodePayment = xmlRequest.CreateElement("payment");
+                nodeParent.AppendChild(nodePayment);
             }
 
             // Throws NullReferenceException when no payment method matches the selection.
             XmlNode card = GetSelectedPaymentMethod().ToXmlNode(xmlRequest);
-            nodeBacon.AppendChild(card);
+            nodePayment.AppendChild(card);
 
             // Extra fields left empty are not sent.
             foreach(AddressItem additional in AdditionalItems)
@@ -209,7 +209,7 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
                     XmlElement addNode = xmlRequest.CreateElement("optional_field");                    
                     addNode.InnerText = additional.UserValue;
                     addNode.SetAttribute("id", additional.Id);
-                    nodeBacon.AppendChild(addNode);
+                    nodePayment.AppendChild(addNode);
                 }
             }           
         }
