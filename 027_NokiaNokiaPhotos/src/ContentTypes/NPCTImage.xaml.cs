@@ -679,10 +679,8 @@ namespace Nokia.NokiaPhotos.ContentTypes
             p4.Y = Math.Min(((image.Source as BitmapSource).PixelHeight - 1), p4.Y);
 
 
-            // Despite their names, topLiimit holds X and leftLimit holds Y. They are used in that
-            // order for the Int32Rect's X and Y.
-            double topLiimit = p3.X;
-            double leftLimit = p3.Y;
+            double leftLimit = p3.X;
+            double topLimit = p3.Y;
 
             double rwidth = (p4.X - p3.X);
             double rheight = (p4.Y - p3.Y);
@@ -692,7 +690,7 @@ namespace Nokia.NokiaPhotos.ContentTypes
             if (rwidth < 1 || rheight < 1)
                 return new Int32Rect(0, 0, 0, 0);
 
-            Int32Rect r = new Int32Rect((int)topLiimit, (int)leftLimit, (int)rwidth, (int)rheight);
+            Int32Rect r = new Int32Rect((int)leftLimit, (int)topLimit, (int)rwidth, (int)rheight);
             return r;
         }
 
