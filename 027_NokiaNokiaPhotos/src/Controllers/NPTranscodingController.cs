@@ -303,10 +303,9 @@ namespace Nokia.NokiaPhotos.Controllers
         /// <returns></returns>
         public string GetSuggestedFileExtension(IMItem item, IMItem config, UserSettingsMC.ENPQuality quality)
         {
-            string mimeType = GetOutputFormatInfo(item, config, EMTranscodeFormatInfo.EMTranscodeFormatInfoExtension, quality);
-            // Despite the variable name, this holds the extension; the fallback keeps the leading
-            // dot that Path.GetExtension returns.
-            return mimeType != null ? mimeType : Path.GetExtension(MDataStoreUtils.GetStringProperty(item, "URI", "http://sw.nokia.com/MdE"));
+            string extension = GetOutputFormatInfo(item, config, EMTranscodeFormatInfo.EMTranscodeFormatInfoExtension, quality);
+            // The fallback keeps the leading dot that Path.GetExtension returns.
+            return extension != null ? extension : Path.GetExtension(MDataStoreUtils.GetStringProperty(item, "URI", "http://sw.nokia.com/MdE"));
         }
 
         private string GetOutputFormatInfo(IMItem item,IMItem config, EMTranscodeFormatInfo type,UserSettingsMC.ENPQuality quality)

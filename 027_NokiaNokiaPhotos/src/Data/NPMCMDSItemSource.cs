@@ -744,9 +744,9 @@ namespace Nokia.NokiaPhotos.Data
         {
             if (NPCTHelper.IsLink(item))
             {
-                IMEnum added = new MEnumClass();
-                added.Add(item, System.Type.Missing);
-                RDSLinksUpdated(added);
+                IMEnum updated = new MEnumClass();
+                updated.Add(item, System.Type.Missing);
+                RDSLinksUpdated(updated);
             }
             else
             {
@@ -758,9 +758,9 @@ namespace Nokia.NokiaPhotos.Data
         {
             if (NPCTHelper.IsLink(item))
             {
-                IMEnum added = new MEnumClass();
-                added.Add(item, System.Type.Missing);
-                RDSLinksDeleted(added);
+                IMEnum deleted = new MEnumClass();
+                deleted.Add(item, System.Type.Missing);
+                RDSLinksDeleted(deleted);
             }
             else
             {

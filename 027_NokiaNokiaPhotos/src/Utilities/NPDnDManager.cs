@@ -182,8 +182,8 @@ namespace Nokia.NokiaPhotos.Utilities
                 element.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(DragSource_PreviewMouseLeftButtonDown);
                 element.PreviewMouseMove += new MouseEventHandler(DragSource_PreviewMouseMove);
                 element.PreviewMouseUp += new MouseButtonEventHandler(DragSource_PreviewMouseUp);
-                INPDragSource target = args.NewValue as INPDragSource;
-                target.SourceUI = element;
+                INPDragSource source = args.NewValue as INPDragSource;
+                source.SourceUI = element;
             }
             else if (args.NewValue == null && args.OldValue != null)
             {
