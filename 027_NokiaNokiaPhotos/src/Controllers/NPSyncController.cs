@@ -216,9 +216,9 @@ namespace Nokia.NokiaPhotos.Controllers
         public void AddItemsToSyncSet( INPSyncDevice dev, IMEnum items )
         {
             CheckInit();
-            INPSynchronizationManager d2xSyncMan = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr(dev.TransferType);
+            INPSynchronizationManager syncMan = NPSyncManagerFactory.SyncMgrFactory.CreateSyncMgr(dev.TransferType);
             dev.LoadDeviceSettings();
-            d2xSyncMan.AddItems(dev, items);
+            syncMan.AddItems(dev, items);
             foreach ( IMItem item in items )
             {
                 // Here the manager receives the items first, and their GUIDs are then added to the
@@ -555,26 +555,26 @@ namespace Nokia.NokiaPhotos.Controllers
 
         void ReportFailedObjects( NPSyncLib.NPSynchronizationResult res, bool showDialogBox )
         {
-            string dummy = NPResourceUtilities.GetUIString( "msg_sync_err_failed" ) + "\n\n";
+            string report = NPResourceUtilities.GetUIString( "msg_sync_err_failed" ) + "\n\n";
             string caption = NPResourceUtilities.GetUIString( "IDS_ERROR" );
-            dummy = dummy + GetFileReport( res );
+            report = report + GetFileReport( res );
             // The dialog shows only the user-facing report. The error codes are appended
             // afterward, so they go to the event log but are never shown. For example, code 47001
             // is logged as "47001 ( 0xB799 )".
             if ( showDialogBox )
             {
                 NPImportSummaryDialog nis = new NPImportSummaryDialog();
-                nis.PopulateItemsFromString( dummy );
+                nis.PopulateItemsFromString( report );
                 nis.Title = caption;
                 nis.ShowDialog();
             }
-            dummy += "\n\nConnAPIError: " + res.latestConnAPIErrorCode + " ( 0x" + res.latestConnAPIErrorCode.ToString( "X" ) + " )";
-            dummy += "\nConnAPIErrorMsg: " + res.latestConAPIErrorMsg;
-            dummy += "\nSyncMLError: " + res.latestSyncErrorCode + " ( 0x" + res.latestSyncErrorCode.ToString( "X" ) + " )";
-            dummy += "\nSyncMLErrorDesc: " + res.latestSyncErrorMsg;
+            report += "\n\nConnAPIError: " + res.latestConnAPIErrorCode + " ( 0x" + res.latestConnAPIErrorCode.ToString( "X" ) + " )";
+            report += "\nConnAPIErrorMsg: " + res.latestConAPIErrorMsg;
+            report += "\nSyncMLError: " + res.latestSyncErrorCode + " ( 0x" + res.latestSyncErrorCode.ToString( "X" ) + " )";
+            report += "\nSyncMLErrorDesc: " + res.latestSyncErrorMsg;
             // Write to error log
             NPEventLogger log = new NPEventLogger( NPResourceUtilities.GetUIString( "IDS_APPLICATION_NAME" ) );
-            log.Message = dummy;
+            log.Message = report;
             log.WriteLogEntry();
         }
 
