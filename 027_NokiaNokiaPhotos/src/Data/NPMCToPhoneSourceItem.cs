@@ -159,22 +159,22 @@ namespace Nokia.NokiaPhotos.Data
                        try
                        {
 
-                           // found stays true only when no listed container has this GUID, so only
+                           // missing stays true only when no listed container has this GUID, so only
                            // sync set entries not yet shown get added.
                            foreach (string guid in dev.SyncSet)
                            {
-                               bool found = true;
+                               bool missing = true;
 
                                foreach (NPObjectContainer npoc in _objects)
                                {
                                    if (guid == npoc.Object.GUID)
                                    {
-                                       found = false;
+                                       missing = false;
                                        break;
                                    }
                                }
 
-                               if (found)
+                               if (missing)
                                {
                                    IMItem item = MDataStoreUtils.PopulateItem(guid, "Item", null);
                                    AddObjectToCollection(new NPObjectContainer(new NPObject(item), this), _objects);

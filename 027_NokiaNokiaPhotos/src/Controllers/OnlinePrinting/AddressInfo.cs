@@ -487,17 +487,17 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
         /// </summary>
         public void LoadShippingInformation(string strServiceId)
         {
-            RegistryKey All = Registry.CurrentUser.OpenSubKey("Software\\Nokia\\NokiaPhotos\\OnlinePrinting\\" + strServiceId + "\\DeliveryInfo", true);
-            if (All == null) return;
+            RegistryKey shippingInfo = Registry.CurrentUser.OpenSubKey("Software\\Nokia\\NokiaPhotos\\OnlinePrinting\\" + strServiceId + "\\DeliveryInfo", true);
+            if (shippingInfo == null) return;
             string value;
             foreach (AddressItem item in _basicitems)
             {
-                value = (string)All.GetValue(item.Id);
+                value = (string)shippingInfo.GetValue(item.Id);
                 if (value != null) { item.UserValue = value; }
             }
             foreach (AddressItem item in _additionalitems)
             {
-                value = (string)All.GetValue(item.Id);
+                value = (string)shippingInfo.GetValue(item.Id);
                 if (value != null) { item.UserValue = value; }
             }
         }

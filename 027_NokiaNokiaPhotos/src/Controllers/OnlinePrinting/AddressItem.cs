@@ -16,7 +16,7 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
         private string strSubId; // In case the data is hidden inside sub nodes - the sub node will be marked with this name
         private string strMandatory; // 0/1
         private string strHide; // 0/1
-        private ENPAddressItemType strType; 
+        private ENPAddressItemType eType; 
         private string strMin;
         private string strMax;
         private string strSecret; // Will enable masking the password
@@ -69,7 +69,7 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
             strSubId = "";
             strMandatory = "";
             strHide = "";
-            strType = ENPAddressItemType.Text;
+            eType = ENPAddressItemType.Text;
             strMin = "";
             strMax = "";
             strSecret = "";
@@ -111,8 +111,8 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
         }
         public ENPAddressItemType Type
         {
-            get { return (strType); }
-            set { strType = value; OnPropertyChanged("Type"); }
+            get { return (eType); }
+            set { eType = value; OnPropertyChanged("Type"); }
         }
         public string Min
         {

@@ -180,15 +180,15 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
         {
             get
             {
-                return strPrice;
+                return fPrice;
             }
             set
             {
-                strPrice = value;
+                fPrice = value;
             }
         }
         private string strSizeId;
         private string strQualityId;
-        private double strPrice;
+        private double fPrice;
     }
 }
