@@ -228,12 +228,12 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
         /// <summary>
         /// Parse Customer Information from Server Configuration File
         /// </summary>
-        /// <param name="xmlImgOpt"></param>
-        private void ParseCustomerInfo(XmlNode xmlImgOpt)
+        /// <param name="xmlCustomerInfo"></param>
+        private void ParseCustomerInfo(XmlNode xmlCustomerInfo)
         {
-            for (int i = 0; i < xmlImgOpt.ChildNodes.Count; i++)
+            for (int i = 0; i < xmlCustomerInfo.ChildNodes.Count; i++)
             {
-                XmlNode node = xmlImgOpt.ChildNodes.Item(i);
+                XmlNode node = xmlCustomerInfo.ChildNodes.Item(i);
                 // Children of "address" become fixed items tagged SubId "address". Any other
                 // element that is not a comment becomes a plain basic item named after the
                 // element.
@@ -327,11 +327,11 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
         /// <summary>
         /// Parse ProviderOptions from Server Configuration File
         /// </summary>
-        /// <param name="xmlImgOpt"></param>
-        private void ParseProviderOptions(XmlNode xmlImgOpt)
+        /// <param name="xmlProvider"></param>
+        private void ParseProviderOptions(XmlNode xmlProvider)
         {
             //Fetch Terms and conditions
-            XmlNode item = Helper.GetChildNode(xmlImgOpt, "tac", false);
+            XmlNode item = Helper.GetChildNode(xmlProvider, "tac", false);
             if (item != null)
             {
                 OrderInfo.TermsAndConditions = item.InnerText;
@@ -343,7 +343,7 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
             }
 
             //Fetch Currency symbol
-            item = Helper.GetChildNode(xmlImgOpt, "currency_symbol", false);
+            item = Helper.GetChildNode(xmlProvider, "currency_symbol", false);
             if (item != null)
             {
                 m_Config.SelectedProvider.Currency = item.InnerText;
@@ -353,12 +353,12 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
         /// <summary>
         /// Parse Delivery Information from server configuration file
         /// </summary>
-        /// <param name="xmlImgOpt"></param>
-        private void ParseDeliveryInfo(XmlNode xmlImgOpt)
+        /// <param name="xmlDeliveryInfo"></param>
+        private void ParseDeliveryInfo(XmlNode xmlDeliveryInfo)
         {
-            for (int i = 0; i < xmlImgOpt.ChildNodes.Count; i++)
+            for (int i = 0; i < xmlDeliveryInfo.ChildNodes.Count; i++)
             {
-                XmlNode node = xmlImgOpt.ChildNodes.Item(i);
+                XmlNode node = xmlDeliveryInfo.ChildNodes.Item(i);
                 if (node.Name == "address")
                 {
                     //Fixed Address Items
@@ -443,11 +443,11 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
         /// <summary>
         /// Parse Payment Information from server configuration file
         /// </summary>
-        /// <param name="xmlImgOpt"></param>
-        private void ParsePaymentInfo(XmlNode xmlImgOpt)
+        /// <param name="xmlPayment"></param>
+        private void ParsePaymentInfo(XmlNode xmlPayment)
         {
             //Attemmpt to get a node <invoice ...
-            XmlNode item = Helper.GetChildNode(xmlImgOpt, "invoice", false);
+            XmlNode item = Helper.GetChildNode(xmlPayment, "invoice", false);
             if (item != null)
             {
                 PaymentMethod okInvoice = new Invoice();
@@ -458,7 +458,7 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
                 if (status == "1") m_Order.Payment.AddPayment(okInvoice);
             }
             //Attempt to get <credit_cerd ...
-            item = Helper.GetChildNode(xmlImgOpt, "credit_card", false);
+            item = Helper.GetChildNode(xmlPayment, "credit_card", false);
             if (item != null)
             {
                 CreditCard okCC = new CreditCard();
@@ -475,7 +475,7 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
                 if (status == "1") m_Order.Payment.AddPayment(okCC);
             }
             //Attempt to get <pay_when_pickup id="224" supported="1">
-            item = Helper.GetChildNode(xmlImgOpt, "pay_when_pickup", false);
+            item = Helper.GetChildNode(xmlPayment, "pay_when_pickup", false);
             if (item != null)
             {
                 PaymentMethod okPickup = new Pickup();
@@ -495,7 +495,7 @@ namespace Nokia.NokiaPhotos.Controllers.OnlinePrinting
             }
 
             //<additional_payment_information>
-            item = Helper.GetChildNode(xmlImgOpt, "additional_payment_information", false);
+            item = Helper.GetChildNode(xmlPayment, "additional_payment_information", false);
             if (item != null)
             {
                 for (int i = 0 ; i < item.ChildNodes.Count ; i++)
