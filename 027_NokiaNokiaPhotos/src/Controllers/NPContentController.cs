@@ -599,8 +599,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 + " AND Item." + lookup + " <= " + enddoub.ToString("r", CultureInfo.CreateSpecificCulture(""));
 
             //get objects 
-            IMEnum resulta = GetItems("Item" + (guidsOnly ? ".GUID" : ""), queryCreateDate, orderBy, ENPViewTypeFilter.Timeline, MDataStoreUtils.DataStore);
-            return resulta;
+            return GetItems("Item" + (guidsOnly ? ".GUID" : ""), queryCreateDate, orderBy, ENPViewTypeFilter.Timeline, MDataStoreUtils.DataStore);
         }
 
         /// <summary>

@@ -265,8 +265,7 @@ namespace Nokia.NokiaPhotos.Controllers
         {
             if (device.TransferType == ENPTransferType.Lifeblog)
             {
-                INPSyncDevice sync = device;
-                ObservableCollection<NPObject> itemsizeCalcList = NPUIGlobals.SyncController.GetSyncSetItems(sync, ENPViewTypeFilter.Timeline);
+                ObservableCollection<NPObject> itemsizeCalcList = NPUIGlobals.SyncController.GetSyncSetItems(device, ENPViewTypeFilter.Timeline);
                 List<string> tempGUIDList = new System.Collections.Generic.List<string>();
                 if (itemsizeCalcList != null)
                 {
@@ -275,7 +274,7 @@ namespace Nokia.NokiaPhotos.Controllers
                         tempGUIDList.Add(obj.GUID);
                     }
                 }
-                sync.SyncSet.AddRange(tempGUIDList);
+                device.SyncSet.AddRange(tempGUIDList);
             }
         }
 

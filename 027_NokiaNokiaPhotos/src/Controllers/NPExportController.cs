@@ -353,9 +353,7 @@ namespace Nokia.NokiaPhotos.Controllers
             // With every option off or empty the name is just the extension, and
             // MakeFilenameUnique keeps the exported files from overwriting one another.
             newfilename = newfilename + ext;
-            string strFilename2 = Path.Combine(dirname, newfilename);
-
-            strOrgFullPath = strFilename2;
+            strOrgFullPath = Path.Combine(dirname, newfilename);
         }
 
         private void InitializeTranscoding()

@@ -241,8 +241,7 @@ namespace Nokia.NokiaPhotos.Controllers
                 WaitForTranscodeCompletion();
 
                 //return only those items of the items enum that have successfully been transcoded
-                IMEnum trItems= ReplaceOriginalItemsWithTranscodedItems(items);
-                return trItems;
+                return ReplaceOriginalItemsWithTranscodedItems(items);
             }
             finally
             {
