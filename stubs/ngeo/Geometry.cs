@@ -1,4 +1,4 @@
-// Stand-in for the value types of the native C++ map engine ngeo (020_MapWrapper wraps it through
+// Stand-in for the value types of the native C++ map engine ngeo (MapWrapper wraps it through
 // pointers): colours, geographic and pixel coordinates, rectangles and sizes. Unmanaged structs, so
 // the wrapper can size them with sizeof and construct them in AllocHGlobal memory.
 using System;

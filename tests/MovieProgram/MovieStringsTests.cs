@@ -23,7 +23,7 @@ namespace NokiaPhotos.Tests.MovieProgram
         [Fact]
         public void EveryStringIdTheMovieProgramUsesHasAText()
         {
-            string src = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(ThisFile()), "../../026_ElteVia/src/ElteVia"));
+            string src = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(ThisFile()), "../../ElteVia/src/ElteVia"));
             string ids = "";
             foreach (Match m in Regex.Matches(File.ReadAllText(Path.Combine(src, "MainWindow.xaml")), @"\{local:LocalizedString (\w+)\}"))
                 ids += m.Groups[1].Value + " ";

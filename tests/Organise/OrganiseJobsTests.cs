@@ -177,7 +177,7 @@ namespace NokiaPhotos.Tests.Organise
             AddItem("video/mp4", DataLibsFixture.Day1);
             AddItem("video/mp4", DataLibsFixture.Day1);
             AddItem("text/plain", DataLibsFixture.Day1);
-            string xaml = File.ReadAllText(Path.Combine(Path.GetDirectoryName(ThisFile()), "../../027_NokiaNokiaPhotos/src/MainWindow.xaml"));
+            string xaml = File.ReadAllText(Path.Combine(Path.GetDirectoryName(ThisFile()), "../../NokiaPhotos2/src/MainWindow.xaml"));
             List<string> shown = Regex.Matches(xaml, @"<CheckBox x:Name=""cb_\w+"" Content=""([^""]+)""").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
 
             NPCTFactoryClass factory = new NPCTFactoryClass();
