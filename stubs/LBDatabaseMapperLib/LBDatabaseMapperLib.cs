@@ -125,9 +125,12 @@ namespace LBDatabaseMapperLib
                         recipients.Add(c);
                 }
                 o.Recipients = recipients;
-                o.Sender = Contact(db, _senders.ContainsKey(o) ? _senders[o] : 0);
+                // The place and sender ids come from the object's own row, so an object read by
+                // another mapper is filled in alike.
+                Dictionary<string, object> own = Rows(db, "LBObject", o.LBObjectID).Find(row => true);
+                o.Sender = Contact(db, own == null ? 0 : Int(own, "SenderID"));
 
-                int placeID = _places.ContainsKey(o) ? _places[o] : 0;
+                int placeID = own == null ? 0 : Int(own, "PlaceID");
                 foreach (Dictionary<string, object> row in Rows(db, "LBPlace"))
                 {
                     if (placeID != 0 && Int(row, "PlaceID") == placeID)
@@ -160,9 +163,6 @@ namespace LBDatabaseMapperLib
                 return Rows(db, "LBObject").Count;
         }
 
-        private readonly Dictionary<LBObject, int> _places = new Dictionary<LBObject, int>();
-        private readonly Dictionary<LBObject, int> _senders = new Dictionary<LBObject, int>();
-
         private LBObject ReadObject(Dictionary<string, object> row)
         {
             LBObject o = new LBObject
@@ -188,8 +188,6 @@ namespace LBDatabaseMapperLib
                 IsFavorite = Int(row, "IsFavorite") != 0,
                 LBSubTypeID = (uint)Int(row, "LBSubTypeID"),
             };
-            _places[o] = Int(row, "PlaceID");
-            _senders[o] = Int(row, "SenderID");
             return o;
         }
 

@@ -122,7 +122,7 @@ namespace NokiaPhotos.Tests.Sync
         [Fact]
         public void OldStoreImport_RunAgain_LinksANewItemToThePlaceStoredBefore()
         {
-            string lb = Path.Combine(_dir, "Lifeblog"), database = Path.Combine(lb, "DataBase", "NokiaLifeblogDataBase.db");
+            string lb = Path.Combine(_dir, "Lifeblog"), database = Path.Combine(lb, "DataBase_2", "NokiaLifeblogDataBase.db3");
             WriteOldStore(database);
             string[] sql =
             {
@@ -137,7 +137,7 @@ namespace NokiaPhotos.Tests.Sync
                 foreach (string s in sql)
                     new SqliteCommand(s, db).ExecuteNonQuery();
             }
-            RunImport(new LifeblogOldDBConverter(lb));
+            RunImport(new LifeblogDBConverter(lb));
 
             // A picture taken later at the same cell.
             File.WriteAllText(Path.Combine(lb, "DataStore", "pier.jpg"), "jpeg");
@@ -148,7 +148,7 @@ namespace NokiaPhotos.Tests.Sync
                 cmd.Parameters.AddWithValue("@path", Path.Combine(lb, "DataStore", "pier.jpg"));
                 cmd.ExecuteNonQuery();
             }
-            RunImport(new LifeblogOldDBConverter(lb));
+            RunImport(new LifeblogDBConverter(lb));
 
             IMItem place = MDataStoreUtils.DataStore.Get("LocationContext", "", "").Cast<IMItem>().Single();
             Assert.True(MDataStoreUtils.LinkExists(place.GUID, "{0A6B2C3D-0000-4000-8000-000000000003}", MDataStoreUtils.DataStore) || MDataStoreUtils.LinkExists("{0A6B2C3D-0000-4000-8000-000000000003}", place.GUID, MDataStoreUtils.DataStore));
