@@ -46,14 +46,7 @@ namespace Nokia.MILEDEX.UpdateLib
             {
                 try
                 {
-                    // An AbandonedMutexException still grants ownership, so the finally block
-                    // always has a mutex to release.
-                    downloadLock.WaitOne();
-                    miledexIgnoredUpdates = IgnoredUpdates.Load(m_bCommonUpdatesSeenList);
-                }
-                catch (AbandonedMutexException ex)
-                {
-                    Nokia.ElneBex.ExceptionHelper.ProcessUnhandledExceptionEventLogNoConf(ex);
+                    WaitForDownloadLock();
                     miledexIgnoredUpdates = IgnoredUpdates.Load(m_bCommonUpdatesSeenList);
                 }
                 finally
@@ -212,13 +205,7 @@ namespace Nokia.MILEDEX.UpdateLib
                         // Holding the named mutex during the whole download keeps other processes
                         // from reading or replacing the shared list and seen-updates files while a
                         // check runs.
-                        downloadLock.WaitOne();
-                        m_Download.StartDownloading();
-                        m_EvDownloadDone.WaitOne();
-                    }
-                    catch (AbandonedMutexException ex)
-                    {
-                        Nokia.ElneBex.ExceptionHelper.ProcessUnhandledExceptionEventLogNoConf(ex);
+                        WaitForDownloadLock();
                         m_Download.StartDownloading();
                         m_EvDownloadDone.WaitOne();
                     }
@@ -799,12 +786,7 @@ namespace Nokia.MILEDEX.UpdateLib
                     // the list or running a download.
                     try
                     {
-                        downloadLock.WaitOne();
-                        miledexIgnoredUpdates.Save();
-                    }
-                    catch (AbandonedMutexException ex)
-                    {
-                        Nokia.ElneBex.ExceptionHelper.ProcessUnhandledExceptionEventLogNoConf(ex);
+                        WaitForDownloadLock();
                         miledexIgnoredUpdates.Save();
                     }
                     finally
@@ -843,12 +825,7 @@ namespace Nokia.MILEDEX.UpdateLib
 
             try
             {
-                downloadLock.WaitOne();
-                miledexIgnoredUpdates.Save();
-            }
-            catch (AbandonedMutexException ex)
-            {
-                Nokia.ElneBex.ExceptionHelper.ProcessUnhandledExceptionEventLogNoConf(ex);
+                WaitForDownloadLock();
                 miledexIgnoredUpdates.Save();
             }
             finally
@@ -900,6 +877,22 @@ namespace Nokia.MILEDEX.UpdateLib
         /// this process.
         /// </summary>
         private static Mutex downloadLock = new Mutex(false, @"Local\MiledexWebUpdate");
+
+        /// <summary>
+        /// Takes downloadLock. An AbandonedMutexException still grants ownership, so it is logged
+        /// and the caller goes on with its work and releases the mutex as usual.
+        /// </summary>
+        private static void WaitForDownloadLock()
+        {
+            try
+            {
+                downloadLock.WaitOne();
+            }
+            catch (AbandonedMutexException ex)
+            {
+                Nokia.ElneBex.ExceptionHelper.ProcessUnhandledExceptionEventLogNoConf(ex);
+            }
+        }
         private HttpFileDownload m_Download;
         private EventWaitHandle m_EvSyncCheck;
         private EventWaitHandle m_EvDownloadDone;
