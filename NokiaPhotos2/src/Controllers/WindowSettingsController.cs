@@ -128,10 +128,7 @@ namespace Nokia.NokiaPhotos.Controllers
             /// </summary>
             public void RegRead(RegistryKey key, string strSubKeyWidth, string strSubKeyHeight, string strSubKeyX, string strSubKeyY)
             {
-                m_strSubKeyWidth = strSubKeyWidth;
-                m_strSubKeyHeight = strSubKeyHeight;
-                m_strSubKeyX = strSubKeyX;
-                m_strSubKeyY = strSubKeyY;
+                SetValueNames(strSubKeyWidth, strSubKeyHeight, strSubKeyX, strSubKeyY);
 
                 m_fWidth = Convert.ToDouble(key.GetValue(strSubKeyWidth));
                 m_fHeight = Convert.ToDouble(key.GetValue(strSubKeyHeight));
