@@ -127,10 +127,10 @@ namespace LBDatabaseMapperLib
                 o.Recipients = recipients;
                 // The place and sender ids come from the object's own row, so an object read by
                 // another mapper is filled in alike.
-                Dictionary<string, object> own = Rows(db, "LBObject", o.LBObjectID).Find(row => true);
-                o.Sender = Contact(db, own == null ? 0 : Int(own, "SenderID"));
+                List<Dictionary<string, object>> own = Rows(db, "LBObject", o.LBObjectID);
+                o.Sender = Contact(db, own.Count == 0 ? 0 : Int(own[0], "SenderID"));
 
-                int placeID = own == null ? 0 : Int(own, "PlaceID");
+                int placeID = own.Count == 0 ? 0 : Int(own[0], "PlaceID");
                 foreach (Dictionary<string, object> row in Rows(db, "LBPlace"))
                 {
                     if (placeID != 0 && Int(row, "PlaceID") == placeID)
