@@ -288,7 +288,7 @@ namespace Nokia.ElneBex.ConnAPI.Interface_2_0 {
         internal static extern IntPtr CONAAllocString([MarshalAs(UnmanagedType.LPWStr)] string pstrString);
 
         [DllImport("ConnAPI.dll")]
-        internal static extern uint CONAFreeString([MarshalAs(UnmanagedType.LPWStr)] string pstrString);
+        internal static extern uint CONAFreeString(IntPtr pstrString);
 
         #endregion Utility functions
 
