@@ -1206,15 +1206,15 @@ namespace Nokia.NokiaPhotos
 						if (!(hwndSource.RootVisual as Nokia.NokiaPhotos.Windows.FloatingTagWindow).IsVisible)
 							continue;
 						GetWindowRect(hwndSource.Handle, out hwndRect);
-						hwndRect.Height = (int)(hwndSource.RootVisual as Nokia.NokiaPhotos.Windows.FloatingTagWindow).Height;
-						hwndRect.Width = (int)(hwndSource.RootVisual as Nokia.NokiaPhotos.Windows.FloatingTagWindow).Width;
+						hwndRect.Bottom = hwndRect.Y + (int)(hwndSource.RootVisual as Nokia.NokiaPhotos.Windows.FloatingTagWindow).Height;
+						hwndRect.Right = hwndRect.X + (int)(hwndSource.RootVisual as Nokia.NokiaPhotos.Windows.FloatingTagWindow).Width;
 					}
 					else
 					{
 						GetWindowRect(hwndSource.Handle, out hwndRect);
 					}
 					Point screenp = this.PointToScreen(args.GetPosition(this));
-					if (screenp.X >= hwndRect.X && screenp.X <= hwndRect.X + hwndRect.Width && screenp.Y >= hwndRect.Y && screenp.Y <= hwndRect.Y + hwndRect.Height)
+					if (screenp.X >= hwndRect.X && screenp.X <= hwndRect.Right && screenp.Y >= hwndRect.Y && screenp.Y <= hwndRect.Bottom)
 					{
 						return true;
 					}
@@ -4509,8 +4509,8 @@ namespace Nokia.NokiaPhotos
 		{
 			public int X;
 			public int Y;
-			public int Width;
-			public int Height;
+			public int Right;
+			public int Bottom;
 		};
 
 		[DllImport("user32.dll", SetLastError = true)]
