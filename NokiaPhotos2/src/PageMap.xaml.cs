@@ -3656,8 +3656,10 @@ namespace Nokia.NokiaPhotos
 			ErrorCode error = finder.begin_reverse_geocoding(center, listener);
 			if (error == ErrorCode.none)
 			{
-				// Blocks the UI thread with 50 ms sleeps until reverse geocoding has finished.
-				while (listener.done() == false)
+				// Blocks the UI thread with 50 ms sleeps until reverse geocoding has finished, for at
+				// most 30 s.
+				Stopwatch timeout = Stopwatch.StartNew();
+				while (listener.done() == false && timeout.ElapsedMilliseconds <= 30000)
 				{
 					finder.poll_reverse_geocoding();
 					Thread.Sleep(50);
