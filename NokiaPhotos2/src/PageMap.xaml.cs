@@ -3717,7 +3717,8 @@ namespace Nokia.NokiaPhotos
 			ErrorCode error = finder.begin_reverse_geocoding(center, listener);
 			if (error == ErrorCode.none)
 			{
-				while (listener.done() == false)
+				Stopwatch timeout = Stopwatch.StartNew();
+				while (listener.done() == false && timeout.ElapsedMilliseconds <= 30000)
 				{
 					finder.poll_reverse_geocoding();
 					Thread.Sleep(50);
