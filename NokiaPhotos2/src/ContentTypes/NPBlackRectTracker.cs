@@ -604,7 +604,7 @@ namespace Nokia.NokiaPhotos.ContentTypes
 			if (TrackerChanged != null)
 			{
 				TrackerChanged(this, new TrackerArgs(new Size(Tracker.Width, tracker.Height),
-													  new Point(Canvas.GetTop(tracker), Canvas.GetLeft(tracker))));
+													  new Point(Canvas.GetLeft(tracker), Canvas.GetTop(tracker))));
 			}
 		}
 		#endregion
