@@ -40,9 +40,10 @@ namespace Nokia.NokiaPhotos.Controllers
 
         public void SaveSourcesTreeWidth()
         {
-            // The width is not saved while collapsed or in the timeline view, so a zero or
+            // The width is not saved while collapsed, hidden or in the timeline view, so a zero or
             // timeline width never replaces the saved width.
-            if (NPUIGlobals.WindowSettings.SourcesTreeCollapsed == false && ENPViewType.TimelineView != NPUIGlobals.CurrentViewType)
+            if (NPUIGlobals.WindowSettings.SourcesTreeCollapsed == false && ENPViewType.TimelineView != NPUIGlobals.CurrentViewType &&
+                NPUIGlobals.MainWindow.SourcesTreeSplitter.Visibility == Visibility.Visible)
             {
                 NPUIGlobals.WindowSettings.SourcesTreeWidth = NPUIGlobals.MainWindow.sources_column.ActualWidth;
             }
