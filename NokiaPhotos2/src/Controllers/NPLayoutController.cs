@@ -299,8 +299,8 @@ namespace Nokia.NokiaPhotos.Controllers
                 this.ShowHideSourceTree( false );
             }
 
-            // The tag manager is made visible in both branches. The flag records whether
-            // ShowMainView should hide it and restore its docked width again.
+            // The tag manager is hidden in both branches. The flag records whether
+            // ShowMainView should show it and restore its docked width again.
             if ( NPUIGlobals.MainWindow.TagManager.IsFloating &&
                  ( NPUIGlobals.MainWindow.FloatingTagWnd.Visibility != Visibility.Visible ) )
             {
