@@ -896,8 +896,12 @@ namespace Nokia.PCFramework.UI.Windows
                                 NMessageBox.Show(e.Message);
                                 // After a listing failure the dialog reloads the directory it was
                                 // already showing. m_CurrentDir has not been changed yet at this
-                                // point, so the previous folder is restored.
-                                ShowDirectory(m_CurrentDir);
+                                // point, so the previous folder is restored; when that folder is
+                                // the one that failed, it is not reloaded again.
+                                if (strPath != m_CurrentDir)
+                                {
+                                    ShowDirectory(m_CurrentDir);
+                                }
                                 return;
                             }
 
