@@ -597,7 +597,7 @@ namespace Nokia.PCFramework.UI.Windows
                     case "Network": break;
                     // In the "Computer" view each row's tag holds the drive root, which is opened
                     // directly.
-                    case "Computer": currentPath = m_itemCol[listView1.SelectedIndex].TagName;
+                    case "Computer": currentPath = ((FileDialogItem)listView1.SelectedItem).TagName;
                         break;
                     default: if (currentPath.EndsWith("\\"))
                             currentPath += ((EditBox)sender).Value;
@@ -628,7 +628,7 @@ namespace Nokia.PCFramework.UI.Windows
         {
             if (listView1.SelectedItems.Count != 0)
             {
-                ShowDirectory(m_CurrentDir + "\\" + m_itemCol[listView1.SelectedIndex].ItemName);
+                ShowDirectory(m_CurrentDir + "\\" + ((FileDialogItem)listView1.SelectedItem).ItemName);
             }
         }
 
@@ -1137,7 +1137,7 @@ namespace Nokia.PCFramework.UI.Windows
             {
                 if (item.ItemName == this.FileNameCombo.Text)
                 {
-                    matchIndex = m_itemCol.IndexOf(item);
+                    matchIndex = listView1.Items.IndexOf(item);
                     break;
                 }
             }
