@@ -139,16 +139,6 @@ namespace ElteVia
         {
             this.startUpTimer.Enabled = false;
             this.startUpTimer = null;
-            using(PerformanceTimer timer = new
-                PerformanceTimer("MainWindow.PopulateStyles()"))
-            {
-                // Styles are populated before pictures. When the style list fills,
-                // OnSelectedStyleChanged runs while _isReady is still false, and that calls
-                // ShowFirstImage, so the pictures need to be in place by the time it runs.
-                Dispatcher.Invoke( DispatcherPriority.Normal,
-                                   new PopulateStylesDelegate(PopulateStyles));
-            }
-
             using (PerformanceTimer timer = new
                 PerformanceTimer("MainWindow.PopulatePictures()"))
             {
@@ -156,6 +146,16 @@ namespace ElteVia
                     new PopulatePicturesDelegate(PopulatePictures), // handler
                     Environment.GetCommandLineArgs()          // parameter 1
                 );
+            }
+
+            using(PerformanceTimer timer = new
+                PerformanceTimer("MainWindow.PopulateStyles()"))
+            {
+                // Styles are populated after pictures. When the style list fills,
+                // OnSelectedStyleChanged runs while _isReady is still false, and that calls
+                // ShowFirstImage, so the pictures need to be in place by the time it runs.
+                Dispatcher.Invoke( DispatcherPriority.Normal,
+                                   new PopulateStylesDelegate(PopulateStyles));
             }
 
             using (PerformanceTimer timer = new
