@@ -825,12 +825,13 @@ private void CreateObjects()
 			}
 			catch (Exception e)
 			{
+				_burning = false;
 				HandleTalmedorException(e);
 			}
 
-			// The flag is cleared only after the burn dialog has been shown. ShowBurnDlg runs
-			// synchronously inside Invoke, so the buttons stay disabled while that dialog is open.
-			_burning = false;
+			// After the burn dialog has been shown, ShowBurnDlg has left the flag set only when it
+			// queued a burn, which clears it when done. ShowBurnDlg runs synchronously inside
+			// Invoke, so the buttons stay disabled while that dialog is open.
 			Dispatcher.Invoke(DispatcherPriority.Normal,
                 new UpdateUIDelegate(UpdateUI) // handler
 				);
@@ -842,6 +843,7 @@ private void CreateObjects()
 			dlg.Owner = App.Current.MainWindow;
 			dlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 			dlg.ShowDialog();
+			_burning = dlg.BurnTalmedor;
 
 			if ( dlg.BurnTalmedor )
 			{
@@ -878,6 +880,7 @@ private void CreateObjects()
 				Dispatcher.Invoke(DispatcherPriority.Normal,
 					new ShowSelectedItemDelegate(ShowSelectedItem) // handler
 					);
+				_burning = false;
 			}
 			catch (Exception )
 			{
@@ -885,7 +888,6 @@ private void CreateObjects()
 					new ShowBurnDlgDelegate(ShowBurnDlg) // handler
 					);
 			}
-			_burning = false;
 			Dispatcher.Invoke(DispatcherPriority.Normal,
                 new UpdateUIDelegate(UpdateUI) // handler
 				);
