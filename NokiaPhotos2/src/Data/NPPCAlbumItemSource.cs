@@ -299,12 +299,32 @@ namespace Nokia.NokiaPhotos.Data
                     NPSourceItem albumToRemove = null;
                     foreach (NPSourceItem si in m_ListSubItems)
                     {
-                        // Matches only the ItemGroup id, so removing an album merged into the
-                        // print later entry leaves that entry in the list.
+                        // Matches only the ItemGroup id; an album merged into the print later
+                        // entry is handled below.
                         if (ig.UniqueId == si.ItemGroup.UniqueId)
                         {
                             albumToRemove = si;
                             break;
+                        }
+                    }
+
+                    // The print later entry leaves the list only with its last album; until then
+                    // it drops the deleted one, and a remaining one replaces it as its ItemGroup.
+                    if (m_PrintLaterAlbum != null && m_PrintLaterAlbum.AlbumGuids.Contains(ig.UniqueId) == true)
+                    {
+                        NPItemGroup remaining = m_PrintLaterAlbum.RemoveAlbum(ig);
+                        if (remaining == null)
+                        {
+                            m_PrintLaterAlbum = null;
+                        }
+                        else
+                        {
+                            if (albumToRemove == m_PrintLaterAlbum)
+                            {
+                                m_PrintLaterAlbum.ItemGroup = remaining;
+                                albumToRemove = null;
+                            }
+                            this.Dispatcher.BeginInvoke(DispatcherPriority.DataBind, new NPSourceItemDispatcher(ChangedNameWithCount), m_PrintLaterAlbum);
                         }
                     }
 

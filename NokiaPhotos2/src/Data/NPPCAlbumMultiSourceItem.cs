@@ -80,6 +80,23 @@ namespace Nokia.NokiaPhotos.Data
         }
 
         /// <summary>
+        /// Removing an album not in the list is a no-op. Returns one of the albums left, or null
+        /// when none is left.
+        /// </summary>
+        public Nokia.Photos.NPItemGroup RemoveAlbum(Nokia.Photos.NPItemGroup ig)
+        {
+            lock (m_ItemGroupCounts)
+            {
+                m_ItemGroups.Remove(ig.UniqueId);
+                foreach (Nokia.Photos.NPItemGroup item in m_ItemGroups.Values)
+                {
+                    return item;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Caller must hold the m_ItemGroupCounts lock. Reports a change when nothing is cached
         /// yet, the album count differs, or any album count differs from the snapshot.
         /// </summary>
