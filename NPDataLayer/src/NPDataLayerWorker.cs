@@ -102,9 +102,16 @@ namespace Nokia.Photos
             try
             {                
                 startData = objData as NPThreadStartData;
-                // Waits for the previous run to finish before the next one starts. Start has
-                // already set m_bIsRunning, so this wait always happens.
-                startData.m_spThis.Cancel(true);
+                // Waits for the previous run to finish before the next one starts. Starters take
+                // turns, and each resets the handle before the next one waits, so only one run
+                // goes at a time and it is running until it ends.
+                lock (startData.m_spThis)
+                {
+                    startData.m_spThis.Cancel(false);
+                    startData.m_spThis.m_WaitHandle.WaitOne();
+                    startData.m_spThis.m_WaitHandle.Reset();
+                    startData.m_spThis.m_bIsRunning = true;
+                }
 
                 // now do the magic
                 Thread spThreadImpl = new Thread(new ParameterizedThreadStart(WorkerThreadImpl));

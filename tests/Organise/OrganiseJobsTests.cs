@@ -91,6 +91,30 @@ namespace NokiaPhotos.Tests.Organise
             Assert.True(Task.Run(() => worker.Cancel(true)).Wait(5000), "the worker never ended");
         }
 
+        // NPDataLayer.NPItemTypesUpdatedImpl restarts the albums and folders workers on each item
+        // type change; a second Start waits for the run already going.
+        [Fact]
+        public void AWorkerStartedTwiceInQuickSuccessionRunsTheSecondJobOnlyAfterTheFirstHasEnded()
+        {
+            int active = 0, mostActive = 0, runs = 0;
+            NPDataLayerWorker worker = new NPDataLayerWorker((NPDataLayer)f.NewDataLayer(), (dl, w, data) =>
+            {
+                int now = Interlocked.Increment(ref active);
+                lock (this)
+                {
+                    mostActive = Math.Max(mostActive, now);
+                }
+                Thread.Sleep(300);
+                Interlocked.Decrement(ref active);
+                Interlocked.Increment(ref runs);
+            }, "albums");
+            worker.Start(true);
+            worker.Start(true);
+
+            Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref runs) == 2, 5000), "the second job never ran");
+            Assert.Equal(1, mostActive);
+        }
+
         // The timeline (PageTimeline.ItemCount) reads GetItemsCountSync right after each
         // GetItems request: first for an album, then with the album filter cleared.
         [Fact]
