@@ -147,15 +147,15 @@ namespace Nokia.Photos
             {                
                 if ((nIndex >= 0) && (nIndex < (int)ENPItemTypes._COUNT))
                 {
-                    // Fires only on a real change, and before the flag is stored, so the handler
-                    // still reads the old value.
+                    // Fires only on a real change, and after the flag is stored, so the handler
+                    // reads the new value.
                     if (value != m_ItemsTypes[nIndex])
                     {
+                        m_ItemsTypes[nIndex] = value;
                         if (m_fpUpdated != null)
                         {
                             m_fpUpdated(this);
                         }
-                        m_ItemsTypes[nIndex] = value;
                     }
                 }
                 else

@@ -293,6 +293,20 @@ namespace NokiaPhotos.Tests.Organise
             Assert.Equal(new[] { f.TagGuid.ToLower() }, deletedTags);
         }
 
+        // The data layer's item type filter (NPFilterController.ItemTypes) calls its Updated
+        // handler when a type is switched on or off.
+        [Fact]
+        public void TheItemTypesUpdatedHandlerReadsTheNewValueOfTheSwitchedType()
+        {
+            NPItemTypes itemTypes = new NPItemTypes(true);
+            bool? videosShownInHandler = null;
+            itemTypes.Updated = t => videosShownInHandler = t[ENPItemTypes.Video];
+
+            itemTypes[ENPItemTypes.Video] = false;
+
+            Assert.Equal(false, videosShownInHandler);
+        }
+
         // NPTagData.AddItemsFromGUIDs links only untagged items; RemoveTagCommand ->
         // NPTagController.RemoveTag first deletes every link to the tag.
         [Fact]
