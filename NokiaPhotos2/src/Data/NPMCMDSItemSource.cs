@@ -669,12 +669,11 @@ namespace Nokia.NokiaPhotos.Data
 
         private void _browseCtrl_InitializationCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            // Set before the sender check because the static event carries results for every
-            // controller. A result for another controller still marks this source as initialized.
-            this.Initialized = true; // no matter what as long as the result is anychronously reported via the single static event we should update the state of all
-
+            // The static event carries results for every controller; only our own is handled.
             if (sender != _browseCtrl)
                 return;
+
+            this.Initialized = true;
 
             // trough the exception if error has been occurred
             if (e.Error != null)
