@@ -510,7 +510,7 @@ namespace Nokia.PCFramework.OviShareNet
                     break;
                 case MediaSize.RoundedThumbnail:
                     // This string is sent to the server exactly as written.
-                    size = "roundedthumbanil";
+                    size = "roundedthumbnail";
                     break;
             }
             return m_MediaManager.GetUsersMediaList(Page, Count, size, m_UserManager.UserID, m_UserManager.Token);

@@ -62,6 +62,19 @@ namespace NokiaPhotos.Tests.OviShareNet
             Assert.Equal("holiday", share.GetContributableChannels().channels[0].channelTitle);
         }
 
+        [Fact]
+        public void UsersMediaListAtTheRoundedThumbnailSizeAsksTheServerForTheRoundedThumbnailSize()
+        {
+            File.WriteAllBytes(photo, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+            var share = Connect("secret");
+            Assert.True(share.LogIn("alice", "pw"));
+            string name = share.UploadMedia(photo);
+
+            Media media = Assert.Single(share.GetUsersMediaList(MediaSize.RoundedThumbnail).mediaInfo);
+
+            Assert.Equal(server.BaseUrl + "images/roundedthumbnail/" + name, media.imageMediaUrl);
+        }
+
         [Theory]
         [InlineData("secret", "wrong", "Wrong username or password")]
         [InlineData("other", "pw", "The api key or the request signature is not valid")]
