@@ -548,7 +548,7 @@ namespace Nokia.PCFramework.OviShareNet
                     break;
                 case MediaSize.RoundedThumbnail:
                     // The same string as in GetUsersMediaList is sent here.
-                    size = "roundedthumbanil";
+                    size = "roundedthumbnail";
                     break;
             }
             return m_MediaManager.GetContactsMediaList(Page, Count, size, m_UserManager.UserID, m_UserManager.Token);
