@@ -54,6 +54,33 @@ namespace NokiaPhotos.Tests.Web
         }
 
         /// <summary>
+        /// NPOviController keeps its accounts in OviAccounts.xml of the user's local application data; a file written
+        /// before, with the password as plain text, still loads, and the file saved then no longer holds it as plain text.
+        /// </summary>
+        [Fact]
+        public void AccountsFileWithAPlainPasswordStillLoadsAndIsSavedWithoutThePlainPassword()
+        {
+            string file = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Nokia\\NokiaPhotos\\OviAccounts.xml";
+            new NPOviController();
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?><ArrayOfNPOviAccount><NPOviAccount><UserName>alice</UserName>"
+                + "<Password>pw</Password><ImageSize>0</ImageSize><ServiceUrl>" + _server.BaseUrl + "</ServiceUrl></NPOviAccount></ArrayOfNPOviAccount>");
+            try
+            {
+                NPOviController controller = new NPOviController();
+                Assert.True(controller.Accounts[0].LogIn());
+                controller.SaveAccounts();
+
+                Assert.DoesNotContain(">pw<", File.ReadAllText(file));
+                Assert.True(new NPOviController().Accounts[0].LogIn());
+            }
+            finally
+            {
+                File.Delete(file);
+                File.Delete(file + ".bak");
+            }
+        }
+
+        /// <summary>
         /// The example host gets its transfers from 021's GetTransfers, which logs in at the set address. 021's
         /// Fetch saves the picture it receives re-encoded as JPEG; a picture of flat areas comes out of that
         /// re-encoding unchanged, so the fetched bytes are the sent ones.

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 using Microsoft.Win32;
 using Nokia.NokiaPhotos.Controllers;
 using Nokia.PCFramework.OviShareNet;
@@ -119,10 +121,32 @@ namespace Nokia.NokiaPhotos.Controllers
             set { _userName = value; }
         }
 
+        [System.Xml.Serialization.XmlIgnore]
         public string Password
         {
             get { return _password; }
             set { _password = value; }
+        }
+
+        /// <summary>
+        /// The password as the accounts file holds it (its Password element): protected for the current user.
+        /// A file written before holds it as plain text, which is read as it is.
+        /// </summary>
+        [System.Xml.Serialization.XmlElement("Password")]
+        public string StoredPassword
+        {
+            get { return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(_password), null, DataProtectionScope.CurrentUser)); }
+            set
+            {
+                try
+                {
+                    _password = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(value), null, DataProtectionScope.CurrentUser));
+                }
+                catch (Exception)
+                {
+                    _password = value;
+                }
+            }
         }
 
         public int ImageSize
