@@ -3,7 +3,7 @@ namespace Nokia.MPlatform.MDataStore
     using Nokia.MPlatform.MEvent;
     using System.Runtime.InteropServices;
 
-    // The coclass interfaces and the event interface of the type library, which the decompiled
+    // The coclass interfaces and the event interface of the type library, which the
     // interop left out: callers hold the store and its companion objects through these names.
 
     public interface MDataStore : IMDataStore, IMEventListener_Event

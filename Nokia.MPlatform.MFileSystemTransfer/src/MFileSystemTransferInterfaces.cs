@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-// The pieces of the MFileSystemTransfer type library that the decompiled interop lacks: the
+// The pieces of the MFileSystemTransfer type library that the interop lacks: the
 // event interface and the enumerator and coclass interfaces.
 namespace Nokia.MPlatform.MFileSystemTransfer
 {

@@ -3,7 +3,7 @@ namespace Nokia.MPlatform.MRemoteDataStore
 	using System.Runtime.InteropServices;
 	using Nokia.MPlatform.MDataStore;
 
-	// The coclass interface and the event interface of the type library, which the decompiled
+	// The coclass interface and the event interface of the type library, which the
 	// interop left out: callers hold the remote store through these names.
 
 	public interface MRemoteDataStore : IMDataStore, IMRemoteDataStore, IMEventListener_Event

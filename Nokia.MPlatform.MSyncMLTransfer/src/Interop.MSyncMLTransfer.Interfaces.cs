@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-// The pieces of the MSyncMLTransfer type library that the decompiled interop lacks: the event
+// The pieces of the MSyncMLTransfer type library that the interop lacks: the event
 // interface and the enumerator, callback and coclass interfaces.
 namespace Nokia.MPlatform.MSyncMLTransfer
 {

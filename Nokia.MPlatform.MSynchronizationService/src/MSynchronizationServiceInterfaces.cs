@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-// The pieces of the MSynchronizationService type library that the decompiled interop lacks: the
+// The pieces of the MSynchronizationService type library that the interop lacks: the
 // event interface, the coclass and proxy interfaces and the log status enum.
 namespace Nokia.MPlatform.MSynchronizationService
 {

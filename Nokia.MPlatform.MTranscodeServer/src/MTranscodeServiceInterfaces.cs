@@ -3,7 +3,7 @@ namespace Nokia.MPlatform.MTranscodeServer
     using System;
     using System.Runtime.InteropServices;
 
-    // The pieces of the MTranscodeServer type library that the decompiled interop lacks: the
+    // The pieces of the MTranscodeServer type library that the interop lacks: the
     // event interface, delegate and sink helper, the service interfaces, the coclass interface
     // and the event type enum.
 

@@ -2,7 +2,7 @@ namespace Nokia.MPlatform.MTranscoder
 {
     using System.Runtime.InteropServices;
 
-    // The pieces of the MTranscoder type library that the decompiled interop lacks: the event
+    // The pieces of the MTranscoder type library that the interop lacks: the event
     // interface and the coclass interfaces.
 
     [ComVisible(false)]

@@ -4,7 +4,7 @@ namespace Nokia.MPlatform.MTransfer
     using System;
     using System.Runtime.InteropServices;
 
-    // The pieces of the MTransfer type library that the decompiled interop lacks: the event
+    // The pieces of the MTransfer type library that the interop lacks: the event
     // interface, IMTransferInfo, IMTransferProxy and the coclass interfaces.
 
     [ComVisible(false)]
