@@ -139,9 +139,8 @@ namespace Nokia.Photos
             {                
                 startData = objData as NPThreadStartData;
 
-                // Cleared before the work runs so Cancel(true) waits for it; the cancel flag is
-                // also cleared here.
-                startData.m_spThis.m_WaitHandle.Reset();
+                // The starter has already cleared the handle, so Cancel(true) waits for this run;
+                // the cancel flag is cleared here.
                 startData.m_spThis.IsCancelled = false;
 
                 try
