@@ -1938,7 +1938,7 @@ private void CreateObjects()
 					}
 				}
 			}
-			else if (mediaPlayer != null)
+			else if (mediaPlayer != null && Mouse.LeftButton != MouseButtonState.Pressed)
 			{
 				videoSlider.Value = mediaPlayer.Position.TotalMilliseconds;
 			}
