@@ -1008,8 +1008,9 @@ namespace Nokia.PCFramework.UI.Windows
             }
 
             int index = strTag.LastIndexOf('\\');
-            // A path without any backslash makes index -1 here, so Substring throws.
-            string strTempTag = strTag.Substring(0, index);
+            // A bare drive that is not in the tree, such as one made ready after the tree was
+            // built, has no backslash left; its entry goes below "Computer".
+            string strTempTag = index < 0 ? "Computer" : strTag.Substring(0, index);
 
             //Adding the item to list for clearing it during the next selection change
             m_explorerAddList.Add(strTag);
