@@ -102,10 +102,17 @@ namespace Nokia.PCFramework.UI.Windows
             set
             {
                 string fileName = value;
-                // The directory is the part before the last backslash; a value with no backslash
-                // throws, since LastIndexOf returns -1.
-                string initDir = fileName.Substring(0, fileName.LastIndexOf('\\'));
-                ShowDirectory(initDir);
+                int index = fileName.LastIndexOf('\\');
+                // The directory is the part before the last backslash; a plain name keeps the
+                // folder that is shown.
+                if (index >= 0)
+                {
+                    string initDir = fileName.Substring(0, index);
+                    ShowDirectory(initDir);
+                }
+                // The name itself goes in the file name box, as a chosen file's name does.
+                this.FileNameItem.Content = fileName.Substring(index + 1);
+                this.FileNameCombo.SelectedItem = this.FileNameItem;
                 return;
             }
         }
